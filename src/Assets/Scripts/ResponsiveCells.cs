@@ -1,0 +1,20 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class ResponsiveCells : MonoBehaviour
+{
+
+    public GameObject container;
+
+    // Start is called before the first frame update
+    void Start()
+    {
+        
+    }
+
+    void OnEnable(){
+        float _pixelSize = container.GetComponent<RectTransform>().rect.width;
+        Vector2 _resizedPixel = new Vector2(_pixelSize/3, _pixelSize/3);
+        container.GetComponent<GridLayoutGroup>().cellSize = _resizedPixel;
+    }
+}

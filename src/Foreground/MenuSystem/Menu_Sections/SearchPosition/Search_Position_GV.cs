@@ -1,0 +1,253 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using Sirenix.OdinInspector;
+
+
+public class Search_Position_GV : SerializedMonoBehaviour
+{
+    [Header("Genome Manager")]
+    public GenomeManager_GV GenomeManager;
+
+    [Header ("World Scale")]
+    [Tooltip ("Ratio of units in data to world space")]
+    [Range (1, 100)]
+    public float GenomeScale = 1f;
+
+
+    [Header("Search Settings")]
+    public Dictionary<string, string> GenomeSettings = new Dictionary<string, string>
+    {
+        { "Species", "" },
+        { "GenomeSet", "" },
+        { "CellType", "" },
+        { "ModelSet", "" },
+        { "Chromosome", "" },
+        { "Genes", "Off"},
+        { "Annotations", "" },
+    };
+
+    [Header ("UI Form - Input Fields")]
+    public Dropdown Chromosome_DropDownList;
+    public InputField StartPosition_InputField;
+    public InputField EndPosition_InputField;
+    public Button Submit_btn;
+
+    [Header ("UI Form - Input Values")]
+    public string _Chromosome = ""; // GL456213.1
+    public string _StartPosition = ""; // 2415885
+    public string _EndPosition = ""; // 2973038
+
+
+    [Header("Search (Min / Max Positions)")]
+    public int MinPosition = 0;
+    public int MaxPosition = 0;
+
+    [Header("Hover Mesh Materials")]
+    public GameObject HoverMesh_prefab;
+    public Material searchMaterial;
+
+    // Initialization
+    void Start()
+    {
+
+    }
+
+    void Update()
+    {
+    }
+
+    void OnEnable()
+    {
+        Setup();
+        InitializeValues();
+        SetMinMaxPositions();
+    }
+
+    private void Setup()
+    {
+        GenomeScale = GenomeManager.GetGenomeScale();
+        GenomeSettings = GenomeManager.GenomeSettings;
+    }
+
+    private void InitializeValues()
+    {
+        _Chromosome = GenomeSettings["Chromosome"];
+        SetupChromomosomeList();
+    }
+
+
+    private void SetMinMaxPositions()
+    {
+        MinPosition = 0;
+        MaxPosition = GenomeManager.ModelVisuals.CurrentModel.GetComponent<Model_GV>().GetMaxPointBP();
+    }
+
+    private void SetupChromomosomeList()
+    {
+        Dropdown dropdown = Chromosome_DropDownList;
+
+        List<string> Chromosomes = GenomeManager.Database.GetAllChromosomes(GenomeManager.GenomeSettings, true);
+
+        List<int> ChromIntValues = new List<int>();
+        List<string> ChromStringValues = new List<string>();
+        List<string> TotalValues = new List<string>();
+
+        foreach (string chrom in Chromosomes)
+        {
+            if (int.TryParse(chrom, out int _))
+            {
+                ChromIntValues.Add(int.Parse(chrom));
+            }
+            else
+            {
+                ChromStringValues.Add(chrom);
+            }
+        }
+
+        ChromIntValues.Sort();
+        ChromStringValues.Sort();
+
+        // Sort the list
+        foreach (int chromIntValue in ChromIntValues)
+        {
+            TotalValues.Add(chromIntValue.ToString());
+        }
+        foreach (string chromStringValue in ChromStringValues)
+        {
+            TotalValues.Add((chromStringValue).ToString());
+        }
+
+        PopulateDropdown(dropdown, TotalValues);
+        int pos = TotalValues.IndexOf(_Chromosome);
+        Chromosome_DropDownList.value = pos;
+
+    }
+
+    private void PopulateDropdown(Dropdown dropdown, List<string> options)
+    {
+
+        dropdown.ClearOptions();
+        dropdown.AddOptions(options);
+    }
+
+
+    // -------------------------------------------------------
+
+    // Set Submit Button
+    public void EnableSubmitBtnCheck()
+    {
+        GetInputData();
+        int startPosVal = -1;
+        int endPosVal = -1;
+
+        if (_StartPosition != "")
+        {
+            startPosVal = int.Parse(_StartPosition);
+        }
+        if (_EndPosition != "")
+        {
+            endPosVal = int.Parse(_EndPosition);
+        }
+
+        if (startPosVal >= MinPosition 
+            && endPosVal <= MaxPosition 
+            && startPosVal < endPosVal
+            && (endPosVal - startPosVal) > 0) {
+            Submit_btn.interactable = true;
+        }
+        else {
+            Submit_btn.interactable = false;
+        }
+
+    }
+
+
+    void GetInputData()
+    {
+        // Read input values
+        _StartPosition = StartPosition_InputField.text;
+        _EndPosition = EndPosition_InputField.text;
+
+        // Read drop down list
+        _Chromosome = Chromosome_DropDownList.options[Chromosome_DropDownList.value].text;
+    }
+
+
+    // Search Method on Submit
+    public void Search()
+    {
+        LogSystem.Instance.Log($"[Search_Position_GV][Search] : ");
+        StartCoroutine("Search_enum");
+    }
+
+    IEnumerator Search_enum()
+    {
+        LogSystem.Instance.Log($"[Search_Position_GV][Search_enum] : ");
+
+        string currentChromosome = GenomeManager.GenomeSettings["Chromosome"];
+        string selectedChromosome = _Chromosome;
+
+        LogSystem.Instance.Log($"<b>[Search_Position_GV][Search_enum]</b> : [currentChromosome  - {currentChromosome}] | [selectedChromosome - {selectedChromosome}]");
+
+        if (currentChromosome != selectedChromosome)
+        {
+            GenomeSettings["Chromosome"] = selectedChromosome;
+            GenomeManager.LoadGenomeSettings(GenomeSettings);
+
+            while (!GenomeManager.ModelVisuals.ModelGeneratedComplete)
+            {
+            	yield return null;	
+            }
+        }
+
+        // Using the highlight mesh to determine the destination
+      	yield return new WaitForSeconds(1);
+        GameObject hoverMeshSelected = CreateHighlightMesh();
+        hoverMeshSelected.name = "Search Position (HighlightMesh)";
+        hoverMeshSelected.GetComponent<HoverMesh_GV>().HoverType = "SearchPosition";
+        hoverMeshSelected.GetComponent<HoverMesh_GV>().Setup(int.Parse(_StartPosition), int.Parse(_EndPosition));
+
+        Vector3 nearestVertex = GenomeManager.Player.InteractionManager.NearestVertexTo(GenomeManager.Player.GetPosition(), hoverMeshSelected);
+
+
+        if (GenomeManager.Player.Mode != "Ar")
+        {
+            Vector3 selectedPosition = nearestVertex;
+
+            GenomeManager.Player.MovePlayer(selectedPosition);
+          	yield return new WaitForSeconds(2.0f);
+        }
+        else
+        {
+          	yield return new WaitForSeconds(1);
+        }
+
+        GenomeManager.Player.InteractionManager.SaveHoverEffectSearch(hoverMeshSelected);
+
+        // Short delay before closing section
+        yield return new WaitForSeconds(.1f);
+        GenomeManager.MenuSystem.CloseSection("Search");
+    }
+
+
+    // Render HoverMesh down when to selected position
+    private GameObject CreateHighlightMesh()
+    {
+        float selectionWidth = GenomeManager.HoverMeshManager.SequenceSelectionWidth_Multiplier;
+        int StartPos = int.Parse(_StartPosition);
+        int EndPos = int.Parse(_EndPosition);
+
+        LogSystem.Instance.Log($"[Search_Position_GV][Search_enum][CreateHighlightMesh] : [startPosition  - {StartPos}] | [endPosition - {EndPos}] | [GenomeScale - {GenomeScale}]");
+
+        Model_GV currentModel = GenomeManager.ModelVisuals.CurrentModel.GetComponent<Model_GV>();
+        Mesh hoverMesh_ = GenomeManager.HoverMeshManager.RenderMeshPartial(StartPos, EndPos, currentModel,GenomeScale);
+
+        GameObject hoverMesh = Instantiate(HoverMesh_prefab);
+        hoverMesh.GetComponent<MeshFilter>().mesh = hoverMesh_;
+        hoverMesh.GetComponent<MeshRenderer>().material = searchMaterial;
+        return hoverMesh;
+    }
+
+}

@@ -1,0 +1,21 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class UIGridResponsive : MonoBehaviour
+{
+    public GameObject Container;
+    public float Columns = 3f;
+
+
+    // Update is called once per frame
+    void Update()
+    {        
+        float width = Container.GetComponent<RectTransform>().rect.width;
+        float height = Container.GetComponent<GridLayoutGroup>().cellSize.y;
+
+        print("width " + width + " - height " + height);
+
+        Vector2 size = new Vector2(width/ Columns, height);
+        Container.GetComponent<GridLayoutGroup>().cellSize = size;
+    }
+}
