@@ -1,0 +1,26 @@
+using System;
+using System.IO;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Genome3D.Tests
+{
+    // A data folder of the test's own, set as GENOME3D_DATA for the run, removed afterwards.
+    public sealed class TestData : IDisposable
+    {
+        public readonly string Folder = Path.Combine(Path.GetTempPath(), "genome3d-test-" + Guid.NewGuid().ToString("N"));
+
+        public TestData()
+        {
+            Directory.CreateDirectory(Folder);
+            Environment.SetEnvironmentVariable("GENOME3D_DATA", Folder);
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("GENOME3D_DATA", null);
+            Directory.Delete(Folder, true);
+        }
+    }
+}
