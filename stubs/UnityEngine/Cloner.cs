@@ -49,7 +49,7 @@ namespace UnityStandIn
 
         static GameObject CloneObject(GameObject source, Dictionary<object, object> map)
         {
-            GameObject go = new GameObject(source.name) { tag = source.tag, layer = source.layer };
+            GameObject go = new GameObject(source.name, source.transform.GetType()) { tag = source.tag, layer = source.layer };
             go.activeSelfValue = source.activeSelfValue;
             map[source] = go;
             map[source.transform] = go.transform;

@@ -60,6 +60,8 @@ namespace UnityStandIn
             QuitRequested = false;
             Time.Reset();
             PlayerPrefs.Reload();
+            Input.Reset();
+            UIInput.Reset();
         }
 
         public static void LoadSceneNow(string name)
@@ -94,6 +96,7 @@ namespace UnityStandIn
         {
             SynchronizationContext.SetSynchronizationContext(context);
             Time.Advance(FrameStep);
+            Input.NextFrame();
             Broadcast("FixedUpdate");
             foreach (MonoBehaviour mb in behaviours.ToList())
                 if (!mb.started && !mb.destroyed && mb.isActiveAndEnabled && mb.onEnableCalled)

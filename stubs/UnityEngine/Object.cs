@@ -76,6 +76,14 @@ namespace UnityEngine
         public static Object FindObjectOfType(Type type) => Engine.FindObjects(type).FirstOrDefault();
 
         public static T[] FindObjectsOfType<T>() where T : Object => Engine.FindObjects(typeof(T)).Cast<T>().ToArray();
+
+        public static Object[] FindObjectsOfType(Type type)
+        {
+            Object[] found = Engine.FindObjects(type).ToArray();
+            Object[] typed = (Object[])Array.CreateInstance(type, found.Length);
+            Array.Copy(found, typed, found.Length);
+            return typed;
+        }
     }
 
     public sealed class GameObject : Object
@@ -112,6 +120,8 @@ namespace UnityEngine
 
         public bool activeSelf => activeSelfValue;
 
+        public bool active { get => activeInHierarchy; set => SetActive(value); }
+
         public bool activeInHierarchy => activeSelfValue && !isPrefab && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 
         internal bool IsPrefabAsset => transform.root.gameObject.isPrefab;
@@ -135,6 +145,8 @@ namespace UnityEngine
 
         public Component AddComponent(Type type)
         {
+            if (typeof(Transform).IsAssignableFrom(type))
+                return ReplaceTransform(type);
             foreach (RequireComponent require in type.GetCustomAttributes(typeof(RequireComponent), true))
                 if (GetComponent(require.m_Type0) == null)
                     AddComponent(require.m_Type0);
@@ -142,6 +154,30 @@ namespace UnityEngine
             Attach(component);
             Engine.ComponentAdded(component);
             return component;
+        }
+
+        // A RectTransform takes the place of the Transform, keeping its place in the hierarchy, as in Unity.
+        Transform ReplaceTransform(Type type)
+        {
+            Transform old = transform;
+            if (type.IsInstanceOfType(old))
+                return old;
+            Transform t = (Transform)Activator.CreateInstance(type, true);
+            t.gameObjectRef = this;
+            t.parentRef = old.parentRef;
+            if (old.parentRef != null)
+                old.parentRef.children[old.parentRef.children.IndexOf(old)] = t;
+            foreach (Transform child in old.children)
+            {
+                child.parentRef = t;
+                t.children.Add(child);
+            }
+            t.localPosition = old.localPosition;
+            t.localRotation = old.localRotation;
+            t.localScale = old.localScale;
+            components[0] = t;
+            old.destroyed = true;
+            return t;
         }
 
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
@@ -182,6 +218,19 @@ namespace UnityEngine
         public bool CompareTag(string value) => tag == value;
 
         public static GameObject Find(string name) => Engine.Find(name);
+
+        // Unity's built-in mesh, the default material and the matching collider.
+        public static GameObject CreatePrimitive(PrimitiveType type)
+        {
+            GameObject go = new GameObject(type.ToString());
+            go.AddComponent<MeshFilter>().sharedMesh = Mesh.Primitive(type);
+            go.AddComponent<MeshRenderer>().sharedMaterial = Material.Default;
+            if (type == PrimitiveType.Sphere)
+                go.AddComponent<SphereCollider>();
+            else
+                go.AddComponent<BoxCollider>();
+            return go;
+        }
     }
 
     public class Component : Object
@@ -385,6 +434,8 @@ namespace UnityEngine
         }
 
         public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
+
+        public void Rotate(Vector3 axis, float angle) => rotation = rotation * Quaternion.AngleAxis(angle, axis);
 
         public void LookAt(Transform target) => LookAt(target.position);
 

@@ -145,6 +145,8 @@ namespace UnityEngine
         public static void LogError(object message) => Write(LogType.Error, message);
 
         public static void LogException(Exception exception) => Write(LogType.Exception, exception);
+
+        public static void LogException(Exception exception, Object context) => Write(LogType.Exception, exception);
     }
 
     public enum RuntimePlatform
@@ -225,7 +227,17 @@ namespace UnityEngine
             bool image = extension == ".png" || extension == ".jpg";
             if (!image && type.IsAssignableFrom(typeof(TextAsset)))
                 return new TextAsset(File.ReadAllText(file)) { name = Path.GetFileNameWithoutExtension(file) };
-            return null;
+            if (!image || !(type.IsAssignableFrom(typeof(Texture2D)) || type == typeof(Sprite)))
+                return null;
+            // An image is imported as a texture, and as a sprite over the whole of it (pivot in the centre, 100 pixels a unit).
+            Texture2D texture = new Texture2D(2, 2) { name = Path.GetFileNameWithoutExtension(file) };
+            if (!texture.LoadImage(File.ReadAllBytes(file)))
+                return null;
+            if (type != typeof(Sprite))
+                return texture;
+            Sprite sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f), 100f);
+            sprite.name = texture.name;
+            return sprite;
         }
     }
 }

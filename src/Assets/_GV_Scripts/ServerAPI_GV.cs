@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Random = UnityEngine.Random;
 using System.Security.Cryptography;
-using Infrastructure;
 using UnityEngine.UI;
 using System.Text;
 using LitJson;

@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using UnityEngine;
 using GenomeBrowser;
 using System.Linq;
-using GenomeNarrator;
 using Sirenix.Serialization;
 
 [Serializable]

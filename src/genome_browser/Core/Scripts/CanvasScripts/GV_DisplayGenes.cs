@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
-using WelleTia.GenomeControllers;
 
 public class GV_DisplayGenes : MonoBehaviour {
     //Reference Managers
