@@ -224,7 +224,7 @@ public class BookmarkSystem_GV : SerializedMonoBehaviour
 
     public void DeleteLinesFromFile(string strLineToDelete)
     {
-
+        File.WriteAllLines(Filepath, File.ReadAllLines(Filepath).Where(line => line != strLineToDelete));
     }
 
     public void LoadBookmark(BookmarkData bookmark)
@@ -478,6 +478,11 @@ public class BookmarkSystem_GV : SerializedMonoBehaviour
     }
     public void AutoLoadState()
     {
+        string autoSaveState = PlayerPrefs.GetString("AutoSaveState");
+        if (autoSaveState != "")
+        {
+            StartCoroutine(LoadBookmark_enum(autoSaveState));
+        }
     }
 
     IEnumerator LoadBookmark_enum(string bookmarkStr, float delay = 0)

@@ -38,6 +38,8 @@ public class HoverMeshSelectedManager_GV : MonoBehaviour
 
     public GameObject SaveSelectedRegion(GameObject obj)
     {
-        return null;
+        GameObject selectedRegion = Instantiate(obj, transform, true);
+        SelectedRegions.Add(selectedRegion);
+        return selectedRegion;
     }
 }

@@ -30,7 +30,12 @@ public class ColorSwatchSelector_Swatch_GV : MonoBehaviour
 
     public void SelectItem()
     {
-        
-        
+        // The chosen swatch gets a full border, the others the faint one of Setup
+        foreach (GameObject swatch in ColorSwatchSelector.ColorSwatches.Values)
+        {
+            ColorSwatchSelector_Swatch_GV other = swatch.GetComponent<ColorSwatchSelector_Swatch_GV>();
+            other.Setup(other.SwatchColor);
+        }
+        SwatchImageBorder.color = SwatchColor;
     }
 }

@@ -48,6 +48,12 @@ namespace UnityStandIn
         // Forgets every object and setting of a previous run, as a fresh start of the player would.
         public static void Reset()
         {
+            foreach (GameObject root in roots.ToList())
+                foreach (GameObject go in Walk(root, false))
+                {
+                    go.destroyed = true;
+                    go.components.ForEach(c => c.destroyed = true);
+                }
             roots.Clear();
             behaviours.Clear();
             coroutines.Clear();

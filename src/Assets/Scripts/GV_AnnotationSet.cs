@@ -5,13 +5,13 @@ namespace GenomeBrowser
 {
 	public class GV_AnnotationSet
 	{
-		public List<GV_Annotation> Annotations;
+		public List<Annotation_GV> Annotations;
 		public string SourceFile;
 
-		public List<GV_Annotation> Query(int start, int end)
+		public List<Annotation_GV> Query(int start, int end)
 		{
-			List<GV_Annotation> matchingAnnotations = new List<GV_Annotation>();
-			foreach (GV_Annotation annotation in Annotations)
+			List<Annotation_GV> matchingAnnotations = new List<Annotation_GV>();
+			foreach (Annotation_GV annotation in Annotations)
 			{
 				if (annotation.Start <= end && annotation.End >= start)
 				{

@@ -5,12 +5,12 @@ namespace GenomeBrowser
 {
 	public class GV_GeneSet
 	{
-		public List<GV_Gene> Genes;
+		public List<Gene_GV> Genes;
 		public string SourceFile;
 
-		public List<GV_Gene> Query(int start, int end)
+		public List<Gene_GV> Query(int start, int end)
 		{
-			var matchingGenes = new List<GV_Gene>();
+			var matchingGenes = new List<Gene_GV>();
 			foreach (var gene in Genes)
 			{
 				if (gene.Start <= end && gene.End >= start)

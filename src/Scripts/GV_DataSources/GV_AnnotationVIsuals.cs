@@ -464,10 +464,10 @@ public class GV_AnnotationVIsuals : MonoBehaviour
         }
     }
 
-    private List<GV_Annotation> ParseAnnotation(string data)
+    private List<Annotation_GV> ParseAnnotation(string data)
     {
         string[] lines = data.Split('\n');
-        List<GV_Annotation> annotations = new List<GV_Annotation>();
+        List<Annotation_GV> annotations = new List<Annotation_GV>();
 
         // chomosome start stop name strand score
         foreach (string line in lines)
@@ -480,7 +480,7 @@ public class GV_AnnotationVIsuals : MonoBehaviour
                 continue;
             }
 
-            GV_Annotation a = new GV_Annotation();
+            Annotation_GV a = new Annotation_GV();
 
             a.Chr = stats[0];
             a.Start = int.Parse(stats[1]);
@@ -536,7 +536,7 @@ public class GV_AnnotationVIsuals : MonoBehaviour
         }
         return count;
     }
-    private bool MergeAnnotationsCheck(GV_Annotation anno1, GV_Annotation anno2)
+    private bool MergeAnnotationsCheck(Annotation_GV anno1, Annotation_GV anno2)
     {
         if (anno1.End == anno2.Start || anno1.End + 1 == anno2.Start)
         {
@@ -544,14 +544,14 @@ public class GV_AnnotationVIsuals : MonoBehaviour
         }
         return false;
     }
-    private GV_Annotation MergeAnnotation(List<GV_Annotation> annotationList)
+    private Annotation_GV MergeAnnotation(List<Annotation_GV> annotationList)
     {
         float scoreSum = 0;
         for (int i = 0; i < annotationList.Count; i ++)
         {
             scoreSum += annotationList[i].Score;
         }
-        GV_Annotation mergedAnnotation = new GV_Annotation
+        Annotation_GV mergedAnnotation = new Annotation_GV
         {
             Start = annotationList[0].Start,
             End = annotationList[annotationList.Count - 1].End,
@@ -690,7 +690,7 @@ public class GV_AnnotationVIsuals : MonoBehaviour
 
                 counter += 1;
                 print("counter : " + i);
-                List<GV_Annotation> tmp = new List<GV_Annotation>();
+                List<Annotation_GV> tmp = new List<Annotation_GV>();
                 int merge = GetMergedAnnotationsCount(annotationSet, i);
                 print("merge count : " + merge);
                 for (int j = 0; j <= merge; j ++)
@@ -702,7 +702,7 @@ public class GV_AnnotationVIsuals : MonoBehaviour
                     print("merge length : " + tmp.Count);
                     mergedCount += 1;
                 }
-                GV_Annotation merged = MergeAnnotation(tmp);
+                Annotation_GV merged = MergeAnnotation(tmp);
                 GameObject annotationObj = RenderAnnotationHighlight(merged, model, key, col_key, minMaxScore_tmp);
                 annotationObj.GetComponent<GV_Annotation__Element>().MergeCount = tmp.Count;
                 tmp.Clear();
@@ -772,7 +772,7 @@ public class GV_AnnotationVIsuals : MonoBehaviour
         return new Color(red * 0.6f, green * 0.6f, blue * 0.6f, color.a);
        }
     public GameObject RenderAnnotationHighlight(
-        GV_Annotation annotation,
+        Annotation_GV annotation,
         GV_Model model,
         
         string key,

@@ -38,6 +38,14 @@ public class UI_Functions_GV : MonoBehaviour
             return s_instance;
         }
     }
+
+    private void Awake()
+    {
+        if (s_instance == null)
+        {
+            s_instance = this;
+        }
+    }
     
     void Start()
     {

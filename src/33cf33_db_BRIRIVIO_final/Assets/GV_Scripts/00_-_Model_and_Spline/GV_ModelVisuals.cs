@@ -170,7 +170,7 @@ namespace GenomeBrowser
             Task<Vector3[]> verticesTask = Task.Run(() => spline.CreateVertices(
                 positionList.ToArray(),
                 interpolateSteps,
-                ends
+                ends, 1f
             ));
             yield return new WaitUntil(() => verticesTask.IsCompleted);
 

@@ -723,7 +723,7 @@ public class ModelVisuals_GV : MonoBehaviour
 
     public void DeleteAllModels()
     {
-        foreach (Transform child in transform)
+        foreach (Transform child in Models.transform)
             Destroy(child.gameObject);
     }
 

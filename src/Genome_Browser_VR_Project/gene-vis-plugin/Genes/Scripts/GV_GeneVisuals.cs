@@ -129,11 +129,11 @@ public class GV_GeneVisuals : MonoBehaviour {
         Debug.Log("TIME TAKEN FOR DATA PARSING AND STUFF: " + (Time.time - start));
     }
 
-    List<GV_Gene> ParseGene(string data)
+    List<Gene_GV> ParseGene(string data)
     {
         Debug.Log("Parse Gene");
         var geneLines = data.Split('\n');
-        var genes = new List<GV_Gene>();
+        var genes = new List<Gene_GV>();
         foreach (var geneLine in geneLines)
         {
             var geneLineValues = geneLine.Split('\t');
@@ -142,7 +142,7 @@ public class GV_GeneVisuals : MonoBehaviour {
                 Debug.LogWarning("gene line misformated: incorrect number of parameters size was (" + geneLineValues.Length + ")");
                 continue;
             }
-            var gene = new GV_Gene();
+            var gene = new Gene_GV();
 
             gene.Chr = geneLineValues[0];
 
@@ -360,8 +360,8 @@ public class GV_GeneVisuals : MonoBehaviour {
     {
         foreach (var key in gens.Keys)
         {
-            Dictionary<string, GV_Gene> temp = new Dictionary<string, GV_Gene>();
-            List<GV_Gene> finalResults = new List<GV_Gene>();
+            Dictionary<string, Gene_GV> temp = new Dictionary<string, Gene_GV>();
+            List<Gene_GV> finalResults = new List<Gene_GV>();
             GV_GeneSet gens1 = new GV_GeneSet();
             gens.TryGetValue(key, out gens1);
             Debug.Log(gens1.Genes.Count);
@@ -396,7 +396,7 @@ public class GV_GeneVisuals : MonoBehaviour {
         }
     }
     
-    private int GeneLength(GV_Gene g)
+    private int GeneLength(Gene_GV g)
     {
         return Mathf.Abs(g.End - g.Start);
     }
@@ -466,7 +466,7 @@ public class GV_GeneVisuals : MonoBehaviour {
         return null;
     }
     
-    GameObject GenerateGeneObject (GV_Gene gene, string key)
+    GameObject GenerateGeneObject (Gene_GV gene, string key)
     {
         GameObject geneObject;
         

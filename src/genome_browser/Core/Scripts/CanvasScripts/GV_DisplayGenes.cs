@@ -41,7 +41,7 @@ public class GV_DisplayGenes : MonoBehaviour {
     }
 
     public List<string> GetGenesHighlighted(GenomeBrowser.GV_Segment segment, RaycastHit hit) {
-        List<GenomeBrowser.GV_Gene> genes = new List<GenomeBrowser.GV_Gene>();
+        List<Gene_GV> genes = new List<Gene_GV>();
         List<string> names = new List<string>();
 
         //Genome Size
@@ -57,7 +57,7 @@ public class GV_DisplayGenes : MonoBehaviour {
         int from = HitLocationBp - Genome_ShowingGenesInValue / 2;
         int query_start = Mathf.Max(0, from);
         int query_end = HitLocationBp + Genome_ShowingGenesInValue / 2;
-        List<GenomeBrowser.GV_Gene> genesFound = ds.Query(query_start, query_end);
+        List<Gene_GV> genesFound = ds.Query(query_start, query_end);
 
         foreach (var item in genesFound) {
             names.Add(item.Direction + "  " + item.Name);

@@ -26,8 +26,8 @@ public class GenomeManager : MonoBehaviour
     public GV_GeneVisuals GeneVisuals;
     public GV_AnnotationVIsuals AnnotationVisuals;
     public GV_FileSystemAnnotation GV_FileSystemAnnotation;
-    public BookmarkSystem BookmarkSystem;
-    public BookmarkSystem BookmarkSystemElement;
+    public BookmarkSystem_GV BookmarkSystem;
+    public BookmarkSystem_GV BookmarkSystemElement;
     public MeasureManager MeasureManager;
     public HoverMeshManager HoverMeshManager;
     public PanelToHoverManager PanelToHoverManager;
