@@ -110,7 +110,6 @@ namespace Genome3D.Tests
         {
             Fetcher fetcher = Fetch("http://genome-server.example/api/none.json");
             Assert.Equal(UnityWebRequest.Result.ProtocolError, fetcher.Request.result);
-            Assert.True(fetcher.Request.isHttpError);
             Assert.False(fetcher.Request.isNetworkError);
             Assert.Equal("HTTP/1.1 404 Not Found", fetcher.Request.error);
             Assert.Equal("no such page", fetcher.Text);

@@ -33,8 +33,6 @@ namespace UnityStandIn
 
         public static void RegisterScene(string name, Action builder) => scenes[name] = builder;
 
-        public static bool HasScene(string name) => scenes.ContainsKey(name);
-
         public static IReadOnlyList<GameObject> Roots => roots.Where(r => !r.isPrefab).ToList();
 
         // Marks an object built by a scene builder as a prefab asset: out of the scene, never started, only cloned.

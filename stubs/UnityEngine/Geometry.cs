@@ -550,20 +550,14 @@ namespace UnityEngine
         public int height { get; set; }
     }
 
-    // The stand-in's screen: a fixed size that the host may change as a player window would be resized.
+    // The stand-in's screen: a fixed size.
     public static class Screen
     {
-        public static int width { get; private set; } = 1920;
+        public static int width { get; } = 1920;
 
-        public static int height { get; private set; } = 1080;
+        public static int height { get; } = 1080;
 
         public static Resolution currentResolution => new Resolution { width = width, height = height };
-
-        public static void SetResolution(int width, int height, bool fullscreen)
-        {
-            Screen.width = width;
-            Screen.height = height;
-        }
     }
 
     // A perspective camera filling the screen. Its view looks along transform.forward; scale is ignored, as in Unity.

@@ -72,8 +72,6 @@ namespace UnityEngine.Networking
 
         public bool isNetworkError => result == Result.ConnectionError;
 
-        public bool isHttpError => result == Result.ProtocolError;
-
         public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, "GET", null, null);
 
         public static UnityWebRequest Post(string uri, WWWForm formData)

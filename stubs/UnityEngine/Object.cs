@@ -17,8 +17,6 @@ namespace UnityEngine
 
         public virtual string name { get => objectName; set => objectName = value; }
 
-        public int GetInstanceID() => id;
-
         public override string ToString() => name + " (" + GetType().FullName + ")";
 
         public override bool Equals(object other) => other is Object o ? this == o : other == null && destroyed;
@@ -318,8 +316,6 @@ namespace UnityEngine
 
         public Vector3 localScale { get => m_LocalScale; set => m_LocalScale = value; }
 
-        public Vector3 localEulerAngles { get => m_LocalRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
-
         public Transform parent { get => parentRef; set => SetParent(value, true); }
 
         public Transform root => parentRef == null ? this : parentRef.root;
@@ -399,14 +395,6 @@ namespace UnityEngine
                     return null;
             }
             return current;
-        }
-
-        public bool IsChildOf(Transform ancestor)
-        {
-            for (Transform t = this; t != null; t = t.parentRef)
-                if (t == ancestor)
-                    return true;
-            return false;
         }
 
         public Vector3 TransformPoint(Vector3 point)

@@ -128,14 +128,11 @@ namespace UnityEngine
 
     public static class Debug
     {
-        // Every message goes to standard error, and to this event (the host and the tests listen).
-        public static event Action<string, LogType> Logged;
-
+        // Every message goes to standard error.
         static void Write(LogType type, object message)
         {
             string text = message?.ToString() ?? "Null";
             Console.Error.WriteLine((type == LogType.Log ? "" : type + ": ") + text);
-            Logged?.Invoke(text, type);
         }
 
         public static void Log(object message) => Write(LogType.Log, message);

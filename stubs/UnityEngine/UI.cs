@@ -318,11 +318,9 @@ namespace UnityEngine.EventSystems
     {
         [NonSerialized] GameObject selected;
 
-        public static EventSystem current => FindObjectOfType<EventSystem>();
-
-        public GameObject currentSelectedGameObject => selected;
-
         public void SetSelectedGameObject(GameObject selected) => this.selected = selected;
+
+        public static EventSystem current => FindObjectOfType<EventSystem>();
 
         public bool IsPointerOverGameObject() => IsPointerOverGameObject(-1);
 
@@ -442,26 +440,6 @@ namespace UnityEngine.UI
         [SerializeField] float m_MaxValue = 1f;
         [SerializeField] float m_Value;
         [SerializeField] SliderEvent m_OnValueChanged = new SliderEvent();
-
-        public float minValue
-        {
-            get => m_MinValue;
-            set
-            {
-                m_MinValue = value;
-                this.value = m_Value;
-            }
-        }
-
-        public float maxValue
-        {
-            get => m_MaxValue;
-            set
-            {
-                m_MaxValue = value;
-                this.value = m_Value;
-            }
-        }
 
         public SliderEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
 
