@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityStandIn;
 
 namespace UnityEngine
@@ -202,15 +203,16 @@ namespace UnityEngine
 
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
 
+        // The files of each folder by name without extension, listed once: the folder does not change while the program runs.
+        static readonly Dictionary<string, ILookup<string, string>> folders = new Dictionary<string, ILookup<string, string>>();
+
         public static Object Load(string path, Type type)
         {
             string folder = Path.GetDirectoryName(Path.Combine(Root, path));
-            if (!Directory.Exists(folder))
-                return null;
-            foreach (string file in Directory.GetFiles(folder, Path.GetFileName(path) + ".*"))
+            if (!folders.TryGetValue(folder, out ILookup<string, string> files))
+                folders[folder] = files = (Directory.Exists(folder) ? Directory.GetFiles(folder) : new string[0]).ToLookup(Path.GetFileNameWithoutExtension);
+            foreach (string file in files[Path.GetFileName(path)])
             {
-                if (Path.GetFileNameWithoutExtension(file) != Path.GetFileName(path))
-                    continue;
                 Object asset = LoadFile(file, type);
                 if (asset != null)
                     return asset;

@@ -149,7 +149,9 @@ public class DownloadDiseaseSearchFiles_GV : MonoBehaviour
                 string targetFullPath = persistantDataPath + fileName;
 
                 SaveFile(targetFullPath, TextAssets[i]);
-                yield return null;
+                SetProgressBar(i + 1, TextAssets.Count, targetFullPath);
+                if ((i + 1) % 15 == 0)
+                    yield return null;
             }
         }
         else
