@@ -17,6 +17,18 @@ namespace Genome3D.Tests
             Environment.SetEnvironmentVariable("GENOME3D_DATA", Folder);
         }
 
+        // The sample database's "Genome Database" folder, as a download leaves it in the data folder
+        public void CopySample()
+        {
+            string sample = Path.Combine(AppContext.BaseDirectory, "Sample", "Genome Database");
+            foreach (string file in Directory.GetFiles(sample, "*", SearchOption.AllDirectories))
+            {
+                string target = Path.Combine(Folder, "Genome Database", Path.GetRelativePath(sample, file));
+                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                File.Copy(file, target);
+            }
+        }
+
         public void Dispose()
         {
             Environment.SetEnvironmentVariable("GENOME3D_DATA", null);
