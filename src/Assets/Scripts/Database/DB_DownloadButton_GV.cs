@@ -34,8 +34,8 @@ public class DB_DownloadButton_GV : MonoBehaviour
     public void RunButtonAction()
     {
         GameObject databaseDownloader = GameObject.Find("DatabaseDownloader");
-        databaseDownloader.GetComponent<DatabaseDownloader>().ResetDownloadButtonsState("DatabaseSet");
-        databaseDownloader.GetComponent<DatabaseDownloader>().SetTargetDownloadButton(btn);
+        databaseDownloader.GetComponent<DatabaseDownloader_GV>().ResetDownloadButtonsState();
+        databaseDownloader.GetComponent<DatabaseDownloader_GV>().SetTargetDownloadButton(btn);
         GetComponent<Button>().interactable = false;
     }
 }

@@ -118,8 +118,8 @@ public class DatabaseDownloader_GV : MonoBehaviour
             string[] pages = uri.Split('/');
             int page = pages.Length - 1;
 
-            if (webRequest.isNetworkError)
-            {}
+            if (webRequest.result != UnityWebRequest.Result.Success)
+            { LogSystem.Log("Network Error : " + webRequest.error); }
             else
             {
                 text = webRequest.downloadHandler.text;

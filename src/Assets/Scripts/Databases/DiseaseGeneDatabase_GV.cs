@@ -79,7 +79,7 @@ public class DiseaseGeneDatabase_GV : MonoBehaviour
 
     IEnumerator GetAllGeneSetDiseases()
     {
-        for (int i = 17; i < GenesetFileList.Count; i++)
+        for (int i = 0; i < GenesetFileList.Count; i++)
         {
             print(GenesetFileList[i]);
             string geneFile = GenesetFileList[i];
@@ -87,7 +87,6 @@ public class DiseaseGeneDatabase_GV : MonoBehaviour
             string diseasePath = GetGeneChromosomeDiseaseSetFilePath(geneFile);
             SaveGeneChromosomeDiseaseSet(diseasePath, geneSetDiseasaes);
             print("geneSetDiseasaes : " + geneSetDiseasaes.Count + " - " + geneFile);
-            print("geneSetDiseasaes : " + geneSetDiseasaes[1] + " - " + geneFile);
             yield return new WaitForSeconds(0.1f);
         }
     }

@@ -49,7 +49,7 @@ public class GeneDiseaseAPI_GV : SerializedMonoBehaviour
 
     public void GetAllGenes()
     {
-        string filepath = "/Users/user/Library/Application Support/ExampleLab/3DGV - 3D Genome Viewer/Genome Database/Human/GRCh38/Genes/hg38_refGene.bed";
+        string filepath = Application.persistentDataPath + "/Genome Database/Human/GRCh38/Genes/hg38_refGene.bed";
 
         string fileContent = GetFileContent(filepath);
 
@@ -212,7 +212,7 @@ public class GeneDiseaseAPI_GV : SerializedMonoBehaviour
 
     public void SaveDiseaseGeneJSON()
     {
-        StreamWriter writer = new StreamWriter("/Users/user/Library/Application Support/ExampleLab/3DGV - 3D Genome Viewer/Genome Database/Human/GRCh38/Genes/ExportDiseaseGeneJSON.json", true);
+        StreamWriter writer = new StreamWriter(Application.persistentDataPath + "/Genome Database/Human/GRCh38/Genes/ExportDiseaseGeneJSON.json", true);
 
         writer.WriteLine("{");
         writer.WriteLine("\"DiseaseGenes\" : {");

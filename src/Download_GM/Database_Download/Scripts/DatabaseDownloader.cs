@@ -185,7 +185,7 @@ public class DatabaseDownloader : MonoBehaviour
             int page = pages.Length - 1;
 
 
-            if (webRequest.isNetworkError) {
+            if (webRequest.result != UnityWebRequest.Result.Success) {
                 LogSystem.Log("Network Error : " + webRequest.error);
             }
             else {
@@ -268,7 +268,7 @@ public class DatabaseDownloader : MonoBehaviour
             var localPath = currentJsonObj["local_path"].ToString();
             var url = api_path + localPath;
 
-            GameObject DB_DownloadButton_go = Instantiate(DB_DownloadButton_prefab, DB_DownloadSubsetButtons_container.transform);
+            GameObject DB_DownloadButton_go = Instantiate(DB_DownloadPartialButton_prefab, DB_DownloadSubsetButtons_container.transform);
             DB_DownloadSubsetButtons.Add(DB_DownloadButton_go);
             
             var local_path_split = localPath.Split('_');

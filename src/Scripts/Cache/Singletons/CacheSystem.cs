@@ -57,6 +57,11 @@ public class CacheSystem : MonoBehaviour {
         EnableStage(phaseSelectedActions.Length);
         CacheDatabase.ProgressBarElement.ResetLoading();
 
+        // CacheDatabase ends the stage after one part unless the action is 3, as for every job of several parts
+        if (data == 3) {
+            phaseSelectedActions[1] = 3;
+        }
+
         if (data == 1) {
             if (action == 1) {
                 CacheDatabase.Genes_Clear();

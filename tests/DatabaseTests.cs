@@ -1,0 +1,218 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text.Json;
+using Microsoft.AspNetCore.Builder;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Genome3D.Tests
+{
+    // The databases through the host's scenes, with the genome server stand-in on a free loopback port: downloads
+    // (jobs 6, 7), the cache (job 8) and the database tools (job 9).
+    public class DatabaseTests : IDisposable
+    {
+        static readonly string Sample = Path.Combine(AppContext.BaseDirectory, "Sample");
+        static readonly string[] Files =
+        {
+            "Human/GRCh38/Cells/GM12878/GM12878.json", "Human/GRCh38/Cells/GM12878/Models/MDS/1.csv", "Human/GRCh38/Cells/GM12878/Models/MDS/2.csv",
+            "Human/GRCh38/Genes/hg38_refGene.bed", "Human/GRCh38/Cells/GM12878/Annotations/H3K27ac.bed", "Human/GRCh38/Cells/GM12878/Annotations/CTCF.bed"
+        };
+
+        readonly TestData data = new TestData();
+        readonly List<WebApplication> servers = new List<WebApplication>();
+        Host.Host host = new Host.Host();
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("GENOME3D_HOSTS", null);
+            servers.ForEach(server => server.DisposeAsync().AsTask().Wait());
+            data.Dispose();
+        }
+
+        // Points every server name of the code at this address
+        static void PointHostsAt(string address) => Environment.SetEnvironmentVariable("GENOME3D_HOSTS",
+            string.Join(",", new[] { "genome-server.example", "argv.example", "3dgv.example", "genome-viewer.example", "localhost:5000" }.Select(name => name + "=" + address)));
+
+        void Serve(string folder)
+        {
+            servers.Add(GenomeServer.Server.Start(0, folder));
+            PointHostsAt(new Uri(servers.Last().Urls.First()).Authority);
+        }
+
+        void WaitFor(Func<bool> done)
+        {
+            for (int frame = 0; frame < 6000 && !done(); frame++)
+                host.Wait(1f / 60f);
+            Assert.True(done());
+        }
+
+        static bool Shown(string path) => GameObject.Find(path) != null;
+
+        string Database(string file) => Path.Combine(data.Folder, "Genome Database", file);
+
+        static string SampleText(string file) => File.ReadAllText(Path.Combine(Sample, "Genome Database", file)).TrimEnd();
+
+        // Each file of the sample, where the viewers read it, with the sample's content
+        void AssertDownloaded(string folder, IEnumerable<string> files)
+        {
+            foreach (string file in files)
+                Assert.Equal(SampleText(file), File.ReadAllText(Path.Combine(folder, "Genome Database", file)).TrimEnd());
+        }
+
+        [Fact]
+        public void OnAFirstRunTheDefaultDatabaseDownloadsItselfAndTheMenuOpens()
+        {
+            Serve(Sample);
+            host.Start("Root");
+            WaitFor(() => SceneManager.GetActiveScene().name == "Database (Scene)");
+            WaitFor(() => SceneManager.GetActiveScene().name == "MainMenu");
+            AssertDownloaded(data.Folder, Files);
+            Assert.Equal("False", PlayerPrefs.GetString("DownloadDefaultDB"));
+        }
+
+        [Fact]
+        public void TheOlderDownloaderShowsTheFilesAndPartsOfASetAndDownloadsOnlyTheChosenPart()
+        {
+            PlayerPrefs.SetString("DownloadDefaultDB", "False");
+            Serve(Sample);
+            host.Start("Database (Scene)");
+            WaitFor(() => Shown("Canvas/DatabaseSet/Sets/Default"));
+            host.Run("click Canvas/DatabaseSet/Sets/Default");
+            host.Run("click Canvas/DatabaseSet/Details");
+            WaitFor(() => host.Find("Canvas/DatabaseSet/Sets").transform.childCount == 1 + Files.Length);
+
+            host.Run("click Canvas/DatabaseSet/View More");
+            WaitFor(() => Shown("Canvas/DatabaseSubset/Subsets/ GM12878 Annotations"));
+            Assert.True(Shown("Canvas/DatabaseSubset/Subsets/ GM12878 Models MDS"));
+            host.Run("click Canvas/DatabaseSubset/Subsets/ GM12878 Annotations");
+            host.Run("click Canvas/DatabaseSubset/Download Part");
+            WaitFor(() => Shown("Canvas/DownloadProgress/Completed"));
+            Assert.Equal("2 / 2", host.Text("Canvas/DownloadProgress/ProgressBar/Fraction"));
+            AssertDownloaded(data.Folder, Files.Where(file => file.Contains("Annotations")));
+            Assert.False(Directory.Exists(Database("Human/GRCh38/Genes")) || Directory.Exists(Database("Human/GRCh38/Cells/GM12878/Models")));
+        }
+
+        [Fact]
+        public void TheNewerDownloaderDownloadsTheChosenSetAndGoesBackToTheMenu()
+        {
+            Serve(Sample);
+            host.Start("Database (Scene)_GV");
+            WaitFor(() => Shown("Canvas/DownloadList/Databases/Default"));
+            host.Run("click Canvas/DownloadList/Databases/Default");
+            host.Run("click Canvas/Download");
+            WaitFor(() => Shown("Canvas/Done"));
+            Assert.Equal("6 / 6", host.Text("Canvas/DownloadProgress/ProgressBar/Fraction"));
+            AssertDownloaded(data.Folder, Files);
+            host.Run("click Canvas/Done");
+            Assert.Equal("MainMenu_GV", SceneManager.GetActiveScene().name);
+        }
+
+        // The index that DatabaseToJson_GV writes of a database, served with that database, is what the downloader reads
+        [Fact]
+        public void TheIndexTheToolWritesLetsTheDownloaderFetchTheWholeDatabase()
+        {
+            data.CopySample();
+            Directory.CreateDirectory(Database("ExportJSON/Databases"));
+            host.Start("DatabaseTools_GV");
+            host.Run("click Canvas/Generate Dataset");
+            Assert.True(File.Exists(Database("ExportJSON/Database/1.0.1.json")));
+            Directory.CreateDirectory(Path.Combine(data.Folder, "api/databases"));
+            File.WriteAllText(Path.Combine(data.Folder, "api/databases/Databases.json"),
+                "{\"DatabaseSets\": [{\"name\": \"Tool\", \"version\": \"1.0.1\", \"path\": \"\", \"json\": \"http://3dgv.example/Genome Database/ExportJSON/Database/1.0.1.json\"}]}");
+            Serve(data.Folder);
+
+            using TestData other = new TestData();
+            host = new Host.Host();
+            PlayerPrefs.SetString("DownloadDefaultDB", "False");
+            host.Start("Database (Scene)");
+            WaitFor(() => Shown("Canvas/DatabaseSet/Sets/1.0.1"));
+            host.Run("click Canvas/DatabaseSet/Sets/1.0.1");
+            host.Run("click Canvas/DatabaseSet/Download");
+            WaitFor(() => Shown("Canvas/DownloadProgress/Completed"));
+            AssertDownloaded(other.Folder, Files);
+        }
+
+        [Fact]
+        public void ARefusedOrBadServerIsReportedInTheLog()
+        {
+            PlayerPrefs.SetString("DownloadDefaultDB", "False");
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            string closed = "127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            string empty = Path.Combine(data.Folder, "Empty");
+            Directory.CreateDirectory(empty);
+            foreach (string scene in new[] { "Database (Scene)", "Database (Scene)_GV" })
+            {
+                PointHostsAt(closed);
+                host.Start(scene);
+                WaitFor(() => host.Text("Canvas/Log").Contains("Network Error : Cannot connect to destination host"));
+                Serve(empty);
+                host.Start(scene);
+                WaitFor(() => host.Text("Canvas/Log").Contains("Network Error : HTTP/1.1 404 Not Found"));
+            }
+        }
+
+        [Fact]
+        public void TheCacheSplitsTheBedFilesByChromosomeAndClearRemovesTheSplitFiles()
+        {
+            data.CopySample();
+            string genes = Database("Human/GRCh38/Genes/hg38_refGene");
+            string annotations = Database("Human/GRCh38/Cells/GM12878/Annotations/");
+
+            // The rebuild that RootManager_GV asks for: the end stage comes once genes and annotations are split
+            PlayerPrefs.SetString("cache_reload_all", "true");
+            host.Start("CacheManager (Demo)_GV");
+            WaitFor(() => Shown("Canvas/End"));
+            Assert.Equal(SampleText("Human/GRCh38/Genes/hg38_refGene.bed").Split('\n').Where(line => line.StartsWith("chr2\t")), File.ReadAllLines(genes + "/chr2.bed"));
+            Assert.Equal(new[] { "chr1\t300000\t320000", "chr1\t1000000\t1010000\t7" }, File.ReadAllLines(annotations + "CTCF/chr1.bed"));
+            Assert.True(File.Exists(genes + "/chr1.bed") && File.Exists(annotations + "H3K27ac/chr2.bed"));
+
+            // All Data, Clear: the end stage comes once the genes are cleared too
+            host.Start("CacheManager (Demo)");
+            host.Run("click Canvas/Data/All Data");
+            host.Run("click Canvas/Action/Clear");
+            WaitFor(() => Shown("Canvas/End"));
+            Assert.False(Directory.Exists(genes) || Directory.Exists(annotations + "CTCF") || Directory.Exists(annotations + "H3K27ac"));
+            Assert.True(File.Exists(genes + ".bed") && File.Exists(annotations + "CTCF.bed"));
+        }
+
+        [Fact]
+        public void TheToolsListTheDiseasesOfEachGeneFileAndExportWhatTheApiAnswers()
+        {
+            data.CopySample();
+            string genes = Database("Human/GRCh38/Genes/");
+            Directory.CreateDirectory(genes + "hg38_refGene");
+            foreach (string chromosome in new[] { "chr1", "chr2" })
+                File.WriteAllLines(genes + "hg38_refGene/" + chromosome + ".bed", File.ReadAllLines(genes + "hg38_refGene.bed").Where(line => line.StartsWith(chromosome + "\t")));
+            Serve(Sample);
+            host.Start("DatabaseTools_GV");
+
+            // The disease-search files bundled in Resources name no genes of the sample, so each list is empty
+            host.Run("click Canvas/Build Disease Lists");
+            WaitFor(() => File.Exists(genes + "hg38_refGene/chr1.bed.txt") && File.Exists(genes + "hg38_refGene/chr2.bed.txt"));
+            Assert.Equal("", File.ReadAllText(genes + "hg38_refGene/chr1.bed.txt"));
+
+            // One gene asked at a time: done when no request has been in progress for two frames
+            ServerAPI_GV api = host.Find("ServerAPI").GetComponent<ServerAPI_GV>();
+            host.Run("click Canvas/Get All Genes");
+            host.Run("click Canvas/Get Gene Diseases");
+            int idle = 0;
+            for (int frame = 0; frame < 6000 && idle < 2; frame++)
+            {
+                host.Wait(1f / 60f);
+                idle = api.RequestInProgress ? 0 : idle + 1;
+            }
+            host.Run("click Canvas/Export");
+            Assert.Equal(DiseaseGenes(Path.Combine(Sample, "GeneDiseases.json")), DiseaseGenes(genes + "ExportDiseaseGeneJSON.json"));
+        }
+
+        static Dictionary<string, string[]> DiseaseGenes(string file) =>
+            JsonSerializer.Deserialize<Dictionary<string, Dictionary<string, string[]>>>(File.ReadAllText(file))["DiseaseGenes"];
+    }
+}
