@@ -127,10 +127,18 @@ namespace Genome3D.Host
 
         public GameObject Find(string path)
         {
-            GameObject go = GameObject.Find(path);
+            GameObject go = GameObject.Find(path) ?? FindShown(path);
             if (go == null)
                 throw new ArgumentException("no active object at " + path);
             return go;
+        }
+
+        // Rows cloned from one prefab share their name: the last part of a path may name a row by the text it shows.
+        static GameObject FindShown(string path)
+        {
+            int slash = path.LastIndexOf('/');
+            GameObject parent = slash > 0 ? GameObject.Find(path.Substring(0, slash)) : null;
+            return parent?.transform.Cast<Transform>().Select(t => t.gameObject).FirstOrDefault(row => row.activeSelf && ShownText(row) == path.Substring(slash + 1));
         }
 
         public string Tree(string path = "")
@@ -213,10 +221,10 @@ namespace Genome3D.Host
         }
 
         // The text an object shows: its own text, input, or dropdown caption, else that of the first object under it that shows one.
-        public string Text(string path)
-        {
-            return Find(path).GetComponentsInChildren<Component>().Where(c => !(c is Behaviour b) || b.enabled).Select(Shown).FirstOrDefault(s => s != null) ?? "";
-        }
+        public string Text(string path) => ShownText(Find(path));
+
+        static string ShownText(GameObject go) =>
+            go.GetComponentsInChildren<Component>().Where(c => !(c is Behaviour b) || b.enabled).Select(Shown).FirstOrDefault(s => s != null) ?? "";
 
         // "path value" where names in the path may hold spaces: the longest leading part that names an active object is the path.
         static (string, string) PathAndValue(string rest)

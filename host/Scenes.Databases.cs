@@ -6,7 +6,8 @@ using UnityStandIn;
 namespace Genome3D.Host
 {
     // The databases: the downloaders Database (Scene) (with the first run's default download) and Database (Scene)_GV,
-    // the cache managers CacheManager (Demo) and CacheManager (Demo)_GV and the database tools (DatabaseTools_GV).
+    // the cache managers CacheManager (Demo) and CacheManager (Demo)_GV, the database tools (DatabaseTools_GV) and the
+    // file browser that adds a model from disk (FileBrowser).
     static partial class Scenes
     {
         static void RegisterDatabases()
@@ -16,6 +17,7 @@ namespace Genome3D.Host
             Engine.RegisterScene("CacheManager (Demo)", () => CacheManager(false));
             Engine.RegisterScene("CacheManager (Demo)_GV", () => CacheManager(true));
             Engine.RegisterScene("DatabaseTools_GV", DatabaseTools_GV);
+            Engine.RegisterScene("FileBrowser", FileBrowser);
         }
 
         static void Database()
@@ -195,6 +197,51 @@ namespace Genome3D.Host
             Button("Get All Genes", canvas, api, "GetAllGenes");
             Button("Get Gene Diseases", canvas, api, "GetGeneDiseases");
             Button("Export", canvas, api, "SaveDiseaseGeneJSON");
+        }
+
+        // The add-model panel of the older data menu (GB_ManageModelData in add mode) with the file browser it opens
+        // in front of the camera
+        static void FileBrowser()
+        {
+            Add<Camera>("Main Camera").tag = "MainCamera";
+            GameObject databases = Object("DatabaseManager");
+            databases.AddComponent<DatabaseManager>();
+            GB_ManageModelData data = Add<GB_ManageModelData>("ModelData");
+            data.modelDatabase = databases.AddComponent<GB_ModelDatabase>();
+
+            Canvas canvas = Add<Canvas>("Canvas");
+            GB_BrowseToGenomeDatabase add = Add<GB_BrowseToGenomeDatabase>("AddModel", canvas);
+            data.enableAddMode = true;
+            data.enableAddOnObj = new[] { add.gameObject };
+            data.enableAddOffObj = new GameObject[0];
+            add.data = data;
+            add.speciesText = Add<InputField>("Species", add);
+            add.genomeSetText = Add<InputField>("Genome Set", add);
+            add.cellTypeText = Add<InputField>("Cell Type", add);
+            add.modelSetText = Add<InputField>("Model Set", add);
+            add.chromosomeText = Add<InputField>("Chromosome", add);
+            Button("Browse", add, add, "BrowseModel");
+            Button("Add", add, add, "AddModel");
+            add.browser = Add<GB_OpenFileBrowserVR>("Browser", add);
+
+            // The browser: its rows sit six levels under it (GB_FileBrowserPrefab.GetBrowser) and show their name two levels down
+            GB_FileBrowser browser = Add<GB_FileBrowser>("FileBrowser");
+            Transform panel = Object("Panel", Add<Canvas>("Canvas", browser)).transform;
+            browser.titleTextBox = Label("Title", panel).gameObject;
+            browser.scrollContent = Object("Content", Object("Viewport", Object("ScrollView", panel).transform).transform);
+            browser.directoryPrefab = BrowserRow("Directory", "ChangeDirectory");
+            browser.filePrefab = BrowserRow("File", "ReturnFilePath");
+            Button("Up", panel, browser, "PrecedentFolder");
+            Button("Home", panel, browser, "DefaultFolder");
+            add.browser.fileBrowserPrefab = Prefab(browser.gameObject);
+        }
+
+        static GameObject BrowserRow(string name, string method)
+        {
+            Button row = Add<Button>(name);
+            Label("Text", Object("Name", row).transform);
+            Listen(row, row.gameObject.AddComponent<GB_FileBrowserPrefab>(), method);
+            return Prefab(row.gameObject);
         }
     }
 }

@@ -51,7 +51,7 @@ public class GB_BrowseToGenomeDatabase : MonoBehaviour
 		browseModel = true;
 		browser.extensions = new List<string>();
 		browser.extensions.Add(".csv");
-		browser.directoryToBrowse = Application.dataPath + "/Resources/Genome Database"; 
+		browser.directoryToBrowse = Application.persistentDataPath + "/Genome Database"; 
 		browser.OpenFileBrowser();
     }
 
