@@ -61,6 +61,22 @@ namespace Genome3D.Tests
         }
 
         [Fact]
+        public void TheRootOpensTheCacheManagerWhenAutoReloadIsOnAndTheOlderRootTheDefaultDownloadOnAFirstRun()
+        {
+            PlayerPrefs.SetString("cache_auto_reload_all", "true");
+            host.Start("Root_GV");
+            WaitForScene("CacheManager (Demo)_GV", 3f);
+            Assert.NotNull(GameObject.Find("Canvas/Progress"));
+            Assert.Null(GameObject.Find("Canvas/Data"));
+
+            PlayerPrefs.SetString("cache_auto_reload_all", "false");
+            host = new Host.Host();
+            host.Start("Root");
+            WaitForScene("Database (Scene)", 3f);
+            Assert.Equal("True", PlayerPrefs.GetString("DownloadDefaultDB"));
+        }
+
+        [Fact]
         public void AControlsTabShowsItsPageAndNoOther()
         {
             host.Start("Controls_GV");
