@@ -186,9 +186,7 @@ namespace Genome3D.Host
             GameObject diseases = Object("DiseaseGeneDatabase", null, false);
             DiseaseGeneDatabase_GV diseaseDatabase = diseases.AddComponent<DiseaseGeneDatabase_GV>();
             diseaseDatabase.FileSystem = diseases.AddComponent<FileSystem_GV>();
-            // The list of disease names is an asset the project does not hold: a blank placeholder (the bundled
-            // DiseaseGenesDB_JSON files name no genes either)
-            diseaseDatabase.FullDiseaseSetFile = new TextAsset("");
+            diseaseDatabase.FullDiseaseSetFile = Resources.Load<TextAsset>("FullDiseaseSet");
             Button("Build Disease Lists", canvas, diseases, "SetActive", true);
 
             GeneDiseaseAPI_GV api = Add<GeneDiseaseAPI_GV>("GeneDiseaseAPI");

@@ -194,10 +194,11 @@ namespace Genome3D.Tests
             Serve(Sample);
             host.Start("DatabaseTools_GV");
 
-            // The disease-search files bundled in Resources name no genes of the sample, so each list is empty
+            // The diseases bundled in Resources whose genes lie on each chromosome
             host.Run("click Canvas/Build Disease Lists");
             WaitFor(() => File.Exists(genes + "hg38_refGene/chr1.bed.txt") && File.Exists(genes + "hg38_refGene/chr2.bed.txt"));
-            Assert.Equal("", File.ReadAllText(genes + "hg38_refGene/chr1.bed.txt"));
+            Assert.Equal(new[] { "Immunodeficiency 38" }, File.ReadAllLines(genes + "hg38_refGene/chr1.bed.txt"));
+            Assert.Equal(new[] { "Thyroid dyshormonogenesis 2A", "Hypothyroidism, congenital, due to thyroid dyshormonogenesis", "Coffin-Siris syndrome 9" }, File.ReadAllLines(genes + "hg38_refGene/chr2.bed.txt"));
 
             // One gene asked at a time: done when no request has been in progress for two frames
             ServerAPI_GV api = host.Find("ServerAPI").GetComponent<ServerAPI_GV>();
