@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -125,10 +126,18 @@ namespace Genome3D.Host
             return output;
         }
 
+        // "a/b#n/c": b is the n-th (from 1) of the siblings named b, as cloned list items are
         public GameObject Find(string path)
         {
-            GameObject go = GameObject.Find(path);
-            if (go == null)
+            Match indexed = Regex.Match(path, "^(.+?)#([0-9]+)(?:/(.+))?$");
+            GameObject go = GameObject.Find(indexed.Success ? indexed.Groups[1].Value : path);
+            if (go != null && indexed.Success)
+            {
+                go = go.transform.parent.Cast<Transform>().Select(t => t.gameObject).Where(g => g.name == go.name && g.activeInHierarchy).ElementAtOrDefault(int.Parse(indexed.Groups[2].Value) - 1);
+                if (go != null && indexed.Groups[3].Success)
+                    go = go.transform.Find(indexed.Groups[3].Value)?.gameObject;
+            }
+            if (go == null || !go.activeInHierarchy)
                 throw new ArgumentException("no active object at " + path);
             return go;
         }
