@@ -465,6 +465,9 @@ public class BookmarkSystem_GV : SerializedMonoBehaviour
     // Automatic save and load
     public void AutoSaveState()
     {
+        // The older viewer (GenomeManager) has no GenomeManager_GV whose state this keeps
+        if (GenomeManager == null)
+            return;
         string bookmarkID = "AutoSaveState";
         var genomeKey = GenomeManager.GetGenomeKeyMinimal();
         var annotationsEnabled = GenomeManager.AnnotationVisuals.GetEnabledAnnotations();
@@ -479,7 +482,7 @@ public class BookmarkSystem_GV : SerializedMonoBehaviour
     public void AutoLoadState()
     {
         string autoSaveState = PlayerPrefs.GetString("AutoSaveState");
-        if (autoSaveState != "")
+        if (autoSaveState != "" && GenomeManager != null)
         {
             StartCoroutine(LoadBookmark_enum(autoSaveState));
         }

@@ -644,9 +644,7 @@ public class GV_GeneVisuals : MonoBehaviour {
     public void ToggleOn() {
         if (!genesEnabled)
         {
-            EnableGene(bedFileSource);
-            genesEnabled = true;
-            UpdateText("On");
+            Toggle();
         }
     }
     

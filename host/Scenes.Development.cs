@@ -1,0 +1,450 @@
+using System.Collections.Generic;
+using System.Linq;
+using ChartAndGraph;
+using GenomeBrowser;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using UnityStandIn;
+using VRTK;
+
+namespace Genome3D.Host
+{
+    // The older viewer, Development (Scene)_GV: GenomeManager and the managers its fields name, the Player with a rig per
+    // experience, the menu sections (data selection through the GB_ file system, measurements), data panels and arrows.
+    static partial class Scenes
+    {
+        static void RegisterDevelopment()
+        {
+            Engine.RegisterScene("Development (Scene)_GV", Development);
+        }
+
+        static void Development()
+        {
+            GenomeManager gm = Add<GenomeManager>("GenomeManager");
+            gm.TestMode = false;
+            gm.enabledAnnotations = new List<string>();
+            gm.hoverMaterial = Paint(new Color(1f, 0.9f, 0f));
+            Add<EventSystem>("EventSystem");
+            // Scene templates: inactive, cloned where the code instantiates them; their listeners may name scene objects
+            Transform templates = Object("Templates", null, false).transform;
+
+            LogSystem log = gm.LogSystem = Add<LogSystem>("LogSystem");
+            log.scrollRect = Add<ScrollRect>("Scroll", log);
+            log.container = log.scrollRect.gameObject;
+            log.log_prefab = Add<Text>("Log", templates).gameObject;
+            log.log = Label("Text", log);
+            log.logLine = Label("Line", log);
+            log.Menu = Object("Menu", log);
+
+            DebugManager debug = gm.DebugManager = Add<DebugManager>("DebugManager");
+            debug.DebugCanvas = Object("DebugCanvas", debug, false);
+            debug.debugText = Add<TextMeshProUGUI>("Text", debug.DebugCanvas);
+
+            DatabaseManager databases = Add<DatabaseManager>("DatabaseManager");
+            databases.LogSystem = log;
+            databases.ModelsManager = databases.gameObject.AddComponent<GB_ModelDatabase>();
+            databases.AnnotationsManager = databases.gameObject.AddComponent<GB_BEDManager>();
+            databases.AnnotationsManager.LogSystem = log;
+            databases.GenesManager = databases.gameObject.AddComponent<GB_SequenceManager>();
+            GB_ManageModelData data = gm.GB_ManageModelData = gm.modelDataManager = Add<GB_ManageModelData>("FileSystemData");
+            data.modelDatabase = databases.ModelsManager;
+            data.currentModel = new ModelItem("", "", "", "", "", "", "");
+            data.enableAddOnObj = new GameObject[0];
+            data.enableAddOffObj = new GameObject[0];
+            gm.database = Add<GV_Database>("Database");
+            gm.database.LogSystem = log;
+
+            // What is drawn: the model (its object is the parent the pointer's ray must hit), genes, annotations
+            GV_RenderSystem render = gm.render = Add<GV_RenderSystem>("RenderSystem");
+            GV_ModelVisuals models = gm.ModelVisuals = Add<GV_ModelVisuals>("ModelVisuals", render);
+            models.Models = render.ModelVisuals = render.Models = models.gameObject;
+            models.splineMaterial = render.splineMaterial = Paint(new Color(1f, 1f, 1f));
+            GV_GeneVisuals genes = gm.GeneVisuals = Add<GV_GeneVisuals>("GeneVisuals", render);
+            genes.RenderSystem = render.gameObject;
+            render.GeneVisuals = genes.gameObject;
+            genes.GenePrefab = Prefab(Drawn<GV_GenePrefab>("Gene"));
+            genes.posDirectionMaterial = Paint(new Color(0.9f, 0.3f, 0.2f));
+            genes.negDirectionMaterial = Paint(new Color(0.2f, 0.4f, 0.9f));
+            GV_AnnotationVIsuals annotations = gm.AnnotationVisuals = Add<GV_AnnotationVIsuals>("AnnotationVisuals", render);
+            annotations.RenderSystem = render.gameObject;
+            render.AnnotationVisuals = annotations.gameObject;
+            annotations.AnnotationPrefab = Prefab(Drawn<GV_Annotation__Element>("Annotation"));
+            annotations.annotationMaterial = Paint(new Color(1f, 1f, 1f));
+            annotations.annotationColors = new List<Color>
+            {
+                Color.red, Color.green, Color.blue, Color.yellow, Color.cyan, new Color(1f, 0f, 1f), new Color(1f, 0.5f, 0f),
+                new Color(0.5f, 0f, 1f), new Color(0f, 0.5f, 0.25f), new Color(0.6f, 0.3f, 0.1f), new Color(0.5f, 0.5f, 0.5f), new Color(1f, 1f, 1f)
+            };
+            Object("HoverVisuals");
+            gm.PanelToHoverManager = Add<PanelToHoverManager>("PanelToHover");
+            gm.HoverMeshManager = Add<HoverMeshManager>("HoverMeshManager");
+            gm.HoverMeshManager.HoverMesh_prefab = Prefab(Drawn<HoverElement>("HoverMesh"));
+            gm.HoverMeshManager.searchMaterial = Paint(Color.green);
+
+            GV_DataPanelManager panels = gm.GV_DataPanelManager = Add<GV_DataPanelManager>("DataPanels");
+            panels.DataPanelContainer = panels.transform;
+            panels.gameObject.AddComponent<VRTK_UIDraggableItem>();
+
+            GameObject menu = gm.MainMenu = Object("MainMenu");
+            menu.AddComponent<Canvas>();
+            gm.SoundManager = menu.AddComponent<SoundManager>();
+            GV_MainMenu mainMenu = gm.GV_MainMenu = menu.AddComponent<GV_MainMenu>();
+            mainMenu.VRObjs = new[] { menu };
+            menu.AddComponent<VRTK_UICanvas>();
+            mainMenu.LockScreenIcon = Object("Locked", menu.transform, false);
+            gm.LoadingManager = Loading();
+            gm.Player = PlayerRigs(gm, panels.gameObject, templates);
+            gm.GB_ArrowsContainer = ArrowSystem(gm.Player);
+            gm.GV_DisplayGenes = Add<GV_DisplayGenes>("DisplayGenes");
+            gm.GV_DisplayGenes.gameObject.AddComponent<Canvas>();
+            gm.GV_DisplayGenes.GV_GeneVisuals = genes;
+            gm.GV_DisplayGenes.text = Add<TextMeshProUGUI>("Text", gm.GV_DisplayGenes);
+            gm.UIManager = Add<UIManager>("UIManager");
+            gm.UIManager.viewExpandBtn = gm.UIManager.viewShrinkBtn = new GameObject[0];
+            gm.GV_SettingsManager = Add<GV_SettingsManager>("Settings");
+            gm.GV_SettingsManager.music = gm.GV_SettingsManager.gameObject.AddComponent<AudioSource>();
+
+            BookmarkSystem_GV bookmarks = gm.BookmarkSystem = gm.BookmarkSystemElement = Add<BookmarkSystem_GV>("Bookmarks");
+            foreach (string section in bookmarks.Sections.Keys.ToList())
+                bookmarks.Sections[section] = Object(section, bookmarks, false);
+            bookmarks.BookmarkTmp = Add<BookmarkSystem_Button>("BookmarkTmp", bookmarks);
+            bookmarks.BookmarkTmp.BookmarkSystem = bookmarks;
+
+            // The menu sections; the one shown last opens again on start (GB_SwitchMenu tells GV_MainMenu)
+            gm.openFileSystem = menu.AddComponent<GB_OpenFileSystem>();
+            GameObject main = gm.Section_MainMenu = mainMenu.MainMenu = Section("Menu", menu, gm.openFileSystem, true);
+            GameObject status = Section("Status", menu, gm.openFileSystem);
+            GameObject fileSystem = gm.Section_FileSystem = Section("FileSystem", menu, gm.openFileSystem);
+            GameObject measure = gm.Section_Measurement = Section("Measurements", menu, gm.openFileSystem);
+            gm.Section_Search = Object("Search", menu.transform, false);
+            gm.SearchManager_Gene = gm.Section_Search.AddComponent<SearchManager_Gene>();
+            gm.SearchManager_Gene.container = gm.Section_Search;
+            gm.SearchManager_Gene.itemsButtons_list = new List<GameObject>();
+            gm.SearchManager_Gene.activeGenes = new List<string>();
+            Button("Select Data", main.transform, main.GetComponent<GB_SwitchMenu>(), "switchMenu", status);
+            Button("Measure", main.transform, main.GetComponent<GB_SwitchMenu>(), "switchMenu", measure);
+            GeneButton_GV geneButton = Button("Genes", main.transform, null, null).gameObject.AddComponent<GeneButton_GV>();
+            Listen(geneButton.GetComponent<Button>(), geneButton, "Toggle");
+            geneButton.geneVisuals = genes.gameObject;
+            geneButton.textObj = genes.textObj2 = Label("State", geneButton, "Off").gameObject;
+            Button("Exit", main.transform, gm.UIManager, "OpenScene", "MainMenu");
+
+            FileSystem(gm, data, status, fileSystem, main, templates);
+            Measurements(gm, measure, main);
+            panels.DataPanelPrefab = DataPanel(gm.MeasureManager.MeasureManager_Measure, templates);
+        }
+
+        static Material Paint(Color color) => new Material(Shader.Find("Standard")) { color = color };
+
+        // A template drawn as a mesh: the hover, a gene, an annotation
+        static GameObject Drawn<T>(string name) where T : Component
+        {
+            GameObject go = Object(name);
+            go.AddComponent<MeshFilter>();
+            go.AddComponent<MeshRenderer>();
+            go.AddComponent<T>();
+            return go;
+        }
+
+        static LoadingManager Loading()
+        {
+            LoadingManager loading = Add<LoadingManager>("Loading");
+            loading.container = Object("Container", loading);
+            loading.container.AddComponent<Animator>();
+            loading.heading = Label("Heading", loading.container.transform);
+            loading.message = Label("Message", loading.container.transform);
+            loading.percentTxt = Label("Percent", loading.container.transform);
+            loading.guage = Add<Image>("Guage", loading.container).gameObject;
+            return loading;
+        }
+
+        // The player and a rig per experience: camera, pointer (GV_PlayerPointer on "Interaction"), controller
+        static Player PlayerRigs(GenomeManager gm, GameObject panels, Transform templates)
+        {
+            Player player = Add<Player>("Player");
+            player.TestMode = false;
+            GameObject hover = Drawn<HoverElement>("Hover");
+            hover.transform.SetParent(templates);
+            hover.GetComponent<MeshRenderer>().sharedMaterial = gm.hoverMaterial;
+            GV_PlayerPointer Rig(string name, out GameObject rig, out GameObject cam, out GameObject interaction)
+            {
+                rig = Object(name, player, false);
+                cam = Add<Camera>("Camera", rig).gameObject;
+                cam.tag = "MainCamera";
+                GV_PlayerPointer pointer = Add<GV_PlayerPointer>("Interaction", rig);
+                interaction = pointer.gameObject;
+                pointer.Player = player.gameObject;
+                pointer.hoverPrefab = hover;
+                pointer.width = 100000;
+                pointer.panelMan = panels;
+                return pointer;
+            }
+
+            Rig("Screen", out player.ScreenObj, out player.ScreenCam, out player.ScreenInteraction);
+            PlayerControllerScreen screen = Add<PlayerControllerScreen>("Controller", player.ScreenObj);
+            screen.player = player.gameObject;
+            player.ScreenController = screen.gameObject;
+
+            GV_PlayerPointer vr = Rig("Vr", out player.VrObj, out player.VrCam, out player.VrInteraction);
+            player.VrController = Object("Controller", player.VrObj.transform);
+            vr.controllerEventsLeft = Add<VRTK_ControllerEvents>("Controller (left)", player.VrController);
+            vr.controllerEvents = Add<VRTK_ControllerEvents>("Controller (right)", player.VrController);
+            vr.pointerRendererLeft = vr.controllerEventsLeft.gameObject.AddComponent<VRTK_StraightPointerRenderer>();
+            vr.pointerRenderer = vr.controllerEvents.gameObject.AddComponent<VRTK_StraightPointerRenderer>();
+
+            MobileHover TouchRig(GameObject rig, out GameObject controller)
+            {
+                MobileControler mobile = Add<MobileControler>("Controller", rig);
+                controller = mobile.gameObject;
+                mobile.ControllerRotate = Object("Rotate", mobile);
+                mobile.ControllerMove = Object("Move", mobile);
+                mobile.ControllerInteracte = Object("Interact", mobile, false);
+                MobileHover cursor = Add<MobileHover>("Cursor", rig);
+                cursor.hoverOn = Object("On", cursor, false);
+                cursor.hoverOff = Object("Off", cursor, false);
+                cursor.movePanel = Object("Move", cursor, false);
+                return cursor;
+            }
+            GV_PlayerPointer mobilePointer = Rig("Mobile", out player.MobileObj, out player.MobileCam, out player.MobileInteraction);
+            mobilePointer.MobileHover = TouchRig(player.MobileObj, out player.MobileController);
+            GV_PlayerPointer arPointer = Rig("Ar", out player.ArObj, out player.ArCam, out player.ArInteraction);
+            arPointer.ArHover = TouchRig(player.ArObj, out player.ArController);
+            ARManager ar = player.ArObj.AddComponent<ARManager>();
+            ar.PlaceObjectsOnPlane = Add<PlaceObjectsOnPlane>("Marker", player.ArObj);
+            gm.CenterTargetObject = ar.PlaceObjectsOnPlane.gameObject;
+            return player;
+        }
+
+        // The arrow at the screen's edge that points at the model when it is out of view
+        static GB_ArrowsContainer ArrowSystem(Player player)
+        {
+            GB_ArrowsContainer arrows = Add<GB_ArrowsContainer>("Arrows");
+            arrows.gameObject.AddComponent<Canvas>();
+            arrows.CameraContainer2D = player.ScreenCam;
+            arrows.CameraContainerVR = player.VrCam;
+            arrows.CameraContainerMobile = player.MobileCam;
+            arrows.CameraContainerAr = player.ArCam;
+            arrows.ArrowElement = Object("ArrowElement", arrows);
+            GB_ArrowFunction arrow = Add<GB_ArrowFunction>("Chromosome", arrows.ArrowElement);
+            arrow.GB_ArrowsContainer = arrows;
+            arrows.chrArrow = arrow.gameObject;
+            Add<Image>("Arrow", arrow);
+            return arrows;
+        }
+
+        // A menu section: a canvas that GB_SwitchMenu opens in place of another
+        static GameObject Section(string name, GameObject menu, GB_OpenFileSystem open, bool active = false)
+        {
+            GameObject section = Object(name, menu.transform, active);
+            section.AddComponent<Canvas>();
+            section.AddComponent<GB_SwitchMenu>().mainMenu = open;
+            return section;
+        }
+
+        // Data selection: the status panel, and the file system's tabs with a panel each under "Right (Content)"
+        static void FileSystem(GenomeManager gm, GB_ManageModelData data, GameObject status, GameObject fileSystem, GameObject main, Transform templates)
+        {
+            GB_FileSystemStatus state = status.AddComponent<GB_FileSystemStatus>();
+            state.data = data;
+            state.statusMenu = status;
+            state.fileSystemMenu = fileSystem;
+            state.title = Label("Title", status.transform);
+            state.info = Label("Info", status.transform);
+            string[] names = { "Species", "Genome Set", "Cell Type", "Model Set", "Chromosome", "Annotation", "Gene" };
+            Text[] values = names.Select(name => Label("Value", Button(name, status.transform, state, "Open" + name.Replace(" ", "") + "Menu"), name == "Gene" ? "Genes on or off" : "")).ToArray();
+            (state.speciesText, state.genomeSetText, state.cellTypeText, state.modelSetText, state.chromosomeText, state.annotationText) = (values[0], values[1], values[2], values[3], values[4], values[5]);
+            Button("Back", status.transform, status.GetComponent<GB_SwitchMenu>(), "switchMenu", main);
+
+            Transform tabs = Object("Tabs", fileSystem.transform).transform;
+            GameObject[] tab = names.Select(name =>
+            {
+                Button button = Button(name, tabs, state, "Open" + name.Replace(" ", "") + "Menu");
+                button.gameObject.AddComponent<Image>();
+                button.gameObject.AddComponent<Animator>();
+                return button.gameObject;
+            }).ToArray();
+            Text title = Label("Title", fileSystem.transform), info = Label("Info", fileSystem.transform);
+            Transform right = Object("Right (Content)", fileSystem.transform).transform;
+            Button("Back", fileSystem.transform, fileSystem.GetComponent<GB_SwitchMenu>(), "switchMenu", status);
+
+            // The panels, in the order GB_ButtonManager finds them by index; each shows its list once the step before is chosen
+            GameObject Panel(string name, out GameObject enabled, out GameObject disabled, string message)
+            {
+                GameObject panel = Object(name, right, false);
+                enabled = Object("Enabled", panel.transform);
+                disabled = Object("Disabled", panel.transform);
+                Label("Text", disabled.transform, message);
+                return panel;
+            }
+            GameObject Scroll(GameObject enabled) => Add<ScrollRect>("Scroll", enabled).gameObject;
+
+            GameObject Item(string name, string method, MonoBehaviour info = null)
+            {
+                GameObject item = Object(name, templates);
+                GB_ButtonManager manager = item.AddComponent<GB_ButtonManager>();
+                Button button = item.AddComponent<Button>();
+                Transform look = Object("Item", item.transform).transform;
+                look.gameObject.AddComponent<Animator>();
+                Add<Image>("Tick", Add<Image>("Lamp", look)).gameObject.SetActive(false);
+                Label("Name", look);
+                foreach (string call in method.Split(' '))
+                    Listen(button, manager, call);
+                if (info != null)
+                {
+                    GB_EditButton edit = item.AddComponent<GB_EditButton>();
+                    edit.editButton = Button("Info", item.transform, info, "DisplayInfo", item).gameObject;
+                    edit.editButton.SetActive(false);
+                }
+                return item;
+            }
+            GameObject InfoPanel(GameObject enabled)
+            {
+                GV_DatabaseRecordInfo record = Add<GV_DatabaseRecordInfo>("InfoPanel", enabled);
+                record.Title = Label("Title", record);
+                record.Info = Label("Info", record);
+                Button("Close", record.transform, record.gameObject, "SetActive", false);
+                return record.gameObject;
+            }
+
+            GB_FileSystemSpecies species = Panel("Species", out GameObject on, out _, "").AddComponent<GB_FileSystemSpecies>();
+            (species.data, species.title, species.info, species.speciesButton, species.scrollContent) = (data, title, info, tab[0], Scroll(on));
+            species.speciesPrefab = Item("Species Item", "SetSpecies");
+
+            GB_FileSystemGenomeSet genomeSet = Panel("Genome Set", out on, out GameObject off, "No species has been selected").AddComponent<GB_FileSystemGenomeSet>();
+            (genomeSet.data, genomeSet.title, genomeSet.info, genomeSet.genomeSetButton, genomeSet.panelEnabled, genomeSet.panelDisabled) = (data, title, info, tab[1], on, off);
+            genomeSet.scrollContent = Scroll(on);
+            genomeSet.genomeSetPrefab = Item("Genome Set Item", "SetGenomeSet");
+
+            GB_FileSystemCellType cellType = Panel("Cell Type", out on, out off, "No genome set has been selected").AddComponent<GB_FileSystemCellType>();
+            (cellType.data, cellType.title, cellType.info, cellType.cellTypeButton, cellType.panelEnabled, cellType.panelDisabled) = (data, title, info, tab[2], on, off);
+            (cellType.scrollContent, cellType.InfoPanel) = (Scroll(on), InfoPanel(on));
+            cellType.cellTypePrefab = Item("Cell Type Item", "SetCellType", cellType);
+
+            GB_FileSystemModelSet modelSet = Panel("Model Set", out on, out off, "No cell type has been selected").AddComponent<GB_FileSystemModelSet>();
+            (modelSet.data, modelSet.title, modelSet.info, modelSet.modelSetButton, modelSet.panelEnabled, modelSet.panelDisabled) = (data, title, info, tab[3], on, off);
+            (modelSet.scrollContent, modelSet.InfoPanel) = (Scroll(on), InfoPanel(on));
+            modelSet.modelSetPrefab = Item("Model Set Item", "SetModelSet", modelSet);
+
+            // A chromosome chosen is drawn
+            GB_FileSystemChromosome chromosome = Panel("Chromosome", out on, out off, "No model set has been selected").AddComponent<GB_FileSystemChromosome>();
+            (chromosome.data, chromosome.title, chromosome.info, chromosome.chromosomeButton, chromosome.panelEnabled, chromosome.panelDisabled) = (data, title, info, tab[4], on, off);
+            chromosome.scrollContent = Scroll(on);
+            chromosome.chromosomePrefab = Item("Chromosome Item", "SetChromosome SetCurrentModel");
+            Listen(chromosome.chromosomePrefab.GetComponent<Button>(), data, "AskForRendering");
+
+            GV_FileSystemAnnotation annotation = gm.GV_FileSystemAnnotation = Panel("Annotation", out on, out off, "No chromosome has been selected").AddComponent<GV_FileSystemAnnotation>();
+            (annotation.data, annotation.title, annotation.info, annotation.annotationButton, annotation.panelEnabled, annotation.panelDisabled) = (data, title, info, tab[5], on, off);
+            annotation.scrollContent = Scroll(on);
+            annotation.annotationPrefab = Item("Annotation Item", "SetAnnotation");
+            annotation.annotationButtons = new List<GameObject>();
+            AnnotationMenu(gm.AnnotationVisuals, annotation, on);
+
+            GV_FileSystemGene gene = Panel("Gene", out on, out off, "No chromosome has been selected").AddComponent<GV_FileSystemGene>();
+            (gene.data, gene.title, gene.geneButton, gene.panelEnabled, gene.panelDisabled) = (data, title, tab[6], on, off);
+            GV_GeneButton geneButton = Button("Genes", on.transform, null, null).gameObject.AddComponent<GV_GeneButton>();
+            Listen(geneButton.GetComponent<Button>(), geneButton, "Toggle");
+            geneButton.geneVisuals = gm.GeneVisuals.gameObject;
+            geneButton.textObj = gm.GeneVisuals.textObj = Label("State", geneButton, "Off").gameObject;
+
+            (state.speciesMenu, state.genomeSetMenu, state.cellTypeMenu, state.modelSetMenu, state.chromosomeMenu, state.annotationMenu, state.geneMenu) =
+                (species.gameObject, genomeSet.gameObject, cellType.gameObject, modelSet.gameObject, chromosome.gameObject, annotation.gameObject, gene.gameObject);
+        }
+            // Under the annotation list: enable, re-enable or disable the chosen set, and its colour through the colour menu
+        static void AnnotationMenu(GV_AnnotationVIsuals visuals, GV_FileSystemAnnotation annotation, GameObject panel)
+        {
+            GameObject buttons = annotation.advancedButtonsContainer = Object("Advanced", panel.transform, false);
+            GV_AnnotationColorMenu colors = annotation.GV_AnnotationColorMenu = buttons.AddComponent<GV_AnnotationColorMenu>();
+            colors.GV_AnnotationVIsuals = visuals;
+            Button swatch = Button("Color", buttons.transform, colors, "ToggleColorMenu");
+            annotation.ColorMenuSwatch = colors.activeColorSwatch = swatch.gameObject;
+            swatch.gameObject.AddComponent<Image>();
+            GameObject enable = annotation.enableAnnotation_btn = Button("Enable", buttons.transform, visuals, "ToggleOn").gameObject;
+            GameObject reenable = annotation.reenableAnnotation_btn = Button("Re-enable", buttons.transform, visuals, "ToggleOn").gameObject;
+            GameObject disable = annotation.disableAnnotation_btn = Button("Disable", buttons.transform, visuals, "ToggleOff").gameObject;
+            // Each shows the buttons GB_ButtonManager.SetAnnotationAdvanceButtons gives the new state
+            Listen(Listen(enable.GetComponent<Button>(), enable, "SetActive", false), disable, "SetActive", true);
+            Listen(reenable.GetComponent<Button>(), reenable, "SetActive", false);
+            Listen(disable.GetComponent<Button>(), reenable, "SetActive", true);
+
+            GameObject menu = colors.colorMenuContainer = Object("ColorMenu", buttons.transform, false);
+            colors.BtnContainer = Object("Colors", menu.transform);
+            Button color = Button("Swatch", colors.BtnContainer.transform, null, null);
+            color.gameObject.AddComponent<Image>();
+            color.gameObject.AddComponent<Animator>();
+            Listen(color, colors, "UpdateColor", color.gameObject);
+            colors.ColorSelectorBtn_prefab = color.gameObject;
+            color.gameObject.SetActive(false);
+            colors.SaveButton = Listen(Button("Save", menu.transform, visuals, "UpdateAnnotationColor"), colors, "ToggleColorMenu", false).gameObject;
+            Button create = Listen(Button("Save And Enable", menu.transform, visuals, "ToggleOn"), colors, "ToggleColorMenu", false);
+            colors.SaveAndCreateButton = Listen(Listen(create, enable, "SetActive", false), disable, "SetActive", true).gameObject;
+            Listen(Button("Cancel", menu.transform, colors, "CancelUpdate"), colors, "ToggleColorMenu", false);
+        }
+
+        // Measurements: the list of those kept, and a new one measured between two kept points (their panels' "Measure")
+        static void Measurements(GenomeManager gm, GameObject section, GameObject main)
+        {
+            MeasureManager manager = gm.MeasureManager = section.AddComponent<MeasureManager>();
+            manager.databaseList = new List<MeasureManager.MeasureRecord>();
+            GameObject noModel = Object("NoModel", section.transform, false);
+            Label("Text", noModel.transform, "Load a chromosome to measure on it");
+
+            MeasureManager_List list = manager.MeasureManager_List = Add<MeasureManager_List>("List", section);
+            list.Items = new List<GameObject>();
+            list.containerActive = Object("Measurements", list);
+            list.listContainer = Object("Items", list.containerActive.transform);
+            list.containerInactive = Object("Empty", list);
+            Label("Text", list.containerInactive.transform, "No measurements");
+            list.Add_btn = Button("Add", list.transform, list, "AddItem");
+            (list.Edit_btn, list.Delete_btn, list.Select_btn) = (Button("Edit", list.transform, list, "EditItem"), Button("Delete", list.transform, list, "DeleteItem"), Button("Select", list.transform, list, "SelectItem"));
+            list.Edit_btn.interactable = list.Delete_btn.interactable = list.Select_btn.interactable = false;
+            MeasureManager_Button item = Add<MeasureManager_Button>("Measurement");
+            Listen(item.gameObject.AddComponent<Button>(), item, "SelectItem");
+            (item.id_label, item.distance_label, item.position1_label, item.position2_label) = (Label("ID", item), Label("Distance", item), Label("Point 1", item), Label("Point 2", item));
+            list.measurementButton_prefab = Prefab(item.gameObject);
+
+            MeasureManager_Measure measure = manager.MeasureManager_Measure = Add<MeasureManager_Measure>("Measure", section);
+            measure.positions = new List<Vector3>();
+            measure.container = Object("MeasurementLines");
+            MeasureManager_Measurement line = Add<MeasureManager_Measurement>("Measurement");
+            line.DataPanels = new List<GameObject>();
+            line.line = Add<LineRenderer>("Line", line);
+            line.line.positionCount = 2;
+            line.line.gameObject.SetActive(false);
+            measure.measurementPrefab = Prefab(line.gameObject);
+            measure.messages = new[] { "Keep a point on the model, then press Measure on its panel", "Now the second point", "Distance" }
+                .Select(text => Label("Message", measure, text).gameObject).ToArray();
+            (measure.position1_label, measure.position2_label, measure.distance_label) = (Label("Point 1", measure, "---"), Label("Point 2", measure, "---"), Label("Distance", measure, "---"));
+            (measure.point1_btn, measure.point2_btn) = (Button("First Point", measure.transform, null, null), Button("Second Point", measure.transform, null, null));
+            measure.distance_btn = Button("Done", measure.transform, manager, "EnableSection", 2);
+            manager.sections = new[] { noModel, list.gameObject, measure.gameObject, Object("Edit", section.transform, false) };
+            Button("Back", section.transform, section.GetComponent<GB_SwitchMenu>(), "switchMenu", main);
+        }
+
+        // The panel of a kept region: its range, its tabs (a button over each), and the buttons to measure from it and remove it
+        static GameObject DataPanel(MeasureManager_Measure measure, Transform templates)
+        {
+            GV_DataPanel panel = Add<GV_DataPanel>("DataPanel", templates);
+            panel.gameObject.AddComponent<Canvas>();
+            panel.border = Add<Image>("Border", panel);
+            panel.chromosome = Label("Chromosome", panel);
+            panel.bases = Label("Bases", panel);
+            panel.NoDataPanel = Object("NoData", panel, false);
+            Label("Text", panel.NoDataPanel.transform, "No genes or annotations shown here");
+            panel.btnContent = Add<RectTransform>("Buttons", panel);
+            panel.tabContent = Add<RectTransform>("Tabs", panel);
+            Button tab = Button("Tab", null, null, null);
+            tab.gameObject.AddComponent<GV_Btn>().btnName = tab.GetComponentInChildren<Text>();
+            panel.btnPrefab = Prefab(tab.gameObject);
+            panel.geneTabPrefab = Prefab(Add<Text>("Genes").gameObject);
+            panel.annoTabPrefab = Prefab(Add<Text>("Annotations").gameObject);
+            DataPanel_Graph_GV graph = Add<DataPanel_Graph_GV>("Graph");
+            graph.Graph = graph.gameObject.AddComponent<GraphChart>();
+            panel.graphTabPrefab = Prefab(graph.gameObject);
+            Button("Measure", panel.transform, measure, "HoverPoint_Add", panel.gameObject);
+            Button("Remove", panel.transform, panel, "Remove");
+            return panel.gameObject;
+        }
+    }
+}

@@ -1,0 +1,156 @@
+using System;
+using System.IO;
+using System.Linq;
+using GenomeBrowser;
+using UnityEngine;
+using Xunit;
+
+namespace Genome3D.Tests
+{
+    // The older viewer, Development (Scene)_GV, as the host builds it, on the sample database (jobs 11 to 18, older side).
+    public class DevelopmentTests : IDisposable
+    {
+        readonly TestData data = new TestData();
+        readonly Host.Host host = new Host.Host();
+        readonly StringWriter log = new StringWriter();
+        readonly TextWriter console = Console.Error;
+
+        const string Panels = "MainMenu/FileSystem/Right (Content)/";
+
+        public DevelopmentTests()
+        {
+            Console.SetError(log);
+            data.CopySample();
+            // The annotation sets split per chromosome, as the cache manager leaves them (GB_BEDManager)
+            foreach (string set in new[] { "H3K27ac.bed", "CTCF.bed" })
+                new GB_BEDManager { currentDirectory = data.Folder + "/Genome Database/Human/GRCh38/Cells/GM12878/Annotations" }.ManageAnnotationData(set);
+            PlayerPrefs.SetString("experience", "2D");
+        }
+
+        public void Dispose()
+        {
+            Console.SetError(console);
+            data.Dispose();
+        }
+
+        void Run(params string[] commands)
+        {
+            foreach (string command in commands)
+                Assert.Equal(command + ": ", command + ": " + host.Run(command));
+        }
+
+        void Start()
+        {
+            host.Start("Development (Scene)_GV");
+            host.Wait(2.5f);
+        }
+
+        // Human / GRCh38 / GM12878 / MDS / the chromosome, through the status panel and the file system's tabs
+        void Load(int chromosome = 1)
+        {
+            Run("click MainMenu/Menu/Select Data", "click MainMenu/Status/Species");
+            foreach (string step in new[] { "Species", "Genome Set", "Cell Type", "Model Set" })
+                Run("click MainMenu/FileSystem/Tabs/" + step, "click " + Panels + step + "/Enabled/Scroll/" + step + " Item(Clone)");
+            Run("click MainMenu/FileSystem/Tabs/Chromosome", "click " + Panels + "Chromosome/Enabled/Scroll/Chromosome Item(Clone)#" + chromosome);
+            // Drawn, then its genes shown (background tasks read the files)
+            GV_GeneVisuals genes = host.Find("RenderSystem/GeneVisuals").GetComponent<GV_GeneVisuals>();
+            WaitFor(() => genes.currentGeneSource?.EndsWith("chr" + chromosome + ".bed") == true);
+        }
+
+        void WaitFor(Func<bool> done)
+        {
+            for (int i = 0; i < 900 && !done(); i++)
+                host.Wait(1f / 60f);
+            Assert.True(done());
+        }
+
+        [Fact]
+        public void EachStepListsTheChoicesOfTheNextAndTheStatusShowsTheChoices()
+        {
+            host.Start("MainMenu");
+            Run("click Canvas/MainMenu/Experience/2D", "wait 1.5");
+            Assert.Equal("Development (Scene)_GV", host.Run("scene"));
+            host.Wait(2f);
+
+            Run("click MainMenu/Menu/Select Data");
+            Assert.Equal("Select a species", host.Text("MainMenu/Status/Species/Value"));
+            Run("click MainMenu/Status/Genome Set");
+            Assert.Equal("No species has been selected", host.Text(Panels + "Genome Set/Disabled"));
+            Run("click MainMenu/FileSystem/Tabs/Species");
+            Assert.Equal("1 Species available", host.Text("MainMenu/FileSystem/Info"));
+            Run("click " + Panels + "Species/Enabled/Scroll/Species Item(Clone)", "click MainMenu/FileSystem/Tabs/Genome Set");
+            Assert.Equal("GRCh38", host.Text(Panels + "Genome Set/Enabled/Scroll/Genome Set Item(Clone)"));
+            Run("click " + Panels + "Genome Set/Enabled/Scroll/Genome Set Item(Clone)", "click MainMenu/FileSystem/Tabs/Cell Type");
+
+            // A record's info, from the button shown over it
+            Run("hover " + Panels + "Cell Type/Enabled/Scroll/Cell Type Item(Clone)", "click " + Panels + "Cell Type/Enabled/Scroll/Cell Type Item(Clone)/Info");
+            Assert.Equal("Species: Human\nGenome Set: GRCh38\nModel Sets (1): MDS\nAnnotations (2): CTCF, H3K27ac", host.Text(Panels + "Cell Type/Enabled/InfoPanel/Info"));
+            Run("click " + Panels + "Cell Type/Enabled/Scroll/Cell Type Item(Clone)", "click MainMenu/FileSystem/Tabs/Model Set");
+            Run("click " + Panels + "Model Set/Enabled/Scroll/Model Set Item(Clone)", "click MainMenu/FileSystem/Tabs/Chromosome");
+            Assert.Equal("2 Chromosomes available", host.Text("MainMenu/FileSystem/Info"));
+            Assert.Equal("2", host.Text(Panels + "Chromosome/Enabled/Scroll/Chromosome Item(Clone)#2"));
+
+            Run("click " + Panels + "Chromosome/Enabled/Scroll/Chromosome Item(Clone)#2", "click MainMenu/FileSystem/Back");
+            Assert.Equal(new[] { "Human", "GRCh38", "GM12878", "MDS", "2" },
+                new[] { "Species", "Genome Set", "Cell Type", "Model Set", "Chromosome" }.Select(step => host.Text("MainMenu/Status/" + step + "/Value")));
+        }
+
+        [Fact]
+        public void TheChosenChromosomeIsDrawnAsATubeAndTheUserStandsAtItsCentre()
+        {
+            Start();
+            Load();
+            Transform models = host.Find("RenderSystem/ModelVisuals").transform;
+            Assert.Equal(1, models.childCount);
+            Assert.True(models.GetChild(0).GetComponent<MeshFilter>().sharedMesh.vertices.Length > 40 * 5);
+            Assert.Equal(models.GetChild(0).GetComponent<Renderer>().bounds.center, host.Find("Player").transform.position);
+
+            // Another chromosome takes the place of the first
+            Run("click MainMenu/FileSystem/Back", "click MainMenu/Status/Back");
+            Load(2);
+            Assert.Equal(1, models.childCount);
+            Assert.EndsWith("2.csv-Spline", models.GetChild(0).name);
+            Assert.Equal(models.GetChild(0).GetComponent<Renderer>().bounds.center, host.Find("Player").transform.position);
+            Assert.DoesNotContain("Exception", log.ToString());
+        }
+
+        [Fact]
+        public void GenesComeOnWithTheModelAndTheGeneButtonsTurnThemOffAndOn()
+        {
+            Start();
+            Load();
+            Transform set = host.Find("RenderSystem/GeneVisuals").transform.GetChild(0);
+            Assert.Equal(4, set.Cast<Transform>().Count(gene => gene.gameObject.activeSelf));
+            Assert.Equal(new[] { "SAMD11", "NOC2L", "HES4", "ISG15" }, set.Cast<Transform>().Select(gene => gene.GetComponent<GV_GenePrefab>().Name));
+            // By strand: + and - take the two materials
+            Assert.NotEqual(set.GetChild(0).GetComponent<Renderer>().sharedMaterial.color, set.GetChild(1).GetComponent<Renderer>().sharedMaterial.color);
+            Run("click MainMenu/FileSystem/Tabs/Gene");
+            Assert.Equal("On", host.Text(Panels + "Gene/Enabled/Genes/State"));
+
+            Run("click " + Panels + "Gene/Enabled/Genes", "wait 0.5");
+            Assert.Equal("Off", host.Text(Panels + "Gene/Enabled/Genes/State"));
+            Assert.DoesNotContain(set.Cast<Transform>(), gene => gene.gameObject.activeSelf);
+            Run("click MainMenu/FileSystem/Back", "click MainMenu/Status/Back", "click MainMenu/Menu/Genes", "wait 0.5");
+            Assert.Equal("On", host.Text("MainMenu/Menu/Genes/State"));
+            Assert.Equal(4, set.Cast<Transform>().Count(gene => gene.gameObject.activeSelf));
+        }
+
+        // The state GenomeManager_GV keeps under the same key does not reach the older viewer, which starts cleanly with it
+        // or without it; the newer main menu's Development button opens it too
+        [Theory]
+        [InlineData("")]
+        [InlineData("AutoSaveState|Bookmark|/Human/GRCh38/GM12878/MDS/2.csv|0,3.6,0|True|H3K27ac")]
+        public void TheViewerStartsCleanlyWithOrWithoutTheNewerViewersSavedState(string state)
+        {
+            PlayerPrefs.SetString("AutoSaveState", state);
+            host.Start("MainMenu_GV");
+            Run("click Canvas/MainMenu/Development", "wait 3");
+            Assert.Equal("Development (Scene)_GV", host.Run("scene"));
+            Assert.True(host.Find("MainMenu/Menu").activeSelf);
+            Assert.Equal("RenderSystem\n  ModelVisuals\n  GeneVisuals\n  AnnotationVisuals", host.Tree("RenderSystem").Replace("\r", ""));
+            Load(2);
+            Assert.Equal(state, PlayerPrefs.GetString("AutoSaveState"));
+            Assert.DoesNotContain("Exception", log.ToString());
+        }
+    }
+}
