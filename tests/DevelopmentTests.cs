@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using GenomeBrowser;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Genome3D.Tests
@@ -16,6 +17,7 @@ namespace Genome3D.Tests
         readonly TextWriter console = Console.Error;
 
         const string Panels = "MainMenu/FileSystem/Right (Content)/";
+        const string Annotation = Panels + "Annotation/Enabled/";
 
         public DevelopmentTests()
         {
@@ -63,6 +65,19 @@ namespace Genome3D.Tests
                 host.Wait(1f / 60f);
             Assert.True(done());
         }
+
+        // Once the annotation set enabled last is drawn
+        Transform Drawn()
+        {
+            GV_AnnotationVIsuals annotations = host.Find("RenderSystem/AnnotationVisuals").GetComponent<GV_AnnotationVIsuals>();
+            WaitFor(() => annotations.StagedProps.Values.All(prop => prop.Enabled) && annotations.StagedProps.Count > 0 && annotations.annotationsBeingLoaded == 0);
+            host.Wait(0.1f);
+            return host.Find("RenderSystem/AnnotationVisuals").transform.GetChild(0);
+        }
+
+        Color Swatch() => host.Find(Annotation + "Advanced/Color").GetComponent<Image>().color;
+
+        static Color Rgb(Color c) => new Color(c.r, c.g, c.b);
 
         [Fact]
         public void EachStepListsTheChoicesOfTheNextAndTheStatusShowsTheChoices()
@@ -133,6 +148,39 @@ namespace Genome3D.Tests
             Run("click MainMenu/FileSystem/Back", "click MainMenu/Status/Back", "click MainMenu/Menu/Genes", "wait 0.5");
             Assert.Equal("On", host.Text("MainMenu/Menu/Genes/State"));
             Assert.Equal(4, set.Cast<Transform>().Count(gene => gene.gameObject.activeSelf));
+        }
+
+        [Fact]
+        public void AnAnnotationIsEnabledInTheColourChosenDisabledReenabledAndRecoloured()
+        {
+            Start();
+            Load();
+            Run("click MainMenu/FileSystem/Tabs/Annotation", "click " + Annotation + "Scroll/H3K27ac");
+            Assert.Equal("Enable", host.Text(Annotation + "Advanced/Enable"));
+
+            // A colour chosen before the set is enabled is the one it is drawn in
+            Run("click " + Annotation + "Advanced/Color", "click " + Annotation + "Advanced/ColorMenu/Colors/Swatch(Clone)#3");
+            Assert.Equal(Color.blue, Swatch());
+            Run("click " + Annotation + "Advanced/ColorMenu/Save And Enable");
+            Transform drawn = Drawn();
+            Assert.Equal(3, drawn.Cast<Transform>().Count(peak => peak.gameObject.activeSelf));
+            Assert.Equal(Color.blue, Rgb(drawn.GetChild(0).GetComponent<Renderer>().sharedMaterial.color));
+            Assert.Equal(Color.blue, host.Find(Annotation + "Scroll/H3K27ac/Item/Lamp").GetComponent<Image>().color);
+
+            Run("click " + Annotation + "Advanced/Disable", "wait 0.5");
+            Assert.DoesNotContain(drawn.Cast<Transform>(), peak => peak.gameObject.activeSelf);
+            // A colour tried on another set leaves this one's as it was drawn
+            Run("click " + Annotation + "Scroll/CTCF", "click " + Annotation + "Advanced/Color", "click " + Annotation + "Advanced/ColorMenu/Colors/Swatch(Clone)#2");
+            Run("click " + Annotation + "Advanced/ColorMenu/Cancel", "click " + Annotation + "Scroll/H3K27ac");
+            Assert.Equal("Re-enable", host.Text(Annotation + "Advanced/Re-enable"));
+            Assert.Equal(Color.blue, Swatch());
+            Run("click " + Annotation + "Advanced/Re-enable", "wait 0.5");
+            Assert.Equal(3, drawn.Cast<Transform>().Count(peak => peak.gameObject.activeSelf));
+
+            Run("click " + Annotation + "Advanced/Color", "click " + Annotation + "Advanced/ColorMenu/Colors/Swatch(Clone)#4", "click " + Annotation + "Advanced/ColorMenu/Save");
+            Assert.Equal(Color.yellow, Rgb(drawn.GetChild(0).GetComponent<Renderer>().sharedMaterial.color));
+            Assert.Equal("H3K27ac", host.Text("MainMenu/FileSystem/Right (Content)/Annotation/Enabled/Scroll/H3K27ac"));
+            Assert.DoesNotContain("Exception", log.ToString());
         }
 
         // The state GenomeManager_GV keeps under the same key does not reach the older viewer, which starts cleanly with it

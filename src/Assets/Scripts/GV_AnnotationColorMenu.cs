@@ -121,8 +121,8 @@ public class GV_AnnotationColorMenu : MonoBehaviour
 
     private Color GetCurrentSelectedAnnotationColor()
     {
-        string annotationKey = GenomeManager.Instance.AnnotationVisuals.GetCurrentKey();
-        return GenomeManager.Instance.GV_FileSystemAnnotation.annotationColors[annotationKey];
+        string annotationKey = GenomeManager.Instance.GV_FileSystemAnnotation.GetCurrentAnnotationKeyModelCombo();
+        return GenomeManager.Instance.GV_FileSystemAnnotation.annotationColors.GetValueOrDefault(annotationKey, activeColorSwatch.GetComponent<Image>().color);
     }
 
     public void UpdateColorSwatch(Color c)

@@ -150,7 +150,7 @@ public class GB_ButtonManager : MonoBehaviour
           print("GB_ButtonManager : Annotation has been activated before 222");
           print("annotationKey_tmp : " + annotationKey_tmp);
           print("annotationKey_tmp : " + combineKey);
-          currentColor = GenomeManager.Instance.AnnotationVisuals.GetColor(combineKey);
+          currentColor = GenomeManager.Instance.GV_FileSystemAnnotation.annotationColors[annotationKey_tmp];
         }
         else
         {
@@ -179,7 +179,7 @@ public class GB_ButtonManager : MonoBehaviour
       string currentAnnotationKey = GenomeManager.Instance.modelDataManager.currentAnnotationItem.file;
 
       bool annotationFileEnabled = GenomeManager.Instance.GV_FileSystemAnnotation.IsAnnotationFileEnabled(currentAnnotationKey);
-      bool annotationFileEverEnabled = GenomeManager.Instance.GV_FileSystemAnnotation.IsAnnotationFileEverEnabled(currentAnnotationKey);
+      bool annotationFileEverEnabled = GenomeManager.Instance.GV_FileSystemAnnotation.IsAnnotationFileEverEnabled(GenomeManager.Instance.GV_FileSystemAnnotation.GetCurrentAnnotationKey4());
 
       if(annotationFileEnabled)
       {
