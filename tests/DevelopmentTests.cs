@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using GenomeBrowser;
@@ -18,6 +19,7 @@ namespace Genome3D.Tests
 
         const string Panels = "MainMenu/FileSystem/Right (Content)/";
         const string Annotation = Panels + "Annotation/Enabled/";
+        const string Panel = "DataPanels/DataPanel(Clone)";
 
         public DevelopmentTests()
         {
@@ -73,6 +75,26 @@ namespace Genome3D.Tests
             WaitFor(() => annotations.StagedProps.Values.All(prop => prop.Enabled) && annotations.StagedProps.Count > 0 && annotations.annotationsBeingLoaded == 0);
             host.Wait(0.1f);
             return host.Find("RenderSystem/AnnotationVisuals").transform.GetChild(0);
+        }
+
+        // Back from the model, the view locked (Space), the pointer on a point of the model (rows index,bp,x,y,z of 1.csv)
+        string Point(int index)
+        {
+            if (host.Find("Player").transform.position.z > -5f)
+                Run("key S 1", "wait 1.2", "key Space");
+            string[] row = File.ReadAllLines(data.Folder + "/Genome Database/Human/GRCh38/Cells/GM12878/Models/MDS/1.csv")[index].Split(',');
+            Vector3 point = new Vector3(float.Parse(row[2], CultureInfo.InvariantCulture), float.Parse(row[3], CultureInfo.InvariantCulture), float.Parse(row[4], CultureInfo.InvariantCulture));
+            Vector3 screen = host.Find("Player/Screen/Camera").GetComponent<Camera>().WorldToScreenPoint(point);
+            string at = screen.x.ToString(CultureInfo.InvariantCulture) + " " + screen.y.ToString(CultureInfo.InvariantCulture);
+            Run("mouse " + at, "wait 0.1");
+            return at;
+        }
+
+        // A click on the point keeps its window, with a data panel
+        void Keep(int index)
+        {
+            string at = Point(index);
+            Run("mouse " + at + " down", "mouse " + at + " up", "wait 0.1");
         }
 
         Color Swatch() => host.Find(Annotation + "Advanced/Color").GetComponent<Image>().color;
@@ -181,6 +203,74 @@ namespace Genome3D.Tests
             Assert.Equal(Color.yellow, Rgb(drawn.GetChild(0).GetComponent<Renderer>().sharedMaterial.color));
             Assert.Equal("H3K27ac", host.Text("MainMenu/FileSystem/Right (Content)/Annotation/Enabled/Scroll/H3K27ac"));
             Assert.DoesNotContain("Exception", log.ToString());
+        }
+
+        [Fact]
+        public void HoveringTheModelHighlightsAWindowWithTheGenesUnderItAndAClickKeepsIt()
+        {
+            Start();
+            Load();
+            Point(3);
+            Assert.Equal("+  SAMD11\n", host.Text("DisplayGenes"));
+            Mesh hover = host.Find("HoverVisuals/MouseHover").GetComponent<MeshFilter>().sharedMesh;
+            Assert.True(hover.vertices.Length > 0);
+
+            Keep(3);
+            Assert.Equal(hover.vertices, host.Find("HoverVisuals/saved").GetComponent<MeshFilter>().sharedMesh.vertices);
+            GV_DataPanel panel = host.Find(Panel).GetComponent<GV_DataPanel>();
+            // The window of the setting "Sequence Selection" (50 × 2,000 bp) around the point at 150,000 bp
+            Assert.Equal(100000, panel.bp_end - panel.bp_start);
+            Assert.InRange(panel.bp_start, 95000, 105000);
+            Assert.Equal(panel.bp_start.ToString("#,##0") + " - " + panel.bp_end.ToString("#,##0"), host.Text(Panel + "/Bases"));
+
+            Run("mouse 5 5", "wait 0.1");
+            Assert.Equal("", host.Text("DisplayGenes"));
+            Assert.Null(host.Find("HoverVisuals/MouseHover").GetComponent<MeshFilter>().sharedMesh);
+        }
+
+        [Fact]
+        public void AKeptRegionsPanelShowsItsGenesAndAnnotationsAsTabsWithAGraph()
+        {
+            Start();
+            Load();
+            Run("click MainMenu/FileSystem/Tabs/Annotation", "click " + Annotation + "Scroll/H3K27ac", "click " + Annotation + "Advanced/Enable");
+            Drawn();
+            Keep(3);
+            Assert.Equal(new[] { "Genes", "H3K27ac", "Graph" }, host.Find(Panel + "/Buttons").transform.Cast<Transform>().Select(tab => host.Text(Panel + "/Buttons/Tab(Clone)#" + (tab.GetSiblingIndex() + 1))));
+            Assert.Equal("+  SAMD11  100,000 - 180,000", host.Text(Panel + "/Tabs"));
+            Assert.DoesNotContain("NoData", host.Tree(Panel));
+
+            Run("click " + Panel + "/Buttons/Tab(Clone)#2");
+            Assert.Equal("peak1  120,000 - 160,000  12.5", host.Text(Panel + "/Tabs"));
+            Run("click " + Panel + "/Buttons/Tab(Clone)#3");
+            Assert.Equal("Graph(Clone)", host.Tree(Panel + "/Tabs").Split('\n')[1].Trim());
+
+            Run("click " + Panel + "/Remove", "wait 0.1");
+            Assert.Equal("DataPanels", host.Tree("DataPanels"));
+            Assert.Equal("HoverVisuals\n  MouseHover", host.Tree("HoverVisuals").Replace("\r", ""));
+        }
+
+        [Fact]
+        public void TheDistanceBetweenTwoKeptPointsIsMeasuredListedAndDeleted()
+        {
+            Start();
+            Load();
+            Run("click MainMenu/FileSystem/Back", "click MainMenu/Status/Back", "click MainMenu/Menu/Measure", "click MainMenu/Measurements/List/Add");
+            Keep(3);
+            Run("click " + Panel + "/Measure");
+            Keep(13);
+            Run("click " + Panel + "#2/Measure");
+            Vector3[] points = host.Find("HoverVisuals").transform.Cast<Transform>().Where(h => h.name == "saved").Select(h => h.GetComponent<HoverElement>().hitPosition).ToArray();
+            string distance = Vector3.Distance(points[0], points[1]).ToString();
+            Assert.Equal(distance, host.Text("MainMenu/Measurements/Measure/Distance"));
+            Assert.Equal(2, host.Find("MeasurementLines/Measurement(Clone)/Line").GetComponent<LineRenderer>().positionCount);
+
+            Run("click MainMenu/Measurements/Measure/Done");
+            Assert.Equal(distance, host.Text("MainMenu/Measurements/List/Measurements/Items/Measurement 1 (Button)/Distance"));
+            Run("click MainMenu/Measurements/List/Measurements/Items/Measurement 1 (Button)", "click MainMenu/Measurements/List/Delete", "wait 0.1");
+            Assert.Equal("No measurements", host.Text("MainMenu/Measurements/List/Empty"));
+            Assert.Equal("DataPanels", host.Tree("DataPanels"));
+            Assert.Equal("MeasurementLines", host.Tree("MeasurementLines"));
         }
 
         // The state GenomeManager_GV keeps under the same key does not reach the older viewer, which starts cleanly with it
