@@ -273,6 +273,24 @@ namespace Genome3D.Tests
             Assert.Equal("MeasurementLines", host.Tree("MeasurementLines"));
         }
 
+        [Fact]
+        public void TheArrowPointsAtTheModelFromTheScreensEdgeWhileItIsOutOfView()
+        {
+            Start();
+            Load();
+            Transform arrow = host.Find("Arrows/ArrowElement/Chromosome").transform;
+            Assert.Equal(0.01f, arrow.localScale.x);
+
+            // Backed away and turned 210 degrees: the model is behind, to the right
+            Run("key S 1", "wait 1.2", "mouse 525 0", "wait 0.1");
+            Assert.Equal(Screen.width / (float)Screen.height, arrow.localScale.x, 3);
+            Assert.Equal(Screen.width - 50f, arrow.localPosition.x, 1);
+            Assert.Equal(90f, arrow.localRotation.eulerAngles.z, 0);
+
+            Run("mouse 0 0", "wait 0.1");
+            Assert.Equal(0.01f, arrow.localScale.x);
+        }
+
         // The state GenomeManager_GV keeps under the same key does not reach the older viewer, which starts cleanly with it
         // or without it; the newer main menu's Development button opens it too
         [Theory]

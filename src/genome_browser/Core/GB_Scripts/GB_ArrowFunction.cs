@@ -61,12 +61,12 @@ public class GB_ArrowFunction : MonoBehaviour {
         transform.localScale = new Vector3(scaleFactor, scaleFactor, scaleFactor);
         LogSystem.Instance.Log("<b>[Arrow System - Arrow Local Scale]</b> " + transform.localScale);
 
+        pos -= new Vector3(0.5f, 0.5f, 0);
         if (pos.z < 0) {
             pos = -pos;
         }
 
 
-        pos -= new Vector3(0.5f, 0.5f, 0);
         float angle = Mathf.Atan2(pos.y, pos.x) * 180 / Mathf.PI;
         if (angle < 0) angle = 360f + angle;
 
