@@ -12,6 +12,7 @@ namespace Genome3D.Host
         {
             RegisterMenus();
             RegisterDatabases();
+            RegisterDevelopment();
         }
 
         // An object under a parent (none: a root of the scene)

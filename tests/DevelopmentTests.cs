@@ -1,0 +1,312 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using GenomeBrowser;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Genome3D.Tests
+{
+    // The older viewer, Development (Scene)_GV, as the host builds it, on the sample database (jobs 11 to 18, older side).
+    public class DevelopmentTests : IDisposable
+    {
+        readonly TestData data = new TestData();
+        readonly Host.Host host = new Host.Host();
+        readonly StringWriter log = new StringWriter();
+        readonly TextWriter console = Console.Error;
+
+        const string Panels = "MainMenu/FileSystem/Right (Content)/";
+        const string Annotation = Panels + "Annotation/Enabled/";
+        const string Panel = "DataPanels/DataPanel(Clone)";
+
+        public DevelopmentTests()
+        {
+            Console.SetError(log);
+            data.CopySample();
+            // The annotation sets split per chromosome, as the cache manager leaves them (GB_BEDManager)
+            foreach (string set in new[] { "H3K27ac.bed", "CTCF.bed" })
+                new GB_BEDManager { currentDirectory = data.Folder + "/Genome Database/Human/GRCh38/Cells/GM12878/Annotations" }.ManageAnnotationData(set);
+            PlayerPrefs.SetString("experience", "2D");
+        }
+
+        public void Dispose()
+        {
+            Console.SetError(console);
+            data.Dispose();
+        }
+
+        void Run(params string[] commands)
+        {
+            foreach (string command in commands)
+                Assert.Equal(command + ": ", command + ": " + host.Run(command));
+        }
+
+        void Start()
+        {
+            host.Start("Development (Scene)_GV");
+            host.Wait(2.5f);
+        }
+
+        // Human / GRCh38 / GM12878 / MDS / the chromosome, through the status panel and the file system's tabs
+        void Load(int chromosome = 1)
+        {
+            Run("click MainMenu/Menu/Select Data", "click MainMenu/Status/Species");
+            foreach (string step in new[] { "Species", "Genome Set", "Cell Type", "Model Set" })
+                Run("click MainMenu/FileSystem/Tabs/" + step, "click " + Panels + step + "/Enabled/Scroll/" + step + " Item(Clone)");
+            Run("click MainMenu/FileSystem/Tabs/Chromosome", "click " + Panels + "Chromosome/Enabled/Scroll/Chromosome Item(Clone)#" + chromosome);
+            // Drawn, then its genes shown (background tasks read the files)
+            GV_GeneVisuals genes = host.Find("RenderSystem/GeneVisuals").GetComponent<GV_GeneVisuals>();
+            WaitFor(() => genes.currentGeneSource?.EndsWith("chr" + chromosome + ".bed") == true);
+        }
+
+        void WaitFor(Func<bool> done)
+        {
+            for (int i = 0; i < 900 && !done(); i++)
+                host.Wait(1f / 60f);
+            Assert.True(done());
+        }
+
+        // Once the annotation set enabled last is drawn
+        Transform Drawn()
+        {
+            GV_AnnotationVIsuals annotations = host.Find("RenderSystem/AnnotationVisuals").GetComponent<GV_AnnotationVIsuals>();
+            WaitFor(() => annotations.StagedProps.Values.All(prop => prop.Enabled) && annotations.StagedProps.Count > 0 && annotations.annotationsBeingLoaded == 0);
+            host.Wait(0.1f);
+            return host.Find("RenderSystem/AnnotationVisuals").transform.GetChild(0);
+        }
+
+        // Back from the model, the view locked (Space), the pointer on a point of the model (rows index,bp,x,y,z of 1.csv)
+        string Point(int index)
+        {
+            if (host.Find("Player").transform.position.z > -5f)
+                Run("key S 1", "wait 1.2", "key Space");
+            string[] row = File.ReadAllLines(data.Folder + "/Genome Database/Human/GRCh38/Cells/GM12878/Models/MDS/1.csv")[index].Split(',');
+            Vector3 point = new Vector3(float.Parse(row[2], CultureInfo.InvariantCulture), float.Parse(row[3], CultureInfo.InvariantCulture), float.Parse(row[4], CultureInfo.InvariantCulture));
+            Vector3 screen = host.Find("Player/Screen/Camera").GetComponent<Camera>().WorldToScreenPoint(point);
+            string at = screen.x.ToString(CultureInfo.InvariantCulture) + " " + screen.y.ToString(CultureInfo.InvariantCulture);
+            Run("mouse " + at, "wait 0.1");
+            return at;
+        }
+
+        // A click on the point keeps its window, with a data panel
+        void Keep(int index)
+        {
+            string at = Point(index);
+            Run("mouse " + at + " down", "mouse " + at + " up", "wait 0.1");
+        }
+
+        Color Swatch() => host.Find(Annotation + "Advanced/Color").GetComponent<Image>().color;
+
+        static Color Rgb(Color c) => new Color(c.r, c.g, c.b);
+
+        [Fact]
+        public void EachStepListsTheChoicesOfTheNextAndTheStatusShowsTheChoices()
+        {
+            host.Start("MainMenu");
+            Run("click Canvas/MainMenu/Experience/2D", "wait 1.5");
+            Assert.Equal("Development (Scene)_GV", host.Run("scene"));
+            host.Wait(2f);
+
+            Run("click MainMenu/Menu/Select Data");
+            Assert.Equal("Select a species", host.Text("MainMenu/Status/Species/Value"));
+            Run("click MainMenu/Status/Genome Set");
+            Assert.Equal("No species has been selected", host.Text(Panels + "Genome Set/Disabled"));
+            Run("click MainMenu/FileSystem/Tabs/Species");
+            Assert.Equal("1 Species available", host.Text("MainMenu/FileSystem/Info"));
+            Run("click " + Panels + "Species/Enabled/Scroll/Species Item(Clone)", "click MainMenu/FileSystem/Tabs/Genome Set");
+            Assert.Equal("GRCh38", host.Text(Panels + "Genome Set/Enabled/Scroll/Genome Set Item(Clone)"));
+            Run("click " + Panels + "Genome Set/Enabled/Scroll/Genome Set Item(Clone)", "click MainMenu/FileSystem/Tabs/Cell Type");
+
+            // A record's info, from the button shown over it
+            Run("hover " + Panels + "Cell Type/Enabled/Scroll/Cell Type Item(Clone)", "click " + Panels + "Cell Type/Enabled/Scroll/Cell Type Item(Clone)/Info");
+            Assert.Equal("Species: Human\nGenome Set: GRCh38\nModel Sets (1): MDS\nAnnotations (2): CTCF, H3K27ac", host.Text(Panels + "Cell Type/Enabled/InfoPanel/Info"));
+            Run("click " + Panels + "Cell Type/Enabled/Scroll/Cell Type Item(Clone)", "click MainMenu/FileSystem/Tabs/Model Set");
+            Run("click " + Panels + "Model Set/Enabled/Scroll/Model Set Item(Clone)", "click MainMenu/FileSystem/Tabs/Chromosome");
+            Assert.Equal("2 Chromosomes available", host.Text("MainMenu/FileSystem/Info"));
+            Assert.Equal("2", host.Text(Panels + "Chromosome/Enabled/Scroll/Chromosome Item(Clone)#2"));
+
+            Run("click " + Panels + "Chromosome/Enabled/Scroll/Chromosome Item(Clone)#2", "click MainMenu/FileSystem/Back");
+            Assert.Equal(new[] { "Human", "GRCh38", "GM12878", "MDS", "2" },
+                new[] { "Species", "Genome Set", "Cell Type", "Model Set", "Chromosome" }.Select(step => host.Text("MainMenu/Status/" + step + "/Value")));
+        }
+
+        [Fact]
+        public void TheChosenChromosomeIsDrawnAsATubeAndTheUserStandsAtItsCentre()
+        {
+            Start();
+            Load();
+            Transform models = host.Find("RenderSystem/ModelVisuals").transform;
+            Assert.Equal(1, models.childCount);
+            Assert.True(models.GetChild(0).GetComponent<MeshFilter>().sharedMesh.vertices.Length > 40 * 5);
+            Assert.Equal(models.GetChild(0).GetComponent<Renderer>().bounds.center, host.Find("Player").transform.position);
+
+            // Another chromosome takes the place of the first
+            Run("click MainMenu/FileSystem/Back", "click MainMenu/Status/Back");
+            Load(2);
+            Assert.Equal(1, models.childCount);
+            Assert.EndsWith("2.csv-Spline", models.GetChild(0).name);
+            Assert.Equal(models.GetChild(0).GetComponent<Renderer>().bounds.center, host.Find("Player").transform.position);
+            Assert.DoesNotContain("Exception", log.ToString());
+        }
+
+        [Fact]
+        public void GenesComeOnWithTheModelAndTheGeneButtonsTurnThemOffAndOn()
+        {
+            Start();
+            Load();
+            Transform set = host.Find("RenderSystem/GeneVisuals").transform.GetChild(0);
+            Assert.Equal(4, set.Cast<Transform>().Count(gene => gene.gameObject.activeSelf));
+            Assert.Equal(new[] { "SAMD11", "NOC2L", "HES4", "ISG15" }, set.Cast<Transform>().Select(gene => gene.GetComponent<GV_GenePrefab>().Name));
+            // By strand: + and - take the two materials
+            Assert.NotEqual(set.GetChild(0).GetComponent<Renderer>().sharedMaterial.color, set.GetChild(1).GetComponent<Renderer>().sharedMaterial.color);
+            Run("click MainMenu/FileSystem/Tabs/Gene");
+            Assert.Equal("On", host.Text(Panels + "Gene/Enabled/Genes/State"));
+
+            Run("click " + Panels + "Gene/Enabled/Genes", "wait 0.5");
+            Assert.Equal("Off", host.Text(Panels + "Gene/Enabled/Genes/State"));
+            Assert.DoesNotContain(set.Cast<Transform>(), gene => gene.gameObject.activeSelf);
+            Run("click MainMenu/FileSystem/Back", "click MainMenu/Status/Back", "click MainMenu/Menu/Genes", "wait 0.5");
+            Assert.Equal("On", host.Text("MainMenu/Menu/Genes/State"));
+            Assert.Equal(4, set.Cast<Transform>().Count(gene => gene.gameObject.activeSelf));
+        }
+
+        [Fact]
+        public void AnAnnotationIsEnabledInTheColourChosenDisabledReenabledAndRecoloured()
+        {
+            Start();
+            Load();
+            Run("click MainMenu/FileSystem/Tabs/Annotation", "click " + Annotation + "Scroll/H3K27ac");
+            Assert.Equal("Enable", host.Text(Annotation + "Advanced/Enable"));
+
+            // A colour chosen before the set is enabled is the one it is drawn in
+            Run("click " + Annotation + "Advanced/Color", "click " + Annotation + "Advanced/ColorMenu/Colors/Swatch(Clone)#3");
+            Assert.Equal(Color.blue, Swatch());
+            Run("click " + Annotation + "Advanced/ColorMenu/Save And Enable");
+            Transform drawn = Drawn();
+            Assert.Equal(3, drawn.Cast<Transform>().Count(peak => peak.gameObject.activeSelf));
+            Assert.Equal(Color.blue, Rgb(drawn.GetChild(0).GetComponent<Renderer>().sharedMaterial.color));
+            Assert.Equal(Color.blue, host.Find(Annotation + "Scroll/H3K27ac/Item/Lamp").GetComponent<Image>().color);
+
+            Run("click " + Annotation + "Advanced/Disable", "wait 0.5");
+            Assert.DoesNotContain(drawn.Cast<Transform>(), peak => peak.gameObject.activeSelf);
+            // A colour tried on another set leaves this one's as it was drawn
+            Run("click " + Annotation + "Scroll/CTCF", "click " + Annotation + "Advanced/Color", "click " + Annotation + "Advanced/ColorMenu/Colors/Swatch(Clone)#2");
+            Run("click " + Annotation + "Advanced/ColorMenu/Cancel", "click " + Annotation + "Scroll/H3K27ac");
+            Assert.Equal("Re-enable", host.Text(Annotation + "Advanced/Re-enable"));
+            Assert.Equal(Color.blue, Swatch());
+            Run("click " + Annotation + "Advanced/Re-enable", "wait 0.5");
+            Assert.Equal(3, drawn.Cast<Transform>().Count(peak => peak.gameObject.activeSelf));
+
+            Run("click " + Annotation + "Advanced/Color", "click " + Annotation + "Advanced/ColorMenu/Colors/Swatch(Clone)#4", "click " + Annotation + "Advanced/ColorMenu/Save");
+            Assert.Equal(Color.yellow, Rgb(drawn.GetChild(0).GetComponent<Renderer>().sharedMaterial.color));
+            Assert.Equal("H3K27ac", host.Text("MainMenu/FileSystem/Right (Content)/Annotation/Enabled/Scroll/H3K27ac"));
+            Assert.DoesNotContain("Exception", log.ToString());
+        }
+
+        [Fact]
+        public void HoveringTheModelHighlightsAWindowWithTheGenesUnderItAndAClickKeepsIt()
+        {
+            Start();
+            Load();
+            Point(3);
+            Assert.Equal("+  SAMD11\n", host.Text("DisplayGenes"));
+            Mesh hover = host.Find("HoverVisuals/MouseHover").GetComponent<MeshFilter>().sharedMesh;
+            Assert.True(hover.vertices.Length > 0);
+
+            Keep(3);
+            Assert.Equal(hover.vertices, host.Find("HoverVisuals/saved").GetComponent<MeshFilter>().sharedMesh.vertices);
+            GV_DataPanel panel = host.Find(Panel).GetComponent<GV_DataPanel>();
+            // The window of the setting "Sequence Selection" (50 × 2,000 bp) around the point at 150,000 bp
+            Assert.Equal(100000, panel.bp_end - panel.bp_start);
+            Assert.InRange(panel.bp_start, 95000, 105000);
+            Assert.Equal(panel.bp_start.ToString("#,##0") + " - " + panel.bp_end.ToString("#,##0"), host.Text(Panel + "/Bases"));
+
+            Run("mouse 5 5", "wait 0.1");
+            Assert.Equal("", host.Text("DisplayGenes"));
+            Assert.Null(host.Find("HoverVisuals/MouseHover").GetComponent<MeshFilter>().sharedMesh);
+        }
+
+        [Fact]
+        public void AKeptRegionsPanelShowsItsGenesAndAnnotationsAsTabsWithAGraph()
+        {
+            Start();
+            Load();
+            Run("click MainMenu/FileSystem/Tabs/Annotation", "click " + Annotation + "Scroll/H3K27ac", "click " + Annotation + "Advanced/Enable");
+            Drawn();
+            Keep(3);
+            Assert.Equal(new[] { "Genes", "H3K27ac", "Graph" }, host.Find(Panel + "/Buttons").transform.Cast<Transform>().Select(tab => host.Text(Panel + "/Buttons/Tab(Clone)#" + (tab.GetSiblingIndex() + 1))));
+            Assert.Equal("+  SAMD11  100,000 - 180,000", host.Text(Panel + "/Tabs"));
+            Assert.DoesNotContain("NoData", host.Tree(Panel));
+
+            Run("click " + Panel + "/Buttons/Tab(Clone)#2");
+            Assert.Equal("peak1  120,000 - 160,000  12.5", host.Text(Panel + "/Tabs"));
+            Run("click " + Panel + "/Buttons/Tab(Clone)#3");
+            Assert.Equal("Graph(Clone)", host.Tree(Panel + "/Tabs").Split('\n')[1].Trim());
+
+            Run("click " + Panel + "/Remove", "wait 0.1");
+            Assert.Equal("DataPanels", host.Tree("DataPanels"));
+            Assert.Equal("HoverVisuals\n  MouseHover", host.Tree("HoverVisuals").Replace("\r", ""));
+        }
+
+        [Fact]
+        public void TheDistanceBetweenTwoKeptPointsIsMeasuredListedAndDeleted()
+        {
+            Start();
+            Load();
+            Run("click MainMenu/FileSystem/Back", "click MainMenu/Status/Back", "click MainMenu/Menu/Measure", "click MainMenu/Measurements/List/Add");
+            Keep(3);
+            Run("click " + Panel + "/Measure");
+            Keep(13);
+            Run("click " + Panel + "#2/Measure");
+            Vector3[] points = host.Find("HoverVisuals").transform.Cast<Transform>().Where(h => h.name == "saved").Select(h => h.GetComponent<HoverElement>().hitPosition).ToArray();
+            string distance = Vector3.Distance(points[0], points[1]).ToString();
+            Assert.Equal(distance, host.Text("MainMenu/Measurements/Measure/Distance"));
+            Assert.Equal(2, host.Find("MeasurementLines/Measurement(Clone)/Line").GetComponent<LineRenderer>().positionCount);
+
+            Run("click MainMenu/Measurements/Measure/Done");
+            Assert.Equal(distance, host.Text("MainMenu/Measurements/List/Measurements/Items/Measurement 1 (Button)/Distance"));
+            Run("click MainMenu/Measurements/List/Measurements/Items/Measurement 1 (Button)", "click MainMenu/Measurements/List/Delete", "wait 0.1");
+            Assert.Equal("No measurements", host.Text("MainMenu/Measurements/List/Empty"));
+            Assert.Equal("DataPanels", host.Tree("DataPanels"));
+            Assert.Equal("MeasurementLines", host.Tree("MeasurementLines"));
+        }
+
+        [Fact]
+        public void TheArrowPointsAtTheModelFromTheScreensEdgeWhileItIsOutOfView()
+        {
+            Start();
+            Load();
+            Transform arrow = host.Find("Arrows/ArrowElement/Chromosome").transform;
+            Assert.Equal(0.01f, arrow.localScale.x);
+
+            // Backed away and turned 210 degrees: the model is behind, to the right
+            Run("key S 1", "wait 1.2", "mouse 525 0", "wait 0.1");
+            Assert.Equal(Screen.width / (float)Screen.height, arrow.localScale.x, 3);
+            Assert.Equal(Screen.width - 50f, arrow.localPosition.x, 1);
+            Assert.Equal(90f, arrow.localRotation.eulerAngles.z, 0);
+
+            Run("mouse 0 0", "wait 0.1");
+            Assert.Equal(0.01f, arrow.localScale.x);
+        }
+
+        // The state GenomeManager_GV keeps under the same key does not reach the older viewer, which starts cleanly with it
+        // or without it; the newer main menu's Development button opens it too
+        [Theory]
+        [InlineData("")]
+        [InlineData("AutoSaveState|Bookmark|/Human/GRCh38/GM12878/MDS/2.csv|0,3.6,0|True|H3K27ac")]
+        public void TheViewerStartsCleanlyWithOrWithoutTheNewerViewersSavedState(string state)
+        {
+            PlayerPrefs.SetString("AutoSaveState", state);
+            host.Start("MainMenu_GV");
+            Run("click Canvas/MainMenu/Development", "wait 3");
+            Assert.Equal("Development (Scene)_GV", host.Run("scene"));
+            Assert.True(host.Find("MainMenu/Menu").activeSelf);
+            Assert.Equal("RenderSystem\n  ModelVisuals\n  GeneVisuals\n  AnnotationVisuals", host.Tree("RenderSystem").Replace("\r", ""));
+            Load(2);
+            Assert.Equal(state, PlayerPrefs.GetString("AutoSaveState"));
+            Assert.DoesNotContain("Exception", log.ToString());
+        }
+    }
+}
