@@ -11,6 +11,7 @@ namespace Genome3D.Host
         public static void Register()
         {
             RegisterMenus();
+            RegisterViewer();
         }
 
         // An object under a parent (none: a root of the scene)

@@ -19,6 +19,9 @@ public class GenomeMenu_Section_GV : MonoBehaviour
     public GameObject MultiSelect_SelectedItemBtn;
     public string MultiSelect_SelectedItemKey;
 
+    [Header("Annotations (the items' AnnotationItem_GV)")]
+    public AnnotationVisuals_UI_GV AnnotationVisuals_UI;
+
     [Header("Items")]
     public GameObject Item_Prefab;
     public GameObject Container;
@@ -54,6 +57,12 @@ public class GenomeMenu_Section_GV : MonoBehaviour
             item.Section = SectionKey;
             item.Value = value;
             item.Setup();
+            AnnotationItem_GV annotationItem = itemObj.GetComponent<AnnotationItem_GV>();
+            if (annotationItem != null)
+            {
+                annotationItem.AnnotationVisuals_UI = AnnotationVisuals_UI;
+                annotationItem.GenomeManager = GenomeMenu_DataSelection.GenomeManager;
+            }
 
             if (value == selected)
             {

@@ -443,6 +443,10 @@ namespace UnityEngine.UI
 
         public SliderEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
 
+        public float minValue { get => m_MinValue; set => m_MinValue = value; }
+
+        public float maxValue { get => m_MaxValue; set => m_MaxValue = value; }
+
         public virtual float value
         {
             get => m_Value;
