@@ -1088,6 +1088,8 @@ public class AnnotationVisuals_GV : SerializedMonoBehaviour
 	}
 
 	public void UpdateAnnotationColor(string annotationKey,Color color){
+		EnabledAnnotations [annotationKey].Color = color;
+		EnabledAnnotations [annotationKey].ColorCode = GetIdByColor (color);
         for (int i = 0; i < annotationObjects[annotationKey].transform.childCount; i++)
         {
             GameObject tmpObj = annotationObjects[annotationKey].transform.GetChild(i).gameObject;

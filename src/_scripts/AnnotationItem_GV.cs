@@ -29,8 +29,8 @@ public class AnnotationItem_GV : MonoBehaviour
     {
         print("OFF : " + GetComponent<GenomeMenu_Item_GV>().Value);
         GetComponent<GenomeMenu_Item_GV>().SelectItem();
-        AnnotationVisuals_UI.UpdateSectionButtonsPhase();
         AnnotationVisuals_UI.DisableAnnotation();
+        AnnotationVisuals_UI.UpdateSectionButtonsPhase();
 
     }
 }

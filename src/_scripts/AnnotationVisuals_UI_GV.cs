@@ -216,6 +216,8 @@ public class AnnotationVisuals_UI_GV : SerializedMonoBehaviour
     public void UpdateAnnotation()
     {
         string selectedItem =  GenomeMenu_DataSelection.GenomeSelection[SectionKey];
+        GenomeManager.AnnotationVisuals.UpdateAnnotationColor(selectedItem, ColorSwatchSelector.SelectedColor);
+        SetItemColors();
         GenomeManager.GenomeMenu_Overview.LoadAnnotationsState(-1);
         
         

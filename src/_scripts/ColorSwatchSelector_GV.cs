@@ -78,9 +78,12 @@ public class ColorSwatchSelector_GV : SerializedMonoBehaviour
     public void SetColorSwatchesColors()
     {
         Color color;
-        if (ColorUtility.TryParseHtmlString(IdTOColorDict[1], out color))
+        foreach (KeyValuePair<string, GameObject> swatch in ColorSwatches)
         {
-            ColorSwatches["1"].GetComponent<ColorSwatchSelector_Swatch_GV>().Setup(color);
+            if (ColorUtility.TryParseHtmlString(IdTOColorDict[int.Parse(swatch.Key)], out color))
+            {
+                swatch.Value.GetComponent<ColorSwatchSelector_Swatch_GV>().Setup(color);
+            }
         }
         
         
@@ -88,4 +91,5 @@ public class ColorSwatchSelector_GV : SerializedMonoBehaviour
 
     [Header("Color Swatches(Swatches Buttons)")]
     public Dictionary<string, GameObject> ColorSwatches = new Dictionary<string, GameObject>();
+    public Color SelectedColor;
 }

@@ -37,5 +37,6 @@ public class ColorSwatchSelector_Swatch_GV : MonoBehaviour
             other.Setup(other.SwatchColor);
         }
         SwatchImageBorder.color = SwatchColor;
+        ColorSwatchSelector.SelectedColor = SwatchColor;
     }
 }

@@ -83,6 +83,21 @@ public class GenomeMenu_DataSelection_GV : SerializedMonoBehaviour
             return;
         }
 
+        // The genes are switched on and off by the gene visuals themselves
+        if (section == "Genes")
+        {
+            GenomeManager.GenomeSettings["Genes"] = value;
+            if (value == "On")
+            {
+                GenomeManager.GeneVisuals.ToggleOn();
+            }
+            else
+            {
+                GenomeManager.GeneVisuals.ToggleOff();
+            }
+            return;
+        }
+
         // A new choice clears the choices that depend on it
         int index = GenomeKeys.IndexOf(section);
         if (index >= 0)

@@ -217,9 +217,9 @@ public class GenomeManager_GV : SerializedMonoBehaviour
             return;
         }
 
-        // Redraw the genome at the new size, the user at the same place relative to it
+        // Redraw the genome at the new size (its points scale by GenomeScale²), the user at the same place relative to it
         Dictionary<string, string> settings = new Dictionary<string, string>(GenomeSettings);
-        settings["UserPosition"] = (Player.GetPosition() * (scale / oldScale)).ToString();
+        settings["UserPosition"] = (Player.GetPosition() * (scale * scale / (oldScale * oldScale))).ToString();
         LoadGenomeSettings(settings);
     }
 
@@ -288,6 +288,7 @@ public class GenomeManager_GV : SerializedMonoBehaviour
             yield return StartCoroutine(Player.CenterUser_enum());
         }
 
+        GenomeSettings["Genes"] = AutoEnableGenes;
         if (GenomeSettings["Genes"] == "On")
         {
             GeneVisuals.ToggleOn();
@@ -335,13 +336,16 @@ public class GenomeManager_GV : SerializedMonoBehaviour
             sourceFile = Database.GetAnnotationFile(GenomeSettings, annotationKey, true);
         }
 
+        // A set with nothing on this chromosome is on all the same, with nothing to draw
         if (!Database.FileSystem.CheckFileExists(sourceFile))
         {
             print("[GenomeManager_GV][EnableAnnotation] No annotation file " + sourceFile);
-            return;
+            AnnotationVisuals.EnabledAnnotations[annotationKey] = new AnnotationVisuals_GV.AnnotationItem(annotationKey, sourceFile, AnnotationVisuals.CreateAnnotation(sourceFile), 0, AnnotationVisuals.AnnotationColors[0]);
         }
-
-        AnnotationVisuals.EnableAnnotation(annotationKey, sourceFile);
+        else
+        {
+            AnnotationVisuals.EnableAnnotation(annotationKey, sourceFile);
+        }
 
         List<string> keys = GetAnnotationKeys();
         if (!fromSettings && !keys.Contains(annotationKey))
