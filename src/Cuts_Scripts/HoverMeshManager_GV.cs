@@ -148,6 +148,7 @@ public class HoverMeshManager_GV : MonoBehaviour
         var projectedRelativeDistance = GetProjectedRelativeDistance(position, segment);
 
         // Calculate cuts to be made
+        width = HoverSelectionWidth * SequenceSelectionWidth_Multiplier;
         CalculateBasePairsImplicatedByHover(projectedRelativeDistance, first, second, dataPoints_1);
 
 
@@ -242,7 +243,6 @@ public class HoverMeshManager_GV : MonoBehaviour
 
     private Mesh CreateHoverMesh(float t, Segment_GV segment)
     {
-        width = HoverSelectionWidth * SequenceSelectionWidth_Multiplier;
 
         int implicated = Mathf.RoundToInt(Mathf.Lerp(segment.start.Bp_index, segment.end.Bp_index, t));
 

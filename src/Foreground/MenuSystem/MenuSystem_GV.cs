@@ -20,12 +20,11 @@ public class MenuSystem_GV : SerializedMonoBehaviour
 
     public void LoadSection(string section)
     {
+        // The open section stays as it is (a data panel opened while the data panels show)
         foreach (KeyValuePair<string, GameObject> item in MenuItems)
         {
-            item.Value.SetActive(false);
+            item.Value.SetActive(item.Key == section);
         }
-
-        MenuItems[section].SetActive(true);
     }
 
     public void CloseSection(string section)
