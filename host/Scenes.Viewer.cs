@@ -423,10 +423,11 @@ namespace Genome3D.Host
             panels.DataPanel_Prefab = Prefab(panel);
         }
 
-        // The bookmarks kept by BookmarkSystem_GV (on the genome manager, which starts it with the scene) and their list
+        // The bookmarks kept by BookmarkSystem_GV (on the menu's canvas, which it hides for the bookmark's picture) and their list
         static void BookmarksMenu(GenomeManager_GV gm, Transform parent)
         {
-            BookmarkSystem_GV bookmarks = gm.BookmarkSystem = Add<BookmarkSystem_GV>("Bookmarks", gm);
+            BookmarkSystem_GV bookmarks = gm.BookmarkSystem = gm.MenuSystem.gameObject.AddComponent<BookmarkSystem_GV>();
+            bookmarks.BookmarkContainer = bookmarks.gameObject;
             bookmarks.GenomeManager = gm;
             bookmarks.Player = gm.Player;
             bookmarks.DatabaseList = new List<string>();
@@ -437,10 +438,12 @@ namespace Genome3D.Host
             Button("List", main, bookmarks, "LoadBookmarks");
             Button("Delete", main, bookmarks, "DeleteBookmark");
             bookmarks.container = Object("Rows", main);
-            bookmarks.BookmarkBtn_prefab = Prefab(new GameObject("Bookmark", typeof(Button), typeof(BookmarkSystem_Button)));
+            GameObject row = new GameObject("Bookmark", typeof(Button), typeof(BookmarkSystem_Button));
+            bookmarks.BookmarkBtn_prefab = Prefab(Listen(row.GetComponent<Button>(), row.GetComponent<BookmarkSystem_Button>(), "SelectItem").gameObject);
             bookmarks.BookmarkMessage_deleted = Label("Deleted", main, "Bookmark deleted.").gameObject;
             bookmarks.BookmarkMessage_deleted.SetActive(false);
             bookmarks.NoDataPanel = Label("NoData", main, "No bookmarks yet.").gameObject;
+            bookmarks.NoDataPanel.SetActive(false);
             bookmarks.BookmarkTmp = Add<BookmarkSystem_Button>("BookmarkTmp", bookmarks);
             bookmarks.BookmarkTmp.BookmarkSystem = bookmarks;
         }

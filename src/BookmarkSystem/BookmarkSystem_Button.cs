@@ -14,6 +14,7 @@ public class BookmarkSystem_Button : MonoBehaviour
     public void Setup(int index, string bookmarkLine)
     {
         this.index = index;
+        BookmarkSystem = GetComponentInParent<BookmarkSystem_GV>();
 
         string[] str = bookmarkLine.Split('|');
         string[] genomeKey = str[2].Split('/');
@@ -35,6 +36,13 @@ public class BookmarkSystem_Button : MonoBehaviour
         Bookmark.Scale = str.Length > 7 ? float.Parse(str[7]) : BookmarkSystem.GenomeManager.GenomeScale;
 
         ID = Bookmark.BookmarkID;
+    }
+
+    // The row chosen in the list, for BookmarkSystem_GV.DeleteBookmark
+    public void SelectItem()
+    {
+        BookmarkSystem.BookmarkBtnSelected = gameObject;
+        BookmarkSystem.SelectedBookmarkID = ID;
     }
 
     public void LoadBookmark()

@@ -36,7 +36,7 @@ public class RecyclableScrollerDemo_Disease : MonoBehaviour
         }
         Rows.Clear();
 
-        foreach (string disease in SearchDiseasesDatabase.Diseases)
+        foreach (string disease in SearchDiseasesDatabase.DiseasesGenes_Dict.Keys)
         {
             if (disease.ToLower().Contains(text.ToLower()))
             {

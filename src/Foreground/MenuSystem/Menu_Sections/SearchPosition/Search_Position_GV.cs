@@ -96,9 +96,9 @@ public class Search_Position_GV : SerializedMonoBehaviour
 
         foreach (string chrom in Chromosomes)
         {
-            if (int.TryParse(chrom, out int _))
+            if (int.TryParse(System.IO.Path.GetFileNameWithoutExtension(chrom), out int _))
             {
-                ChromIntValues.Add(int.Parse(chrom));
+                ChromIntValues.Add(int.Parse(System.IO.Path.GetFileNameWithoutExtension(chrom)));
             }
             else
             {
@@ -112,7 +112,7 @@ public class Search_Position_GV : SerializedMonoBehaviour
         // Sort the list
         foreach (int chromIntValue in ChromIntValues)
         {
-            TotalValues.Add(chromIntValue.ToString());
+            TotalValues.Add(chromIntValue.ToString() + ".csv");
         }
         foreach (string chromStringValue in ChromStringValues)
         {
