@@ -3,45 +3,29 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.UI;
-using UnityStandIn;
 using Xunit;
 
 namespace Genome3D.Tests
 {
-    // The newer viewer's centre: GenomeManager_GV started in a viewer scene on a small database of the test's own.
+    // The newer viewer's centre: GenomeManager_GV started in the host's viewer scene on the sample database.
     public class GenomeManagerTests : IDisposable
     {
         readonly TestData data = new TestData();
         readonly Host.Host host = new Host.Host();
         GenomeManager_GV manager;
 
-        string Db => data.Folder + "/Genome Database";
+        string Models => data.Folder + "/Genome Database/Human/GRCh38/Cells/GM12878/Models/MDS/";
+
+        public GenomeManagerTests() => data.CopySample();
 
         public void Dispose() => data.Dispose();
 
-        // Human/GRCh38: cell type CellA with model set MDS (chromosomes 1, 2, 10, X) and the gene set refGene, split per chromosome
-        void WriteDatabase()
-        {
-            foreach (string chromosome in new[] { "X", "10", "2", "1" })
-                ViewerScene.WriteModel(Db + "/Human/GRCh38/Cells/CellA/Models/MDS/" + chromosome + ".csv");
-            Directory.CreateDirectory(Db + "/Human/GRCh38/Genes/refGene");
-            File.WriteAllText(Db + "/Human/GRCh38/Genes/refGene.bed", "chr1\t1000\t3000\tGENE1\t0\t+\n");
-            File.WriteAllText(Db + "/Human/GRCh38/Genes/refGene/chr1.bed", "chr1\t1000\t3000\tGENE1\t0\t+\n");
-        }
-
-        void BuildViewer() => manager = ViewerScene.Build();
-
         void StartViewer(string experience)
         {
-            WriteDatabase();
-            PlayerPrefs.SetString("experience", experience);
-            PlayerPrefs.SetString("SETTING__AutoEnableGenes", "Off");
-            Engine.RegisterScene("GenomeViewer_GV", BuildViewer);
-            host.Start("GenomeViewer_GV");
+            manager = Viewer.Start(host, experience);
         }
 
-        void WaitForModel() => ViewerScene.WaitForModel(host, manager);
+        void WaitForModel() => Viewer.WaitForModel(host, manager);
 
         [Fact]
         public void StartLoadsTheFirstModelAndNamesItInTheGenomeKeys()
@@ -50,30 +34,36 @@ namespace Genome3D.Tests
             WaitForModel();
 
             Assert.Equal("Screen", manager.Player.Mode);
-            Assert.Equal(Db + "/Human/GRCh38/Cells/CellA/Models/MDS/1.csv", manager.ModelVisuals.SourceFile);
-            Assert.Equal("Human|GRCh38|CellA|MDS|1.csv", manager.GetGenomeKey());
+            Assert.Equal(Models + "1.csv", manager.ModelVisuals.SourceFile);
+            Assert.Equal("Human|GRCh38|GM12878|MDS|1.csv", manager.GetGenomeKey());
 
             // The minimal key goes into a bookmark line and comes back as BookmarkSystem_GV reads it
             string line = "id|Bookmark|" + manager.GetGenomeKeyMinimal() + "|1,2,3|False||shot.jpg| 5";
             string[] str = line.Split('|');
             Assert.Equal(8, str.Length);
-            Assert.Equal(new[] { "Human", "GRCh38", "CellA", "MDS", "1.csv" }, str[2].Split('/').Skip(1).ToArray());
+            Assert.Equal(new[] { "Human", "GRCh38", "GM12878", "MDS", "1.csv" }, str[2].Split('/').Skip(1).ToArray());
             Assert.StartsWith("AutoSaveState|Bookmark|" + manager.GetGenomeKeyMinimal() + "|", PlayerPrefs.GetString("AutoSaveState"));
         }
 
         [Fact]
-        public void OutsideArTheScaleIsTheGenomeScaleAndANewOneRedrawsTheModel()
+        public void ANewScaleFromTheSettingsRedrawsTheModelWithTheUserInTheSamePlaceOfIt()
         {
             StartViewer("2D");
             WaitForModel();
             Assert.Equal(5f, manager.GetGenomeScale());
+            Vector3 center = manager.ModelVisuals.CurrentModel.GetComponent<Renderer>().bounds.center;
+            Assert.True(Vector3.Distance(center, manager.Player.GetPosition()) < 0.01f);
 
-            // A new scale redraws the genome at that size
-            manager.SetGenomeScale(7f);
+            // The points scale by GenomeScale²: the user, at the model's centre, is at its centre again
+            host.Run("click Menu/Bar/Settings");
+            host.Run("select Menu/Settings/Genome Settings/GenomeScale/Slider 7");
             Assert.Equal(7f, manager.GetGenomeScale());
             Assert.False(manager.ModelVisuals.ModelGeneratedComplete);
             WaitForModel();
             Assert.Equal(7f, manager.ModelVisuals.GenomeScale);
+            Vector3 newCenter = manager.ModelVisuals.CurrentModel.GetComponent<Renderer>().bounds.center;
+            Assert.True(Vector3.Distance(center * (49f / 25f), newCenter) < 0.01f);
+            Assert.True(Vector3.Distance(newCenter, manager.Player.GetPosition()) < 0.01f);
         }
 
         [Fact]
@@ -97,17 +87,21 @@ namespace Genome3D.Tests
         [Fact]
         public void TheDatabaseResolvesThePathsOfTheGenomeSettings()
         {
+            // Two more chromosomes of the model set
+            File.Copy(Models + "2.csv", Models + "10.csv");
+            File.Copy(Models + "2.csv", Models + "X.csv");
             StartViewer("2D");
             WaitForModel();
             Database_GV database = manager.Database;
             Dictionary<string, string> settings = manager.GenomeSettings;
+            string genomeSet = data.Folder + "/Genome Database/Human/GRCh38";
 
-            Assert.Equal(Db + "/Human/GRCh38/Cells/CellA/Models/MDS/1.csv", database.GetModelFile(settings, true));
-            Assert.Equal("/Human/GRCh38/Cells/CellA/Models/MDS/1.csv", database.GetModelFile(settings, false));
-            Assert.Equal(Db + "/Human/GRCh38/Genes/refGene/chr1.bed", database.GetGeneFile(settings, true));
+            Assert.Equal(Models + "1.csv", database.GetModelFile(settings, true));
+            Assert.Equal("/Human/GRCh38/Cells/GM12878/Models/MDS/1.csv", database.GetModelFile(settings, false));
+            Assert.Equal(genomeSet + "/Genes/hg38_refGene/chr1.bed", database.GetGeneFile(settings, true));
             Assert.True(File.Exists(database.GetGeneFile(settings, true)));
-            Assert.Equal(Db + "/Human/GRCh38/Genes/refGene/", database.GetGeneFileFolder(settings, true));
-            Assert.Equal(Db + "/Human/GRCh38/Genes/refGene/chr1.bed.txt", database.GetGeneDiseaseSetFile(settings, true));
+            Assert.Equal(genomeSet + "/Genes/hg38_refGene/", database.GetGeneFileFolder(settings, true));
+            Assert.Equal(genomeSet + "/Cells/GM12878/Annotations/CTCF/chr1.bed", database.GetAnnotationFile(settings, "CTCF", true));
 
             // Search_Position_GV finds GenomeSettings["Chromosome"] among them and writes the chosen one back
             List<string> chromosomes = database.GetAllChromosomes(settings, true);

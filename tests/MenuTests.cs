@@ -1,16 +1,14 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityStandIn;
 using Xunit;
 
 namespace Genome3D.Tests
 {
     // The newer viewer's data-selection menu (GenomeMenu_DataSelection_GV, its sections and items) on GenomeManager_GV,
-    // in a viewer scene on a small database of the test's own.
+    // in the host's viewer scene on the sample database and a second species of the test's own.
     public class MenuTests : IDisposable
     {
         readonly TestData data = new TestData();
@@ -18,72 +16,48 @@ namespace Genome3D.Tests
         GenomeManager_GV manager;
         GenomeMenu_DataSelection_GV selection;
 
-        const string Menu = "GenomeManager/Menu/Genome/DataSelection/";
+        const string Menu = Viewer.Genome;
 
         public void Dispose() => data.Dispose();
 
-        // Human/GRCh38/CellA/MDS with chromosomes 1, 2 and the annotation set H3K27ac; Mouse/mm10/CellB/MDS with chromosome 1
+        // The sample's Human/GRCh38/GM12878/MDS (chromosomes 1 and 2, annotation sets CTCF and H3K27ac) and Mouse/mm10/CellB/MDS with chromosome 1
         void WriteDatabase()
         {
-            string db = data.Folder + "/Genome Database";
-            foreach (string model in new[] { "Human/GRCh38/Cells/CellA/Models/MDS/1", "Human/GRCh38/Cells/CellA/Models/MDS/2", "Mouse/mm10/Cells/CellB/Models/MDS/1" })
-                ViewerScene.WriteModel(db + "/" + model + ".csv");
-            Directory.CreateDirectory(db + "/Human/GRCh38/Cells/CellA/Annotations/H3K27ac");
-            File.WriteAllText(db + "/Human/GRCh38/Cells/CellA/Annotations/H3K27ac/chr2.bed", "chr2\t1000\t3000\tpeak\t5\n");
+            data.CopySample();
+            string db = data.Folder + "/Genome Database/";
+            Directory.CreateDirectory(db + "Mouse/mm10/Cells/CellB/Models/MDS");
+            File.Copy(db + "Human/GRCh38/Cells/GM12878/Models/MDS/1.csv", db + "Mouse/mm10/Cells/CellB/Models/MDS/1.csv");
         }
 
-        static T Add<T>(string name, Transform parent = null) where T : Component => ViewerScene.Add<T>(name, parent);
-
-        // The viewer scene and its genome menu
-        void BuildViewer()
+        void StartViewer()
         {
-            GenomeManager_GV gm = manager = ViewerScene.Build();
-            MenuSystem_GV menu = gm.MenuSystem;
-
-            // The genome menu: a section per choice, each moving on to the next; the items press SelectItem
-            selection = Add<GenomeMenu_DataSelection_GV>("DataSelection", menu.MenuItems["Genome"].transform);
-            selection.GenomeManager = gm;
-            GameObject item = ViewerScene.Prefab("Item", typeof(Button), typeof(GenomeMenu_Item_GV));
-            GenomeMenu_Item_GV itemScript = item.GetComponent<GenomeMenu_Item_GV>();
-            itemScript.Value_text = item.AddComponent<Text>();
-            itemScript.ToggleOn_bt = new GameObject("On");
-            itemScript.ToggleOff_btn = new GameObject("Off");
-            itemScript.ToggleOn_bt.transform.SetParent(item.transform);
-            itemScript.ToggleOff_btn.transform.SetParent(item.transform);
-            item.GetComponent<Button>().onClick.AddPersistentListener(itemScript, "SelectItem");
-            List<string> keys = selection.Section.Keys.ToList();
-            foreach (string key in keys)
-            {
-                GenomeMenu_Section_GV section = Add<GenomeMenu_Section_GV>(key, selection.transform);
-                section.GenomeMenu_DataSelection = selection;
-                section.SectionKey = key;
-                section.AutoNext = keys.IndexOf(key) < keys.IndexOf("Annotations");
-                section.NextSection = section.AutoNext ? keys[keys.IndexOf(key) + 1] : "";
-                section.MultiSelect = key == "Annotations";
-                section.Item_Prefab = item;
-                section.Container = section.gameObject;
-                section.gameObject.SetActive(false);
-                selection.Section[key] = section.gameObject;
-            }
+            WriteDatabase();
+            manager = Viewer.Start(host);
+            selection = manager.MenuSystem.MenuItems["Genome"].GetComponentInChildren<GenomeMenu_DataSelection_GV>(true);
+            WaitForModel();
         }
 
-        void WaitForModel() => ViewerScene.WaitForModel(host, manager);
+        void WaitForModel() => Viewer.WaitForModel(host, manager);
 
         string[] Items(string section) => selection.Section[section].GetComponent<GenomeMenu_Section_GV>().Items.Select(item => item.name).ToArray();
 
         [Fact]
-        public void EachChoiceListsTheNextFoldersAndTheLastOneLoadsTheChosenGenome()
+        public void FromTheMainMenuEachChoiceListsTheNextFoldersAndTheLastOneLoadsTheChosenGenome()
         {
             WriteDatabase();
-            PlayerPrefs.SetString("experience", "2D");
-            Engine.RegisterScene("GenomeViewer_GV", BuildViewer);
-            host.Start("GenomeViewer_GV");
+            PlayerPrefs.SetString("PrivacyPolicy", "true");
+            host.Start("MainMenu_GV");
+            host.Run("click Canvas/MainMenu/Experience/2D");
+            Viewer.Until(host, () => host.Run("scene") == "GenomeViewer_GV", 3f);
+            manager = UnityEngine.Object.FindObjectOfType<GenomeManager_GV>();
             WaitForModel();
-            Assert.Equal("Human|GRCh38|CellA|MDS|1.csv", manager.GetGenomeKey());
+            Assert.Equal("Screen", manager.Player.Mode);
+            Assert.Equal("Human|GRCh38|GM12878|MDS|1.csv", manager.GetGenomeKey());
 
             // The menu opens on the loaded genome
-            manager.MenuSystem.LoadSection("Genome");
-            selection.LoadSection("Species");
+            host.Run("click Menu/Bar/Genome");
+            host.Run("click Menu/Genome/Sections/Species");
+            selection = manager.MenuSystem.MenuItems["Genome"].GetComponentInChildren<GenomeMenu_DataSelection_GV>();
             Assert.Equal(new[] { "Human", "Mouse" }, Items("Species"));
             Assert.False(host.Find(Menu + "Species/Human").GetComponent<Button>().interactable);
 
@@ -95,7 +69,7 @@ namespace Genome3D.Tests
             host.Run("click " + Menu + "CellType/CellB");
             host.Run("click " + Menu + "ModelSet/MDS");
             Assert.Equal(new[] { "1.csv" }, Items("Chromosome"));
-            Assert.Equal("Human|GRCh38|CellA|MDS|1.csv", manager.GetGenomeKey());
+            Assert.Equal("Human|GRCh38|GM12878|MDS|1.csv", manager.GetGenomeKey());
 
             host.Run("click " + Menu + "Chromosome/1.csv");
             Assert.Equal("Mouse|mm10|CellB|MDS|1.csv", manager.GetGenomeKey());
@@ -106,34 +80,27 @@ namespace Genome3D.Tests
         [Fact]
         public void AnAnnotationIsTheSelectedItemOfItsSectionAndStaysOnWhenTheChromosomeChanges()
         {
-            WriteDatabase();
-            PlayerPrefs.SetString("experience", "2D");
-            Engine.RegisterScene("GenomeViewer_GV", BuildViewer);
-            host.Start("GenomeViewer_GV");
-            WaitForModel();
-            manager.MenuSystem.LoadSection("Genome");
-            selection.LoadSection("Chromosome");
-            Assert.Equal(new[] { "1.csv", "2.csv" }, Items("Chromosome"));
-            host.Run("click " + Menu + "Chromosome/2.csv");
-            WaitForModel();
+            StartViewer();
+            Viewer.Chromosome(host, manager, "2.csv");
+            Assert.Equal("2.csv", manager.GenomeSettings["Chromosome"]);
 
             // Choosing an annotation records it in its section (for AnnotationItem_GV / AnnotationVisuals_UI_GV) and loads nothing
-            host.Run("click " + Menu + "Annotations/H3K27ac");
+            host.Run("click Menu/Genome/Sections/Annotations");
+            Assert.Equal(new[] { "CTCF", "H3K27ac" }, Items("Annotations"));
+            host.Run("click " + Menu + "Annotations/Items/H3K27ac");
             GenomeMenu_Section_GV annotations = selection.Section["Annotations"].GetComponent<GenomeMenu_Section_GV>();
             Assert.Equal("H3K27ac", annotations.MultiSelect_SelectedItemKey);
-            Assert.Same(host.Find(Menu + "Annotations/H3K27ac"), annotations.MultiSelect_SelectedItemBtn);
+            Assert.Same(host.Find(Menu + "Annotations/Items/H3K27ac"), annotations.MultiSelect_SelectedItemBtn);
             Assert.True(manager.ModelVisuals.ModelGeneratedComplete);
-            GenomeMenu_Item_GV item = annotations.MultiSelect_SelectedItemBtn.GetComponent<GenomeMenu_Item_GV>();
-            item.EnableItem_MultiSelect(true);
-            Assert.True(item.ToggleOn_bt.activeSelf && !item.ToggleOff_btn.activeSelf);
 
             // Enabled annotations stay on while the cell type stays, and go with it
-            manager.GenomeSettings["Annotations"] = "H3K27ac";
-            selection.LoadSection("Chromosome");
-            host.Run("click " + Menu + "Chromosome/1.csv");
+            host.Run("click " + Menu + "Annotations/Items/H3K27ac/Off");
+            Assert.Equal("H3K27ac", manager.GenomeSettings["Annotations"]);
+            Viewer.Chromosome(host, manager, "1.csv");
             Assert.Equal("1.csv", manager.GenomeSettings["Chromosome"]);
             Assert.Equal("H3K27ac", manager.GenomeSettings["Annotations"]);
-            selection.LoadSection("Species");
+            Viewer.Until(host, () => manager.AnnotationVisuals.GetAnnotationKeyState("H3K27ac") == 1);
+            host.Run("click Menu/Genome/Sections/Species");
             foreach (string choice in new[] { "Species/Mouse", "GenomeSet/mm10", "CellType/CellB", "ModelSet/MDS", "Chromosome/1.csv" })
                 host.Run("click " + Menu + choice);
             Assert.Equal("Mouse|mm10|CellB|MDS|1.csv", manager.GetGenomeKey());

@@ -1,0 +1,339 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Genome3D.Tests
+{
+    // The newer viewer's jobs (11 to 16) as the user does them in the host's GenomeViewer_GV, on the sample database.
+    public class ViewerTests : IDisposable
+    {
+        readonly TestData data = new TestData();
+        Host.Host host = new Host.Host();
+        GenomeManager_GV manager;
+
+        const string Menu = Viewer.Genome;
+        const string Panel = "Menu/DataPanels/Panel/DataPanel(Clone)";
+
+        string GenomeSet => data.Folder + "/Genome Database/Human/GRCh38/";
+        string Models => GenomeSet + "Cells/GM12878/Models/MDS/";
+
+        public ViewerTests() => data.CopySample();
+
+        public void Dispose() => data.Dispose();
+
+        // The viewer with its first model and its genes
+        void StartViewer()
+        {
+            manager = Viewer.Start(host);
+            Viewer.WaitForModel(host, manager);
+            Viewer.Until(host, () => manager.GeneVisuals.FinishedGeneRenders.Count == 1);
+        }
+
+        void OpenAnnotations()
+        {
+            host.Run("click Menu/Bar/Genome");
+            host.Run("click Menu/Genome/Sections/Annotations");
+            host.Wait(0.2f);
+        }
+
+        // An annotation set switched on from its item, and drawn
+        void EnableAnnotation(string key)
+        {
+            OpenAnnotations();
+            host.Run("click " + Menu + "Annotations/Items/" + key + "/Off");
+            Viewer.Until(host, () => manager.AnnotationVisuals.GetAnnotationKeyState(key) == 1);
+        }
+
+        GameObject[] Segments(string key) => manager.AnnotationVisuals.transform.Find(key).Cast<Transform>().Select(t => t.gameObject).ToArray();
+
+        string[] Genes(bool shown) => manager.GeneVisuals.GenesCurrentDict.Where(gene => gene.Value.activeInHierarchy == shown).Select(gene => gene.Key).OrderBy(name => name).ToArray();
+
+        void SearchPosition(string start, string end)
+        {
+            host.Run("click Menu/Bar/Search");
+            host.Run("click Menu/Search/SearchMenu/Position");
+            host.Run("type Menu/Search/SearchPosition/Start " + start);
+            host.Run("type Menu/Search/SearchPosition/End " + end);
+            host.Run("click Menu/Search/SearchPosition/Search");
+            Viewer.Until(host, () => !manager.MenuSystem.MenuItems["Search"].activeSelf);
+        }
+
+        // The texts of a row of the open panel's tab
+        string[] Row(int row) => host.Find(Panel + "/Tab/Tab(Clone)/Table/Body").transform.GetChild(row).Cast<Transform>().Select(cell => cell.GetChild(0).GetComponent<Text>().text).ToArray();
+
+        void Mouse(Vector3 point, string button = "") => host.Run("mouse " + (int)point.x + " " + (int)point.y + " " + button);
+
+        [Fact]
+        public void TheModelIsATubeThroughItsCsvPointsWithTheUserAtItsCentreAndItsConfidenceScore()
+        {
+            StartViewer();
+            foreach ((string chromosome, string score) in new[] { ("1.csv", "0.87"), ("2.csv", "0.74") })
+            {
+                if (chromosome == "2.csv")
+                    Viewer.Chromosome(host, manager, chromosome);
+                int points = File.ReadAllLines(Models + chromosome).Length;
+                GameObject model = manager.ModelVisuals.CurrentModel;
+                Assert.Equal(points, model.GetComponent<Model_GV>().PointsCount);
+
+                // Rings of 5 vertices: one at each end, 10 along each inner stretch of the spline, one at its last point
+                Mesh mesh = model.GetComponent<MeshFilter>().sharedMesh;
+                Assert.Equal(5 * (2 + (points - 3) * 10 + 1), mesh.vertices.Length);
+                Assert.Same(mesh, model.GetComponent<MeshCollider>().sharedMesh);
+                Assert.True(Vector3.Distance(model.GetComponent<Renderer>().bounds.center, manager.Player.GetPosition()) < 0.01f);
+                Assert.Equal(score, host.Text("Menu/ConfidenceScore"));
+            }
+        }
+
+        [Fact]
+        public void GenesShowByStrandAfterEachLoadAndTheGenesSectionAndTheSettingSwitchThem()
+        {
+            StartViewer();
+            Viewer.Until(host, () => Genes(true).Length == 4);
+            GeneVisuals_GV genes = manager.GeneVisuals;
+            Color Strand(string gene) => genes.GenesCurrentDict[gene].GetComponent<MeshRenderer>().sharedMaterial.color;
+            Assert.Equal(genes.negDirectionMaterial.color, Strand("SAMD11"));
+            Assert.Equal(genes.negDirectionMaterial.color, Strand("HES4"));
+            Assert.Equal(genes.posDirectionMaterial.color, Strand("NOC2L"));
+            Assert.NotEqual(Strand("SAMD11"), Strand("ISG15"));
+
+            // The Genes section switches the genes, and loads nothing
+            GameObject model = manager.ModelVisuals.CurrentModel;
+            host.Run("click Menu/Bar/Genome");
+            host.Run("click Menu/Genome/Sections/Genes");
+            host.Run("click " + Menu + "Genes/Off");
+            Viewer.Until(host, () => Genes(false).Length == 4);
+            Assert.Same(model, manager.ModelVisuals.CurrentModel);
+            host.Run("click " + Menu + "Genes/On");
+            Viewer.Until(host, () => Genes(true).Length == 4);
+
+            // The auto-enable setting switches them and decides for the next loads
+            host.Run("click Menu/Bar/Settings");
+            host.Run("click Menu/Settings/Genome Settings/AutoEnableGenes/Off (Button)");
+            Viewer.Until(host, () => Genes(false).Length == 4);
+            Viewer.Chromosome(host, manager, "2.csv");
+            host.Wait(2f);
+            Assert.False(genes.GenesEnabled);
+            host.Run("click Menu/Bar/Settings");
+            host.Run("click Menu/Settings/Genome Settings/AutoEnableGenes/On (Button)");
+            Viewer.Until(host, () => Genes(true).SequenceEqual(new[] { "SOX11", "TPO" }));
+
+            // A restart loads the saved state, genes as the setting says
+            host = new Host.Host();
+            StartViewer();
+            Assert.Equal("2.csv", manager.GenomeSettings["Chromosome"]);
+            Viewer.Until(host, () => Genes(true).Length == 2);
+        }
+
+        [Fact]
+        public void AnnotationSetsAreSwitchedAndRecolouredFromTheirItemsAndASetWithoutTheChromosomeIsOnAllTheSame()
+        {
+            // A set that the cache's split left with rows on chromosome 1 only
+            string extra = GenomeSet + "Cells/GM12878/Annotations/Extra/";
+            Directory.CreateDirectory(extra);
+            File.WriteAllText(extra + "chr1.bed", "chr1\t100000\t200000\tx\t1\n");
+            StartViewer();
+            EnableAnnotation("H3K27ac");
+            Assert.False(manager.MenuSystem.MenuItems["Genome"].activeSelf);
+            Assert.Equal(3, Segments("H3K27ac").Count(segment => segment.activeInHierarchy));
+            Assert.Equal("1", manager.GenomeMenu_Overview.Annotations_text.text);
+
+            // The item's colour opens the swatches; a swatch recolours the set, its transparency kept
+            float[] alphas = Segments("H3K27ac").Select(segment => segment.GetComponent<MeshRenderer>().material.color.a).ToArray();
+            OpenAnnotations();
+            host.Run("click " + Menu + "Annotations/Items/H3K27ac/Color");
+            host.Run("click " + Menu + "Annotations/ColorSwatchSelector/9");
+            ColorUtility.TryParseHtmlString("#DDDFFF", out Color color);
+            Assert.Equal(alphas.Select(alpha => new Color(color.r, color.g, color.b, alpha)), Segments("H3K27ac").Select(segment => segment.GetComponent<MeshRenderer>().material.color));
+            host.Wait(0.2f);
+            Assert.Equal(color, host.Find(Menu + "Annotations/Items/H3K27ac/Color").GetComponent<Image>().color);
+
+            // Off: the set hides, and the section offers to enable it
+            host.Run("click " + Menu + "Annotations/Items/H3K27ac/On");
+            Viewer.Until(host, () => Segments("H3K27ac").All(segment => !segment.activeInHierarchy));
+            Assert.True(host.Find(Menu + "Annotations/Enable").GetComponent<Button>().interactable);
+            Assert.Null(GameObject.Find(Menu + "Annotations/Disable"));
+            Assert.Equal("0", manager.GenomeMenu_Overview.Annotations_text.text);
+
+            // On a chromosome without rows the set is on with nothing to draw, and drawn on the next one that has them
+            Viewer.Chromosome(host, manager, "2.csv");
+            host.Run("click Menu/Genome/Sections/Annotations");
+            host.Wait(0.2f);
+            host.Run("click " + Menu + "Annotations/Items/Extra/Off");
+            Assert.False(manager.MenuSystem.MenuItems["Genome"].activeSelf);
+            Assert.Equal("1", manager.GenomeMenu_Overview.Annotations_text.text);
+            Viewer.Chromosome(host, manager, "1.csv");
+            Viewer.Until(host, () => manager.AnnotationVisuals.GetAnnotationKeyState("Extra") == 1);
+            Assert.Single(Segments("Extra"));
+        }
+
+        [Fact]
+        public void BedRowsOfThreeFourAndFiveColumnsGiveTheSegmentsTheirNamesAndScores()
+        {
+            StartViewer();
+            (string, float)[] Rows() => Segments("CTCF").Select(segment => segment.GetComponent<AnnotationVisuals_Element_GV>())
+                .OrderBy(row => row.Start).Select(row => (row.Name, row.Score)).ToArray();
+
+            // chr1: a row of 3 columns (no name, score 1) and one of 4 (the fourth is the score)
+            EnableAnnotation("CTCF");
+            Assert.Equal(new[] { ("---", 1f), ("7", 7f) }, Rows());
+
+            // chr2: a row of 5 columns
+            Viewer.Chromosome(host, manager, "2.csv");
+            Viewer.Until(host, () => manager.AnnotationVisuals.GetAnnotationKeyState("CTCF") == 1);
+            Assert.Equal(new[] { ("site3", 3f) }, Rows());
+        }
+
+        [Fact]
+        public void HoveringTheModelHighlightsAWindowAroundThePointAndAClickKeepsIt()
+        {
+            StartViewer();
+            host.Run("key Space");
+            Vector3 point = Viewer.ScreenPoint(host, manager, 800000);
+
+            // A click in the frame the pointer first reaches the model keeps the whole window
+            Mouse(point, "down");
+            host.Run("mouse 0 0 up");
+            Assert.True(manager.MenuSystem.MenuItems["DataPanels"].activeSelf);
+            int[] window = host.Text(Panel + "/BasePairs").Split(" - ").Select(int.Parse).ToArray();
+            Assert.Equal(100000, window[1] - window[0]);
+            Assert.InRange((window[0] + window[1]) / 2, 775000, 825000);
+            DataPanelData_GV record = manager.DataPanelManager.DataPanelsDatabase["1"];
+            Assert.Equal(("Hover", window[0], window[1]), (record.Type, record.BasePair_Start, record.BasePair_End));
+            DataPanel_CheckPoint_GV checkPoint = manager.DataPanelManager.CheckPointManager.CheckpointsDatabase["1"].GetComponent<DataPanel_CheckPoint_GV>();
+            Assert.Equal(manager.Player.GetPosition(), checkPoint.transform.position);
+            Assert.Same(record.HoverMesh, checkPoint.HoverMesh);
+
+            // Hovering highlights the window around the point; off the model the highlight goes
+            HoverMesh_GV hover = manager.HoverMeshManager.HoverMeshObj.GetComponent<HoverMesh_GV>();
+            Mouse(point);
+            Assert.True(hover.GetComponent<MeshFilter>().sharedMesh.vertices.Length > 0);
+            Assert.Equal((window[0], window[1]), (hover.BasePair_StartPosition, hover.BasePair_EndPosition));
+            Assert.True(manager.Interaction.HoverObj.activeSelf);
+            host.Run("mouse 0 0");
+            Assert.Null(hover.GetComponent<MeshFilter>().sharedMesh);
+            Assert.False(manager.Interaction.HoverObj.activeSelf);
+
+            // Another click while the panel shows keeps that region too
+            Mouse(point, "down");
+            host.Run("mouse 0 0 up");
+            Assert.Equal(new[] { "1", "2" }, manager.DataPanelManager.DataPanelsDatabase.Keys);
+            Assert.Equal("2", host.Text(Panel + "/ID"));
+            Assert.Equal(2, manager.DataPanelManager.CheckPointManager.CheckpointsDatabase.Count);
+        }
+
+        [Fact]
+        public void TheSearchListsFollowTheLoadedGenomeAndABookmarkRowIsChosenAndDeleted()
+        {
+            // A chromosome 10, a second genome set (the sample's chromosome 1 and genes), a disease file for each, two bookmarks
+            File.Copy(Models + "2.csv", Models + "10.csv");
+            string other = data.Folder + "/Genome Database/Human/hg19/";
+            foreach (string file in new[] { "Cells/GM12878/Models/MDS/1.csv", "Genes/hg38_refGene.bed", "Genes/hg38_refGene/chr1.bed" })
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(other + file));
+                File.Copy(GenomeSet + file, other + file);
+            }
+            File.WriteAllText(GenomeSet + "Genes/hg38_refGene/GeneInfo_DiseaseGeneSearch.json", "{\"DiseaseGenes\":{\"Disease A\":[\"NOC2L\"]}}");
+            File.WriteAllText(other + "Genes/hg38_refGene/GeneInfo_DiseaseGeneSearch.json", "{\"DiseaseGenes\":{\"Disease B\":[\"SAMD11\",\"HES4\"]}}");
+            string[] bookmarks = { "b1|Bookmark|/Human/GRCh38/GM12878/MDS/1.csv|1,2,3|True||b1.jpg| 5", "b2|Bookmark|/Human/GRCh38/GM12878/MDS/2.csv|4,5,6|False||b2.jpg| 5" };
+            Directory.CreateDirectory(data.Folder + "/Bookmarks");
+            File.WriteAllLines(data.Folder + "/Bookmarks/BookmarksGV.txt", bookmarks);
+            StartViewer();
+
+            // The position search's chromosomes, in number order
+            host.Run("click Menu/Bar/Search");
+            host.Run("click Menu/Search/SearchMenu/Position");
+            Assert.Equal(new[] { "1.csv", "2.csv", "10.csv" }, host.Find("Menu/Search/SearchPosition/Chromosome").GetComponent<Dropdown>().options.Select(option => option.text));
+            Assert.Equal("1.csv", host.Text("Menu/Search/SearchPosition/Chromosome"));
+            host.Run("click Menu/Search/Close");
+
+            // The diseases of the genome loaded, and only those after another is loaded
+            string[] Diseases()
+            {
+                host.Run("click Menu/Bar/Search");
+                host.Run("click Menu/Search/SearchMenu/Disease");
+                return host.Find("Menu/Search/SearchDisaese/DiseaseSearch/Rows").transform.Cast<Transform>().Select(row => row.GetComponent<DiseaseItem_GV>().Text.text).ToArray();
+            }
+            Assert.Equal(new[] { "Disease A" }, Diseases());
+            host.Run("click Menu/Bar/Genome");
+            host.Run("click Menu/Genome/Sections/GenomeSet");
+            foreach (string choice in new[] { "GenomeSet/hg19", "CellType/GM12878", "ModelSet/MDS", "Chromosome/1.csv" })
+                host.Run("click " + Menu + choice);
+            Viewer.WaitForModel(host, manager);
+            Viewer.Until(host, () => manager.GeneVisuals.FinishedGeneRenders.Count == 1);
+            Assert.Equal(new[] { "Disease B" }, Diseases());
+            host.Run("click Menu/Search/SearchDisaese/DiseaseSearch/Rows/Disease(Clone)");
+            host.Run("click Menu/Search/SearchDisaese/DiseaseGenesSet/Show");
+            Viewer.Until(host, () => manager.DataPanelManager.DataPanelsDatabase.Count == 1);
+            Assert.Equal(2, manager.DataPanelManager.CheckPointManager.CheckpointsDatabase["1"].GetComponent<DataPanel_CheckPoint_GV>().HoverLines.Count);
+
+            // A bookmark row chosen in the list is the one deleted
+            host.Run("click Menu/Bar/Bookmarks");
+            host.Run("click Menu/Bookmarks/MainMenu/List");
+            host.Run("click Menu/Bookmarks/MainMenu/Rows/Bookmark 1 (Button)");
+            host.Run("click Menu/Bookmarks/MainMenu/Delete");
+            Assert.Equal(new[] { bookmarks[0] }, File.ReadAllLines(data.Folder + "/Bookmarks/BookmarksGV.txt"));
+            Assert.True(host.Find("Menu/Bookmarks/MainMenu/Deleted").activeSelf);
+        }
+
+        [Fact]
+        public void KeptRegionsOpenPanelsWithGeneAndAnnotationTabsThatAreListedOpenedAndDeleted()
+        {
+            StartViewer();
+            EnableAnnotation("H3K27ac");
+            EnableAnnotation("CTCF");
+            SearchPosition("120000", "320000");
+
+            // Its checkpoint, where the user stood: a step back, hovering it shows its line, leaving hides it
+            DataPanel_CheckPoint_GV checkPoint = manager.DataPanelManager.CheckPointManager.CheckpointsDatabase["1"].GetComponent<DataPanel_CheckPoint_GV>();
+            Assert.Equal(manager.Player.GetPosition(), checkPoint.transform.position);
+            host.Run("key S 2");
+            host.Wait(2f);
+            host.Run("key Space");
+            Vector3 point = host.Find("Player/Screen/Camera").GetComponent<Camera>().WorldToScreenPoint(checkPoint.transform.position);
+            Mouse(point);
+            Assert.True(checkPoint.HoverLines[0].activeSelf);
+            host.Run("mouse 0 0");
+            Assert.False(checkPoint.HoverLines[0].activeSelf);
+
+            // Its click opens its panel
+            Mouse(point, "down");
+            host.Run("mouse 0 0 up");
+            Assert.Equal("1", host.Text(Panel + "/ID"));
+            host.Run("click Menu/DataPanels/Close");
+            SearchPosition("900000", "1010000");
+
+            // Listed
+            host.Run("click Menu/Bar/DataPanels");
+            Assert.Equal(new[] { "120000 - 320000", "900000 - 1010000" },
+                host.Find("Menu/DataPanels/List/Items").transform.Cast<Transform>().Select(item => item.GetComponent<DataPanel_List_Item_GV>().BasePairs_text.text));
+
+            // Opened: a tab per gene set and annotation set, its rows from their files
+            host.Run("click Menu/DataPanels/List/Items/DataPanelItem(Clone)");
+            Assert.Equal("120000 - 320000", host.Text(Panel + "/BasePairs"));
+            Assert.Equal(new[] { "Genes", "H3K27ac", "CTCF" }, host.Find(Panel + "/Tabs").GetComponent<Dropdown>().options.Select(option => option.text));
+            Assert.Equal(new[] { "chr1", "SAMD11", "100000", "180000", "+" }, Row(0));
+            host.Run("select " + Panel + "/Tabs H3K27ac");
+            Assert.Equal(new[] { "chr1", "120000", "160000", "12.5" }, Row(0));
+            host.Run("select " + Panel + "/Tabs CTCF");
+            Assert.Equal(new[] { "chr1", "300000", "320000", "1" }, Row(0));
+
+            // Deleted while open: the list shows the other one, the checkpoint goes with its line
+            host.Run("click " + Panel + "/Delete");
+            Assert.Equal(new[] { "2" }, manager.DataPanelManager.DataPanelsDatabase.Keys);
+            Assert.Single(host.Find("Menu/DataPanels/List/Items").transform.Cast<Transform>());
+            Assert.Single(host.Find("GenomeManager/CheckPoints").transform.Cast<Transform>());
+
+            // All deleted; then a load takes the checkpoints and their lines with it
+            host.Run("click Menu/DataPanels/Delete All");
+            Assert.Empty(manager.DataPanelManager.DataPanelsDatabase);
+            Assert.Empty(host.Find("GenomeManager/CheckPoints").transform.Cast<Transform>());
+            SearchPosition("120000", "320000");
+            Assert.Equal(2, host.Find("GenomeManager/CheckPoints").transform.Cast<Transform>().Single().childCount);
+            Viewer.Chromosome(host, manager, "2.csv");
+            Assert.Empty(host.Find("GenomeManager/CheckPoints").transform.Cast<Transform>());
+        }
+    }
+}
