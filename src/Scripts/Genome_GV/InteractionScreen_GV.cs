@@ -7,8 +7,8 @@ public class InteractionScreen_GV : MonoBehaviour
     [Header("Manager References")]
     public Player_GV Player;
 
-    [Header("Hovered Object")]
-    public GameObject HoverObj;
+    // What the ray hit last frame
+    GameObject HoverObj;
 
     void Update()
     {

@@ -6,12 +6,10 @@ using UnityEngine.UI;
 public class ConfidenceScore_GV : MonoBehaviour
 {
     [Header("Score")]
-    public float Score = -2;
     public Text Score_text;
 
     public void Setup(float score)
     {
-        Score = score;
         Score_text.text = score < 0 ? "N/A" : score.ToString("0.00", CultureInfo.InvariantCulture);
     }
 }

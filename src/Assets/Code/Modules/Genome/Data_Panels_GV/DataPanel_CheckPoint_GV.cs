@@ -3,9 +3,6 @@ using UnityEngine;
 
 public class DataPanel_CheckPoint_GV : MonoBehaviour
 {
-    [Header("Checkpoint Manager")]
-    public DataPanel_CheckPointManager_GV CheckPointManager;
-
     [Header("Data Panel ID")]
     public string ID;
 
@@ -33,7 +30,6 @@ public class DataPanel_CheckPoint_GV : MonoBehaviour
 
     // The checkpoint marks where the user stood, sized to the genome
     void Place(DataPanel_CheckPointManager_GV checkPointManager, string id, Vector3 userPosition){
-        CheckPointManager = checkPointManager;
         ID = id;
         transform.position = userPosition;
         transform.localScale *= checkPointManager.GenomeScale;
