@@ -15,7 +15,16 @@ namespace Genome3D.Host
             string line;
             while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
             {
-                string output = host.Run(line);
+                // A command that can't be carried out (no object at a path, a bad argument) is answered, and the program goes on
+                string output;
+                try
+                {
+                    output = host.Run(line);
+                }
+                catch (ArgumentException e)
+                {
+                    output = e.Message;
+                }
                 if (output.Length > 0)
                     Console.WriteLine(output);
             }

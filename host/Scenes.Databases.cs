@@ -112,18 +112,6 @@ namespace Genome3D.Host
             return Prefab(row.gameObject);
         }
 
-        // The log console (LogSystem): its text blocks in a scroll view and the running line
-        static LogSystem LogConsole(Component parent)
-        {
-            LogSystem log = Add<LogSystem>("Log", parent);
-            log.scrollRect = Add<ScrollRect>("Scroll", log);
-            log.container = log.scrollRect.gameObject;
-            log.log_prefab = Prefab(Add<Text>("Text").gameObject);
-            log.log = Label("Full", log);
-            log.logLine = Label("Line", log);
-            return log;
-        }
-
         // The stages in CacheSystem's order: the data, the action, the progress, the end
         static void CacheManager(bool newer)
         {

@@ -30,12 +30,7 @@ namespace Genome3D.Host
             // Scene templates: inactive, cloned where the code instantiates them; their listeners may name scene objects
             Transform templates = Object("Templates", null, false).transform;
 
-            LogSystem log = gm.LogSystem = Add<LogSystem>("LogSystem");
-            log.scrollRect = Add<ScrollRect>("Scroll", log);
-            log.container = log.scrollRect.gameObject;
-            log.log_prefab = Add<Text>("Log", templates).gameObject;
-            log.log = Label("Text", log);
-            log.logLine = Label("Line", log);
+            LogSystem log = gm.LogSystem = LogConsole(null);
             log.Menu = Object("Menu", log);
 
             DebugManager debug = gm.DebugManager = Add<DebugManager>("DebugManager");
@@ -148,17 +143,6 @@ namespace Genome3D.Host
             return go;
         }
 
-        static LoadingManager Loading()
-        {
-            LoadingManager loading = Add<LoadingManager>("Loading");
-            loading.container = Object("Container", loading);
-            loading.container.AddComponent<Animator>();
-            loading.heading = Label("Heading", loading.container.transform);
-            loading.message = Label("Message", loading.container.transform);
-            loading.percentTxt = Label("Percent", loading.container.transform);
-            loading.guage = Add<Image>("Guage", loading.container).gameObject;
-            return loading;
-        }
 
         // The player and a rig per experience: camera, pointer (GV_PlayerPointer on "Interaction"), controller
         static Player PlayerRigs(GenomeManager gm, GameObject panels, Transform templates)

@@ -13,6 +13,7 @@ namespace Genome3D.Host
             RegisterMenus();
             RegisterDatabases();
             RegisterDevelopment();
+            RegisterViewer();
         }
 
         // An object under a parent (none: a root of the scene)
@@ -53,6 +54,32 @@ namespace Genome3D.Host
             else
                 button.onClick.AddPersistentListener(target, method, argument);
             return button;
+        }
+
+        // The loading panel (LoadingManager) of the viewers
+        static LoadingManager Loading()
+        {
+            LoadingManager loading = Add<LoadingManager>("Loading");
+            loading.container = Add<Animator>("Container", loading).gameObject;
+            loading.heading = Label("Heading", loading.container.transform);
+            loading.message = Label("Message", loading.container.transform);
+            loading.percentTxt = Label("Percent", loading.container.transform);
+            loading.guage = Add<Image>("Guage", loading.container).gameObject;
+            return loading;
+        }
+
+        // The log console (LogSystem), which stays active for LogSystem.Instance; its screen (the text blocks in a
+        // scroll view, the whole log and the running line) may start hidden
+        static LogSystem LogConsole(Component parent, bool shown = true)
+        {
+            LogSystem log = Add<LogSystem>("Log", parent);
+            GameObject console = Object("Console", log, shown);
+            log.scrollRect = console.AddComponent<ScrollRect>();
+            log.container = Object("Logs", console.transform);
+            log.log_prefab = Prefab(Add<Text>("Text").gameObject);
+            log.log = Label("Full", console.transform);
+            log.logLine = Label("Line", console.transform);
+            return log;
         }
 
         // A prefab asset: out of the scene, only cloned

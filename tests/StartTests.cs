@@ -77,6 +77,23 @@ namespace Genome3D.Tests
         }
 
         [Fact]
+        public void AnExperienceButtonKeepsTheExperienceAndOpensTheViewer()
+        {
+            PlayerPrefs.SetString("PrivacyPolicy", "true");
+            host.Start("MainMenu_GV");
+            Assert.Null(GameObject.Find("Canvas/MainMenu/Experience/Mobile"));
+            host.Run("click Canvas/MainMenu/Experience/2D");
+            Assert.Equal("2D", PlayerPrefs.GetString("experience"));
+            WaitForScene("GenomeViewer_GV", 1f);
+
+            host = new Host.Host();
+            host.Start("MainMenu");
+            host.Run("click Canvas/MainMenu/Experience/VR");
+            Assert.Equal("VR", PlayerPrefs.GetString("experience"));
+            WaitForScene("Development (Scene)_GV", 2f);
+        }
+
+        [Fact]
         public void AControlsTabShowsItsPageAndNoOther()
         {
             host.Start("Controls_GV");
