@@ -182,7 +182,7 @@ namespace Genome3D.Host
             return text.ToString().TrimEnd();
         }
 
-        // What `show` adds for meshes, renderers and lines: sizes, colour, number of positions.
+        // What `show` adds for meshes, renderers, lines and cameras: sizes, colour, number of positions, the background.
         static string Geometry(Component c)
         {
             string text = "";
@@ -193,6 +193,8 @@ namespace Genome3D.Host
                 text += " " + line.positionCount + " positions";
             if (c is Renderer r)
                 text += (r.sharedMaterial != null ? " colour " + r.sharedMaterial.color : "") + (r.enabled ? "" : " (disabled)");
+            if (c is Camera camera)
+                text += " background " + camera.backgroundColor;
             return text;
         }
 
