@@ -12,7 +12,8 @@ using VRTK;
 namespace Genome3D.Host
 {
     // The older viewer, Development (Scene)_GV: GenomeManager and the managers its fields name, the Player with a rig per
-    // experience, the menu sections (data selection through the GB_ file system, measurements), data panels and arrows.
+    // experience, the menu sections (data selection through the GB_ file system, measurements, search), data panels and
+    // arrows.
     static partial class Scenes
     {
         static void RegisterDevelopment()
@@ -118,13 +119,10 @@ namespace Genome3D.Host
             GameObject status = Section("Status", menu, gm.openFileSystem);
             GameObject fileSystem = gm.Section_FileSystem = Section("FileSystem", menu, gm.openFileSystem);
             GameObject measure = gm.Section_Measurement = Section("Measurements", menu, gm.openFileSystem);
-            gm.Section_Search = Object("Search", menu.transform, false);
-            gm.SearchManager_Gene = gm.Section_Search.AddComponent<SearchManager_Gene>();
-            gm.SearchManager_Gene.container = gm.Section_Search;
-            gm.SearchManager_Gene.itemsButtons_list = new List<GameObject>();
-            gm.SearchManager_Gene.activeGenes = new List<string>();
+            GameObject search = gm.Section_Search = Section("Search", menu, gm.openFileSystem);
             Button("Select Data", main.transform, main.GetComponent<GB_SwitchMenu>(), "switchMenu", status);
             Button("Measure", main.transform, main.GetComponent<GB_SwitchMenu>(), "switchMenu", measure);
+            Button("Search", main.transform, main.GetComponent<GB_SwitchMenu>(), "switchMenu", search);
             GeneButton_GV geneButton = Button("Genes", main.transform, null, null).gameObject.AddComponent<GeneButton_GV>();
             Listen(geneButton.GetComponent<Button>(), geneButton, "Toggle");
             geneButton.geneVisuals = genes.gameObject;
@@ -134,6 +132,7 @@ namespace Genome3D.Host
             FileSystem(gm, data, status, fileSystem, main, templates);
             Measurements(gm, measure, main);
             panels.DataPanelPrefab = DataPanel(gm.MeasureManager.MeasureManager_Measure, templates);
+            Search(gm, search, main, templates);
         }
 
         static Material Paint(Color color) => new Material(Shader.Find("Standard")) { color = color };
@@ -445,6 +444,64 @@ namespace Genome3D.Host
             Button("Measure", panel.transform, measure, "HoverPoint_Add", panel.gameObject);
             Button("Remove", panel.transform, panel, "Remove");
             return panel.gameObject;
+        }
+
+        // Search: a position typed on the number pads (SearchManager_Model), or a gene by name (SearchManager_Gene). Until a
+        // chromosome is chosen page 5 stands for the position's page 1, and while genes are off page 6 for the genes' page 2;
+        // the number pads are pages 3 and 4.
+        static void Search(GenomeManager gm, GameObject section, GameObject main, Transform templates)
+        {
+            SearchManager search = section.AddComponent<SearchManager>();
+            Transform pages = Object("Pages", section.transform).transform;
+            GameObject home = Object("Home", section.transform, false);
+            (search.species_txt, search.genomeSet_txt, search.modelSet_txt, search.chromosome_txt) = (Label("Species", home.transform), Label("Genome Set", home.transform), Label("Model Set", home.transform), Label("Chromosome", home.transform));
+            GameObject position = Object("Position", section.transform, false), gene = Object("Gene", section.transform, false);
+
+            SearchManager_Model form = position.AddComponent<SearchManager_Model>();
+            (form.Species, form.GenomeSet, form.ModelSet, form.Chromosome) = (Add<InputField>("Species", position), Add<InputField>("Genome Set", position), Add<InputField>("Model Set", position), Add<InputField>("Chromosome", position));
+            form.ChromosomeList = Add<Dropdown>("Chromosome List", position);
+            form.StartPos = form.startInputField = Add<InputField>("Start", position);
+            form.EndPos = form.endInputField = Add<InputField>("End", position);
+            // Each field opens its number pad and checks the range as it changes
+            GameObject Pad(InputField field, int type)
+            {
+                field.onValueChanged.AddPersistentListener(form, "EnableSubmitBtnCheck");
+                Listen(field.gameObject.AddComponent<Button>(), form, "ActivateNumpad", type);
+                NumberPadManager pad = Add<NumberPadManager>(field.name + " Pad", section);
+                pad.inputField = field;
+                foreach (char key in "1234567890")
+                    Button(key.ToString(), pad.transform, pad, "UpdateInputField", key.ToString());
+                Button("Delete", pad.transform, pad, "DeleteTextField");
+                Button("Clear", pad.transform, pad, "ClearTextField");
+                pad.gameObject.SetActive(false);
+                return pad.gameObject;
+            }
+            (form.start_numPad, form.end_numPad) = (Pad(form.StartPos, 1), Pad(form.EndPos, 2));
+            form.submitBtn = Button("Search", position.transform, form, "RunSearch");
+            (form.HoverMesh_prefab, form.searchMaterial) = (gm.HoverMeshManager.HoverMesh_prefab, gm.HoverMeshManager.searchMaterial);
+
+            // Genes whose name holds the text typed (from 3 letters on), a row each; a row chosen is flown to
+            SearchManager_Gene genes = gm.SearchManager_Gene = gene.AddComponent<SearchManager_Gene>();
+            genes.Gene = Add<InputField>("Name", gene);
+            genes.Gene.onValueChanged.AddPersistentListener(genes, "EnableSubmitBtnCheck");
+            genes.submitBtn = Button("Search", gene.transform, genes, "RunSearch");
+            genes.container = Object("Results", gene.transform);
+            (genes.itemsButtons_list, genes.activeGenes) = (new List<GameObject>(), new List<string>());
+            GeneSearch_Button row = Add<GeneSearch_Button>("Gene", templates);
+            Listen(row.gameObject.AddComponent<Button>(), row, "SelectItem");
+            (row.label, row.chromosome_label, row.startPos_label, row.endPos_label, row.direction_label, row.position_label) =
+                (Label("Name", row), Label("Chromosome", row), Label("Start", row), Label("End", row), Label("Strand", row), Label("Position", row));
+            genes.buttonPrefab = row.gameObject;
+
+            GameObject noChromosome = Object("No Chromosome", section.transform), noGenes = Object("No Genes", section.transform, false);
+            Label("Text", noChromosome.transform, "Choose a chromosome to search in");
+            Label("Text", noGenes.transform, "Show the genes to search them");
+            search.searchPanels = new[] { home, position, gene, form.start_numPad, form.end_numPad, noChromosome, noGenes };
+            search.searchPanelsBtns = new[] { "Home", "Position", "Gene" }.Select((name, i) => Button(name, pages, search, "EnablePanel", i).gameObject).ToArray();
+            search.searchPanelsDisabledBtns = new[] { "Position", "Gene" }.Select(name => Button(name + " (Off)", pages, null, null).gameObject).ToArray();
+            foreach (GameObject off in search.searchPanelsDisabledBtns)
+                off.GetComponent<Button>().interactable = false;
+            Button("Back", section.transform, section.GetComponent<GB_SwitchMenu>(), "switchMenu", main);
         }
     }
 }

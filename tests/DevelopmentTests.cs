@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Genome3D.Tests
 {
-    // The older viewer, Development (Scene)_GV, as the host builds it, on the sample database (jobs 11 to 18, older side).
+    // The older viewer, Development (Scene)_GV, as the host builds it, on the sample database (jobs 11 to 20, older side).
     public class DevelopmentTests : IDisposable
     {
         readonly TestData data = new TestData();
@@ -307,6 +307,97 @@ namespace Genome3D.Tests
             Load(2);
             Assert.Equal(state, PlayerPrefs.GetString("AutoSaveState"));
             Assert.DoesNotContain("Exception", log.ToString());
+        }
+
+        const string Search = "MainMenu/Search/";
+
+        // Back from the file system to the menu, then into one of its sections
+        void Open(string section) => Run("click MainMenu/FileSystem/Back", "click MainMenu/Status/Back", "click MainMenu/Menu/" + section);
+
+        // A number typed on the pad that the field opens
+        void Pad(string field, string number)
+        {
+            Run("click " + Search + "Position/" + field, "click " + Search + field + " Pad/Clear");
+            foreach (char key in number)
+                Run("click " + Search + field + " Pad/" + key);
+        }
+
+        bool SearchAllowed() => host.Find(Search + "Position/Search").GetComponent<Button>().interactable;
+
+        // The user flies from where they stood to just short of the highlighted region (Player.MovePlayer)
+        void AssertFlownTo(Vector3 from)
+        {
+            Vector3 centre = host.Find("HoverMesh(Clone)").GetComponent<Renderer>().bounds.center;
+            Assert.Equal(from + 0.97f * (centre - from - new Vector3(0.2f, 0.2f, 0.2f)), host.Find("Player").transform.position);
+        }
+
+        [Fact]
+        public void AGeneChosenFromTheListTypedAheadIsHighlightedAndTheUserFlownThere()
+        {
+            Start();
+            Load();
+            Open("Search");
+            Run("click " + Search + "Pages/Gene", "type " + Search + "Gene/Name noc", "wait 0.1");
+            Assert.Equal("NOC2L", host.Text(Search + "Gene/Results"));
+            Run("type " + Search + "Gene/Name so", "wait 0.1");
+            Assert.Equal("Results", host.Tree(Search + "Gene/Results"));
+
+            // A gene of the other chromosome: that one is drawn, the gene highlighted, and its panel opened
+            Run("type " + Search + "Gene/Name sox", "wait 0.1");
+            Assert.Equal("800000 - 900000", host.Text(Search + "Gene/Results/SOX11 (Button)/Position"));
+            Run("click " + Search + "Gene/Results/SOX11 (Button)");
+            Assert.False(host.Find(Search + "Gene/Results/SOX11 (Button)").GetComponent<Button>().interactable);
+            WaitFor(() => GameObject.Find("DataPanels/DataPanel(Clone)") != null);
+            Assert.EndsWith("2.csv-Spline", host.Find("RenderSystem/ModelVisuals").transform.GetChild(0).name);
+            Assert.Equal("Chromosome 2", host.Text(Panel + "/Chromosome"));
+            Assert.Equal("-  SOX11  800,000 - 900,000", host.Text(Panel + "/Tabs"));
+            // From the centre of the model drawn
+            AssertFlownTo(host.Find("RenderSystem/ModelVisuals").transform.GetChild(0).GetComponent<Renderer>().bounds.center);
+
+            // Its panel removed, the gene can be chosen again
+            Run("click " + Panel + "/Remove", "wait 0.1");
+            Assert.True(host.Find(Search + "Gene/Results/SOX11 (Button)").GetComponent<Button>().interactable);
+            Assert.DoesNotContain("Exception", log.ToString());
+        }
+
+        [Fact]
+        public void ARangeTypedOnTheNumberPadsIsHighlightedAndTheUserFlownThere()
+        {
+            Start();
+            Run("click MainMenu/Menu/Search");
+            Assert.Equal("Choose a chromosome to search in", host.Text(Search + "No Chromosome"));
+            Run("click " + Search + "Back");
+            Load();
+            Open("Search");
+            Assert.Equal(new[] { "Human", "GRCh38", "MDS", "1", "1" }, new[] { "Species", "Genome Set", "Model Set", "Chromosome", "Chromosome List" }.Select(field => host.Text(Search + "Position/" + field)));
+            Pad("Start", "500000");
+            Pad("End", "700000");
+            Vector3 from = host.Find("Player").transform.position;
+            Run("click " + Search + "Position/Search");
+            WaitFor(() => GameObject.Find("DataPanels/DataPanel(Clone)") != null);
+            Assert.Equal("500,000 - 700,000", host.Text(Panel + "/Bases"));
+            Assert.Equal("-  NOC2L  400,000 - 520,000", host.Text(Panel + "/Tabs"));
+            Assert.True(host.Find("HoverMesh(Clone)").GetComponent<MeshFilter>().sharedMesh.vertices.Length > 0);
+            AssertFlownTo(from);
+            Assert.DoesNotContain("Exception", log.ToString());
+        }
+
+        // The search is offered for a start from 0 before an end within the drawn model (1,950,000 bp)
+        [Fact]
+        public void TheRangeSearchedMustEndAfterItsStartAndWithinTheModel()
+        {
+            Start();
+            Load();
+            Open("Search");
+            Pad("Start", "500000");
+            Pad("End", "100000");
+            Assert.False(SearchAllowed());
+            Pad("End", "500000");
+            Assert.False(SearchAllowed());
+            Pad("End", "2000000");
+            Assert.False(SearchAllowed());
+            Pad("End", "1950000");
+            Assert.True(SearchAllowed());
         }
     }
 }

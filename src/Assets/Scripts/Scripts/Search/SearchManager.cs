@@ -142,7 +142,7 @@ public class SearchManager : MonoBehaviour
         modelSet_txt.text = _ModelSet;
         if (modelSet_txt.text == "") { modelSet_txt.text = "-"; }
 
-        if (_Chromosome.Length > 0)
+        if (!string.IsNullOrEmpty(_Chromosome))
         {
             chromosome_txt.text = "Chromosome " + _Chromosome;
         }
