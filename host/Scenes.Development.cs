@@ -12,8 +12,8 @@ using VRTK;
 namespace Genome3D.Host
 {
     // The older viewer, Development (Scene)_GV: GenomeManager and the managers its fields name, the Player with a rig per
-    // experience, the menu sections (data selection through the GB_ file system, measurements, search), data panels and
-    // arrows.
+    // experience, the menu sections (data selection through the GB_ file system, measurements, search, settings), data panels
+    // and arrows.
     static partial class Scenes
     {
         static void RegisterDevelopment()
@@ -104,7 +104,7 @@ namespace Genome3D.Host
             gm.GV_DisplayGenes.text = Add<TextMeshProUGUI>("Text", gm.GV_DisplayGenes);
             gm.UIManager = Add<UIManager>("UIManager");
             gm.UIManager.viewExpandBtn = gm.UIManager.viewShrinkBtn = new GameObject[0];
-            gm.GV_SettingsManager = Add<GV_SettingsManager>("Settings");
+            gm.GV_SettingsManager = Add<GV_SettingsManager>("SettingsManager");
             gm.GV_SettingsManager.music = gm.GV_SettingsManager.gameObject.AddComponent<AudioSource>();
 
             BookmarkSystem_GV bookmarks = gm.BookmarkSystem = gm.BookmarkSystemElement = Add<BookmarkSystem_GV>("Bookmarks");
@@ -120,9 +120,11 @@ namespace Genome3D.Host
             GameObject fileSystem = gm.Section_FileSystem = Section("FileSystem", menu, gm.openFileSystem);
             GameObject measure = gm.Section_Measurement = Section("Measurements", menu, gm.openFileSystem);
             GameObject search = gm.Section_Search = Section("Search", menu, gm.openFileSystem);
+            GameObject settings = gm.Section_Settings = Section("Settings", menu, gm.openFileSystem);
             Button("Select Data", main.transform, main.GetComponent<GB_SwitchMenu>(), "switchMenu", status);
             Button("Measure", main.transform, main.GetComponent<GB_SwitchMenu>(), "switchMenu", measure);
             Button("Search", main.transform, main.GetComponent<GB_SwitchMenu>(), "switchMenu", search);
+            Button("Settings", main.transform, main.GetComponent<GB_SwitchMenu>(), "switchMenu", settings);
             GeneButton_GV geneButton = Button("Genes", main.transform, null, null).gameObject.AddComponent<GeneButton_GV>();
             Listen(geneButton.GetComponent<Button>(), geneButton, "Toggle");
             geneButton.geneVisuals = genes.gameObject;
@@ -133,6 +135,7 @@ namespace Genome3D.Host
             Measurements(gm, measure, main);
             panels.DataPanelPrefab = DataPanel(gm.MeasureManager.MeasureManager_Measure, templates);
             Search(gm, search, main, templates);
+            Settings(gm.GV_SettingsManager, settings, main);
         }
 
         static Material Paint(Color color) => new Material(Shader.Find("Standard")) { color = color };
@@ -501,6 +504,24 @@ namespace Genome3D.Host
             search.searchPanelsDisabledBtns = new[] { "Position", "Gene" }.Select(name => Button(name + " (Off)", pages, null, null).gameObject).ToArray();
             foreach (GameObject off in search.searchPanelsDisabledBtns)
                 off.GetComponent<Button>().interactable = false;
+            Button("Back", section.transform, section.GetComponent<GB_SwitchMenu>(), "switchMenu", main);
+        }
+
+        // Settings: each choice is saved, and applied by GV_SettingsManager
+        static void Settings(GV_SettingsManager settings, GameObject section, GameObject main)
+        {
+            void Row(string name, string method, params int[] values)
+            {
+                Transform row = Object(name, section.transform).transform;
+                foreach (int value in values)
+                    Button(value.ToString(), row, settings, method, value);
+            }
+            Row("Speed", "SetPlayerSpeed", 5, 10, 20);
+            Row("Model Scale", "SetModelScale", 1, 2, 3);
+            Row("Music", "SetSoundVolume", 0, 50, 100);
+            Transform colours = Object("World Colour", section.transform).transform;
+            foreach ((string name, int red, int green, int blue) in new[] { ("White", 255, 255, 255), ("Black", 0, 0, 0), ("Blue", 40, 60, 120) })
+                Listen(Listen(Button(name, colours, settings, "SetColorRed", red), settings, "SetColorGreen", green), settings, "SetColorBlue", blue);
             Button("Back", section.transform, section.GetComponent<GB_SwitchMenu>(), "switchMenu", main);
         }
     }

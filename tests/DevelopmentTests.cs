@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Genome3D.Tests
 {
-    // The older viewer, Development (Scene)_GV, as the host builds it, on the sample database (jobs 11 to 20, older side).
+    // The older viewer, Development (Scene)_GV, as the host builds it, on the sample database (jobs 11 to 20 and 25, older side).
     public class DevelopmentTests : IDisposable
     {
         readonly TestData data = new TestData();
@@ -398,6 +398,35 @@ namespace Genome3D.Tests
             Assert.False(SearchAllowed());
             Pad("End", "1950000");
             Assert.True(SearchAllowed());
+        }
+
+        [Fact]
+        public void SettingsApplyAtOnceAndAgainOnTheNextStart()
+        {
+            void AssertApplied()
+            {
+                Assert.Equal(new Color(40 / 255f, 60 / 255f, 120 / 255f), host.Find("Player/Screen/Camera").GetComponent<Camera>().backgroundColor);
+                Assert.Equal(0f, host.Find("SettingsManager").GetComponent<AudioSource>().volume);
+                Assert.Equal(Vector3.one * 2, host.Find("RenderSystem").transform.localScale);
+                Vector3 from = host.Find("Player").transform.position;
+                Run("key W 1", "wait 1.1");
+                Assert.Equal(20f, (host.Find("Player").transform.position - from).z, 1);
+            }
+            Start();
+            Load();
+            Open("Settings");
+            foreach (string choice in new[] { "Speed/20", "Model Scale/2", "Music/0", "World Colour/Blue" })
+                Run("click MainMenu/Settings/" + choice);
+            AssertApplied();
+
+            Start();
+            Load();
+            AssertApplied();
+            // Annotations are drawn double-sided: each triangle again, turned the other way
+            Run("click MainMenu/FileSystem/Tabs/Annotation", "click " + Annotation + "Scroll/H3K27ac", "click " + Annotation + "Advanced/Enable");
+            int[] triangles = Drawn().GetChild(0).GetComponent<MeshFilter>().sharedMesh.triangles;
+            int half = triangles.Length / 2;
+            Assert.Equal(triangles.Take(half).Select((vertex, i) => triangles[i - i % 3 + (3 - i % 3) % 3]), triangles.Skip(half));
         }
     }
 }

@@ -124,14 +124,20 @@ public class GV_SettingsManager : MonoBehaviour
 
     public void SetColorRed(int c) {
         PlayerPrefs.SetInt("Red",c);
+        redRGB = c;
+        changeColor();
     }
 
     public void SetColorBlue(int c) {
         PlayerPrefs.SetInt("Blue",c);
+        blueRGB = c;
+        changeColor();
     }
 
     public void SetColorGreen(int c) {
         PlayerPrefs.SetInt("Green",c);
+        greenRGB = c;
+        changeColor();
     }
 
 
@@ -180,6 +186,7 @@ public class GV_SettingsManager : MonoBehaviour
     
     private void setValuesToActions() {
         changeColor();
+        music.volume = musicLevel/100f;
     }
 
 
