@@ -12,8 +12,8 @@ using VRTK;
 namespace Genome3D.Host
 {
     // The older viewer, Development (Scene)_GV: GenomeManager and the managers its fields name, the Player with a rig per
-    // experience, the menu sections (data selection through the GB_ file system, measurements, search, settings), data panels
-    // and arrows.
+    // experience, the menu sections (data selection through the GB_ file system, measurements, search, settings), data panels,
+    // arrows and screenshots.
     static partial class Scenes
     {
         static void RegisterDevelopment()
@@ -136,6 +136,7 @@ namespace Genome3D.Host
             panels.DataPanelPrefab = DataPanel(gm.MeasureManager.MeasureManager_Measure, templates);
             Search(gm, search, main, templates);
             Settings(gm.GV_SettingsManager, settings, main);
+            Screenshots(templates);
         }
 
         static Material Paint(Color color) => new Material(Shader.Find("Standard")) { color = color };
@@ -523,6 +524,45 @@ namespace Genome3D.Host
             foreach ((string name, int red, int green, int blue) in new[] { ("White", 255, 255, 255), ("Black", 0, 0, 0), ("Blue", 40, 60, 120) })
                 Listen(Listen(Button(name, colours, settings, "SetColorRed", red), settings, "SetColorGreen", green), settings, "SetColorBlue", blue);
             Button("Back", section.transform, section.GetComponent<GB_SwitchMenu>(), "switchMenu", main);
+        }
+
+        // Screenshots: the button to take one (hidden while it is taken), the gallery, one shown large, and its share form
+        static void Screenshots(Transform templates)
+        {
+            ScreenshotSystem system = Add<ScreenshotSystem>("Screenshot [System]");
+            system.gameObject.AddComponent<Canvas>();
+            system.ScreenshotButtonContainer = Object("Buttons", system);
+            Button("Take", system.ScreenshotButtonContainer.transform, system, "TakeScreenshot");
+            Button("Screenshots", system.ScreenshotButtonContainer.transform, system, "ToggleScreenshotMenu");
+            GameObject menu = system.ScreenshotSystemContainer = Object("Menu", system, false);
+
+            ScreenshotSystem_ViewAll all = Add<ScreenshotSystem_ViewAll>("Gallery", menu);
+            (system.ScreenshotsContainer, all.ScreenshotSystem, all.imagesContainer) = (all.gameObject, system, Object("Images", all));
+            ScreenshotSystem_Thumbnail thumbnail = Add<ScreenshotSystem_Thumbnail>("Screenshot", templates);
+            Listen(thumbnail.gameObject.AddComponent<Button>(), thumbnail, "LoadImage");
+            (thumbnail.text, thumbnail.image) = (Label("Name", thumbnail), Add<Image>("Image", thumbnail));
+            all.screenshotSaved_prefab = thumbnail.gameObject;
+            Button("Delete All", all.transform, system, "DeleteAllScreenshots");
+            Button("Close", menu.transform, system, "MinimizeScreenshotMenu");
+
+            ScreenshotSystem_ViewSingle single = Add<ScreenshotSystem_ViewSingle>("View", menu);
+            (system.ScreenshotContainer, single.ScreenshotSystem) = (single.gameObject, system);
+            (single.image, single.file) = (Add<Image>("Image", single), Label("File", single));
+            EmailManagerForm share = single.EmailManagerForm = Add<EmailManagerForm>("Share", menu);
+            Listen(Button("Share", single.transform, single, "SetShare"), share.gameObject, "SetActive", true);
+            Button("Close", single.transform, single.gameObject, "SetActive", false);
+
+            // Shared by e-mail through the server
+            share.EmailManager = share.gameObject.AddComponent<EmailManager_GV>();
+            (share.Form_Container, share.Message_Container) = (Object("Form", share), Object("Sent", share));
+            Label("Text", share.Message_Container.transform, "The screenshot is on its way");
+            share.File_InputField = Add<InputField>("File", share.Form_Container);
+            share.Email_InputField = Add<InputField>("Email", share.Form_Container);
+            share.Email_InputField.onValueChanged.AddPersistentListener(share, "CheckValidateForm");
+            share.Submit_Button = Button("Send", share.Form_Container.transform, share, "Submit");
+            Button("Close", share.transform, share.gameObject, "SetActive", false);
+            single.gameObject.SetActive(false);
+            share.gameObject.SetActive(false);
         }
     }
 }

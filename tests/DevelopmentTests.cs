@@ -3,13 +3,14 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using GenomeBrowser;
+using Microsoft.AspNetCore.Builder;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
 namespace Genome3D.Tests
 {
-    // The older viewer, Development (Scene)_GV, as the host builds it, on the sample database (jobs 11 to 20 and 25, older side).
+    // The older viewer, Development (Scene)_GV, as the host builds it, on the sample database (jobs 11 to 20, 23 and 25, older side).
     public class DevelopmentTests : IDisposable
     {
         readonly TestData data = new TestData();
@@ -33,6 +34,7 @@ namespace Genome3D.Tests
 
         public void Dispose()
         {
+            Environment.SetEnvironmentVariable("GENOME3D_HOSTS", null);
             Console.SetError(console);
             data.Dispose();
         }
@@ -310,6 +312,7 @@ namespace Genome3D.Tests
         }
 
         const string Search = "MainMenu/Search/";
+        const string Shots = "Screenshot [System]/Menu/";
 
         // Back from the file system to the menu, then into one of its sections
         void Open(string section) => Run("click MainMenu/FileSystem/Back", "click MainMenu/Status/Back", "click MainMenu/Menu/" + section);
@@ -398,6 +401,38 @@ namespace Genome3D.Tests
             Assert.False(SearchAllowed());
             Pad("End", "1950000");
             Assert.True(SearchAllowed());
+        }
+
+        [Fact]
+        public void AScreenshotIsTakenListedShownSharedAndDeleted()
+        {
+            using WebApplication server = GenomeServer.Server.Start(0, data.Folder);
+            Environment.SetEnvironmentVariable("GENOME3D_HOSTS", "3dgv.example=" + new Uri(server.Urls.First()).Authority);
+            Start();
+            Run("click Screenshot [System]/Buttons/Take");
+            Assert.Equal("Screenshot [System]", host.Tree("Screenshot [System]"));
+            host.Wait(0.5f);
+            string[] files = Directory.GetFiles(data.Folder + "/Screenshots");
+            Assert.Single(files);
+
+            Run("click Screenshot [System]/Buttons/Screenshots");
+            Assert.Equal(Path.GetFileName(files[0]), host.Text(Shots + "Gallery/Images/Screenshot 1"));
+            Run("click " + Shots + "Gallery/Images/Screenshot 1");
+            Assert.Equal(Path.GetFileName(files[0]), host.Text(Shots + "View/File"));
+            // What the screen showed: the world's colour
+            Texture2D shown = host.Find(Shots + "View/Image").GetComponent<Image>().sprite.texture;
+            Assert.Equal((Color32)host.Find("Player/Screen/Camera").GetComponent<Camera>().backgroundColor, (Color32)shown.GetPixel(10, 10));
+
+            Run("click " + Shots + "View/Share", "type " + Shots + "Share/Form/Email someone@example.org");
+            Assert.Equal(Path.GetFullPath(files[0]), Path.GetFullPath(host.Text(Shots + "Share/Form/File")));
+            Run("click " + Shots + "Share/Form/Send");
+            WaitFor(() => log.ToString().Contains("Form upload complete!"));
+            Assert.Equal(File.ReadAllBytes(files[0]), File.ReadAllBytes(data.Folder + "/Emails/1/Screenshot.jpg"));
+            Assert.Contains("email: someone@example.org", File.ReadAllLines(data.Folder + "/Emails/1/message.txt"));
+
+            Run("click " + Shots + "Gallery/Delete All", "wait 0.1");
+            Assert.Empty(Directory.GetFiles(data.Folder + "/Screenshots"));
+            Assert.Equal("Images", host.Tree(Shots + "Gallery/Images"));
         }
 
         [Fact]
