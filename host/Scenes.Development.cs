@@ -12,7 +12,8 @@ using VRTK;
 namespace Genome3D.Host
 {
     // The older viewer, Development (Scene)_GV: GenomeManager and the managers its fields name, the Player with a rig per
-    // experience, the menu sections (data selection through the GB_ file system, measurements), data panels and arrows.
+    // experience, the menu sections (data selection through the GB_ file system, measurements, search, settings), data panels,
+    // arrows and screenshots.
     static partial class Scenes
     {
         static void RegisterDevelopment()
@@ -98,7 +99,7 @@ namespace Genome3D.Host
             gm.GV_DisplayGenes.text = Add<TextMeshProUGUI>("Text", gm.GV_DisplayGenes);
             gm.UIManager = Add<UIManager>("UIManager");
             gm.UIManager.viewExpandBtn = gm.UIManager.viewShrinkBtn = new GameObject[0];
-            gm.GV_SettingsManager = Add<GV_SettingsManager>("Settings");
+            gm.GV_SettingsManager = Add<GV_SettingsManager>("SettingsManager");
             gm.GV_SettingsManager.music = gm.GV_SettingsManager.gameObject.AddComponent<AudioSource>();
 
             BookmarkSystem_GV bookmarks = gm.BookmarkSystem = gm.BookmarkSystemElement = Add<BookmarkSystem_GV>("Bookmarks");
@@ -113,13 +114,12 @@ namespace Genome3D.Host
             GameObject status = Section("Status", menu, gm.openFileSystem);
             GameObject fileSystem = gm.Section_FileSystem = Section("FileSystem", menu, gm.openFileSystem);
             GameObject measure = gm.Section_Measurement = Section("Measurements", menu, gm.openFileSystem);
-            gm.Section_Search = Object("Search", menu.transform, false);
-            gm.SearchManager_Gene = gm.Section_Search.AddComponent<SearchManager_Gene>();
-            gm.SearchManager_Gene.container = gm.Section_Search;
-            gm.SearchManager_Gene.itemsButtons_list = new List<GameObject>();
-            gm.SearchManager_Gene.activeGenes = new List<string>();
+            GameObject search = gm.Section_Search = Section("Search", menu, gm.openFileSystem);
+            GameObject settings = gm.Section_Settings = Section("Settings", menu, gm.openFileSystem);
             Button("Select Data", main.transform, main.GetComponent<GB_SwitchMenu>(), "switchMenu", status);
             Button("Measure", main.transform, main.GetComponent<GB_SwitchMenu>(), "switchMenu", measure);
+            Button("Search", main.transform, main.GetComponent<GB_SwitchMenu>(), "switchMenu", search);
+            Button("Settings", main.transform, main.GetComponent<GB_SwitchMenu>(), "switchMenu", settings);
             GeneButton_GV geneButton = Button("Genes", main.transform, null, null).gameObject.AddComponent<GeneButton_GV>();
             Listen(geneButton.GetComponent<Button>(), geneButton, "Toggle");
             geneButton.geneVisuals = genes.gameObject;
@@ -129,6 +129,9 @@ namespace Genome3D.Host
             FileSystem(gm, data, status, fileSystem, main, templates);
             Measurements(gm, measure, main);
             panels.DataPanelPrefab = DataPanel(gm.MeasureManager.MeasureManager_Measure, templates);
+            Search(gm, search, main, templates);
+            Settings(gm.GV_SettingsManager, settings, main);
+            Screenshots(templates);
         }
 
         static Material Paint(Color color) => new Material(Shader.Find("Standard")) { color = color };
@@ -429,6 +432,121 @@ namespace Genome3D.Host
             Button("Measure", panel.transform, measure, "HoverPoint_Add", panel.gameObject);
             Button("Remove", panel.transform, panel, "Remove");
             return panel.gameObject;
+        }
+
+        // Search: a position typed on the number pads (SearchManager_Model), or a gene by name (SearchManager_Gene). Until a
+        // chromosome is chosen page 5 stands for the position's page 1, and while genes are off page 6 for the genes' page 2;
+        // the number pads are pages 3 and 4.
+        static void Search(GenomeManager gm, GameObject section, GameObject main, Transform templates)
+        {
+            SearchManager search = section.AddComponent<SearchManager>();
+            Transform pages = Object("Pages", section.transform).transform;
+            GameObject home = Object("Home", section.transform, false);
+            (search.species_txt, search.genomeSet_txt, search.modelSet_txt, search.chromosome_txt) = (Label("Species", home.transform), Label("Genome Set", home.transform), Label("Model Set", home.transform), Label("Chromosome", home.transform));
+            GameObject position = Object("Position", section.transform, false), gene = Object("Gene", section.transform, false);
+
+            SearchManager_Model form = position.AddComponent<SearchManager_Model>();
+            (form.Species, form.GenomeSet, form.ModelSet, form.Chromosome) = (Add<InputField>("Species", position), Add<InputField>("Genome Set", position), Add<InputField>("Model Set", position), Add<InputField>("Chromosome", position));
+            form.ChromosomeList = Add<Dropdown>("Chromosome List", position);
+            form.StartPos = form.startInputField = Add<InputField>("Start", position);
+            form.EndPos = form.endInputField = Add<InputField>("End", position);
+            // Each field opens its number pad and checks the range as it changes
+            GameObject Pad(InputField field, int type)
+            {
+                field.onValueChanged.AddPersistentListener(form, "EnableSubmitBtnCheck");
+                Listen(field.gameObject.AddComponent<Button>(), form, "ActivateNumpad", type);
+                NumberPadManager pad = Add<NumberPadManager>(field.name + " Pad", section);
+                pad.inputField = field;
+                foreach (char key in "1234567890")
+                    Button(key.ToString(), pad.transform, pad, "UpdateInputField", key.ToString());
+                Button("Delete", pad.transform, pad, "DeleteTextField");
+                Button("Clear", pad.transform, pad, "ClearTextField");
+                pad.gameObject.SetActive(false);
+                return pad.gameObject;
+            }
+            (form.start_numPad, form.end_numPad) = (Pad(form.StartPos, 1), Pad(form.EndPos, 2));
+            form.submitBtn = Button("Search", position.transform, form, "RunSearch");
+            (form.HoverMesh_prefab, form.searchMaterial) = (gm.HoverMeshManager.HoverMesh_prefab, gm.HoverMeshManager.searchMaterial);
+
+            // Genes whose name holds the text typed (from 3 letters on), a row each; a row chosen is flown to
+            SearchManager_Gene genes = gm.SearchManager_Gene = gene.AddComponent<SearchManager_Gene>();
+            genes.Gene = Add<InputField>("Name", gene);
+            genes.Gene.onValueChanged.AddPersistentListener(genes, "EnableSubmitBtnCheck");
+            genes.submitBtn = Button("Search", gene.transform, genes, "RunSearch");
+            genes.container = Object("Results", gene.transform);
+            (genes.itemsButtons_list, genes.activeGenes) = (new List<GameObject>(), new List<string>());
+            GeneSearch_Button row = Add<GeneSearch_Button>("Gene", templates);
+            Listen(row.gameObject.AddComponent<Button>(), row, "SelectItem");
+            (row.label, row.chromosome_label, row.startPos_label, row.endPos_label, row.direction_label, row.position_label) =
+                (Label("Name", row), Label("Chromosome", row), Label("Start", row), Label("End", row), Label("Strand", row), Label("Position", row));
+            genes.buttonPrefab = row.gameObject;
+
+            GameObject noChromosome = Object("No Chromosome", section.transform), noGenes = Object("No Genes", section.transform, false);
+            Label("Text", noChromosome.transform, "Choose a chromosome to search in");
+            Label("Text", noGenes.transform, "Show the genes to search them");
+            search.searchPanels = new[] { home, position, gene, form.start_numPad, form.end_numPad, noChromosome, noGenes };
+            search.searchPanelsBtns = new[] { "Home", "Position", "Gene" }.Select((name, i) => Button(name, pages, search, "EnablePanel", i).gameObject).ToArray();
+            search.searchPanelsDisabledBtns = new[] { "Position", "Gene" }.Select(name => Button(name + " (Off)", pages, null, null).gameObject).ToArray();
+            foreach (GameObject off in search.searchPanelsDisabledBtns)
+                off.GetComponent<Button>().interactable = false;
+            Button("Back", section.transform, section.GetComponent<GB_SwitchMenu>(), "switchMenu", main);
+        }
+
+        // Settings: each choice is saved, and applied by GV_SettingsManager
+        static void Settings(GV_SettingsManager settings, GameObject section, GameObject main)
+        {
+            void Row(string name, string method, params int[] values)
+            {
+                Transform row = Object(name, section.transform).transform;
+                foreach (int value in values)
+                    Button(value.ToString(), row, settings, method, value);
+            }
+            Row("Speed", "SetPlayerSpeed", 5, 10, 20);
+            Row("Model Scale", "SetModelScale", 1, 2, 3);
+            Row("Music", "SetSoundVolume", 0, 50, 100);
+            Transform colours = Object("World Colour", section.transform).transform;
+            foreach ((string name, int red, int green, int blue) in new[] { ("White", 255, 255, 255), ("Black", 0, 0, 0), ("Blue", 40, 60, 120) })
+                Listen(Listen(Button(name, colours, settings, "SetColorRed", red), settings, "SetColorGreen", green), settings, "SetColorBlue", blue);
+            Button("Back", section.transform, section.GetComponent<GB_SwitchMenu>(), "switchMenu", main);
+        }
+
+        // Screenshots: the button to take one (hidden while it is taken), the gallery, one shown large, and its share form
+        static void Screenshots(Transform templates)
+        {
+            ScreenshotSystem system = Add<ScreenshotSystem>("Screenshot [System]");
+            system.gameObject.AddComponent<Canvas>();
+            system.ScreenshotButtonContainer = Object("Buttons", system);
+            Button("Take", system.ScreenshotButtonContainer.transform, system, "TakeScreenshot");
+            Button("Screenshots", system.ScreenshotButtonContainer.transform, system, "ToggleScreenshotMenu");
+            GameObject menu = system.ScreenshotSystemContainer = Object("Menu", system, false);
+
+            ScreenshotSystem_ViewAll all = Add<ScreenshotSystem_ViewAll>("Gallery", menu);
+            (system.ScreenshotsContainer, all.ScreenshotSystem, all.imagesContainer) = (all.gameObject, system, Object("Images", all));
+            ScreenshotSystem_Thumbnail thumbnail = Add<ScreenshotSystem_Thumbnail>("Screenshot", templates);
+            Listen(thumbnail.gameObject.AddComponent<Button>(), thumbnail, "LoadImage");
+            (thumbnail.text, thumbnail.image) = (Label("Name", thumbnail), Add<Image>("Image", thumbnail));
+            all.screenshotSaved_prefab = thumbnail.gameObject;
+            Button("Delete All", all.transform, system, "DeleteAllScreenshots");
+            Button("Close", menu.transform, system, "MinimizeScreenshotMenu");
+
+            ScreenshotSystem_ViewSingle single = Add<ScreenshotSystem_ViewSingle>("View", menu);
+            (system.ScreenshotContainer, single.ScreenshotSystem) = (single.gameObject, system);
+            (single.image, single.file) = (Add<Image>("Image", single), Label("File", single));
+            EmailManagerForm share = single.EmailManagerForm = Add<EmailManagerForm>("Share", menu);
+            Listen(Button("Share", single.transform, single, "SetShare"), share.gameObject, "SetActive", true);
+            Button("Close", single.transform, single.gameObject, "SetActive", false);
+
+            // Shared by e-mail through the server
+            share.EmailManager = share.gameObject.AddComponent<EmailManager_GV>();
+            (share.Form_Container, share.Message_Container) = (Object("Form", share), Object("Sent", share));
+            Label("Text", share.Message_Container.transform, "The screenshot is on its way");
+            share.File_InputField = Add<InputField>("File", share.Form_Container);
+            share.Email_InputField = Add<InputField>("Email", share.Form_Container);
+            share.Email_InputField.onValueChanged.AddPersistentListener(share, "CheckValidateForm");
+            share.Submit_Button = Button("Send", share.Form_Container.transform, share, "Submit");
+            Button("Close", share.transform, share.gameObject, "SetActive", false);
+            single.gameObject.SetActive(false);
+            share.gameObject.SetActive(false);
         }
     }
 }

@@ -3,13 +3,14 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using GenomeBrowser;
+using Microsoft.AspNetCore.Builder;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
 namespace Genome3D.Tests
 {
-    // The older viewer, Development (Scene)_GV, as the host builds it, on the sample database (jobs 11 to 18, older side).
+    // The older viewer, Development (Scene)_GV, as the host builds it, on the sample database (jobs 11 to 20, 23 and 25, older side).
     public class DevelopmentTests : IDisposable
     {
         readonly TestData data = new TestData();
@@ -33,6 +34,7 @@ namespace Genome3D.Tests
 
         public void Dispose()
         {
+            Environment.SetEnvironmentVariable("GENOME3D_HOSTS", null);
             Console.SetError(console);
             data.Dispose();
         }
@@ -307,6 +309,159 @@ namespace Genome3D.Tests
             Load(2);
             Assert.Equal(state, PlayerPrefs.GetString("AutoSaveState"));
             Assert.DoesNotContain("Exception", log.ToString());
+        }
+
+        const string Search = "MainMenu/Search/";
+        const string Shots = "Screenshot [System]/Menu/";
+
+        // Back from the file system to the menu, then into one of its sections
+        void Open(string section) => Run("click MainMenu/FileSystem/Back", "click MainMenu/Status/Back", "click MainMenu/Menu/" + section);
+
+        // A number typed on the pad that the field opens
+        void Pad(string field, string number)
+        {
+            Run("click " + Search + "Position/" + field, "click " + Search + field + " Pad/Clear");
+            foreach (char key in number)
+                Run("click " + Search + field + " Pad/" + key);
+        }
+
+        bool SearchAllowed() => host.Find(Search + "Position/Search").GetComponent<Button>().interactable;
+
+        // The user flies from where they stood to just short of the highlighted region (Player.MovePlayer)
+        void AssertFlownTo(Vector3 from)
+        {
+            Vector3 centre = host.Find("HoverMesh(Clone)").GetComponent<Renderer>().bounds.center;
+            Assert.Equal(from + 0.97f * (centre - from - new Vector3(0.2f, 0.2f, 0.2f)), host.Find("Player").transform.position);
+        }
+
+        [Fact]
+        public void AGeneChosenFromTheListTypedAheadIsHighlightedAndTheUserFlownThere()
+        {
+            Start();
+            Load();
+            Open("Search");
+            Run("click " + Search + "Pages/Gene", "type " + Search + "Gene/Name noc", "wait 0.1");
+            Assert.Equal("NOC2L", host.Text(Search + "Gene/Results"));
+            Run("type " + Search + "Gene/Name so", "wait 0.1");
+            Assert.Equal("Results", host.Tree(Search + "Gene/Results"));
+
+            // A gene of the other chromosome: that one is drawn, the gene highlighted, and its panel opened
+            Run("type " + Search + "Gene/Name sox", "wait 0.1");
+            Assert.Equal("800000 - 900000", host.Text(Search + "Gene/Results/SOX11 (Button)/Position"));
+            Run("click " + Search + "Gene/Results/SOX11 (Button)");
+            Assert.False(host.Find(Search + "Gene/Results/SOX11 (Button)").GetComponent<Button>().interactable);
+            WaitFor(() => GameObject.Find("DataPanels/DataPanel(Clone)") != null);
+            Assert.EndsWith("2.csv-Spline", host.Find("RenderSystem/ModelVisuals").transform.GetChild(0).name);
+            Assert.Equal("Chromosome 2", host.Text(Panel + "/Chromosome"));
+            Assert.Equal("-  SOX11  800,000 - 900,000", host.Text(Panel + "/Tabs"));
+            // From the centre of the model drawn
+            AssertFlownTo(host.Find("RenderSystem/ModelVisuals").transform.GetChild(0).GetComponent<Renderer>().bounds.center);
+
+            // Its panel removed, the gene can be chosen again
+            Run("click " + Panel + "/Remove", "wait 0.1");
+            Assert.True(host.Find(Search + "Gene/Results/SOX11 (Button)").GetComponent<Button>().interactable);
+            Assert.DoesNotContain("Exception", log.ToString());
+        }
+
+        [Fact]
+        public void ARangeTypedOnTheNumberPadsIsHighlightedAndTheUserFlownThere()
+        {
+            Start();
+            Run("click MainMenu/Menu/Search");
+            Assert.Equal("Choose a chromosome to search in", host.Text(Search + "No Chromosome"));
+            Run("click " + Search + "Back");
+            Load();
+            Open("Search");
+            Assert.Equal(new[] { "Human", "GRCh38", "MDS", "1", "1" }, new[] { "Species", "Genome Set", "Model Set", "Chromosome", "Chromosome List" }.Select(field => host.Text(Search + "Position/" + field)));
+            Pad("Start", "500000");
+            Pad("End", "700000");
+            Vector3 from = host.Find("Player").transform.position;
+            Run("click " + Search + "Position/Search");
+            WaitFor(() => GameObject.Find("DataPanels/DataPanel(Clone)") != null);
+            Assert.Equal("500,000 - 700,000", host.Text(Panel + "/Bases"));
+            Assert.Equal("-  NOC2L  400,000 - 520,000", host.Text(Panel + "/Tabs"));
+            Assert.True(host.Find("HoverMesh(Clone)").GetComponent<MeshFilter>().sharedMesh.vertices.Length > 0);
+            AssertFlownTo(from);
+            Assert.DoesNotContain("Exception", log.ToString());
+        }
+
+        // The search is offered for a start from 0 before an end within the drawn model (1,950,000 bp)
+        [Fact]
+        public void TheRangeSearchedMustEndAfterItsStartAndWithinTheModel()
+        {
+            Start();
+            Load();
+            Open("Search");
+            Pad("Start", "500000");
+            Pad("End", "100000");
+            Assert.False(SearchAllowed());
+            Pad("End", "500000");
+            Assert.False(SearchAllowed());
+            Pad("End", "2000000");
+            Assert.False(SearchAllowed());
+            Pad("End", "1950000");
+            Assert.True(SearchAllowed());
+        }
+
+        [Fact]
+        public void AScreenshotIsTakenListedShownSharedAndDeleted()
+        {
+            using WebApplication server = GenomeServer.Server.Start(0, data.Folder);
+            Environment.SetEnvironmentVariable("GENOME3D_HOSTS", "3dgv.example=" + new Uri(server.Urls.First()).Authority);
+            Start();
+            Run("click Screenshot [System]/Buttons/Take");
+            Assert.Equal("Screenshot [System]", host.Tree("Screenshot [System]"));
+            host.Wait(0.5f);
+            string[] files = Directory.GetFiles(data.Folder + "/Screenshots");
+            Assert.Single(files);
+
+            Run("click Screenshot [System]/Buttons/Screenshots");
+            Assert.Equal(Path.GetFileName(files[0]), host.Text(Shots + "Gallery/Images/Screenshot 1"));
+            Run("click " + Shots + "Gallery/Images/Screenshot 1");
+            Assert.Equal(Path.GetFileName(files[0]), host.Text(Shots + "View/File"));
+            // What the screen showed: the world's colour
+            Texture2D shown = host.Find(Shots + "View/Image").GetComponent<Image>().sprite.texture;
+            Assert.Equal((Color32)host.Find("Player/Screen/Camera").GetComponent<Camera>().backgroundColor, (Color32)shown.GetPixel(10, 10));
+
+            Run("click " + Shots + "View/Share", "type " + Shots + "Share/Form/Email someone@example.org");
+            Assert.Equal(Path.GetFullPath(files[0]), Path.GetFullPath(host.Text(Shots + "Share/Form/File")));
+            Run("click " + Shots + "Share/Form/Send");
+            WaitFor(() => log.ToString().Contains("Form upload complete!"));
+            Assert.Equal(File.ReadAllBytes(files[0]), File.ReadAllBytes(data.Folder + "/Emails/1/Screenshot.jpg"));
+            Assert.Contains("email: someone@example.org", File.ReadAllLines(data.Folder + "/Emails/1/message.txt"));
+
+            Run("click " + Shots + "Gallery/Delete All", "wait 0.1");
+            Assert.Empty(Directory.GetFiles(data.Folder + "/Screenshots"));
+            Assert.Equal("Images", host.Tree(Shots + "Gallery/Images"));
+        }
+
+        [Fact]
+        public void SettingsApplyAtOnceAndAgainOnTheNextStart()
+        {
+            void AssertApplied()
+            {
+                Assert.Equal(new Color(40 / 255f, 60 / 255f, 120 / 255f), host.Find("Player/Screen/Camera").GetComponent<Camera>().backgroundColor);
+                Assert.Equal(0f, host.Find("SettingsManager").GetComponent<AudioSource>().volume);
+                Assert.Equal(Vector3.one * 2, host.Find("RenderSystem").transform.localScale);
+                Vector3 from = host.Find("Player").transform.position;
+                Run("key W 1", "wait 1.1");
+                Assert.Equal(20f, (host.Find("Player").transform.position - from).z, 1);
+            }
+            Start();
+            Load();
+            Open("Settings");
+            foreach (string choice in new[] { "Speed/20", "Model Scale/2", "Music/0", "World Colour/Blue" })
+                Run("click MainMenu/Settings/" + choice);
+            AssertApplied();
+
+            Start();
+            Load();
+            AssertApplied();
+            // Annotations are drawn double-sided: each triangle again, turned the other way
+            Run("click MainMenu/FileSystem/Tabs/Annotation", "click " + Annotation + "Scroll/H3K27ac", "click " + Annotation + "Advanced/Enable");
+            int[] triangles = Drawn().GetChild(0).GetComponent<MeshFilter>().sharedMesh.triangles;
+            int half = triangles.Length / 2;
+            Assert.Equal(triangles.Take(half).Select((vertex, i) => triangles[i - i % 3 + (3 - i % 3) % 3]), triangles.Skip(half));
         }
     }
 }
