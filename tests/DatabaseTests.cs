@@ -20,7 +20,8 @@ namespace Genome3D.Tests
         static readonly string[] Files =
         {
             "Human/GRCh38/Cells/GM12878/GM12878.json", "Human/GRCh38/Cells/GM12878/Models/MDS/1.csv", "Human/GRCh38/Cells/GM12878/Models/MDS/2.csv",
-            "Human/GRCh38/Genes/hg38_refGene.bed", "Human/GRCh38/Cells/GM12878/Annotations/H3K27ac.bed", "Human/GRCh38/Cells/GM12878/Annotations/CTCF.bed"
+            "Human/GRCh38/Genes/hg38_refGene.bed", "Human/GRCh38/Cells/GM12878/Annotations/H3K27ac.bed", "Human/GRCh38/Cells/GM12878/Annotations/CTCF.bed",
+            "Human/GRCh38/Genes/GeneInfo_DiseaseGeneSearch.json"
         };
         const string Content = "FileBrowser(Clone)/Canvas/Panel/ScrollView/Viewport/Content/";
 
@@ -107,7 +108,7 @@ namespace Genome3D.Tests
             host.Run("click Canvas/DownloadList/Databases/Default");
             host.Run("click Canvas/Download");
             WaitFor(() => Shown("Canvas/Done"));
-            Assert.Equal("6 / 6", host.Text("Canvas/DownloadProgress/ProgressBar/Fraction"));
+            Assert.Equal("7 / 7", host.Text("Canvas/DownloadProgress/ProgressBar/Fraction"));
             AssertDownloaded(data.Folder, Files);
             host.Run("click Canvas/Done");
             Assert.Equal("MainMenu_GV", SceneManager.GetActiveScene().name);

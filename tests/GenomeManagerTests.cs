@@ -100,7 +100,7 @@ namespace Genome3D.Tests
             Assert.Equal("/Human/GRCh38/Cells/GM12878/Models/MDS/1.csv", database.GetModelFile(settings, false));
             Assert.Equal(genomeSet + "/Genes/hg38_refGene/chr1.bed", database.GetGeneFile(settings, true));
             Assert.True(File.Exists(database.GetGeneFile(settings, true)));
-            Assert.Equal(genomeSet + "/Genes/hg38_refGene/", database.GetGeneFileFolder(settings, true));
+            Assert.Equal(genomeSet + "/Genes/", database.GetGeneFileFolder(settings, true));
             Assert.Equal(genomeSet + "/Cells/GM12878/Annotations/CTCF/chr1.bed", database.GetAnnotationFile(settings, "CTCF", true));
 
             // Search_Position_GV finds GenomeSettings["Chromosome"] among them and writes the chosen one back

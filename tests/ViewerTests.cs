@@ -235,8 +235,8 @@ namespace Genome3D.Tests
                 Directory.CreateDirectory(Path.GetDirectoryName(other + file));
                 File.Copy(GenomeSet + file, other + file);
             }
-            File.WriteAllText(GenomeSet + "Genes/hg38_refGene/GeneInfo_DiseaseGeneSearch.json", "{\"DiseaseGenes\":{\"Disease A\":[\"NOC2L\"]}}");
-            File.WriteAllText(other + "Genes/hg38_refGene/GeneInfo_DiseaseGeneSearch.json", "{\"DiseaseGenes\":{\"Disease B\":[\"SAMD11\",\"HES4\"]}}");
+            File.WriteAllText(GenomeSet + "Genes/GeneInfo_DiseaseGeneSearch.json", "{\"DiseaseGenes\":{\"Disease A\":[\"NOC2L\"]}}");
+            File.WriteAllText(other + "Genes/GeneInfo_DiseaseGeneSearch.json", "{\"DiseaseGenes\":{\"Disease B\":[\"SAMD11\",\"HES4\"]}}");
             string[] bookmarks = { "b1|Bookmark|/Human/GRCh38/GM12878/MDS/1.csv|1,2,3|True||b1.jpg| 5", "b2|Bookmark|/Human/GRCh38/GM12878/MDS/2.csv|4,5,6|False||b2.jpg| 5" };
             Directory.CreateDirectory(data.Folder + "/Bookmarks");
             File.WriteAllLines(data.Folder + "/Bookmarks/BookmarksGV.txt", bookmarks);

@@ -46,7 +46,7 @@ public class Database_GV : MonoBehaviour
     // The genes of the model's chromosome, from the split files of the genome set's first gene set
     public string GetGeneFile(Dictionary<string, string> settings, bool fullPath)
     {
-        return GetGeneFileFolder(settings, fullPath) + "chr" + GetChromosomeCode(settings) + ".bed";
+        return GetGeneFileFolder(settings, fullPath) + GetGeneSet(GetGenomeSetFolder(settings, true) + "Genes") + "/chr" + GetChromosomeCode(settings) + ".bed";
     }
 
     // The diseases of the genes of that chromosome, written beside it by DiseaseGeneDatabase_GV
@@ -55,10 +55,11 @@ public class Database_GV : MonoBehaviour
         return GetGeneFile(settings, fullPath) + ".txt";
     }
 
+    // The genome set's genes folder: its gene sets, the folders the cache splits them into, and the disease-search file
+    // (GeneInfo_DiseaseGeneSearch.json) that the database download brings beside them
     public string GetGeneFileFolder(Dictionary<string, string> settings, bool fullPath)
     {
-        string genesFolder = GetGenomeSetFolder(settings, fullPath) + "Genes/";
-        return genesFolder + GetGeneSet(GetGenomeSetFolder(settings, true) + "Genes") + "/";
+        return GetGenomeSetFolder(settings, fullPath) + "Genes/";
     }
 
     public string GetAnnotationFile(Dictionary<string, string> settings, string annotationKey, bool fullPath)
