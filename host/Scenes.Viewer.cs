@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using ChartAndGraph;
 using UnityEngine;
 using UnityEngine.UI;
@@ -308,8 +309,80 @@ namespace Genome3D.Host
             position.Submit_btn.interactable = false;
             position.HoverMesh_prefab = gm.HoverMeshManager.HoverMesh_prefab;
             position.searchMaterial = gm.HoverMeshManager.searchMaterial;
+            NumberPad(position.StartPosition_InputField, "StartPad");
+            NumberPad(position.EndPosition_InputField, "EndPad");
 
-            GameObject disease = search.Sections["SearchDisaese"];
+            GeneSearch(gm, search);
+            DiseaseSearch(gm, search.Sections["SearchDisaese"]);
+        }
+
+        // A number pad beside an input field: its keys append their digit, delete the last one, or clear it
+        static void NumberPad(InputField field, string name)
+        {
+            NumberPadManager pad = Add<NumberPadManager>(name, field.transform.parent);
+            pad.inputField = field;
+            foreach (char key in "1234567890")
+                Button(key.ToString(), pad, pad, "UpdateInputField", key.ToString());
+            Button("Delete", pad, pad, "DeleteTextField");
+            Button("Clear", pad, pad, "ClearTextField");
+        }
+
+        // The gene search: by name in the chromosome's gene file (rows of SearchGene_Button_GV), and the list of the
+        // genes of the genome's diseases (SearchGeneSystem_GV), whose Enable button flies to the chosen one
+        static void GeneSearch(GenomeManager_GV gm, Search_GV search)
+        {
+            Search_Gene_GV byName = search.Sections["SearchGene"].AddComponent<Search_Gene_GV>();
+            byName.GenomeManager = gm;
+            byName.Gene = Add<InputField>("Gene", byName);
+            byName.Gene.onValueChanged.AddPersistentListener(byName, "EnableSubmitBtnCheck");
+            byName.Submit_Btn = Button("Search", byName, byName, "RunSearch");
+            byName.Submit_Btn.interactable = false;
+            byName.container = Object("Results", byName);
+            byName.NoDataPanel = Label("NoResults", byName, "No gene found: type three letters or more of its name.").gameObject;
+            byName.ItemsButtons_List = new List<GameObject>();
+            byName.activeGenes = new List<string>();
+            byName.HoverMesh_prefab = gm.HoverMeshManager.HoverMesh_prefab;
+            byName.searchMaterial = gm.HoverMeshManager.searchMaterial;
+            GameObject row = new GameObject("Gene", typeof(Button), typeof(SearchGene_Button_GV));
+            Labels(row.GetComponent<SearchGene_Button_GV>());
+            byName.buttonPrefab = Prefab(Listen(row.GetComponent<Button>(), row.GetComponent<SearchGene_Button_GV>(), "SelectItem").gameObject);
+
+            SearchGeneSystem_GV genes = Add<SearchGeneSystem_GV>("DiseaseGenes", byName);
+            genes.GenomeManager = gm;
+            genes.Search = search;
+            genes.SearchDiseasesDatabase = genes.gameObject.AddComponent<SearchGeneDatabase_GV>();
+            genes.SearchDiseasesDatabase.FileSystem = gm.Database.FileSystem;
+            genes.HoverMesh_prefab = gm.HoverMeshManager.HoverMesh_prefab;
+            genes.searchMaterial = gm.HoverMeshManager.searchMaterial;
+            foreach (string section in genes.SectionContainers.Keys.Where(key => key != "DiseaseGenesSet").ToList())
+                genes.SectionContainers[section] = Object(section, genes, false);
+            Label("Text", genes.SectionContainers["DiseaseSearchDataNotExist"].transform, "This genome has no disease data.");
+
+            // One list shows the genes of all the diseases, or of the disease searched
+            RecyclableScrollerDemo_Genes list = genes.RecyclableScrollerDemo_Genes = genes.SectionContainers["DiseaseSearch"].AddComponent<RecyclableScrollerDemo_Genes>();
+            genes.SectionContainers["DiseaseGenesSet"] = list.gameObject;
+            list.SearchGeneSystem = genes;
+            list.SearchGeneDatabase = genes.SearchDiseasesDatabase;
+            list.Search_InputField = Add<InputField>("Search", list);
+            Button("All", list, genes, "ResetSearch");
+            list.Container = Object("Rows", list);
+            list.Row_Prefab = Row<GeneItem_GV>("Gene", (item, text) => item.Text = text);
+            genes.Enable_button = Button("Enable", list, genes, "EnableGene_manual").gameObject;
+            genes.Enable_button.SetActive(false);
+            genes.Disable_button = Button("Disable", list, genes, "DisableGene_manual").gameObject;
+            genes.Disable_button.GetComponent<Button>().interactable = false;
+        }
+
+        // A label for each Text field of the component, named after the field
+        static void Labels(Component component)
+        {
+            foreach (FieldInfo field in component.GetType().GetFields().Where(field => field.FieldType == typeof(Text)))
+                field.SetValue(component, Label(field.Name, component));
+        }
+
+        // The disease search: the diseases of the genome's gene-disease file, the genes of the one chosen, shown on the model
+        static void DiseaseSearch(GenomeManager_GV gm, GameObject disease)
+        {
             SearchDiseaseGeneSystem_GV diseases = disease.AddComponent<SearchDiseaseGeneSystem_GV>();
             diseases.GenomeManager = gm;
             diseases.GeneMaterialHighlighted = Colored("#9C27B0");

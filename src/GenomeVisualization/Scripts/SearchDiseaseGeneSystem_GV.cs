@@ -215,7 +215,7 @@ public class SearchDiseaseGeneSystem_GV : SerializedMonoBehaviour
         {
             // Highlight Genes                
             string _geneName = diseaseGenesList[i];
-            GameObject highlightedGenes = GenomeManager.GeneVisuals.GenesCurrentDict[_geneName];
+            GameObject highlightedGenes = GenomeManager.GeneVisuals.GenesCurrentDict.GetValueOrDefault(_geneName);
 
             if(highlightedGenes != null)
             {

@@ -142,7 +142,8 @@ public class Search_Gene_GV : SerializedMonoBehaviour
 
     public void RunSearch()
     {
-        StartCoroutine(RunSearch__enum());
+        StopCoroutine("RunSearch__enum");
+        StartCoroutine("RunSearch__enum");
     }
 
     public IEnumerator RunSearch__enum()

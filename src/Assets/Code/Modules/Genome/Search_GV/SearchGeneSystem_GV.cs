@@ -191,7 +191,7 @@ public class SearchGeneSystem_GV : SerializedMonoBehaviour
     public string GetGeneDiseaseFile(){
         string geneFileFolder = GenomeManager.Database.GetGeneFileFolder(GenomeManager.GenomeSettings, true);
 
-        return geneFileFolder;
+        return geneFileFolder + "GeneInfo_DiseaseGeneSearch.json";
     }
 
     

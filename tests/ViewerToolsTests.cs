@@ -1,0 +1,142 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Genome3D.Tests
+{
+    // The newer viewer's search (jobs 19 to 21) as the user does them in the
+    // host's GenomeViewer_GV, on the sample database.
+    public class ViewerToolsTests : IDisposable
+    {
+        readonly TestData data = new TestData();
+        Host.Host host = new Host.Host();
+        GenomeManager_GV manager;
+
+        const string Gene = "Menu/Search/SearchGene/";
+        const string Genes = Gene + "DiseaseGenes/DiseaseSearch/";
+        const string Position = "Menu/Search/SearchPosition/";
+        const string Diseases = "Menu/Search/SearchDisaese/";
+
+        public ViewerToolsTests() => data.CopySample();
+
+        public void Dispose()
+        {
+            data.Dispose();
+        }
+
+        // The viewer with its first model and its genes
+        void StartViewer()
+        {
+            manager = Viewer.Start(host);
+            Viewer.WaitForModel(host, manager);
+            Viewer.Until(host, () => manager.GeneVisuals.FinishedGeneRenders.Count == 1);
+        }
+
+        void OpenSearch(string section)
+        {
+            host.Run("click Menu/Bar/Search");
+            host.Run("click Menu/Search/SearchMenu/" + section);
+        }
+
+        // The search closes once the user has been flown to the region and it is kept
+        void WaitForSearch() => Viewer.Until(host, () => !manager.MenuSystem.MenuItems["Search"].activeSelf);
+
+        string[] Rows(string path) => host.Find(path).transform.Cast<Transform>().Select((row, i) => host.Text(path + "/" + row.name + "#" + (i + 1))).ToArray();
+
+        DataPanelData_GV Kept(string id) => manager.DataPanelManager.DataPanelsDatabase[id];
+
+        // From the user to the nearest point of the model in the region
+        float DistanceTo(int start, int end) => manager.ModelVisuals.GetCurrentModel_Model().Points.Where(p => p.Bp_index >= start && p.Bp_index <= end)
+            .Min(p => Vector3.Distance(manager.Player.GetPosition(), p.Position));
+
+        [Fact]
+        public void AGeneIsFoundByNameAsItIsTypedAndFromTheDiseaseGenesAndChoosingOneFliesTheUserToItsRegionWhichIsKept()
+        {
+            StartViewer();
+            OpenSearch("Gene");
+
+            // Keystrokes a frame apart: the results of the last one only, from three letters on
+            foreach (string typed in new[] { "S", "SA", "SAM", "SAMD" })
+                host.Run("type " + Gene + "Gene " + typed);
+            host.Wait(0.2f);
+            Assert.Equal(new[] { "SAMD11 (Button)" }, host.Find(Gene + "Results").transform.Cast<Transform>().Select(row => row.name));
+            host.Run("type " + Gene + "Gene ISG");
+            host.Wait(0.2f);
+            Assert.Equal(new[] { "ISG15" }, Rows(Gene + "Results"));
+            float before = DistanceTo(1500000, 1600000);
+            host.Run("click " + Gene + "Results/ISG15 (Button)");
+            WaitForSearch();
+            Assert.Equal(("SearchPosition", 1500000, 1600000), (Kept("1").Type, Kept("1").BasePair_Start, Kept("1").BasePair_End));
+            Assert.True(before > 20f && DistanceTo(1500000, 1600000) < 5f);
+
+            // The genes of the genome's diseases, filtered as typed; the chosen one is flown to with its Enable button
+            OpenSearch("Gene");
+            host.Run("type " + Genes + "Search S");
+            Assert.Equal(new[] { "ISG15", "SOX11" }, Rows(Genes + "Rows"));
+            host.Run("click " + Genes + "All");
+            Assert.Equal(new[] { "ISG15", "TPO", "SOX11" }, Rows(Genes + "Rows"));
+            host.Run("click " + Genes + "Rows/ISG15");
+            host.Run("click " + Genes + "Enable");
+            WaitForSearch();
+            Assert.Equal(("SearchPosition", 1500000, 1600000), (Kept("2").Type, Kept("2").BasePair_Start, Kept("2").BasePair_End));
+        }
+
+        [Fact]
+        public void APositionOnAnotherChromosomeIsTypedOnTheNumberPadAndAnEndBeforeTheStartIsNotTaken()
+        {
+            StartViewer();
+            OpenSearch("Position");
+            host.Run("select " + Position + "Chromosome 2.csv");
+            foreach (char digit in "500000")
+                host.Run("click " + Position + "StartPad/" + digit);
+            host.Run("type " + Position + "End 300000");
+            Assert.False(host.Find(Position + "Search").GetComponent<Button>().interactable);
+
+            host.Run("click " + Position + "StartPad/Delete");
+            Assert.Equal("50000", host.Text(Position + "Start"));
+            host.Run("click " + Position + "StartPad/Clear");
+            foreach (char digit in "200000")
+                host.Run("click " + Position + "StartPad/" + digit);
+            host.Run("click " + Position + "Search");
+            WaitForSearch();
+            Assert.Equal("2.csv", manager.GenomeSettings["Chromosome"]);
+            Assert.Equal(("SearchPosition", 200000, 300000, "2.csv"), (Kept("1").Type, Kept("1").BasePair_Start, Kept("1").BasePair_End, Kept("1").Chromosome));
+            Assert.Single(manager.HoverMeshSelectedManager.SelectedRegions);
+            Assert.True(DistanceTo(200000, 300000) < 5f);
+        }
+
+        [Fact]
+        public void ADiseaseShowsItsGenesOnTheModelInAPanelOfTheirOwnAndOneWhoseGenesAreOnAnotherChromosomeNothing()
+        {
+            StartViewer();
+            SearchDiseaseGeneSystem_GV diseases = manager.MenuSystem.MenuItems["Search"].GetComponentInChildren<SearchDiseaseGeneSystem_GV>(true);
+            OpenSearch("Disease");
+            Assert.Equal(new[] { "Immunodeficiency 38", "Thyroid dyshormonogenesis 2A", "Hypothyroidism, congenital, due to thyroid dyshormonogenesis", "Coffin-Siris syndrome 9" },
+                Rows(Diseases + "DiseaseSearch/Rows"));
+
+            // SOX11 is drawn with chromosome 2 only: on chromosome 1 there is nothing to show, and the search closes
+            host.Run("click " + Diseases + "DiseaseSearch/Rows/Coffin-Siris syndrome 9");
+            Assert.Equal(new[] { "SOX11" }, Rows(Diseases + "DiseaseGenesSet/Rows"));
+            host.Run("click " + Diseases + "DiseaseGenesSet/Show");
+            Assert.False(manager.MenuSystem.MenuItems["Search"].activeSelf);
+            host.Wait(0.5f);
+            Assert.Empty(manager.DataPanelManager.DataPanelsDatabase);
+
+            // ISG15: marked on the model, with a checkpoint line to it and a panel with its tab
+            OpenSearch("Disease");
+            host.Run("click " + Diseases + "DiseaseSearch/Rows/Immunodeficiency 38");
+            host.Run("click " + Diseases + "DiseaseGenesSet/Show");
+            Viewer.Until(host, () => manager.DataPanelManager.DataPanelsDatabase.Count == 1);
+            Assert.Equal(diseases.GeneMaterialHighlighted.color, manager.GeneVisuals.GenesCurrentDict["ISG15"].GetComponent<MeshRenderer>().material.color);
+            Assert.Single(manager.DataPanelManager.CheckPointManager.CheckpointsDatabase["1"].GetComponent<DataPanel_CheckPoint_GV>().HoverLines);
+            host.Run("click Menu/Bar/DataPanels");
+            host.Run("click Menu/DataPanels/List/Items/DataPanelItem(Clone)");
+            string panel = "Menu/DataPanels/Panel/DataPanel(Clone)/";
+            Assert.Equal("1500000 - 1600000", host.Text(panel + "BasePairs"));
+            Assert.Equal(new[] { "ISG15" }, host.Find(panel + "Tabs").GetComponent<Dropdown>().options.Select(option => option.text));
+        }
+}
+}
