@@ -485,6 +485,8 @@ namespace Genome3D.Host
             foreach (string section in bookmarks.Sections.Keys.ToList())
                 bookmarks.Sections[section] = Object(section, parent, section == "MainMenu");
             Transform main = bookmarks.Sections["MainMenu"].transform;
+            Button("Save", main, bookmarks, "SaveBookmark");
+            Button("View All", main, bookmarks, "LoadSection", "ViewBookmarks");
             Button("List", main, bookmarks, "LoadBookmarks");
             Button("Delete", main, bookmarks, "DeleteBookmark");
             bookmarks.container = Object("Rows", main);
@@ -492,10 +494,36 @@ namespace Genome3D.Host
             bookmarks.BookmarkBtn_prefab = Prefab(Listen(row.GetComponent<Button>(), row.GetComponent<BookmarkSystem_Button>(), "SelectItem").gameObject);
             bookmarks.BookmarkMessage_deleted = Label("Deleted", main, "Bookmark deleted.").gameObject;
             bookmarks.BookmarkMessage_deleted.SetActive(false);
-            bookmarks.NoDataPanel = Label("NoData", main, "No bookmarks yet.").gameObject;
-            bookmarks.NoDataPanel.SetActive(false);
             bookmarks.BookmarkTmp = Add<BookmarkSystem_Button>("BookmarkTmp", bookmarks);
             bookmarks.BookmarkTmp.BookmarkSystem = bookmarks;
+
+            // All bookmarks with their pictures, each loaded or previewed
+            BookmarkSystem_ViewAll_GV all = bookmarks.Sections["ViewBookmarks"].AddComponent<BookmarkSystem_ViewAll_GV>();
+            all.BookmarkSystem = bookmarks;
+            all.ItemContainer = Object("Items", all);
+            bookmarks.NoDataPanel = Label("NoData", all, "No bookmarks yet.").gameObject;
+            Button("Back", all, bookmarks, "LoadSection", "MainMenu");
+            GameObject element = new GameObject("Bookmark", typeof(BookmarkElement_GV));
+            BookmarkElement_GV elementScript = element.GetComponent<BookmarkElement_GV>();
+            Labels(elementScript);
+            elementScript.BookmarkImage_image = Add<Image>("Picture", element);
+            Button("Load", elementScript, elementScript, "LoadBookmark");
+            Button("Preview", elementScript, elementScript, "LoadBookmarkPreview");
+            all.BookmarkElement_prefab = Prefab(element);
+
+            // The bookmark just saved, and the one previewed (loaded or deleted from there)
+            BookmarkSystem_Saved_GV saved = bookmarks.BookmarkSystem_Saved = bookmarks.Sections["SavedBookmark"].AddComponent<BookmarkSystem_Saved_GV>();
+            saved.BookmarkSystem = bookmarks;
+            Labels(saved);
+            saved.BookmarkImage_image = Add<Image>("Picture", saved);
+            Button("Back", saved, bookmarks, "LoadSection", "MainMenu");
+            BookmarkSystem_Preview_GV preview = bookmarks.Sections["PreviewBookmark"].AddComponent<BookmarkSystem_Preview_GV>();
+            preview.BookmarkSystem = bookmarks;
+            Labels(preview);
+            preview.BookmarkImage_image = Add<Image>("Picture", preview);
+            Button("Load", preview, preview, "LoadBookmark");
+            Button("Delete", preview, preview, "DeleteBookmark");
+            Button("Back", preview, bookmarks, "LoadSection", "ViewBookmarks");
         }
     }
 }

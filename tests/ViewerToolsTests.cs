@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Genome3D.Tests
 {
-    // The newer viewer's search (jobs 19 to 21) as the user does them in the
+    // The newer viewer's search and bookmarks (jobs 19 to 22) as the user does them in the
     // host's GenomeViewer_GV, on the sample database.
     public class ViewerToolsTests : IDisposable
     {
@@ -19,6 +19,9 @@ namespace Genome3D.Tests
         const string Genes = Gene + "DiseaseGenes/DiseaseSearch/";
         const string Position = "Menu/Search/SearchPosition/";
         const string Diseases = "Menu/Search/SearchDisaese/";
+        const string Bookmarks = "Menu/Bookmarks/";
+
+        string Bookmark => data.Folder + "/Bookmarks/BookmarksGV.txt";
 
         public ViewerToolsTests() => data.CopySample();
 
@@ -137,6 +140,100 @@ namespace Genome3D.Tests
             string panel = "Menu/DataPanels/Panel/DataPanel(Clone)/";
             Assert.Equal("1500000 - 1600000", host.Text(panel + "BasePairs"));
             Assert.Equal(new[] { "ISG15" }, host.Find(panel + "Tabs").GetComponent<Dropdown>().options.Select(option => option.text));
+        }
+
+        void EnableAnnotation(string key)
+        {
+            host.Run("click Menu/Bar/Genome");
+            host.Run("click Menu/Genome/Sections/Annotations");
+            host.Run("click " + Viewer.Genome + "Annotations/Items/" + key + "/Off");
+            Viewer.Until(host, () => manager.AnnotationVisuals.GetAnnotationKeyState(key) == 1);
+        }
+
+        void SaveBookmark()
+        {
+            host.Run("click Menu/Bar/Bookmarks");
+            host.Run("click " + Bookmarks + "MainMenu/Save");
+            Viewer.Until(host, () => GameObject.Find(Bookmarks + "SavedBookmark") != null);
+        }
+
+        [Fact]
+        public void TheViewIsSavedWithItsPictureListedPreviewedLoadedAndDeletedAndTheLastStateLoadsOnStart()
+        {
+            StartViewer();
+            EnableAnnotation("CTCF");
+            host.Run("key S 1");
+            host.Wait(1.2f);
+            Vector3 position = manager.Player.GetPosition();
+            SaveBookmark();
+            host.Wait(1.2f);
+            Assert.Equal(("1.csv", "CTCF", "True"), (host.Text(Bookmarks + "SavedBookmark/Chromosome_text"), host.Text(Bookmarks + "SavedBookmark/Annotations_text"), host.Text(Bookmarks + "SavedBookmark/GenesEnabled_text")));
+            Assert.NotNull(host.Find(Bookmarks + "SavedBookmark/Picture").GetComponent<Image>().sprite);
+
+            // Elsewhere, the bookmark listed with its picture brings back its model, place, genes and annotations
+            Viewer.Chromosome(host, manager, "2.csv");
+            host.Run("click Menu/Bar/Bookmarks");
+            host.Run("click " + Bookmarks + "SavedBookmark/Back");
+            host.Run("click " + Bookmarks + "MainMenu/View All");
+            Assert.Equal("1.csv", host.Text(Bookmarks + "ViewBookmarks/Items/Bookmark(Clone)/Chromosome_text"));
+            Assert.NotNull(host.Find(Bookmarks + "ViewBookmarks/Items/Bookmark(Clone)/Picture").GetComponent<Image>().sprite);
+            host.Run("click " + Bookmarks + "ViewBookmarks/Items/Bookmark(Clone)/Load");
+            Viewer.WaitForModel(host, manager);
+            Viewer.Until(host, () => manager.AnnotationVisuals.GetAnnotationKeyState("CTCF") == 1 && manager.GeneVisuals.GenesEnabled);
+            Assert.Equal("1.csv", manager.GenomeSettings["Chromosome"]);
+            Assert.True(Vector3.Distance(position, manager.Player.GetPosition()) < 0.01f);
+
+            // The last state loads on start
+            host = new Host.Host();
+            StartViewer();
+            Viewer.Until(host, () => manager.AnnotationVisuals.GetAnnotationKeyState("CTCF") == 1);
+            Assert.Equal("1.csv", manager.GenomeSettings["Chromosome"]);
+            Assert.True(Vector3.Distance(position, manager.Player.GetPosition()) < 0.01f);
+
+            // Previewed, then deleted from the preview
+            host.Run("click Menu/Bar/Bookmarks");
+            host.Run("click " + Bookmarks + "MainMenu/View All");
+            host.Run("click " + Bookmarks + "ViewBookmarks/Items/Bookmark(Clone)/Preview");
+            host.Wait(1.2f);
+            Assert.Equal(("1.csv", "CTCF"), (host.Text(Bookmarks + "PreviewBookmark/Chromosome_text"), host.Text(Bookmarks + "PreviewBookmark/Annotations_text")));
+            Assert.NotNull(host.Find(Bookmarks + "PreviewBookmark/Picture").GetComponent<Image>().sprite);
+            host.Run("click " + Bookmarks + "PreviewBookmark/Delete");
+            Assert.Empty(File.ReadAllLines(Bookmark));
+            host.Run("click " + Bookmarks + "MainMenu/View All");
+            Assert.True(host.Find(Bookmarks + "ViewBookmarks/NoData").activeSelf);
+        }
+
+        [Fact]
+        public void ABookmarkLineHoldsTheViewAndBothItsReadersParseItBack()
+        {
+            StartViewer();
+            Viewer.Chromosome(host, manager, "2.csv");
+            EnableAnnotation("H3K27ac");
+            EnableAnnotation("CTCF");
+            host.Run("click Menu/Bar/Genome");
+            host.Run("click Menu/Genome/Sections/Genes");
+            host.Run("click " + Viewer.Genome + "Genes/Off");
+            Vector3 position = manager.Player.GetPosition();
+            SaveBookmark();
+
+            string[] line = File.ReadAllLines(Bookmark).Single().Split('|');
+            Assert.Equal(8, line.Length);
+            Assert.Equal(("Bookmark", "/Human/GRCh38/GM12878/MDS/2.csv", "False", "H3K27ac,CTCF", " 5"), (line[1], line[2], line[4], line[5], line[7]));
+            Assert.True(File.Exists(data.Folder + "/Bookmarks/" + line[6]));
+
+            // The view-all list reads the file (BookmarkSystem_GV), the main list's rows read the line (BookmarkSystem_Button)
+            host.Run("click " + Bookmarks + "SavedBookmark/Back");
+            host.Run("click " + Bookmarks + "MainMenu/View All");
+            BookmarkData all = manager.BookmarkSystem.BookmarkDatabase.Single();
+            host.Run("click " + Bookmarks + "ViewBookmarks/Back");
+            host.Run("click " + Bookmarks + "MainMenu/List");
+            BookmarkData row = host.Find(Bookmarks + "MainMenu/Rows/Bookmark 0 (Button)").GetComponent<BookmarkSystem_Button>().Bookmark;
+            foreach (BookmarkData bookmark in new[] { all, row })
+            {
+                Assert.Equal((line[0], "Human", "GRCh38", "GM12878", "MDS", "2.csv"), (bookmark.BookmarkID, bookmark.Species, bookmark.GenomeSet, bookmark.CellType, bookmark.ModelSet, bookmark.Chromosome));
+                Assert.Equal((false, "H3K27ac,CTCF", 5f, line[6]), (bookmark.GenesEnabled, bookmark.Annotations, bookmark.Scale, bookmark.BookmarkImage));
+                Assert.True(Vector3.Distance(position, bookmark.PositionVector) < 0.001f);
+            }
         }
 }
 }

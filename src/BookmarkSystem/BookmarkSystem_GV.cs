@@ -238,7 +238,7 @@ public class BookmarkSystem_GV : SerializedMonoBehaviour
             {"ModelSet",  bookmark.ModelSet},
             {"Chromosome",  bookmark.Chromosome},
             {"Genes",  "Off"},
-            {"Annotations",  ""}
+            {"Annotations",  bookmark.Annotations}
         };
 
         this.GenomeManager.Settings.UpdateSettings("SETTING__GenomeScale", bookmark.Scale.ToString());
