@@ -34,6 +34,7 @@ namespace Genome3D.Host
             ViewerPlayer(gm);
             ViewerVisuals(gm);
             ViewerMenu(gm);
+            Screenshots(gm);
             gm.AudioManager = Add<AudioManager_GV>("Audio", gm);
             gm.AudioManager.BackgroundMusicAudioSource = gm.AudioManager.gameObject.AddComponent<AudioSource>();
             gm.AudioManager.SoundClip_prefab = Prefab(Add<AudioSource>("SoundClip").gameObject);
@@ -471,6 +472,58 @@ namespace Genome3D.Host
             tabScript.DataPanel_Graph.Graph = tabScript.DataPanel_Graph.gameObject.AddComponent<GraphChart>();
             panelScript.DataPanelTab_Prefab = Prefab(tab);
             panels.DataPanel_Prefab = Prefab(panel);
+        }
+
+        // The screenshot button (its canvas hidden while the screen is read) and the gallery: the pictures, one viewed,
+        // deleted, its folder opened or the picture mailed through the server (EmailManagerForm, EmailManager_GV)
+        static void Screenshots(GenomeManager_GV gm)
+        {
+            ScreenshotSystem_GV shots = Add<ScreenshotSystem_GV>("Screenshots");
+            shots.GenomeManager = gm;
+            shots.ScreenshotButtonContainer = shots.gameObject;
+            shots.gameObject.AddComponent<Canvas>();
+            Button("Screenshot", shots, shots, "TakeScreenshot");
+            Button("Gallery", shots, shots, "ToggleScreenshotMenu");
+            shots.ScreenshotSystemContainer = Object("Menu", shots, false);
+            foreach (string section in shots.Sections.Keys.ToList())
+                shots.Sections[section] = Object(section, shots.ScreenshotSystemContainer.transform, section == "MainMenu");
+            Transform main = shots.Sections["MainMenu"].transform;
+            Button("View All", main, shots, "LoadSection", "ViewScreenshots");
+            Button("Delete All", main, shots, "DeleteAllScreenshots");
+            Button("Close", main, shots, "MinimizeScreenshotMenu");
+
+            ScreenshotSystem_ViewAll_GV all = shots.Sections["ViewScreenshots"].AddComponent<ScreenshotSystem_ViewAll_GV>();
+            shots.ScreenshotsContainer = all.gameObject;
+            all.ScreenshotSystem = shots;
+            all.imagesContainer = Object("Images", all);
+            all.LoadingObject = Label("Loading", all, "Loading the screenshots...").gameObject;
+            Button("Back", all, shots, "LoadSection", "MainMenu");
+            GameObject thumbnail = new GameObject("Screenshot", typeof(Button), typeof(ScreenshotSystem_Thumbnail_GV));
+            ScreenshotSystem_Thumbnail_GV thumbnailScript = thumbnail.GetComponent<ScreenshotSystem_Thumbnail_GV>();
+            thumbnailScript.text = Label("Name", thumbnailScript);
+            thumbnailScript.image = Add<Image>("Picture", thumbnail);
+            all.screenshotSaved_prefab = Prefab(Listen(thumbnail.GetComponent<Button>(), thumbnailScript, "LoadImage").gameObject);
+
+            ScreenshotSystem_ViewSingle_GV single = shots.Sections["ViewThumbnail"].AddComponent<ScreenshotSystem_ViewSingle_GV>();
+            shots.ScreenshotContainer = single.gameObject;
+            single.ScreenshotSystem = shots;
+            single.file = Label("Name", single);
+            single.image = Add<Image>("Picture", single);
+            Button("Delete", single, single, "DeleteScreenshot");
+            Button("Open Folder", single, single, "OpenImagesFolder");
+            Listen(Button("Share", single, single, "SetShare"), shots, "LoadSection", "ShareScreenshot");
+            Button("Back", single, shots, "LoadSection", "ViewScreenshots");
+
+            EmailManagerForm form = single.EmailManagerForm = shots.Sections["ShareScreenshot"].AddComponent<EmailManagerForm>();
+            form.EmailManager = form.gameObject.AddComponent<EmailManager_GV>();
+            form.Form_Container = Object("Form", form);
+            form.File_InputField = Add<InputField>("File", form.Form_Container);
+            form.Email_InputField = Add<InputField>("Email", form.Form_Container);
+            form.Email_InputField.onValueChanged.AddPersistentListener(form, "CheckValidateForm");
+            form.Submit_Button = Button("Send", form.Form_Container.transform, form, "Submit");
+            form.Message_Container = Object("Message", form, false);
+            Label("Text", form.Message_Container.transform, "The screenshot is on its way.");
+            Button("Back", form, shots, "LoadSection", "ViewThumbnail");
         }
 
         // The bookmarks kept by BookmarkSystem_GV (on the menu's canvas, which it hides for the bookmark's picture) and their list

@@ -1,25 +1,28 @@
 using System;
 using System.IO;
 using System.Linq;
+using Microsoft.AspNetCore.Builder;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
 namespace Genome3D.Tests
 {
-    // The newer viewer's search and bookmarks (jobs 19 to 22) as the user does them in the
+    // The newer viewer's search, bookmarks, screenshots and email (jobs 19 to 24) as the user does them in the
     // host's GenomeViewer_GV, on the sample database.
     public class ViewerToolsTests : IDisposable
     {
         readonly TestData data = new TestData();
         Host.Host host = new Host.Host();
         GenomeManager_GV manager;
+        WebApplication server;
 
         const string Gene = "Menu/Search/SearchGene/";
         const string Genes = Gene + "DiseaseGenes/DiseaseSearch/";
         const string Position = "Menu/Search/SearchPosition/";
         const string Diseases = "Menu/Search/SearchDisaese/";
         const string Bookmarks = "Menu/Bookmarks/";
+        const string Shots = "Screenshots/Menu/";
 
         string Bookmark => data.Folder + "/Bookmarks/BookmarksGV.txt";
 
@@ -27,6 +30,8 @@ namespace Genome3D.Tests
 
         public void Dispose()
         {
+            Environment.SetEnvironmentVariable("GENOME3D_HOSTS", null);
+            server?.DisposeAsync().AsTask().Wait();
             data.Dispose();
         }
 
@@ -234,6 +239,92 @@ namespace Genome3D.Tests
                 Assert.Equal((false, "H3K27ac,CTCF", 5f, line[6]), (bookmark.GenesEnabled, bookmark.Annotations, bookmark.Scale, bookmark.BookmarkImage));
                 Assert.True(Vector3.Distance(position, bookmark.PositionVector) < 0.001f);
             }
+        }
+
+        string[] Screenshots() => Directory.GetFiles(data.Folder + "/Screenshots");
+
+        void TakeScreenshot(string how)
+        {
+            host.Run(how);
+            Viewer.Until(host, () => Screenshots().Length == 1);
+        }
+
+        void ViewScreenshot()
+        {
+            host.Run("click Screenshots/Gallery");
+            host.Run("click " + Shots + "MainMenu/View All");
+            host.Wait(0.2f);
+            host.Run("click " + Shots + "ViewScreenshots/Images/Screenshot 1");
+        }
+
+        [Fact]
+        public void AScreenshotIsTakenWithTheButtonOrF2ViewedInTheGalleryAndDeletedOneOrAll()
+        {
+            StartViewer();
+            TakeScreenshot("click Screenshots/Screenshot");
+            string name = Path.GetFileName(Screenshots()[0]);
+            host.Run("click Screenshots/Gallery");
+            host.Run("click " + Shots + "MainMenu/View All");
+            host.Wait(0.2f);
+            Assert.Equal(new[] { name }, Rows(Shots + "ViewScreenshots/Images"));
+
+            // The picture is the screen: the camera's background, nothing drawing over it here
+            host.Run("click " + Shots + "ViewScreenshots/Images/Screenshot 1");
+            Assert.Equal(name, host.Text(Shots + "ViewThumbnail/Name"));
+            Texture2D picture = host.Find(Shots + "ViewThumbnail/Picture").GetComponent<Image>().sprite.texture;
+            Assert.Equal((Screen.width, Screen.height), (picture.width, picture.height));
+            Color32 background = Camera.main.backgroundColor, pixel = picture.GetPixel(Screen.width / 2, Screen.height / 2);
+            Assert.Equal((background.r, background.g, background.b), (pixel.r, pixel.g, pixel.b));
+
+            // Deleted from its view, the gallery is empty; F2 takes one from anywhere, Delete All removes them
+            host.Run("click " + Shots + "ViewThumbnail/Delete");
+            Assert.Empty(Screenshots());
+            host.Wait(0.2f);
+            Assert.Empty(host.Find(Shots + "ViewScreenshots/Images").transform.Cast<Transform>());
+            host.Run("click " + Shots + "ViewScreenshots/Back");
+            TakeScreenshot("key F2");
+            host.Run("click " + Shots + "MainMenu/Delete All");
+            Assert.Empty(Screenshots());
+        }
+
+        [Fact]
+        public void AScreenshotIsMailedThroughTheServerWhichKeepsItAndABadAddressIsRefused()
+        {
+            string folder = Path.Combine(data.Folder, "Server");
+            Directory.CreateDirectory(folder);
+            server = GenomeServer.Server.Start(0, folder);
+            Environment.SetEnvironmentVariable("GENOME3D_HOSTS", "3dgv.example=" + new Uri(server.Urls.First()).Authority);
+            StartViewer();
+            TakeScreenshot("click Screenshots/Screenshot");
+            ViewScreenshot();
+            host.Run("click " + Shots + "ViewThumbnail/Share");
+            Assert.Equal(Screenshots()[0], host.Text(Shots + "ShareScreenshot/Form/File"));
+
+            string send = Shots + "ShareScreenshot/Form/Send";
+            host.Run("type " + Shots + "ShareScreenshot/Form/Email someone@lab");
+            Assert.False(host.Find(send).GetComponent<Button>().interactable);
+            host.Run("type " + Shots + "ShareScreenshot/Form/Email someone@lab.example.org");
+            host.Run("click " + send);
+            Assert.True(host.Find(Shots + "ShareScreenshot/Message").activeSelf);
+            string email = folder + "/Emails/1/";
+            bool Received()
+            {
+                try
+                {
+                    return File.ReadAllBytes(email + "Screenshot.jpg").SequenceEqual(File.ReadAllBytes(Screenshots()[0]));
+                }
+                catch (IOException)
+                {
+                    return false;
+                }
+            }
+            Viewer.Until(host, Received);
+            Assert.Equal(new[] { "email: someone@lab.example.org", "content: Screenshot of 3DGV" }, File.ReadAllLines(email + "message.txt"));
+
+            // The address is offered for the next share
+            host.Run("click " + Shots + "ShareScreenshot/Back");
+            host.Run("click " + Shots + "ViewThumbnail/Share");
+            Assert.Equal("someone@lab.example.org", host.Text(Shots + "ShareScreenshot/Form/Email"));
         }
 }
 }
