@@ -180,6 +180,7 @@ namespace Genome3D.Host
             Button("Close", panel.transform, panel, "SetActive", false);
             SettingsManager_GV settings = gm.Settings.SettingsManager = panel.AddComponent<SettingsManager_GV>();
             settings.Settings = gm.Settings;
+            Button("Reset", panel.transform, settings, "ResetSettingsToDefault");
             foreach (string section in settings.SectionContainers.Keys.ToList())
             {
                 settings.SectionTabs[section] = Button(section, panel.transform, settings, "EnableSection", section).gameObject;

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Genome3D.Tests
 {
-    // The newer viewer's search, bookmarks, screenshots and email (jobs 19 to 24) as the user does them in the
+    // The newer viewer's search, bookmarks, screenshots, email and settings (jobs 19 to 25) as the user does them in the
     // host's GenomeViewer_GV, on the sample database.
     public class ViewerToolsTests : IDisposable
     {
@@ -325,6 +325,74 @@ namespace Genome3D.Tests
             host.Run("click " + Shots + "ShareScreenshot/Back");
             host.Run("click " + Shots + "ViewThumbnail/Share");
             Assert.Equal("someone@lab.example.org", host.Text(Shots + "ShareScreenshot/Form/Email"));
+        }
+    
+        // A setting's slider value or On / Off button, in its section of the settings
+        void Set(string section, string setting, string value)
+        {
+            host.Run("click Menu/Settings/" + section);
+            string item = "Menu/Settings/" + section + " Settings/" + setting;
+            host.Run(char.IsDigit(value[0]) ? "select " + item + "/Slider " + value : "click " + item + "/" + value + " (Button)");
+        }
+
+        // Every setting away from its default
+        void ChangeEverySetting()
+        {
+            host.Run("click Menu/Bar/Settings");
+            Set("User", "UserSpeed", "3");
+            Set("User", "DeveloperMode", "On");
+            Set("User", "TutorialAutoMode", "Off");
+            Set("Sound", "MusicVolume", "20");
+            Set("Genome", "AutoEnableGenes", "Off");
+            Set("Genome", "AnnotationConfidenceMode", "On");
+            Set("Genome", "HoverSelectionWidth", "80");
+            Set("Genome", "GenomeScale", "6");
+            Viewer.WaitForModel(host, manager);
+        }
+
+        // What each setting names, as the managers hold it
+        (float, float, float, bool, string, int, bool, bool) Applied() => (host.Find("Player/Screen/Controller").GetComponent<ControllerScreen_GV>().SpeedMain,
+            manager.AudioManager.BackgroundMusicAudioSource.volume, manager.ModelVisuals.GenomeScale, manager.GeneVisuals.GenesEnabled,
+            manager.AnnotationConfidenceMode, manager.HoverMeshManager.HoverSelectionWidth, GameObject.Find("Log/Console") != null, manager.TutoriaManager.AutoLoadTutorial);
+
+        [Fact]
+        public void EachSettingChangesWhatItNamesAndResetBringsBackTheDefaults()
+        {
+            StartViewer();
+            var defaults = (1f, 0.5f, 5f, true, "Off", 50, false, true);
+            Assert.Equal(defaults, Applied());
+            ChangeEverySetting();
+            Assert.Equal((3f, 0.2f, 6f, false, "On", 80, true, false), Applied());
+            Assert.False(manager.TutoriaManager.AutoLoadMessageBox.activeSelf);
+
+            host.Run("click Menu/Settings/Reset");
+            Viewer.WaitForModel(host, manager);
+            Viewer.Until(host, () => manager.GeneVisuals.GenesEnabled);
+            Assert.Equal(defaults, Applied());
+            host.Run("click Menu/Settings/Genome");
+            Assert.Equal(("5", "50"), (host.Text("Menu/Settings/Genome Settings/GenomeScale/Value"), host.Text("Menu/Settings/Genome Settings/HoverSelectionWidth/Value")));
+            Assert.False(host.Find("Menu/Settings/Genome Settings/AutoEnableGenes/On (Button)").GetComponent<Button>().interactable);
+        }
+
+        [Fact]
+        public void EachSettingIsReadOnTheNextStartUnderTheKeyItIsWrittenUnderAndTheTutorialOpensAsItSays()
+        {
+            StartViewer();
+            Assert.True(GameObject.Find("Menu/Tutorial/AutoLoad") != null);
+            ChangeEverySetting();
+
+            // The confidence mode goes back to Off on every start, as Settings_GV.Setup says
+            host = new Host.Host();
+            manager = Viewer.Start(host);
+            Viewer.WaitForModel(host, manager);
+            Assert.Equal((3f, 0.2f, 6f, false, "Off", 80, true, false), Applied());
+            Assert.False(manager.MenuSystem.MenuItems["Tutorial"].activeSelf);
+            host.Run("click Menu/Bar/Settings");
+            host.Run("click Menu/Settings/User");
+            Assert.Equal("3", host.Text("Menu/Settings/User Settings/UserSpeed/Value"));
+            Assert.False(host.Find("Menu/Settings/User Settings/TutorialAutoMode/Off (Button)").GetComponent<Button>().interactable);
+            host.Run("click Menu/Settings/Sound");
+            Assert.Equal("20", host.Text("Menu/Settings/Sound Settings/MusicVolume/Value"));
         }
 }
 }
