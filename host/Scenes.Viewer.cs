@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using ChartAndGraph;
 using UnityEngine;
 using UnityEngine.UI;
@@ -33,6 +34,7 @@ namespace Genome3D.Host
             ViewerPlayer(gm);
             ViewerVisuals(gm);
             ViewerMenu(gm);
+            Screenshots(gm);
             gm.AudioManager = Add<AudioManager_GV>("Audio", gm);
             gm.AudioManager.BackgroundMusicAudioSource = gm.AudioManager.gameObject.AddComponent<AudioSource>();
             gm.AudioManager.SoundClip_prefab = Prefab(Add<AudioSource>("SoundClip").gameObject);
@@ -178,6 +180,7 @@ namespace Genome3D.Host
             Button("Close", panel.transform, panel, "SetActive", false);
             SettingsManager_GV settings = gm.Settings.SettingsManager = panel.AddComponent<SettingsManager_GV>();
             settings.Settings = gm.Settings;
+            Button("Reset", panel.transform, settings, "ResetSettingsToDefault");
             foreach (string section in settings.SectionContainers.Keys.ToList())
             {
                 settings.SectionTabs[section] = Button(section, panel.transform, settings, "EnableSection", section).gameObject;
@@ -308,8 +311,80 @@ namespace Genome3D.Host
             position.Submit_btn.interactable = false;
             position.HoverMesh_prefab = gm.HoverMeshManager.HoverMesh_prefab;
             position.searchMaterial = gm.HoverMeshManager.searchMaterial;
+            NumberPad(position.StartPosition_InputField, "StartPad");
+            NumberPad(position.EndPosition_InputField, "EndPad");
 
-            GameObject disease = search.Sections["SearchDisaese"];
+            GeneSearch(gm, search);
+            DiseaseSearch(gm, search.Sections["SearchDisaese"]);
+        }
+
+        // A number pad beside an input field: its keys append their digit, delete the last one, or clear it
+        static void NumberPad(InputField field, string name)
+        {
+            NumberPadManager pad = Add<NumberPadManager>(name, field.transform.parent);
+            pad.inputField = field;
+            foreach (char key in "1234567890")
+                Button(key.ToString(), pad, pad, "UpdateInputField", key.ToString());
+            Button("Delete", pad, pad, "DeleteTextField");
+            Button("Clear", pad, pad, "ClearTextField");
+        }
+
+        // The gene search: by name in the chromosome's gene file (rows of SearchGene_Button_GV), and the list of the
+        // genes of the genome's diseases (SearchGeneSystem_GV), whose Enable button flies to the chosen one
+        static void GeneSearch(GenomeManager_GV gm, Search_GV search)
+        {
+            Search_Gene_GV byName = search.Sections["SearchGene"].AddComponent<Search_Gene_GV>();
+            byName.GenomeManager = gm;
+            byName.Gene = Add<InputField>("Gene", byName);
+            byName.Gene.onValueChanged.AddPersistentListener(byName, "EnableSubmitBtnCheck");
+            byName.Submit_Btn = Button("Search", byName, byName, "RunSearch");
+            byName.Submit_Btn.interactable = false;
+            byName.container = Object("Results", byName);
+            byName.NoDataPanel = Label("NoResults", byName, "No gene found: type three letters or more of its name.").gameObject;
+            byName.ItemsButtons_List = new List<GameObject>();
+            byName.activeGenes = new List<string>();
+            byName.HoverMesh_prefab = gm.HoverMeshManager.HoverMesh_prefab;
+            byName.searchMaterial = gm.HoverMeshManager.searchMaterial;
+            GameObject row = new GameObject("Gene", typeof(Button), typeof(SearchGene_Button_GV));
+            Labels(row.GetComponent<SearchGene_Button_GV>());
+            byName.buttonPrefab = Prefab(Listen(row.GetComponent<Button>(), row.GetComponent<SearchGene_Button_GV>(), "SelectItem").gameObject);
+
+            SearchGeneSystem_GV genes = Add<SearchGeneSystem_GV>("DiseaseGenes", byName);
+            genes.GenomeManager = gm;
+            genes.Search = search;
+            genes.SearchDiseasesDatabase = genes.gameObject.AddComponent<SearchGeneDatabase_GV>();
+            genes.SearchDiseasesDatabase.FileSystem = gm.Database.FileSystem;
+            genes.HoverMesh_prefab = gm.HoverMeshManager.HoverMesh_prefab;
+            genes.searchMaterial = gm.HoverMeshManager.searchMaterial;
+            foreach (string section in genes.SectionContainers.Keys.Where(key => key != "DiseaseGenesSet").ToList())
+                genes.SectionContainers[section] = Object(section, genes, false);
+            Label("Text", genes.SectionContainers["DiseaseSearchDataNotExist"].transform, "This genome has no disease data.");
+
+            // One list shows the genes of all the diseases, or of the disease searched
+            RecyclableScrollerDemo_Genes list = genes.RecyclableScrollerDemo_Genes = genes.SectionContainers["DiseaseSearch"].AddComponent<RecyclableScrollerDemo_Genes>();
+            genes.SectionContainers["DiseaseGenesSet"] = list.gameObject;
+            list.SearchGeneSystem = genes;
+            list.SearchGeneDatabase = genes.SearchDiseasesDatabase;
+            list.Search_InputField = Add<InputField>("Search", list);
+            Button("All", list, genes, "ResetSearch");
+            list.Container = Object("Rows", list);
+            list.Row_Prefab = Row<GeneItem_GV>("Gene", (item, text) => item.Text = text);
+            genes.Enable_button = Button("Enable", list, genes, "EnableGene_manual").gameObject;
+            genes.Enable_button.SetActive(false);
+            genes.Disable_button = Button("Disable", list, genes, "DisableGene_manual").gameObject;
+            genes.Disable_button.GetComponent<Button>().interactable = false;
+        }
+
+        // A label for each Text field of the component, named after the field
+        static void Labels(Component component)
+        {
+            foreach (FieldInfo field in component.GetType().GetFields().Where(field => field.FieldType == typeof(Text)))
+                field.SetValue(component, Label(field.Name, component));
+        }
+
+        // The disease search: the diseases of the genome's gene-disease file, the genes of the one chosen, shown on the model
+        static void DiseaseSearch(GenomeManager_GV gm, GameObject disease)
+        {
             SearchDiseaseGeneSystem_GV diseases = disease.AddComponent<SearchDiseaseGeneSystem_GV>();
             diseases.GenomeManager = gm;
             diseases.GeneMaterialHighlighted = Colored("#9C27B0");
@@ -400,6 +475,58 @@ namespace Genome3D.Host
             panels.DataPanel_Prefab = Prefab(panel);
         }
 
+        // The screenshot button (its canvas hidden while the screen is read) and the gallery: the pictures, one viewed,
+        // deleted, its folder opened or the picture mailed through the server (EmailManagerForm, EmailManager_GV)
+        static void Screenshots(GenomeManager_GV gm)
+        {
+            ScreenshotSystem_GV shots = Add<ScreenshotSystem_GV>("Screenshots");
+            shots.GenomeManager = gm;
+            shots.ScreenshotButtonContainer = shots.gameObject;
+            shots.gameObject.AddComponent<Canvas>();
+            Button("Screenshot", shots, shots, "TakeScreenshot");
+            Button("Gallery", shots, shots, "ToggleScreenshotMenu");
+            shots.ScreenshotSystemContainer = Object("Menu", shots, false);
+            foreach (string section in shots.Sections.Keys.ToList())
+                shots.Sections[section] = Object(section, shots.ScreenshotSystemContainer.transform, section == "MainMenu");
+            Transform main = shots.Sections["MainMenu"].transform;
+            Button("View All", main, shots, "LoadSection", "ViewScreenshots");
+            Button("Delete All", main, shots, "DeleteAllScreenshots");
+            Button("Close", main, shots, "MinimizeScreenshotMenu");
+
+            ScreenshotSystem_ViewAll_GV all = shots.Sections["ViewScreenshots"].AddComponent<ScreenshotSystem_ViewAll_GV>();
+            shots.ScreenshotsContainer = all.gameObject;
+            all.ScreenshotSystem = shots;
+            all.imagesContainer = Object("Images", all);
+            all.LoadingObject = Label("Loading", all, "Loading the screenshots...").gameObject;
+            Button("Back", all, shots, "LoadSection", "MainMenu");
+            GameObject thumbnail = new GameObject("Screenshot", typeof(Button), typeof(ScreenshotSystem_Thumbnail_GV));
+            ScreenshotSystem_Thumbnail_GV thumbnailScript = thumbnail.GetComponent<ScreenshotSystem_Thumbnail_GV>();
+            thumbnailScript.text = Label("Name", thumbnailScript);
+            thumbnailScript.image = Add<Image>("Picture", thumbnail);
+            all.screenshotSaved_prefab = Prefab(Listen(thumbnail.GetComponent<Button>(), thumbnailScript, "LoadImage").gameObject);
+
+            ScreenshotSystem_ViewSingle_GV single = shots.Sections["ViewThumbnail"].AddComponent<ScreenshotSystem_ViewSingle_GV>();
+            shots.ScreenshotContainer = single.gameObject;
+            single.ScreenshotSystem = shots;
+            single.file = Label("Name", single);
+            single.image = Add<Image>("Picture", single);
+            Button("Delete", single, single, "DeleteScreenshot");
+            Button("Open Folder", single, single, "OpenImagesFolder");
+            Listen(Button("Share", single, single, "SetShare"), shots, "LoadSection", "ShareScreenshot");
+            Button("Back", single, shots, "LoadSection", "ViewScreenshots");
+
+            EmailManagerForm form = single.EmailManagerForm = shots.Sections["ShareScreenshot"].AddComponent<EmailManagerForm>();
+            form.EmailManager = form.gameObject.AddComponent<EmailManager_GV>();
+            form.Form_Container = Object("Form", form);
+            form.File_InputField = Add<InputField>("File", form.Form_Container);
+            form.Email_InputField = Add<InputField>("Email", form.Form_Container);
+            form.Email_InputField.onValueChanged.AddPersistentListener(form, "CheckValidateForm");
+            form.Submit_Button = Button("Send", form.Form_Container.transform, form, "Submit");
+            form.Message_Container = Object("Message", form, false);
+            Label("Text", form.Message_Container.transform, "The screenshot is on its way.");
+            Button("Back", form, shots, "LoadSection", "ViewThumbnail");
+        }
+
         // The bookmarks kept by BookmarkSystem_GV (on the menu's canvas, which it hides for the bookmark's picture) and their list
         static void BookmarksMenu(GenomeManager_GV gm, Transform parent)
         {
@@ -412,6 +539,8 @@ namespace Genome3D.Host
             foreach (string section in bookmarks.Sections.Keys.ToList())
                 bookmarks.Sections[section] = Object(section, parent, section == "MainMenu");
             Transform main = bookmarks.Sections["MainMenu"].transform;
+            Button("Save", main, bookmarks, "SaveBookmark");
+            Button("View All", main, bookmarks, "LoadSection", "ViewBookmarks");
             Button("List", main, bookmarks, "LoadBookmarks");
             Button("Delete", main, bookmarks, "DeleteBookmark");
             bookmarks.container = Object("Rows", main);
@@ -419,10 +548,36 @@ namespace Genome3D.Host
             bookmarks.BookmarkBtn_prefab = Prefab(Listen(row.GetComponent<Button>(), row.GetComponent<BookmarkSystem_Button>(), "SelectItem").gameObject);
             bookmarks.BookmarkMessage_deleted = Label("Deleted", main, "Bookmark deleted.").gameObject;
             bookmarks.BookmarkMessage_deleted.SetActive(false);
-            bookmarks.NoDataPanel = Label("NoData", main, "No bookmarks yet.").gameObject;
-            bookmarks.NoDataPanel.SetActive(false);
             bookmarks.BookmarkTmp = Add<BookmarkSystem_Button>("BookmarkTmp", bookmarks);
             bookmarks.BookmarkTmp.BookmarkSystem = bookmarks;
+
+            // All bookmarks with their pictures, each loaded or previewed
+            BookmarkSystem_ViewAll_GV all = bookmarks.Sections["ViewBookmarks"].AddComponent<BookmarkSystem_ViewAll_GV>();
+            all.BookmarkSystem = bookmarks;
+            all.ItemContainer = Object("Items", all);
+            bookmarks.NoDataPanel = Label("NoData", all, "No bookmarks yet.").gameObject;
+            Button("Back", all, bookmarks, "LoadSection", "MainMenu");
+            GameObject element = new GameObject("Bookmark", typeof(BookmarkElement_GV));
+            BookmarkElement_GV elementScript = element.GetComponent<BookmarkElement_GV>();
+            Labels(elementScript);
+            elementScript.BookmarkImage_image = Add<Image>("Picture", element);
+            Button("Load", elementScript, elementScript, "LoadBookmark");
+            Button("Preview", elementScript, elementScript, "LoadBookmarkPreview");
+            all.BookmarkElement_prefab = Prefab(element);
+
+            // The bookmark just saved, and the one previewed (loaded or deleted from there)
+            BookmarkSystem_Saved_GV saved = bookmarks.BookmarkSystem_Saved = bookmarks.Sections["SavedBookmark"].AddComponent<BookmarkSystem_Saved_GV>();
+            saved.BookmarkSystem = bookmarks;
+            Labels(saved);
+            saved.BookmarkImage_image = Add<Image>("Picture", saved);
+            Button("Back", saved, bookmarks, "LoadSection", "MainMenu");
+            BookmarkSystem_Preview_GV preview = bookmarks.Sections["PreviewBookmark"].AddComponent<BookmarkSystem_Preview_GV>();
+            preview.BookmarkSystem = bookmarks;
+            Labels(preview);
+            preview.BookmarkImage_image = Add<Image>("Picture", preview);
+            Button("Load", preview, preview, "LoadBookmark");
+            Button("Delete", preview, preview, "DeleteBookmark");
+            Button("Back", preview, bookmarks, "LoadSection", "ViewBookmarks");
         }
     }
 }
