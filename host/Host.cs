@@ -89,8 +89,14 @@ namespace Genome3D.Host
                     break;
                 }
                 case "click":
-                    output = Click(rest) ? "" : "nothing at " + rest + " takes a click";
+                {
+                    // click path [down|up]: pressed and let go, or only held down / let go
+                    string held = rest.EndsWith(" down") ? "down" : rest.EndsWith(" up") ? "up" : null;
+                    string path = held == null ? rest : rest.Substring(0, rest.Length - held.Length - 1);
+                    bool taken = held == null ? Click(path) : held == "down" ? UIInput.Press(Find(path)) : UIInput.Release(Find(path));
+                    output = taken ? "" : "nothing at " + path + " takes a click";
                     break;
+                }
                 case "hover":
                     UIInput.Enter(Find(rest));
                     output = "";

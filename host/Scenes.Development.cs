@@ -92,6 +92,11 @@ namespace Genome3D.Host
             mainMenu.LockScreenIcon = Object("Locked", menu.transform, false);
             gm.LoadingManager = Loading();
             gm.Player = PlayerRigs(gm, panels.gameObject, templates);
+            menu.AddComponent<GV_FollowUser>().user = gm.Player.gameObject;
+            // The tutorial window in front of the user at start
+            GV_Initialize initialize = gm.gameObject.AddComponent<GV_Initialize>();
+            (initialize.GenomeManager, initialize.user, initialize.VRCamera) = (gm.gameObject, gm.Player.gameObject, gm.Player.VrCam.GetComponent<Camera>());
+            (initialize.TutorialWindow2D, initialize.TutorialWindowVR) = (Tutorial("2D"), Tutorial("VR"));
             gm.GB_ArrowsContainer = ArrowSystem(gm.Player);
             gm.GV_DisplayGenes = Add<GV_DisplayGenes>("DisplayGenes");
             gm.GV_DisplayGenes.gameObject.AddComponent<Canvas>();
@@ -132,6 +137,14 @@ namespace Genome3D.Host
             Search(gm, search, main, templates);
             Settings(gm.GV_SettingsManager, settings, main);
             Screenshots(templates);
+        }
+
+        static GameObject Tutorial(string type)
+        {
+            Canvas window = Add<Canvas>("Tutorial (" + type + ")");
+            ControlsPanel(type, window, true);
+            Button("Close", window, window.gameObject, "SetActive", false);
+            return Prefab(window.gameObject);
         }
 
         static Material Paint(Color color) => new Material(Shader.Find("Standard")) { color = color };
@@ -180,6 +193,14 @@ namespace Genome3D.Host
             vr.controllerEvents = Add<VRTK_ControllerEvents>("Controller (right)", player.VrController);
             vr.pointerRendererLeft = vr.controllerEventsLeft.gameObject.AddComponent<VRTK_StraightPointerRenderer>();
             vr.pointerRenderer = vr.controllerEvents.gameObject.AddComponent<VRTK_StraightPointerRenderer>();
+            // The VR user (GV_User: the player is its eyes) and its controls, which scale the models with the touchpads or the wheel
+            GV_User user = player.gameObject.AddComponent<GV_User>();
+            (user.Eyes, user.KeyboardModeCamera) = (player.gameObject, player.ScreenCam.GetComponent<Camera>());
+            (user.LeftController, user.RightController) = (vr.controllerEventsLeft.gameObject, vr.controllerEvents.gameObject);
+            foreach (GameObject hand in new[] { user.LeftController, user.RightController })
+                hand.AddComponent<SteamVR_TrackedObject>();
+            GV_UserControls controls = player.VrController.AddComponent<GV_UserControls>();
+            (controls.userGameObject, controls.modelsContainer) = (player.gameObject, gm.render.gameObject);
 
             MobileHover TouchRig(GameObject rig, out GameObject controller)
             {
@@ -196,12 +217,32 @@ namespace Genome3D.Host
             }
             GV_PlayerPointer mobilePointer = Rig("Mobile", out player.MobileObj, out player.MobileCam, out player.MobileInteraction);
             mobilePointer.MobileHover = TouchRig(player.MobileObj, out player.MobileController);
+            MobileControls(player);
             GV_PlayerPointer arPointer = Rig("Ar", out player.ArObj, out player.ArCam, out player.ArInteraction);
             arPointer.ArHover = TouchRig(player.ArObj, out player.ArController);
             ARManager ar = player.ArObj.AddComponent<ARManager>();
             ar.PlaceObjectsOnPlane = Add<PlaceObjectsOnPlane>("Marker", player.ArObj);
             gm.CenterTargetObject = ar.PlaceObjectsOnPlane.gameObject;
             return player;
+        }
+
+        // On a phone: one finger turns the view (RotateCamera3), the joystick too (at rest here); the buttons and two fingers move
+        // the user; the lock leaves the finger to the pointer
+        static void MobileControls(Player player)
+        {
+            MobileControler mobile = player.MobileController.GetComponent<MobileControler>();
+            Camera cam = player.MobileCam.GetComponent<Camera>();
+            mobile.ControllerRotate.AddComponent<RotateCamera3>().cam = cam;
+            PlayerControllerMobile move = mobile.ControllerMove.AddComponent<PlayerControllerMobile>();
+            move.cam = player.MobileCam;
+            move.joystickControl_btn = Add<VariableJoystick>("Joystick", mobile.ControllerRotate);
+            move.moveForward_btn = Button("Forward", mobile.ControllerMove.transform, null, null).gameObject;
+            move.moveBackward_btn = Button("Backward", mobile.ControllerMove.transform, null, null).gameObject;
+            move.moveForward_btn.AddComponent<UiButtonMobile>();
+            move.moveBackward_btn.AddComponent<UiButtonMobile>();
+            CameraMovement pinch = mobile.ControllerMove.AddComponent<CameraMovement>();
+            (pinch.Player, pinch.camera) = (player.gameObject, cam);
+            Add<Toggle>("Lock", mobile).onValueChanged.AddPersistentListener(mobile, "ToggleLockMode_Mobile");
         }
 
         // The arrow at the screen's edge that points at the model when it is out of view

@@ -31,7 +31,7 @@ namespace GenomeBrowser
         {
             if (!PlayerPrefs.HasKey("show-tutorial") || ForceTutorial) //gets the last value of the show-tutorial bool
             {
-                PlayerPrefs.SetInt("show-tutorial", 0); //0 for false, 1 for true.
+                PlayerPrefs.SetInt("show-tutorial", 1); //0 for false, 1 for true.
             }
 
             if (!PlayerPrefs.HasKey("movespeed"))

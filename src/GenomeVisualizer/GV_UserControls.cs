@@ -74,8 +74,6 @@ namespace GenomeBrowser
             rightControllerRef = VRTK_ControllerReference.GetControllerReference(SDK_BaseController.ControllerHand.Right);
             leftControllerRef = VRTK_ControllerReference.GetControllerReference(SDK_BaseController.ControllerHand.Left);
             Cursor.lockState = CursorLockMode.None;
-
-            GameObject.CreatePrimitive(PrimitiveType.Cube);
         }
 
         void Update()
@@ -322,7 +320,7 @@ namespace GenomeBrowser
 
         private void updateScaleFromMouseScroll(float value)
         {
-            float scale = PlayerPrefs.GetFloat("scale -size") + value;
+            float scale = PlayerPrefs.GetFloat("model -size") + value;
             
             if (scale < .1f)
             {
@@ -333,6 +331,8 @@ namespace GenomeBrowser
             {
                 scale = 15f;
             }
+            PlayerPrefs.SetFloat("model -size", scale);
+            modelsContainer.transform.localScale = new Vector3(scale, scale, scale);
         }
 
         private void UpdateVRControls()

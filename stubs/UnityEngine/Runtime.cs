@@ -177,7 +177,8 @@ namespace UnityEngine
 
         public static string streamingAssetsPath => Path.Combine(dataPath, "StreamingAssets");
 
-        public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
+        // The environment variable GENOME3D_PLATFORM (e.g. Android) runs the player as that platform's build.
+        public static RuntimePlatform platform => Enum.TryParse(Environment.GetEnvironmentVariable("GENOME3D_PLATFORM"), out RuntimePlatform set) ? set : RuntimePlatform.LinuxPlayer;
 
         public static string version => "2.3.0";
 

@@ -583,7 +583,11 @@ namespace UnityStandIn
 
         public static GameObject PointerOver => hovered.Count > 0 && hovered[0] != null && hovered[0].activeInHierarchy ? hovered[0] : null;
 
-        public static void Reset() => hovered.Clear();
+        public static void Reset()
+        {
+            hovered.Clear();
+            pressed = null;
+        }
 
         // Unity's HandlePointerExitAndEnter: the objects left (from the old target up to the common ancestor) get exit,
         // then the objects entered (from the new target up) get enter. A null target leaves everything.
@@ -608,21 +612,32 @@ namespace UnityStandIn
                 Enter(null);
         }
 
+        static GameObject pressed;
+
         // A left click on target: pointer-down to the first object up the hierarchy that takes it, pointer-up to the
         // pressed object, and the click to it if it is also the first that takes clicks. False if nothing took any.
-        public static bool Click(GameObject target)
+        public static bool Click(GameObject target) => Press(target) && Release(target);
+
+        // The button held down on target (pointer-down), until Release lets it go there
+        public static bool Press(GameObject target)
         {
-            PointerEventData data = new PointerEventData(EventSystem.current);
             GameObject down = Handler<IPointerDownHandler>(target);
-            GameObject click = Handler<IPointerClickHandler>(target);
             if (down != null)
-                Execute<IPointerDownHandler>(down, h => h.OnPointerDown(data));
-            GameObject pressed = down ?? click;
-            if (pressed == null)
+                Execute<IPointerDownHandler>(down, h => h.OnPointerDown(new PointerEventData(EventSystem.current)));
+            pressed = down ?? Handler<IPointerClickHandler>(target);
+            return pressed != null;
+        }
+
+        public static bool Release(GameObject target)
+        {
+            GameObject was = pressed;
+            pressed = null;
+            if (was == null)
                 return false;
-            Execute<IPointerUpHandler>(pressed, h => h.OnPointerUp(data));
-            if (pressed == click)
-                Execute<IPointerClickHandler>(click, h => h.OnPointerClick(data));
+            PointerEventData data = new PointerEventData(EventSystem.current);
+            Execute<IPointerUpHandler>(was, h => h.OnPointerUp(data));
+            if (was == Handler<IPointerClickHandler>(target))
+                Execute<IPointerClickHandler>(was, h => h.OnPointerClick(data));
             return true;
         }
 

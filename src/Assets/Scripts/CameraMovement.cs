@@ -16,7 +16,7 @@ public class CameraMovement : MonoBehaviour
                 var originalPosition = this.Player.transform.position;
                 var movingDirection = new Vector3(touchDelta.x * movementSpeed, 0, touchDelta.y * movementSpeed);
 
-                var distance = Vector3.Distance(originalPosition, movingDirection);
+                var distance = movingDirection.magnitude;
                 float directionFactor = 1;
 
                 if (touchDelta.y < 0) {

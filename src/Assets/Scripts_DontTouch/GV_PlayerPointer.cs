@@ -87,13 +87,13 @@ namespace GenomeBrowser
         private void RunInputListener()
         {
             print("###RunInputListener");
-            Touch input = Input.GetTouch(0);
-            if (Input.touchCount == 0 && input.phase != TouchPhase.Ended)
+            if (Input.touchCount == 0)
             {
                 print("###ENDEDDD");
                 inputOnUp = false;
                 return;
             }
+            Touch input = Input.GetTouch(0);
 
             // Check Touch Input
             if (input.phase == TouchPhase.Began)

@@ -1,0 +1,130 @@
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Genome3D.Tests
+{
+    // Moving in each experience, sound, messages (jobs 26 to 28, older side), the sequence files (29), the developer scripts
+    // (30) and the scene helpers (31), through the host's scenes.
+    public class UserAndDeveloperTests : IDisposable
+    {
+        readonly TestData data = new TestData();
+        readonly Host.Host host = new Host.Host();
+        readonly StringWriter log = new StringWriter();
+        readonly TextWriter console = Console.Error;
+
+        public UserAndDeveloperTests()
+        {
+            Console.SetError(log);
+            data.CopySample();
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("GENOME3D_PLATFORM", null);
+            Environment.SetEnvironmentVariable("GENOME3D_HOSTS", null);
+            Console.SetError(console);
+            data.Dispose();
+        }
+
+        void Run(params string[] commands)
+        {
+            foreach (string command in commands)
+                Assert.Equal(command + ": ", command + ": " + host.Run(command));
+        }
+
+        Transform Find(string path) => host.Find(path).transform;
+
+        // The older main menu's experience, opening the older viewer
+        void Experience(string type)
+        {
+            host.Start("MainMenu");
+            Run("click Canvas/MainMenu/Experience/" + type, "wait 3.5");
+            Assert.Equal("Development (Scene)_GV", host.Run("scene"));
+        }
+
+        [Fact]
+        public void OnADesktopTheKeysMoveTheUserAtTheSpeedSetTheMouseTurnsAndTheLockStopsBoth()
+        {
+            Experience("2D");
+            Transform player = Find("Player");
+            Run("click MainMenu/Menu/Settings", "click MainMenu/Settings/Speed/5", "key W 1", "wait 1.1");
+            Assert.Equal(5f, player.position.z, 1);
+            Run("click MainMenu/Settings/Speed/10", "key D 1", "wait 1.1");
+            Assert.Equal(10f, player.position.x, 1);
+            Run("mouse 100 0", "wait 0.1");
+            Assert.Equal(40f, player.eulerAngles.y, 1);
+            // The menu stays with the user
+            Assert.Equal(player.position, Find("MainMenu").position);
+
+            Run("key Space");
+            Assert.True(host.Find("MainMenu/Locked").activeSelf);
+            Vector3 at = player.position;
+            Run("key W 1", "wait 1.1", "mouse 300 200", "wait 0.1");
+            Assert.Equal(at, player.position);
+            Assert.Equal(40f, player.eulerAngles.y, 1);
+            Assert.DoesNotContain("Exception", log.ToString());
+        }
+
+        [Fact]
+        public void OnAPhoneOneFingerTurnsTheViewTwoMoveTheUserAndTheLockLeavesTheFingerToThePointer()
+        {
+            Environment.SetEnvironmentVariable("GENOME3D_PLATFORM", "Android");
+            host.Start("MainMenu");
+            Assert.Equal("Experience\n  Mobile: [button]\n    Text: \"Mobile\"\n  AR: [button]\n    Text: \"AR\"", host.Tree("Canvas/MainMenu/Experience").Replace("\r", ""));
+            Run("click Canvas/MainMenu/Experience/Mobile", "wait 2.5");
+            Transform player = Find("Player"), camera = Find("Player/Mobile/Camera");
+
+            Run("touch 900 500", "touch 1000 500", "wait 0.1", "touch end");
+            Assert.Equal(50f, camera.eulerAngles.y, 1);
+            Assert.True(host.Find("Player/Mobile/Cursor/Off").activeSelf);
+            Run("click Player/Mobile/Controller/Move/Forward down", "wait 1", "click Player/Mobile/Controller/Move/Forward up");
+            Assert.InRange(camera.localPosition.magnitude, 100f, 103f);
+            // Two fingers drawn up the screen by 100 pixels step the user forward 1 unit a second, wherever the user stands
+            foreach (Vector3 from in new[] { Vector3.zero, new Vector3(0f, 300f, 0f) })
+            {
+                player.position = from;
+                Run("touch 900 500 1000 500", "touch 900 600 1000 600", "touch end");
+                Assert.Equal(1f / 60f, Vector3.Distance(from, player.position), 4);
+            }
+
+            Run("select Player/Mobile/Controller/Lock on", "touch 900 500", "touch 1000 500", "wait 0.1", "touch end");
+            Assert.Equal(50f, camera.eulerAngles.y, 1);
+            Assert.Equal("Controller\n  Interact\n  Lock: toggle on", host.Tree("Player/Mobile/Controller").Replace("\r", ""));
+            Assert.DoesNotContain("Exception", log.ToString());
+        }
+
+        [Fact]
+        public void InArTheViewerStartsOnceATouchHasPlacedTheModelOnTheFloor()
+        {
+            Environment.SetEnvironmentVariable("GENOME3D_PLATFORM", "Android");
+            (int red, int green, int blue) = (40, 60, 120);
+            PlayerPrefs.SetInt("Red", red);
+            PlayerPrefs.SetInt("Green", green);
+            PlayerPrefs.SetInt("Blue", blue);
+            Experience("AR");
+            Camera camera = host.Find("Player/Ar/Camera").GetComponent<Camera>();
+            Color before = camera.backgroundColor;
+            Run("wait 2");
+            Assert.Equal(before, camera.backgroundColor);
+            Run("touch 960 100", "touch end", "wait 2.5");
+            Assert.Equal(new Color(red / 255f, green / 255f, blue / 255f), camera.backgroundColor);
+        }
+
+        [Fact]
+        public void InVrTheTutorialWindowOpensInFrontOfTheUserAndTheWheelScalesTheModels()
+        {
+            Experience("VR");
+            Assert.True(host.Find("MainMenu").GetComponent<VRTK.VRTK_UICanvas>().enabled);
+            Assert.Equal("VR: the touchpad moves you, the pointer keeps a region.", host.Text("Tutorial (VR)(Clone)/VR"));
+            Assert.Equal(new Vector3(0f, 0f, 0.8f), Find("Tutorial (VR)(Clone)").position);
+            Assert.Null(GameObject.Find("Cube"));
+            Run("mouse 10 10 scroll 2");
+            Assert.Equal(Vector3.one * 1.2f, Find("RenderSystem").localScale);
+            Run("click Tutorial (VR)(Clone)/Close");
+            Assert.Null(GameObject.Find("Tutorial (VR)(Clone)"));
+        }
+    }
+}
