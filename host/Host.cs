@@ -188,7 +188,7 @@ namespace Genome3D.Host
             return text.ToString().TrimEnd();
         }
 
-        // What `show` adds for meshes, renderers, lines and cameras: sizes, colour, number of positions, the background.
+        // What `show` adds for meshes, renderers, lines, cameras and audio: sizes, colour, number of positions, the background, the sound.
         static string Geometry(Component c)
         {
             string text = "";
@@ -201,6 +201,8 @@ namespace Genome3D.Host
                 text += (r.sharedMaterial != null ? " colour " + r.sharedMaterial.color : "") + (r.enabled ? "" : " (disabled)");
             if (c is Camera camera)
                 text += " background " + camera.backgroundColor;
+            if (c is AudioSource source)
+                text += " " + Speakers.Sounding(source);
             return text;
         }
 

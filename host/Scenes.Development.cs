@@ -85,7 +85,7 @@ namespace Genome3D.Host
 
             GameObject menu = gm.MainMenu = Object("MainMenu");
             menu.AddComponent<Canvas>();
-            gm.SoundManager = menu.AddComponent<SoundManager>();
+            gm.SoundManager = Sounds(menu);
             GV_MainMenu mainMenu = gm.GV_MainMenu = menu.AddComponent<GV_MainMenu>();
             mainMenu.VRObjs = new[] { menu };
             menu.AddComponent<VRTK_UICanvas>();
@@ -105,7 +105,10 @@ namespace Genome3D.Host
             gm.UIManager = Add<UIManager>("UIManager");
             gm.UIManager.viewExpandBtn = gm.UIManager.viewShrinkBtn = new GameObject[0];
             gm.GV_SettingsManager = Add<GV_SettingsManager>("SettingsManager");
+            // The viewer's music, at the volume of the settings
             gm.GV_SettingsManager.music = gm.GV_SettingsManager.gameObject.AddComponent<AudioSource>();
+            (gm.GV_SettingsManager.music.clip, gm.GV_SettingsManager.music.loop) = (Clip("Viewer Music"), true);
+            gm.GV_SettingsManager.gameObject.AddComponent<PlayBackgroundMusic>();
 
             BookmarkSystem_GV bookmarks = gm.BookmarkSystem = gm.BookmarkSystemElement = Add<BookmarkSystem_GV>("Bookmarks");
             foreach (string section in bookmarks.Sections.Keys.ToList())
@@ -130,6 +133,8 @@ namespace Genome3D.Host
             geneButton.geneVisuals = genes.gameObject;
             geneButton.textObj = genes.textObj2 = Label("State", geneButton, "Off").gameObject;
             Button("Exit", main.transform, gm.UIManager, "OpenScene", "MainMenu");
+            foreach (Button button in main.GetComponentsInChildren<Button>())
+                HoverSound(button);
 
             FileSystem(gm, data, status, fileSystem, main, templates);
             Measurements(gm, measure, main);
@@ -319,6 +324,7 @@ namespace Genome3D.Host
                 Label("Name", look);
                 foreach (string call in method.Split(' '))
                     Listen(button, manager, call);
+                Listen(button, manager, "PlaySound", 1);
                 if (info != null)
                 {
                     GB_EditButton edit = item.AddComponent<GB_EditButton>();

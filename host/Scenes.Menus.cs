@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -104,6 +105,21 @@ namespace Genome3D.Host
             Button("Database", menu, ui, "OpenScene", "Database (Scene)");
             Button("Cache Manager", menu, ui, "OpenScene", "CacheManager (Demo)");
             Button("Quit", menu, ui, "QuitApp");
+            // Each button sounds and lights up under the pointer
+            Sounds(menu.gameObject);
+            foreach (Button button in menu.GetComponentsInChildren<Button>())
+            {
+                HoverSound(button);
+                ButtonTextEffect effect = button.gameObject.AddComponent<ButtonTextEffect>();
+                (effect.label, effect.hoverOn_color, effect.hoverOff_color) = (button.GetComponentInChildren<Text>(), new Color(1f, 0.8f, 0f), new Color(1f, 1f, 1f));
+            }
+            // The menu's music, kept from scene to scene (the viewer plays its own), and the voice at start
+            MusicManager music = Add<MusicManager>("Music");
+            music.audioSource = music.gameObject.AddComponent<AudioSource>();
+            music.SceneAudioDict = new List<MusicManager.SceneAudio> { new MusicManager.SceneAudio { scene = "MainMenu", audio = Clip("Menu Music") }, new MusicManager.SceneAudio { scene = "Development (Scene)_GV" } };
+            PlayStartVoice voice = Add<PlayStartVoice>("Voice");
+            voice.gameObject.AddComponent<AudioSource>();
+            (voice.intro1, voice.intro2) = (Clip("Intro 1"), Clip("Intro 2"));
 
             TutorialMenu tutorial = controls.AddComponent<TutorialMenu>();
             Transform buttons = Object("Buttons", controls.transform).transform;

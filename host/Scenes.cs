@@ -82,6 +82,20 @@ namespace Genome3D.Host
             return log;
         }
 
+        // A blank placeholder of a sound or a piece of music (a second long)
+        static AudioClip Clip(string name) => AudioClip.Create(name, 44100, 1, 44100, false);
+
+        // The sounds of a menu (SoundManager, on the object GB_HighlightSound and GB_ButtonManager find as "MainMenu"), and a
+        // button's hover sound
+        static SoundManager Sounds(GameObject menu)
+        {
+            SoundManager sounds = menu.AddComponent<SoundManager>();
+            (sounds.itemHighlightSound, sounds.pressButtonSound, sounds.menuHighlightSound, sounds.previousSectionSound) = (Clip("Item Highlight"), Clip("Press"), Clip("Menu Highlight"), Clip("Back"));
+            return sounds;
+        }
+
+        static void HoverSound(Button button) => button.gameObject.AddComponent<GB_HighlightSound>().clip_id = 2;
+
         // A prefab asset: out of the scene, only cloned
         static GameObject Prefab(GameObject go) => Engine.MakePrefab(go);
     }

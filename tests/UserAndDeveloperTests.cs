@@ -126,5 +126,31 @@ namespace Genome3D.Tests
             Run("click Tutorial (VR)(Clone)/Close");
             Assert.Null(GameObject.Find("Tutorial (VR)(Clone)"));
         }
+
+        [Fact]
+        public void TheMenuPlaysItsMusicAndVoiceItsButtonsSoundAndTheViewerPlaysItsOwnMusicAtTheVolumeSet()
+        {
+            host.Start("MainMenu");
+            Assert.Contains("AudioSource plays Menu Music (loop) at 0.66", host.Run("show Music"));
+            Assert.Contains("AudioSource plays Intro 1 at 0.66", host.Run("show Voice"));
+            Run("wait 4.6");
+            Assert.Contains("AudioSource plays Intro 2 at 0.66", host.Run("show Voice"));
+            Run("hover Canvas/MainMenu/Controls");
+            Assert.Contains("AudioSource plays Menu Highlight at 0.46", host.Run("show Canvas/MainMenu"));
+            Assert.Equal(new Color(1f, 0.8f, 0f), host.Find("Canvas/MainMenu/Controls/Text").GetComponent<Text>().color);
+
+            Run("click Canvas/MainMenu/Experience/2D", "wait 3.5");
+            Assert.Contains("AudioSource silent", host.Run("show Music"));
+            Assert.Contains("AudioSource plays Viewer Music (loop) at 0.33", host.Run("show SettingsManager"));
+            Run("click MainMenu/Menu/Settings", "click MainMenu/Settings/Music/100");
+            Assert.Contains("AudioSource plays Viewer Music (loop) at 0.66", host.Run("show SettingsManager"));
+            Run("click MainMenu/Settings/Back", "click MainMenu/Menu/Select Data", "click MainMenu/Status/Species", "click MainMenu/FileSystem/Right (Content)/Species/Enabled/Scroll/Species Item(Clone)");
+            Assert.Contains("AudioSource plays Press at 0.46", host.Run("show MainMenu"));
+
+            // Back in the menu, its music again, from the one manager kept
+            Run("click MainMenu/FileSystem/Back", "click MainMenu/Status/Back", "click MainMenu/Menu/Exit", "wait 0.1");
+            Assert.Single(host.Tree().Split('\n'), line => line.TrimEnd() == "Music");
+            Assert.Contains("AudioSource plays Menu Music (loop) at 0.66", host.Run("show Music"));
+        }
     }
 }

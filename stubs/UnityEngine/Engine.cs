@@ -66,6 +66,7 @@ namespace UnityStandIn
             PlayerPrefs.Reload();
             Input.Reset();
             UIInput.Reset();
+            AudioListener.volume = 1f;
         }
 
         public static void LoadSceneNow(string name)
@@ -264,6 +265,8 @@ namespace UnityStandIn
                 return;
             foreach (Component c in only != null ? new List<Component> { only } : go.components.ToList())
             {
+                if (c is AudioSource source && source.enabled)
+                    source.PlayOnAwake();
                 if (!(c is MonoBehaviour mb) || mb.destroyed || !go.activeInHierarchy)
                     continue;
                 if (!mb.awoken)
