@@ -33,10 +33,14 @@ namespace Genome3D.Host
 
             LogSystem log = gm.LogSystem = LogConsole(null);
             log.Menu = Object("Menu", log);
+            Button("Copy", log.Menu.transform, log, "Copy");
+            Button("Clear", log.Menu.transform, log, "Clear");
 
             DebugManager debug = gm.DebugManager = Add<DebugManager>("DebugManager");
             debug.DebugCanvas = Object("DebugCanvas", debug, false);
             debug.debugText = Add<TextMeshProUGUI>("Text", debug.DebugCanvas);
+            Button("Copy", debug.DebugCanvas.transform, debug, "CopyToClipboard");
+            Button("Main Menu", debug.DebugCanvas.transform, debug, "LoadLevel", "MainMenu");
 
             DatabaseManager databases = Add<DatabaseManager>("DatabaseManager");
             databases.LogSystem = log;

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityStandIn;
@@ -20,7 +21,7 @@ namespace Genome3D.Host
             Engine.RegisterScene("MainMenu_GV", MainMenu_GV);
             Engine.RegisterScene("MainMenu", MainMenu);
             Engine.RegisterScene("Controls_GV", Controls_GV);
-            Engine.RegisterScene("About_GV", () => Page("About", "Genome3D: a viewer of 3D genome models, their genes and annotations."));
+            Engine.RegisterScene("About_GV", () => Page("About", "Genome3D: a viewer of 3D genome models, their genes and annotations. <link=\"https://3dgv.example/\">3dgv.example</link>"));
             Engine.RegisterScene("Credits_GV", () => Page("Credits", "Genome3D team."));
         }
 
@@ -166,12 +167,14 @@ namespace Genome3D.Host
             return panel;
         }
 
-        // About_GV and Credits_GV: a page with its way back
+        // About_GV and Credits_GV: a page, whose links open in the browser, with its way back
         static void Page(string title, string text)
         {
             Canvas canvas = Add<Canvas>("Canvas");
             SceneManager_GV scenes = Add<SceneManager_GV>("SceneManager");
-            Label(title, canvas, text);
+            TextMeshProUGUI page = Add<TextMeshProUGUI>(title, canvas);
+            page.text = text;
+            page.gameObject.AddComponent<LinkOpener>();
             Button("Back", canvas, scenes, "LoadScene", "MainMenu");
         }
     }

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -151,6 +152,54 @@ namespace Genome3D.Tests
             Run("click MainMenu/FileSystem/Back", "click MainMenu/Status/Back", "click MainMenu/Menu/Exit", "wait 0.1");
             Assert.Single(host.Tree().Split('\n'), line => line.TrimEnd() == "Music");
             Assert.Contains("AudioSource plays Menu Music (loop) at 0.66", host.Run("show Music"));
+        }
+
+        // Human / GRCh38 / GM12878 / MDS / 1 chosen in the older viewer's file system
+        void Load()
+        {
+            Run("click MainMenu/Menu/Select Data", "click MainMenu/Status/Species");
+            foreach (string step in new[] { "Species", "Genome Set", "Cell Type", "Model Set", "Chromosome" })
+                Run("click MainMenu/FileSystem/Tabs/" + step, "click MainMenu/FileSystem/Right (Content)/" + step + "/Enabled/Scroll/" + step + " Item(Clone)");
+        }
+
+        void WaitFor(Func<bool> done)
+        {
+            for (int i = 0; i < 600 && !done(); i++)
+                host.Wait(1f / 60f);
+            Assert.True(done());
+        }
+
+        [Fact]
+        public void TheLogIsCopiedAndClearedTheLoadingPanelShowsProgressAndTheDebugPanelComesWithF1()
+        {
+            host.Start("Development (Scene)_GV");
+            Run("wait 2.5", "click Log/Menu/Clear");
+            Assert.Equal("Logs", host.Tree("Log/Console/Logs"));
+            Run("click Screenshot [System]/Buttons/Screenshots", "click Log/Menu/Copy");
+            Assert.StartsWith("<b>[Screenshot System]</b>", GUIUtility.systemCopyBuffer);
+            Assert.Equal(host.Text("Log/Console/Logs") + "\n", GUIUtility.systemCopyBuffer);
+
+            // In front of the user while the genes load
+            Load();
+            WaitFor(() => GameObject.Find("Player/Screen/Camera/Container/Percent")?.GetComponent<Text>().text == "100.0%");
+            Assert.Equal(new[] { "Loading Genes", "Genes - 4/4" }, new[] { "Heading", "Message" }.Select(part => host.Text("Player/Screen/Camera/Container/" + part)));
+
+            Run("key F1");
+            Assert.EndsWith("]  Enable Main Menu", host.Text("DebugManager/DebugCanvas/Text"));
+            Run("click DebugManager/DebugCanvas/Copy");
+            Assert.Equal(host.Text("DebugManager/DebugCanvas/Text"), GUIUtility.systemCopyBuffer);
+            Run("key F1", "wait 0.1");
+            Assert.Null(GameObject.Find("DebugManager/DebugCanvas"));
+            Run("key F1", "click DebugManager/DebugCanvas/Main Menu");
+            Assert.Equal("MainMenu", host.Run("scene"));
+        }
+
+        [Fact]
+        public void ALinkInTheAboutPageOpensInTheBrowser()
+        {
+            host.Start("About_GV");
+            Run("click Canvas/About");
+            Assert.Contains("OpenURL https://3dgv.example/", log.ToString());
         }
     }
 }

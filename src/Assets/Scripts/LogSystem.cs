@@ -65,10 +65,10 @@ public class LogSystem : MonoBehaviour
     public void Log(string txt)
     {
 
+        full_txt = full_txt + txt + "\n";
         if(MergeLines && logs.Count >= 1)
         {
             int oldCharacterCount = logs[logs.Count-1].GetComponent<Text>().text.Length;
-            full_txt = full_txt + txt;
 
             if((oldCharacterCount + txt.Length) > 16250 )
             {
@@ -124,6 +124,9 @@ public class LogSystem : MonoBehaviour
         log.text = "";
         logLine.text = "TERMINAL";
         full_txt = "";
+        foreach (GameObject block in logs)
+            Destroy(block);
+        logs.Clear();
     }
 
     public void Copy()
