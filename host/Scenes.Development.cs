@@ -48,6 +48,8 @@ namespace Genome3D.Host
             databases.AnnotationsManager = databases.gameObject.AddComponent<GB_BEDManager>();
             databases.AnnotationsManager.LogSystem = log;
             databases.GenesManager = databases.gameObject.AddComponent<GB_SequenceManager>();
+            // The genome set's FASTA files (chr<n>.fa), which it splits into chr<n>/<part>.fa and reads ranges of bases back from
+            databases.GenesManager.currentDirectory = Application.persistentDataPath + "/Genome Database/Human/GRCh38/Sequence";
             GB_ManageModelData data = gm.GB_ManageModelData = gm.modelDataManager = Add<GB_ManageModelData>("FileSystemData");
             data.modelDatabase = databases.ModelsManager;
             data.currentModel = new ModelItem("", "", "", "", "", "", "");

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -200,6 +201,25 @@ namespace Genome3D.Tests
             host.Start("About_GV");
             Run("click Canvas/About");
             Assert.Contains("OpenURL https://3dgv.example/", log.ToString());
+        }
+
+        // The sample's chr1.fa: three lines of ten bases, ACGTACGTAC GGGGGTTTTT CCCCCAAAAA
+        [Theory]
+        [InlineData(2, 5, "CGTA")]
+        [InlineData(8, 14, "TACGGGG")]
+        public void ABaseRangeIsReadBackFromTheSplitFastaFile(int start, int end, string bases)
+        {
+            host.Start("Development (Scene)_GV");
+            GB_SequenceManager sequences = host.Find("DatabaseManager").GetComponent<GB_SequenceManager>();
+            sequences.StartCoroutine(sequences.ManageSequenceDataV2(new List<string> { "chr1.fa" }));
+            WaitFor(() => sequences.complete);
+            string folder = data.Folder + "/Genome Database/Human/GRCh38/Sequence/";
+            Assert.Equal(File.ReadAllLines(folder + "chr1.fa").Skip(1), File.ReadAllLines(folder + "chr1/0.fa"));
+
+            Assert.Equal(bases, sequences.GiveSequence(1, start, end));
+            sequences.StartCoroutine(sequences.GiveSequenceV2(1, start, end));
+            WaitFor(() => sequences.result != null);
+            Assert.Equal(bases, sequences.result);
         }
     }
 }
