@@ -185,6 +185,7 @@ namespace Genome3D.Host
             Button("Get All Genes", canvas, api, "GetAllGenes");
             Button("Get Gene Diseases", canvas, api, "GetGeneDiseases");
             Button("Export", canvas, api, "SaveDiseaseGeneJSON");
+            Button("Sign In", canvas, api.ServerAPI, "user_login_bl");
         }
 
         // The add-model panel of the older data menu (GB_ManageModelData in add mode) with the file browser it opens

@@ -13,12 +13,13 @@ namespace Genome3D.Host
 {
     // The older viewer, Development (Scene)_GV: GenomeManager and the managers its fields name, the Player with a rig per
     // experience, the menu sections (data selection through the GB_ file system, measurements, search, settings), data panels,
-    // arrows and screenshots.
+    // arrows and screenshots; and the developers' test scene its debug panel opens.
     static partial class Scenes
     {
         static void RegisterDevelopment()
         {
             Engine.RegisterScene("Development (Scene)_GV", Development);
+            Engine.RegisterScene("Developer Tests", DeveloperTests);
         }
 
         static void Development()
@@ -41,6 +42,7 @@ namespace Genome3D.Host
             debug.debugText = Add<TextMeshProUGUI>("Text", debug.DebugCanvas);
             Button("Copy", debug.DebugCanvas.transform, debug, "CopyToClipboard");
             Button("Main Menu", debug.DebugCanvas.transform, debug, "LoadLevel", "MainMenu");
+            Button("Developer Tests", debug.DebugCanvas.transform, debug, "LoadLevel", "Developer Tests");
 
             DatabaseManager databases = Add<DatabaseManager>("DatabaseManager");
             databases.LogSystem = log;
@@ -156,6 +158,14 @@ namespace Genome3D.Host
             ControlsPanel(type, window, true);
             Button("Close", window, window.gameObject, "SetActive", false);
             return Prefab(window.gameObject);
+        }
+
+        // A grid of cells in a panel 900 wide
+        static GridLayoutGroup Grid(GameObject panel)
+        {
+            GridLayoutGroup grid = panel.AddComponent<GridLayoutGroup>();
+            panel.GetComponent<RectTransform>().sizeDelta = new Vector2(900f, 600f);
+            return grid;
         }
 
         static Material Paint(Color color) => new Material(Shader.Find("Standard")) { color = color };
@@ -351,6 +361,10 @@ namespace Genome3D.Host
             GB_FileSystemSpecies species = Panel("Species", out GameObject on, out _, "").AddComponent<GB_FileSystemSpecies>();
             (species.data, species.title, species.info, species.speciesButton, species.scrollContent) = (data, title, info, tab[0], Scroll(on));
             species.speciesPrefab = Item("Species Item", "SetSpecies");
+            // Three species a row, whatever the panel's width
+            GridLayoutGroup grid = Grid(species.scrollContent);
+            (grid.spacing, grid.padding) = (new Vector2(10f, 10f), new RectOffset { left = 10, right = 10 });
+            species.scrollContent.AddComponent<UIGridResponsive>().Container = species.scrollContent;
 
             GB_FileSystemGenomeSet genomeSet = Panel("Genome Set", out on, out GameObject off, "No species has been selected").AddComponent<GB_FileSystemGenomeSet>();
             (genomeSet.data, genomeSet.title, genomeSet.info, genomeSet.genomeSetButton, genomeSet.panelEnabled, genomeSet.panelDisabled) = (data, title, info, tab[1], on, off);
@@ -372,6 +386,8 @@ namespace Genome3D.Host
             (chromosome.data, chromosome.title, chromosome.info, chromosome.chromosomeButton, chromosome.panelEnabled, chromosome.panelDisabled) = (data, title, info, tab[4], on, off);
             chromosome.scrollContent = Scroll(on);
             chromosome.chromosomePrefab = Item("Chromosome Item", "SetChromosome SetCurrentModel");
+            chromosome.chromosomePrefab.AddComponent<GV_ChromosomeBtn>();
+            Grid(chromosome.scrollContent);
             Listen(chromosome.chromosomePrefab.GetComponent<Button>(), data, "AskForRendering");
 
             GV_FileSystemAnnotation annotation = gm.GV_FileSystemAnnotation = Panel("Annotation", out on, out off, "No chromosome has been selected").AddComponent<GV_FileSystemAnnotation>();
@@ -575,6 +591,9 @@ namespace Genome3D.Host
 
             ScreenshotSystem_ViewAll all = Add<ScreenshotSystem_ViewAll>("Gallery", menu);
             (system.ScreenshotsContainer, all.ScreenshotSystem, all.imagesContainer) = (all.gameObject, system, Object("Images", all));
+            // Square thumbnails, three a row
+            all.gameObject.AddComponent<ResponsiveCells>().container = all.imagesContainer;
+            Grid(all.imagesContainer);
             ScreenshotSystem_Thumbnail thumbnail = Add<ScreenshotSystem_Thumbnail>("Screenshot", templates);
             Listen(thumbnail.gameObject.AddComponent<Button>(), thumbnail, "LoadImage");
             (thumbnail.text, thumbnail.image) = (Label("Name", thumbnail), Add<Image>("Image", thumbnail));
@@ -600,6 +619,58 @@ namespace Genome3D.Host
             Button("Close", share.transform, share.gameObject, "SetActive", false);
             single.gameObject.SetActive(false);
             share.gameObject.SetActive(false);
+        }
+
+        // The developers' test scene, which the debug panel opens: MelodyTest's file, Test_GV's centre marker, the log demo, the
+        // arrow demo, an object dragged with the mouse, a model CSV drawn as a line
+        static void DeveloperTests()
+        {
+            Camera camera = Add<Camera>("Main Camera");
+            camera.tag = "MainCamera";
+            camera.transform.position = new Vector3(0f, 0f, -10f);
+            Add<EventSystem>("EventSystem");
+            Canvas canvas = Add<Canvas>("Canvas");
+            LogSystem log = LogConsole(canvas);
+            Add<LogSystem_Demo>("LogSystem_Demo").LogSystem = log;
+            Button("Back", canvas, Add<UI_Functions>("UI_Functions"), "OpenScene", "Development (Scene)_GV");
+
+            MelodyTest melody = Add<MelodyTest>("MelodyTest", canvas);
+            melody.LogSystem = log;
+            Button("Write File", melody, melody, "writeToPersistentDataPath");
+            Button("Read File", melody, melody, "readToPersistentDataPath");
+
+            // Eight points at the corners of a box from (0, 0, 0) to (2, 4, 6)
+            Test_GV points = Add<Test_GV>("Test_GV");
+            points.MarkersContainer = Object("Markers");
+            points.PointsObjs = new List<GameObject>();
+            for (int i = 0; i < 8; i++)
+            {
+                points.PointsObjs.Add(Object("Point " + (i + 1), points));
+                points.PointsObjs[i].transform.position = new Vector3(i % 2 * 2, i / 2 % 2 * 4, i / 4 * 6);
+            }
+            Button("Centre Marker", canvas, points, "SetupCenterMarker");
+
+            // The arrow at the screen's edge that points at a box behind the camera, on its right
+            GameObject box = GameObject.CreatePrimitive(PrimitiveType.Cube);
+            (box.name, box.transform.position) = ("Tracked", new Vector3(10f, 0f, -20f));
+            ArrowSystem_Demo demo = Add<ArrowSystem_Demo>("ArrowSystem_Demo", canvas);
+            ArrowSystem_Manager arrows = demo.gameObject.AddComponent<ArrowSystem_Manager>();
+            (arrows.On_btn, arrows.Off_btn) = (Object("On", demo), Object("Off", demo));
+            ArrowElement_GV arrow = Add<ArrowElement_GV>("Arrow", demo);
+            (arrow.ArrowSystem_Manager, arrow.MainCamera, arrow.TrackingObject) = (arrows, camera, box);
+            arrow.ArrowContainer = Object("Container", arrow);
+            arrow.ArrowElement = Add<Image>("Arrow", arrow.ArrowContainer).gameObject;
+            demo.ArrowElement = arrows.ArrowElement = arrow.gameObject;
+            demo.TrackingObject = arrows.TrackingObject = box;
+            Button("Track", canvas, demo, "SetupArrowTracking");
+
+            GameObject draggable = GameObject.CreatePrimitive(PrimitiveType.Cube);
+            draggable.name = "Draggable";
+            draggable.AddComponent<GV_Draggable>();
+
+            Model_LineRender_GV line = Add<Model_LineRender_GV>("Model Line");
+            line.LineRender = line.gameObject.AddComponent<LineRenderer>();
+            Button("Draw Model", canvas, line, "Setup", Application.persistentDataPath + "/Genome Database/Human/GRCh38/Cells/GM12878/Models/MDS/1.csv");
         }
     }
 }

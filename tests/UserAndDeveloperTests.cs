@@ -191,8 +191,8 @@ namespace Genome3D.Tests
             Assert.Equal(host.Text("DebugManager/DebugCanvas/Text"), GUIUtility.systemCopyBuffer);
             Run("key F1", "wait 0.1");
             Assert.Null(GameObject.Find("DebugManager/DebugCanvas"));
-            Run("key F1", "click DebugManager/DebugCanvas/Main Menu");
-            Assert.Equal("MainMenu", host.Run("scene"));
+            Run("key F1", "click DebugManager/DebugCanvas/Developer Tests");
+            Assert.Equal("Developer Tests", host.Run("scene"));
         }
 
         [Fact]
@@ -220,6 +220,66 @@ namespace Genome3D.Tests
             sequences.StartCoroutine(sequences.GiveSequenceV2(1, start, end));
             WaitFor(() => sequences.result != null);
             Assert.Equal(bases, sequences.result);
+        }
+
+        [Fact]
+        public void TheDeveloperScriptsRunInTheirScene()
+        {
+            host.Start("Developer Tests");
+            Run("wait 2.1");
+            Assert.Equal("AAAA\nBBBB\nDDDD", host.Text("Canvas/Log/Console/Logs"));
+            Run("click Canvas/MelodyTest/Write File", "click Canvas/MelodyTest/Read File");
+            Assert.StartsWith("text that is added into the new file", File.ReadAllText(data.Folder + "/newFile.txt"));
+            Assert.Equal("AAAA\nBBBB\nDDDD\n" + File.ReadAllText(data.Folder + "/newFile.txt"), host.Text("Canvas/Log/Console/Logs"));
+            Run("click Canvas/Centre Marker");
+            Assert.Equal(new Vector3(1f, 2f, 3f), Find("Markers/Center").position);
+
+            // The box tracked is behind the camera, on its right: the arrow is at the right edge, pointing right
+            Run("click Canvas/Track", "wait 0.1");
+            Transform arrow = Find("Canvas/ArrowSystem_Demo/Arrow/Container/Arrow");
+            Assert.Equal(new Vector3(Screen.width - 50f, Screen.height / 2f, 0f), arrow.localPosition);
+            Assert.Equal(90f, arrow.localRotation.eulerAngles.z, 1);
+            Assert.True(host.Find("Canvas/ArrowSystem_Demo/On").activeSelf);
+        }
+
+        [Fact]
+        public void AnObjectIsDraggedWithTheMouseAndAModelCsvIsDrawnAsALine()
+        {
+            host.Start("Developer Tests");
+            Camera camera = Camera.main;
+            Run("mouse 960 540", "mouse 960 540 down", "mouse 1060 540", "mouse 1160 640", "mouse 1160 640 up");
+            Assert.Equal(camera.ScreenToWorldPoint(new Vector3(1160f, 640f, 10f)) - camera.ScreenToWorldPoint(new Vector3(960f, 540f, 10f)), Find("Draggable").position);
+
+            Run("click Canvas/Draw Model");
+            Assert.Equal(40, host.Find("Model Line").GetComponent<LineRenderer>().positionCount);
+            // The points of the CSV's rows index,bp,x,y,z at the model scale, 200
+            Assert.Equal(new Vector3(400f, 0f, 0f), host.Find("Model Line").GetComponent<Model_LineRender_GV>().ModelPoints[0]);
+        }
+
+        [Fact]
+        public void GridsSizeTheirCellsFromTheirPanelsWidth()
+        {
+            host.Start("Development (Scene)_GV");
+            Run("wait 2.5");
+            Load();
+            Assert.Equal(new Vector2(150f, 150f), host.Find("MainMenu/FileSystem/Right (Content)/Chromosome/Enabled/Scroll").GetComponent<GridLayoutGroup>().cellSize);
+            // Three species a row fill the width between the padding with the spacing
+            Run("click MainMenu/FileSystem/Tabs/Species");
+            GridLayoutGroup species = host.Find("MainMenu/FileSystem/Right (Content)/Species/Enabled/Scroll").GetComponent<GridLayoutGroup>();
+            Assert.Equal(900f, 3 * species.cellSize.x + 2 * species.spacing.x + species.padding.horizontal, 3);
+            Run("click Screenshot [System]/Buttons/Screenshots");
+            Assert.Equal(new Vector2(300f, 300f), host.Find("Screenshot [System]/Menu/Gallery/Images").GetComponent<GridLayoutGroup>().cellSize);
+        }
+
+        [Fact]
+        public void TheSignInGetsATokenFromTheServer()
+        {
+            using Microsoft.AspNetCore.Builder.WebApplication server = GenomeServer.Server.Start(0, data.Folder);
+            Environment.SetEnvironmentVariable("GENOME3D_HOSTS", "api.example=" + new Uri(server.Urls.First()).Authority);
+            host.Start("DatabaseTools_GV");
+            Run("click Canvas/Sign In");
+            WaitFor(() => PlayerPrefs.GetString("logged_in") == "true");
+            Assert.Matches("^[0-9a-f]{32}$", PlayerPrefs.GetString("auth_token"));
         }
     }
 }

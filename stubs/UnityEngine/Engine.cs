@@ -26,6 +26,7 @@ namespace UnityStandIn
         static readonly MainThreadContext context = new MainThreadContext();
         static int deferDepth;
         static string pendingScene;
+        static GameObject mouseDownOn;
 
         public static string ActiveScene { get; private set; } = "";
 
@@ -60,6 +61,7 @@ namespace UnityStandIn
             context.Clear();
             deferDepth = 0;
             pendingScene = null;
+            mouseDownOn = null;
             ActiveScene = "";
             QuitRequested = false;
             Time.Reset();
@@ -109,6 +111,7 @@ namespace UnityStandIn
                     mb.started = true;
                     Send(mb, "Start");
                 }
+            SendMouseEvents();
             Broadcast("Update");
             foreach (var invoke in invokes.Where(i => i.time <= Time.time).ToList())
             {
@@ -133,6 +136,29 @@ namespace UnityStandIn
             }
             Thread.Sleep(1);
             context.Run();
+        }
+
+        // Unity's mouse messages to the object whose collider is under the mouse (Camera.main's ray): OnMouseDown as the left
+        // button goes down on it, then OnMouseDrag each frame while the button stays down.
+        static void SendMouseEvents()
+        {
+            if (Input.GetMouseButtonDown(0))
+            {
+                Camera camera = Camera.main;
+                mouseDownOn = camera != null && Physics.Raycast(camera.ScreenPointToRay(Input.mousePosition), out RaycastHit hit) ? hit.collider.gameObject : null;
+                SendTo(mouseDownOn, "OnMouseDown");
+            }
+            else if (Input.GetKey(KeyCode.Mouse0))
+                SendTo(mouseDownOn, "OnMouseDrag");
+            else
+                mouseDownOn = null;
+        }
+
+        static void SendTo(GameObject go, string message)
+        {
+            if (go != null && go.activeInHierarchy)
+                foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>().Where(mb => mb.enabled))
+                    Send(mb, message);
         }
 
         static void Broadcast(string message)

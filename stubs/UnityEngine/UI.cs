@@ -564,8 +564,26 @@ namespace UnityEngine.UI
     public class GridLayoutGroup : UIBehaviour
     {
         [SerializeField] Vector2 m_CellSize = new Vector2(100f, 100f);
+        [SerializeField] Vector2 m_Spacing;
+        [SerializeField] RectOffset m_Padding = new RectOffset();
 
         public Vector2 cellSize { get => m_CellSize; set => m_CellSize = value; }
+
+        public Vector2 spacing { get => m_Spacing; set => m_Spacing = value; }
+
+        public RectOffset padding { get => m_Padding; set => m_Padding = value; }
+    }
+
+    [Serializable]
+    public class RectOffset
+    {
+        [SerializeField] int m_Left, m_Right;
+
+        public int left { get => m_Left; set => m_Left = value; }
+
+        public int right { get => m_Right; set => m_Right = value; }
+
+        public int horizontal => m_Left + m_Right;
     }
 
     public class GraphicRaycaster : UIBehaviour

@@ -10,7 +10,7 @@ public class UIGridResponsive : MonoBehaviour
     // Update is called once per frame
     void Update()
     {        
-        float width = Container.GetComponent<RectTransform>().rect.width;
+        float width = Container.GetComponent<RectTransform>().rect.width - Container.GetComponent<GridLayoutGroup>().padding.horizontal - Container.GetComponent<GridLayoutGroup>().spacing.x * (Columns - 1);
         float height = Container.GetComponent<GridLayoutGroup>().cellSize.y;
 
         print("width " + width + " - height " + height);

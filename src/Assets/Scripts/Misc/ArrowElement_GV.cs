@@ -107,11 +107,11 @@ public class ArrowElement_GV : MonoBehaviour
         TrackingObjectScreenPoint = MainCamera.WorldToViewportPoint(TrackingObjectCenter);
         ArrowElement.transform.localScale = new Vector3(Scale, Scale, Scale);
 
+        TrackingObjectScreenPoint -= new Vector3(0.5f, 0.5f, 0);
         if (TrackingObjectScreenPoint.z < 0)
         {
             TrackingObjectScreenPoint = -TrackingObjectScreenPoint;
         }
-        TrackingObjectScreenPoint -= new Vector3(0.5f, 0.5f, 0);
 
         float x;
         float y;
