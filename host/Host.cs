@@ -89,8 +89,14 @@ namespace Genome3D.Host
                     break;
                 }
                 case "click":
-                    output = Click(rest) ? "" : "nothing at " + rest + " takes a click";
+                {
+                    // click path [down|up]: pressed and let go, or only held down / let go
+                    string held = rest.EndsWith(" down") ? "down" : rest.EndsWith(" up") ? "up" : null;
+                    string path = held == null ? rest : rest.Substring(0, rest.Length - held.Length - 1);
+                    bool taken = held == null ? Click(path) : held == "down" ? UIInput.Press(Find(path)) : UIInput.Release(Find(path));
+                    output = taken ? "" : "nothing at " + path + " takes a click";
                     break;
+                }
                 case "hover":
                     UIInput.Enter(Find(rest));
                     output = "";
@@ -182,7 +188,8 @@ namespace Genome3D.Host
             return text.ToString().TrimEnd();
         }
 
-        // What `show` adds for meshes, renderers, lines and cameras: sizes, colour, number of positions, the background.
+        // What `show` adds for meshes, renderers, lines, cameras, audio and grids: sizes, colour, number of positions, the
+        // background, the sound, the cells.
         static string Geometry(Component c)
         {
             string text = "";
@@ -195,6 +202,11 @@ namespace Genome3D.Host
                 text += (r.sharedMaterial != null ? " colour " + r.sharedMaterial.color : "") + (r.enabled ? "" : " (disabled)");
             if (c is Camera camera)
                 text += " background " + camera.backgroundColor;
+            if (c is AudioSource source)
+                text += " " + Speakers.Sounding(source);
+            // A grid lays out as many cells a row as fit between its padding (Unity's flexible constraint)
+            if (c is GridLayoutGroup grid)
+                text += " cells " + grid.cellSize + ", " + Math.Max(1, (int)((((RectTransform)grid.transform).rect.width - grid.padding.horizontal + grid.spacing.x + 0.001f) / (grid.cellSize.x + grid.spacing.x))) + " a row";
             return text;
         }
 

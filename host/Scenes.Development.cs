@@ -13,12 +13,13 @@ namespace Genome3D.Host
 {
     // The older viewer, Development (Scene)_GV: GenomeManager and the managers its fields name, the Player with a rig per
     // experience, the menu sections (data selection through the GB_ file system, measurements, search, settings), data panels,
-    // arrows and screenshots.
+    // arrows and screenshots; and the developers' test scene its debug panel opens.
     static partial class Scenes
     {
         static void RegisterDevelopment()
         {
             Engine.RegisterScene("Development (Scene)_GV", Development);
+            Engine.RegisterScene("Developer Tests", DeveloperTests);
         }
 
         static void Development()
@@ -33,10 +34,15 @@ namespace Genome3D.Host
 
             LogSystem log = gm.LogSystem = LogConsole(null);
             log.Menu = Object("Menu", log);
+            Button("Copy", log.Menu.transform, log, "Copy");
+            Button("Clear", log.Menu.transform, log, "Clear");
 
             DebugManager debug = gm.DebugManager = Add<DebugManager>("DebugManager");
             debug.DebugCanvas = Object("DebugCanvas", debug, false);
             debug.debugText = Add<TextMeshProUGUI>("Text", debug.DebugCanvas);
+            Button("Copy", debug.DebugCanvas.transform, debug, "CopyToClipboard");
+            Button("Main Menu", debug.DebugCanvas.transform, debug, "LoadLevel", "MainMenu");
+            Button("Developer Tests", debug.DebugCanvas.transform, debug, "LoadLevel", "Developer Tests");
 
             DatabaseManager databases = Add<DatabaseManager>("DatabaseManager");
             databases.LogSystem = log;
@@ -44,6 +50,8 @@ namespace Genome3D.Host
             databases.AnnotationsManager = databases.gameObject.AddComponent<GB_BEDManager>();
             databases.AnnotationsManager.LogSystem = log;
             databases.GenesManager = databases.gameObject.AddComponent<GB_SequenceManager>();
+            // The genome set's FASTA files (chr<n>.fa), which it splits into chr<n>/<part>.fa and reads ranges of bases back from
+            databases.GenesManager.currentDirectory = Application.persistentDataPath + "/Genome Database/Human/GRCh38/Sequence";
             GB_ManageModelData data = gm.GB_ManageModelData = gm.modelDataManager = Add<GB_ManageModelData>("FileSystemData");
             data.modelDatabase = databases.ModelsManager;
             data.currentModel = new ModelItem("", "", "", "", "", "", "");
@@ -85,13 +93,18 @@ namespace Genome3D.Host
 
             GameObject menu = gm.MainMenu = Object("MainMenu");
             menu.AddComponent<Canvas>();
-            gm.SoundManager = menu.AddComponent<SoundManager>();
+            gm.SoundManager = Sounds(menu);
             GV_MainMenu mainMenu = gm.GV_MainMenu = menu.AddComponent<GV_MainMenu>();
             mainMenu.VRObjs = new[] { menu };
             menu.AddComponent<VRTK_UICanvas>();
             mainMenu.LockScreenIcon = Object("Locked", menu.transform, false);
             gm.LoadingManager = Loading();
             gm.Player = PlayerRigs(gm, panels.gameObject, templates);
+            menu.AddComponent<GV_FollowUser>().user = gm.Player.gameObject;
+            // The tutorial window in front of the user at start
+            GV_Initialize initialize = gm.gameObject.AddComponent<GV_Initialize>();
+            (initialize.GenomeManager, initialize.user, initialize.VRCamera) = (gm.gameObject, gm.Player.gameObject, gm.Player.VrCam.GetComponent<Camera>());
+            (initialize.TutorialWindow2D, initialize.TutorialWindowVR) = (Tutorial("2D"), Tutorial("VR"));
             gm.GB_ArrowsContainer = ArrowSystem(gm.Player);
             gm.GV_DisplayGenes = Add<GV_DisplayGenes>("DisplayGenes");
             gm.GV_DisplayGenes.gameObject.AddComponent<Canvas>();
@@ -100,7 +113,10 @@ namespace Genome3D.Host
             gm.UIManager = Add<UIManager>("UIManager");
             gm.UIManager.viewExpandBtn = gm.UIManager.viewShrinkBtn = new GameObject[0];
             gm.GV_SettingsManager = Add<GV_SettingsManager>("SettingsManager");
+            // The viewer's music, at the volume of the settings
             gm.GV_SettingsManager.music = gm.GV_SettingsManager.gameObject.AddComponent<AudioSource>();
+            (gm.GV_SettingsManager.music.clip, gm.GV_SettingsManager.music.loop) = (Clip("Viewer Music"), true);
+            gm.GV_SettingsManager.gameObject.AddComponent<PlayBackgroundMusic>();
 
             BookmarkSystem_GV bookmarks = gm.BookmarkSystem = gm.BookmarkSystemElement = Add<BookmarkSystem_GV>("Bookmarks");
             foreach (string section in bookmarks.Sections.Keys.ToList())
@@ -125,6 +141,8 @@ namespace Genome3D.Host
             geneButton.geneVisuals = genes.gameObject;
             geneButton.textObj = genes.textObj2 = Label("State", geneButton, "Off").gameObject;
             Button("Exit", main.transform, gm.UIManager, "OpenScene", "MainMenu");
+            foreach (Button button in main.GetComponentsInChildren<Button>())
+                HoverSound(button);
 
             FileSystem(gm, data, status, fileSystem, main, templates);
             Measurements(gm, measure, main);
@@ -132,6 +150,22 @@ namespace Genome3D.Host
             Search(gm, search, main, templates);
             Settings(gm.GV_SettingsManager, settings, main);
             Screenshots(templates);
+        }
+
+        static GameObject Tutorial(string type)
+        {
+            Canvas window = Add<Canvas>("Tutorial (" + type + ")");
+            ControlsPanel(type, window, true);
+            Button("Close", window, window.gameObject, "SetActive", false);
+            return Prefab(window.gameObject);
+        }
+
+        // A grid of cells in a panel 900 wide
+        static GridLayoutGroup Grid(GameObject panel)
+        {
+            GridLayoutGroup grid = panel.AddComponent<GridLayoutGroup>();
+            panel.GetComponent<RectTransform>().sizeDelta = new Vector2(900f, 600f);
+            return grid;
         }
 
         static Material Paint(Color color) => new Material(Shader.Find("Standard")) { color = color };
@@ -180,6 +214,14 @@ namespace Genome3D.Host
             vr.controllerEvents = Add<VRTK_ControllerEvents>("Controller (right)", player.VrController);
             vr.pointerRendererLeft = vr.controllerEventsLeft.gameObject.AddComponent<VRTK_StraightPointerRenderer>();
             vr.pointerRenderer = vr.controllerEvents.gameObject.AddComponent<VRTK_StraightPointerRenderer>();
+            // The VR user (GV_User: the player is its eyes) and its controls, which scale the models with the touchpads or the wheel
+            GV_User user = player.gameObject.AddComponent<GV_User>();
+            (user.Eyes, user.KeyboardModeCamera) = (player.gameObject, player.ScreenCam.GetComponent<Camera>());
+            (user.LeftController, user.RightController) = (vr.controllerEventsLeft.gameObject, vr.controllerEvents.gameObject);
+            foreach (GameObject hand in new[] { user.LeftController, user.RightController })
+                hand.AddComponent<SteamVR_TrackedObject>();
+            GV_UserControls controls = player.VrController.AddComponent<GV_UserControls>();
+            (controls.userGameObject, controls.modelsContainer) = (player.gameObject, gm.render.gameObject);
 
             MobileHover TouchRig(GameObject rig, out GameObject controller)
             {
@@ -196,12 +238,32 @@ namespace Genome3D.Host
             }
             GV_PlayerPointer mobilePointer = Rig("Mobile", out player.MobileObj, out player.MobileCam, out player.MobileInteraction);
             mobilePointer.MobileHover = TouchRig(player.MobileObj, out player.MobileController);
+            MobileControls(player);
             GV_PlayerPointer arPointer = Rig("Ar", out player.ArObj, out player.ArCam, out player.ArInteraction);
             arPointer.ArHover = TouchRig(player.ArObj, out player.ArController);
             ARManager ar = player.ArObj.AddComponent<ARManager>();
             ar.PlaceObjectsOnPlane = Add<PlaceObjectsOnPlane>("Marker", player.ArObj);
             gm.CenterTargetObject = ar.PlaceObjectsOnPlane.gameObject;
             return player;
+        }
+
+        // On a phone: one finger turns the view (RotateCamera3), the joystick too (at rest here); the buttons and two fingers move
+        // the user; the lock leaves the finger to the pointer
+        static void MobileControls(Player player)
+        {
+            MobileControler mobile = player.MobileController.GetComponent<MobileControler>();
+            Camera cam = player.MobileCam.GetComponent<Camera>();
+            mobile.ControllerRotate.AddComponent<RotateCamera3>().cam = cam;
+            PlayerControllerMobile move = mobile.ControllerMove.AddComponent<PlayerControllerMobile>();
+            move.cam = player.MobileCam;
+            move.joystickControl_btn = Add<VariableJoystick>("Joystick", mobile.ControllerRotate);
+            move.moveForward_btn = Button("Forward", mobile.ControllerMove.transform, null, null).gameObject;
+            move.moveBackward_btn = Button("Backward", mobile.ControllerMove.transform, null, null).gameObject;
+            move.moveForward_btn.AddComponent<UiButtonMobile>();
+            move.moveBackward_btn.AddComponent<UiButtonMobile>();
+            CameraMovement pinch = mobile.ControllerMove.AddComponent<CameraMovement>();
+            (pinch.Player, pinch.camera) = (player.gameObject, cam);
+            Add<Toggle>("Lock", mobile).onValueChanged.AddPersistentListener(mobile, "ToggleLockMode_Mobile");
         }
 
         // The arrow at the screen's edge that points at the model when it is out of view
@@ -278,6 +340,7 @@ namespace Genome3D.Host
                 Label("Name", look);
                 foreach (string call in method.Split(' '))
                     Listen(button, manager, call);
+                Listen(button, manager, "PlaySound", 1);
                 if (info != null)
                 {
                     GB_EditButton edit = item.AddComponent<GB_EditButton>();
@@ -298,6 +361,10 @@ namespace Genome3D.Host
             GB_FileSystemSpecies species = Panel("Species", out GameObject on, out _, "").AddComponent<GB_FileSystemSpecies>();
             (species.data, species.title, species.info, species.speciesButton, species.scrollContent) = (data, title, info, tab[0], Scroll(on));
             species.speciesPrefab = Item("Species Item", "SetSpecies");
+            // Three species a row, whatever the panel's width
+            GridLayoutGroup grid = Grid(species.scrollContent);
+            (grid.spacing, grid.padding) = (new Vector2(10f, 10f), new RectOffset { left = 10, right = 10 });
+            species.scrollContent.AddComponent<UIGridResponsive>().Container = species.scrollContent;
 
             GB_FileSystemGenomeSet genomeSet = Panel("Genome Set", out on, out GameObject off, "No species has been selected").AddComponent<GB_FileSystemGenomeSet>();
             (genomeSet.data, genomeSet.title, genomeSet.info, genomeSet.genomeSetButton, genomeSet.panelEnabled, genomeSet.panelDisabled) = (data, title, info, tab[1], on, off);
@@ -319,6 +386,8 @@ namespace Genome3D.Host
             (chromosome.data, chromosome.title, chromosome.info, chromosome.chromosomeButton, chromosome.panelEnabled, chromosome.panelDisabled) = (data, title, info, tab[4], on, off);
             chromosome.scrollContent = Scroll(on);
             chromosome.chromosomePrefab = Item("Chromosome Item", "SetChromosome SetCurrentModel");
+            chromosome.chromosomePrefab.AddComponent<GV_ChromosomeBtn>();
+            Grid(chromosome.scrollContent);
             Listen(chromosome.chromosomePrefab.GetComponent<Button>(), data, "AskForRendering");
 
             GV_FileSystemAnnotation annotation = gm.GV_FileSystemAnnotation = Panel("Annotation", out on, out off, "No chromosome has been selected").AddComponent<GV_FileSystemAnnotation>();
@@ -522,6 +591,9 @@ namespace Genome3D.Host
 
             ScreenshotSystem_ViewAll all = Add<ScreenshotSystem_ViewAll>("Gallery", menu);
             (system.ScreenshotsContainer, all.ScreenshotSystem, all.imagesContainer) = (all.gameObject, system, Object("Images", all));
+            // Square thumbnails, three a row
+            all.gameObject.AddComponent<ResponsiveCells>().container = all.imagesContainer;
+            Grid(all.imagesContainer);
             ScreenshotSystem_Thumbnail thumbnail = Add<ScreenshotSystem_Thumbnail>("Screenshot", templates);
             Listen(thumbnail.gameObject.AddComponent<Button>(), thumbnail, "LoadImage");
             (thumbnail.text, thumbnail.image) = (Label("Name", thumbnail), Add<Image>("Image", thumbnail));
@@ -547,6 +619,58 @@ namespace Genome3D.Host
             Button("Close", share.transform, share.gameObject, "SetActive", false);
             single.gameObject.SetActive(false);
             share.gameObject.SetActive(false);
+        }
+
+        // The developers' test scene, which the debug panel opens: MelodyTest's file, Test_GV's centre marker, the log demo, the
+        // arrow demo, an object dragged with the mouse, a model CSV drawn as a line
+        static void DeveloperTests()
+        {
+            Camera camera = Add<Camera>("Main Camera");
+            camera.tag = "MainCamera";
+            camera.transform.position = new Vector3(0f, 0f, -10f);
+            Add<EventSystem>("EventSystem");
+            Canvas canvas = Add<Canvas>("Canvas");
+            LogSystem log = LogConsole(canvas);
+            Add<LogSystem_Demo>("LogSystem_Demo").LogSystem = log;
+            Button("Back", canvas, Add<UI_Functions>("UI_Functions"), "OpenScene", "Development (Scene)_GV");
+
+            MelodyTest melody = Add<MelodyTest>("MelodyTest", canvas);
+            melody.LogSystem = log;
+            Button("Write File", melody, melody, "writeToPersistentDataPath");
+            Button("Read File", melody, melody, "readToPersistentDataPath");
+
+            // Eight points at the corners of a box from (0, 0, 0) to (2, 4, 6)
+            Test_GV points = Add<Test_GV>("Test_GV");
+            points.MarkersContainer = Object("Markers");
+            points.PointsObjs = new List<GameObject>();
+            for (int i = 0; i < 8; i++)
+            {
+                points.PointsObjs.Add(Object("Point " + (i + 1), points));
+                points.PointsObjs[i].transform.position = new Vector3(i % 2 * 2, i / 2 % 2 * 4, i / 4 * 6);
+            }
+            Button("Centre Marker", canvas, points, "SetupCenterMarker");
+
+            // The arrow at the screen's edge that points at a box behind the camera, on its right
+            GameObject box = GameObject.CreatePrimitive(PrimitiveType.Cube);
+            (box.name, box.transform.position) = ("Tracked", new Vector3(10f, 0f, -20f));
+            ArrowSystem_Demo demo = Add<ArrowSystem_Demo>("ArrowSystem_Demo", canvas);
+            ArrowSystem_Manager arrows = demo.gameObject.AddComponent<ArrowSystem_Manager>();
+            (arrows.On_btn, arrows.Off_btn) = (Object("On", demo), Object("Off", demo));
+            ArrowElement_GV arrow = Add<ArrowElement_GV>("Arrow", demo);
+            (arrow.ArrowSystem_Manager, arrow.MainCamera, arrow.TrackingObject) = (arrows, camera, box);
+            arrow.ArrowContainer = Object("Container", arrow);
+            arrow.ArrowElement = Add<Image>("Arrow", arrow.ArrowContainer).gameObject;
+            demo.ArrowElement = arrows.ArrowElement = arrow.gameObject;
+            demo.TrackingObject = arrows.TrackingObject = box;
+            Button("Track", canvas, demo, "SetupArrowTracking");
+
+            GameObject draggable = GameObject.CreatePrimitive(PrimitiveType.Cube);
+            draggable.name = "Draggable";
+            draggable.AddComponent<GV_Draggable>();
+
+            Model_LineRender_GV line = Add<Model_LineRender_GV>("Model Line");
+            line.LineRender = line.gameObject.AddComponent<LineRenderer>();
+            Button("Draw Model", canvas, line, "Setup", Application.persistentDataPath + "/Genome Database/Human/GRCh38/Cells/GM12878/Models/MDS/1.csv");
         }
     }
 }

@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Linq;
+using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityStandIn;
@@ -19,7 +21,7 @@ namespace Genome3D.Host
             Engine.RegisterScene("MainMenu_GV", MainMenu_GV);
             Engine.RegisterScene("MainMenu", MainMenu);
             Engine.RegisterScene("Controls_GV", Controls_GV);
-            Engine.RegisterScene("About_GV", () => Page("About", "Genome3D: a viewer of 3D genome models, their genes and annotations."));
+            Engine.RegisterScene("About_GV", () => Page("About", "Genome3D: a viewer of 3D genome models, their genes and annotations. <link=\"https://3dgv.example/\">3dgv.example</link>"));
             Engine.RegisterScene("Credits_GV", () => Page("Credits", "Genome3D team."));
         }
 
@@ -104,6 +106,21 @@ namespace Genome3D.Host
             Button("Database", menu, ui, "OpenScene", "Database (Scene)");
             Button("Cache Manager", menu, ui, "OpenScene", "CacheManager (Demo)");
             Button("Quit", menu, ui, "QuitApp");
+            // Each button sounds and lights up under the pointer
+            Sounds(menu.gameObject);
+            foreach (Button button in menu.GetComponentsInChildren<Button>())
+            {
+                HoverSound(button);
+                ButtonTextEffect effect = button.gameObject.AddComponent<ButtonTextEffect>();
+                (effect.label, effect.hoverOn_color, effect.hoverOff_color) = (button.GetComponentInChildren<Text>(), new Color(1f, 0.8f, 0f), new Color(1f, 1f, 1f));
+            }
+            // The menu's music, kept from scene to scene (the viewer plays its own), and the voice at start
+            MusicManager music = Add<MusicManager>("Music");
+            music.audioSource = music.gameObject.AddComponent<AudioSource>();
+            music.SceneAudioDict = new List<MusicManager.SceneAudio> { new MusicManager.SceneAudio { scene = "MainMenu", audio = Clip("Menu Music") }, new MusicManager.SceneAudio { scene = "Development (Scene)_GV" } };
+            PlayStartVoice voice = Add<PlayStartVoice>("Voice");
+            voice.gameObject.AddComponent<AudioSource>();
+            (voice.intro1, voice.intro2) = (Clip("Intro 1"), Clip("Intro 2"));
 
             TutorialMenu tutorial = controls.AddComponent<TutorialMenu>();
             Transform buttons = Object("Buttons", controls.transform).transform;
@@ -150,12 +167,14 @@ namespace Genome3D.Host
             return panel;
         }
 
-        // About_GV and Credits_GV: a page with its way back
+        // About_GV and Credits_GV: a page, whose links open in the browser, with its way back
         static void Page(string title, string text)
         {
             Canvas canvas = Add<Canvas>("Canvas");
             SceneManager_GV scenes = Add<SceneManager_GV>("SceneManager");
-            Label(title, canvas, text);
+            TextMeshProUGUI page = Add<TextMeshProUGUI>(title, canvas);
+            page.text = text;
+            page.gameObject.AddComponent<LinkOpener>();
             Button("Back", canvas, scenes, "LoadScene", "MainMenu");
         }
     }
