@@ -25,6 +25,7 @@ namespace UnityStandIn
         static readonly Dictionary<(Type, string), MethodInfo> messages = new Dictionary<(Type, string), MethodInfo>();
         static readonly MainThreadContext context = new MainThreadContext();
         static int deferDepth;
+        static int idleWorking;
         static string pendingScene;
         static GameObject mouseDownOn;
 
@@ -64,6 +65,7 @@ namespace UnityStandIn
             mouseDownOn = null;
             ActiveScene = "";
             QuitRequested = false;
+            idleWorking = Working();
             Time.Reset();
             PlayerPrefs.Reload();
             Input.Reset();
@@ -134,9 +136,29 @@ namespace UnityStandIn
                 pendingScene = null;
                 LoadSceneNow(name);
             }
-            Thread.Sleep(1);
-            context.Run();
+            Settle();
         }
+
+        // Background work that the code started (Task.Run, file reads, web requests to this machine) ends between two
+        // frames, as it would in the time frames take, and what it hands back to the main thread runs; work that
+        // outlasts a second goes on over the next frames.
+        static void Settle()
+        {
+            System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
+            do
+                Thread.Sleep(1);
+            while ((Busy() && watch.ElapsedMilliseconds < 1000) || context.Run());
+        }
+
+        // Worker threads at work besides those that were at work when the player started (a test runner's own)
+        static int Working()
+        {
+            ThreadPool.GetMaxThreads(out int max, out _);
+            ThreadPool.GetAvailableThreads(out int available, out _);
+            return max - available;
+        }
+
+        static bool Busy() => Working() > idleWorking || UnityEngine.Networking.UnityWebRequest.InFlight > 0;
 
         // Unity's mouse messages to the object whose collider is under the mouse (Camera.main's ray): OnMouseDown as the left
         // button goes down on it, then OnMouseDrag each frame while the button stays down.
@@ -510,17 +532,20 @@ namespace UnityStandIn
                     queue.Clear();
             }
 
-            public void Run()
+            // Runs what was posted; false if there was nothing
+            public bool Run()
             {
+                bool ran = false;
                 while (true)
                 {
                     (SendOrPostCallback callback, object state) item;
                     lock (queue)
                     {
                         if (queue.Count == 0)
-                            return;
+                            return ran;
                         item = queue.Dequeue();
                     }
+                    ran = true;
                     try
                     {
                         item.callback(item.state);

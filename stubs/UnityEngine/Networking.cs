@@ -80,12 +80,19 @@ namespace UnityEngine.Networking
             return new UnityWebRequest(uri, "POST", data, new Dictionary<string, string> { ["Content-Type"] = contentType });
         }
 
+        static int inFlight;
+
+        // Requests sent and not yet answered
+        internal static int InFlight => inFlight;
+
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
             if (sending != null)
                 throw new InvalidOperationException("UnityWebRequest has already been sent; cannot begin sending the request again");
             CancellationToken token = cancel.Token;
+            Interlocked.Increment(ref inFlight);
             sending = Task.Run(() => Fetch(url, method, body, headers, token));
+            sending.ContinueWith(_ => Interlocked.Decrement(ref inFlight));
             return new UnityWebRequestAsyncOperation(this);
         }
 
