@@ -61,7 +61,15 @@ namespace Genome3D.Host
             player.VrObj = Rig("Vr", player, out player.VrCam, out player.VrController);
             player.MobileObj = Rig("Mobile", player, out player.MobileCam, out player.MobileController);
             player.MobileInteraction = Object("Interaction", player.MobileObj.transform);
+            // On a phone one finger turns the view (RotateCamera3), two pinch it nearer (CameraMovement_GV); the lock stops the pinch
+            RotateCamera3 rotate = player.MobileController.AddComponent<RotateCamera3>();
+            (rotate.cam, rotate.NewMode, rotate.GenomeManager) = (player.MobileCam.GetComponent<Camera>(), true, gm);
+            CameraMovement_GV pinch = player.MobileController.AddComponent<CameraMovement_GV>();
+            (pinch.GenomeManager, pinch.Player, pinch.camera) = (gm, player.gameObject, rotate.cam);
+            Add<Toggle>("Lock", player.MobileController).onValueChanged.AddPersistentListener(player, "LockMovement_Btn");
             player.ArObj = Rig("Ar", player, out player.ArCam, out player.ArController);
+            // The phone held 1.5 above the floor the AR stand-in finds its plane on
+            player.ArCam.transform.localPosition = new Vector3(0f, 1.5f, 0f);
             ARManager ar = player.ArObj.AddComponent<ARManager>();
             ar.PlaceObjectsOnPlane = Add<PlaceObjectsOnPlane>("Marker", player.ArObj);
             gm.CenterTargetObject = ar.PlaceObjectsOnPlane.gameObject;

@@ -1,0 +1,141 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Genome3D.Tests
+{
+    // The newer viewer's user (jobs 26 to 28): moving in each experience chosen from MainMenu_GV, its music and sounds, the
+    // debug panel and the log console, in the host's GenomeViewer_GV on the sample database.
+    public class ViewerUserTests : IDisposable
+    {
+        readonly TestData data = new TestData();
+        readonly Host.Host host = new Host.Host();
+        readonly StringWriter log = new StringWriter();
+        readonly TextWriter console = Console.Error;
+        GenomeManager_GV manager;
+
+        public ViewerUserTests()
+        {
+            Console.SetError(log);
+            data.CopySample();
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("GENOME3D_PLATFORM", null);
+            Console.SetError(console);
+            data.Dispose();
+        }
+
+        void Run(params string[] commands)
+        {
+            foreach (string command in commands)
+                Assert.Equal(command + ": ", command + ": " + host.Run(command));
+        }
+
+        // The experience's button of the main menu, which opens the viewer
+        void FromMenu(string experience)
+        {
+            PlayerPrefs.SetString("PrivacyPolicy", "true");
+            host.Start("MainMenu_GV");
+            Run("click Canvas/MainMenu/Experience/" + experience);
+            Viewer.Until(host, () => host.Run("scene") == "GenomeViewer_GV", 3f);
+            manager = UnityEngine.Object.FindObjectOfType<GenomeManager_GV>();
+        }
+
+        void StartViewer()
+        {
+            manager = Viewer.Start(host);
+            Viewer.WaitForModel(host, manager);
+        }
+
+        void Set(string section, string setting, string value)
+        {
+            Run("click Menu/Bar/Settings", "click Menu/Settings/" + section);
+            string item = "Menu/Settings/" + section + " Settings/" + setting;
+            Run(char.IsDigit(value[0]) ? "select " + item + "/Slider " + value : "click " + item + "/" + value + " (Button)");
+        }
+
+        [Fact]
+        public void TheKeysMoveTheUserAtTheSpeedSetTimesTheWorldScaleTheMouseTurnsAndTheLockStopsBoth()
+        {
+            StartViewer();
+            Transform player = manager.Player.transform;
+            // Speed 1 at scale 5: half of 5 a second
+            Vector3 at = player.position;
+            Run("key W 1", "wait 1.1");
+            Assert.Equal(2.5f, player.position.z - at.z, 1);
+            Set("User", "UserSpeed", "2");
+            Set("Genome", "GenomeScale", "7");
+            Viewer.WaitForModel(host, manager);
+            at = player.position;
+            Run("key D 1", "wait 1.1");
+            Assert.Equal(7f, player.position.x - at.x, 1);
+            Run("mouse 100 0", "wait 0.1");
+            Assert.Equal(40f, player.eulerAngles.y, 1);
+
+            Run("key Space");
+            Assert.True(host.Find("Menu/Lock").activeSelf);
+            at = player.position;
+            Run("key W 1", "wait 1.1", "mouse 300 200", "wait 0.1");
+            Assert.Equal(at, player.position);
+            Assert.Equal(40f, player.eulerAngles.y, 1);
+            Assert.DoesNotContain("Exception", log.ToString());
+        }
+
+        [Fact]
+        public void OnAPhoneOneFingerTurnsTheViewTwoPinchItNearerAndTheLockStopsThePinch()
+        {
+            Environment.SetEnvironmentVariable("GENOME3D_PLATFORM", "Android");
+            PlayerPrefs.SetString("PrivacyPolicy", "true");
+            host.Start("MainMenu_GV");
+            Assert.Equal(new[] { "Mobile", "AR" }, host.Tree("Canvas/MainMenu/Experience").Split('\n').Where(line => line.EndsWith("[button]")).Select(line => line.Trim().Split(':')[0]));
+            FromMenu("Mobile");
+            Viewer.WaitForModel(host, manager);
+            Assert.Equal("Player\n  Mobile", string.Join("\n", host.Tree("Player").Split('\n').Take(2)).Replace("\r", ""));
+            Transform camera = manager.Player.MobileCam.transform;
+
+            Run("touch 900 500", "touch 1000 500", "wait 0.1", "touch end");
+            Assert.Equal(50f, camera.eulerAngles.y, 1);
+            // Fingers 200 pixels further apart: 200 × scale 5 × 0.01 × speed 1 along the view
+            Vector3 at = camera.position;
+            Run("touch 900 500 1000 500", "touch 800 500 1100 500", "touch end");
+            Assert.Equal(10f * camera.forward, camera.position - at);
+
+            Run("select Player/Mobile/Controller/Lock on", "touch 900 500 1000 500", "touch 800 500 1100 500", "touch end");
+            Assert.True(host.Find("Menu/Lock").activeSelf);
+            Assert.Equal(at + 10f * camera.forward, camera.position);
+            Assert.DoesNotContain("Exception", log.ToString());
+        }
+
+        [Fact]
+        public void InArTheGenomeStandsWhereATouchFindsTheFloor()
+        {
+            Environment.SetEnvironmentVariable("GENOME3D_PLATFORM", "Android");
+            FromMenu("AR");
+            Transform marker = manager.CenterTargetObject.transform;
+            Run("touch 960 900", "touch end", "wait 1");
+            Assert.False(manager.ModelVisuals.ModelGeneratedComplete);
+
+            Ray ray = manager.Player.ArCam.GetComponent<Camera>().ScreenPointToRay(new Vector3(960f, 100f, 0f));
+            Run("touch 960 100", "touch end");
+            Assert.Equal(ray.origin + ray.direction * (-ray.origin.y / ray.direction.y), marker.position);
+            Viewer.WaitForModel(host, manager);
+            Vector3[] points = manager.ModelVisuals.GetCurrentModel_Model().Points.Select(point => point.Position).ToArray();
+            Vector3 min = new Vector3(points.Min(p => p.x), points.Min(p => p.y), points.Min(p => p.z));
+            Vector3 max = new Vector3(points.Max(p => p.x), points.Max(p => p.y), points.Max(p => p.z));
+            Assert.True(Vector3.Distance(new Vector3((min.x + max.x) / 2, min.y, (min.z + max.z) / 2), marker.position) < 0.001f);
+        }
+
+        [Fact]
+        public void OnADesktopVrOpensTheViewerInItsRig()
+        {
+            FromMenu("VR");
+            Viewer.WaitForModel(host, manager);
+            Assert.Equal("Vr", manager.Player.Mode);
+            Assert.Equal("Player\n  Vr", string.Join("\n", host.Tree("Player").Split('\n').Take(2)).Replace("\r", ""));
+        }
+    }
+}
