@@ -36,6 +36,7 @@ namespace Genome3D.Host
             ViewerMenu(gm);
             Screenshots(gm);
             gm.AudioManager = Add<AudioManager_GV>("Audio", gm);
+            gm.AudioManager.BackgroundMusicEnable = true;
             gm.AudioManager.BackgroundMusicAudioSource = gm.AudioManager.gameObject.AddComponent<AudioSource>();
             gm.AudioManager.SoundClip_prefab = Prefab(Add<AudioSource>("SoundClip").gameObject);
             foreach (string clip in new[] { "BackgroundMusic", "MouseSelect", "MouseOver", "HoverCheckpoint" })

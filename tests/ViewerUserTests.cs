@@ -137,5 +137,24 @@ namespace Genome3D.Tests
             Assert.Equal("Vr", manager.Player.Mode);
             Assert.Equal("Player\n  Vr", string.Join("\n", host.Tree("Player").Split('\n').Take(2)).Replace("\r", ""));
         }
+
+        [Fact]
+        public void TheViewerPlaysItsMusicAtTheVolumeSetAndTheModelSoundsUnderThePointer()
+        {
+            StartViewer();
+            Assert.Contains("AudioSource plays BackgroundMusic (loop) at 0.5", host.Run("show Audio"));
+            Set("Sound", "MusicVolume", "20");
+            Assert.Contains("AudioSource plays BackgroundMusic (loop) at 0.2", host.Run("show Audio"));
+
+            // The click keeps the region, with the genes read
+            Viewer.Until(host, () => manager.GeneVisuals.FinishedGeneRenders.Count == 1);
+            Run("key Space");
+            Vector3 point = Viewer.ScreenPoint(host, manager, 800000);
+            Run("mouse " + (int)point.x + " " + (int)point.y);
+            Assert.Contains("AudioSource plays MouseOver at 1", host.Run("show Audio/SoundClip(Clone)"));
+            Viewer.Until(host, () => GameObject.Find("Audio/SoundClip(Clone)") == null, 1f);
+            Run("mouse " + (int)point.x + " " + (int)point.y + " down");
+            Assert.Contains("AudioSource plays MouseSelect at 1", host.Run("show Audio/SoundClip(Clone)"));
+        }
     }
 }
