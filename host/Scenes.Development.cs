@@ -33,9 +33,7 @@ namespace Genome3D.Host
             Transform templates = Object("Templates", null, false).transform;
 
             LogSystem log = gm.LogSystem = LogConsole(null);
-            log.Menu = Object("Menu", log);
-            Button("Copy", log.Menu.transform, log, "Copy");
-            Button("Clear", log.Menu.transform, log, "Clear");
+            log.Menu = LogMenu(log);
 
             DebugManager debug = gm.DebugManager = Add<DebugManager>("DebugManager");
             debug.DebugCanvas = Object("DebugCanvas", debug, false);

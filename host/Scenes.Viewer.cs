@@ -27,7 +27,19 @@ namespace Genome3D.Host
             gm.RenderSystem = Add<RenderSystem_GV>("RenderSystem", gm);
             gm.RenderSystem.GenomeManager = gm;
             gm.LoadingManager = Loading();
-            gm.DeveloperObjects.Add(LogConsole(null, false).transform.GetChild(0).gameObject);
+            LogSystem log = LogConsole(null, false);
+            log.Menu = LogMenu(log);
+            gm.DeveloperObjects.AddRange(new[] { log.transform.GetChild(0).gameObject, log.Menu });
+            // The debug panel (F1), shown in developer mode too
+            DebugManager_GV debug = Add<DebugManager_GV>("DebugManager");
+            debug.GenomeManager = gm;
+            debug.DebugCanvas = Object("DebugCanvas", debug, false);
+            debug.debugText = Add<TMPro.TextMeshProUGUI>("Text", debug.DebugCanvas);
+            Button("Test Hover Mesh", debug.DebugCanvas.transform, debug, "GenerateHoverMesh_Test1");
+            Button("Copy", debug.DebugCanvas.transform, debug, "CopyToClipboard");
+            Button("Center User", debug.DebugCanvas.transform, debug, "CenterUser");
+            Button("Main Menu", debug.DebugCanvas.transform, debug, "LoadLevel", "MainMenu_GV");
+            gm.DeveloperObjects.Add(debug.DebugCanvas);
             gm.Settings = Add<Settings_GV>("Settings", gm);
             gm.Settings.GenomeManager = gm;
             gm.Settings.EnableStart = false;

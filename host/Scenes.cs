@@ -82,6 +82,15 @@ namespace Genome3D.Host
             return log;
         }
 
+        // The log console's buttons: copy the whole log, clear it
+        static GameObject LogMenu(LogSystem log)
+        {
+            GameObject menu = Object("Menu", log);
+            Button("Copy", menu.transform, log, "Copy");
+            Button("Clear", menu.transform, log, "Clear");
+            return menu;
+        }
+
         // A blank placeholder of a sound or a piece of music (a second long)
         static AudioClip Clip(string name) => AudioClip.Create(name, 44100, 1, 44100, false);
 

@@ -156,5 +156,29 @@ namespace Genome3D.Tests
             Run("mouse " + (int)point.x + " " + (int)point.y + " down");
             Assert.Contains("AudioSource plays MouseSelect at 1", host.Run("show Audio/SoundClip(Clone)"));
         }
+
+        [Fact]
+        public void TheDebugPanelComesWithF1CopiesItsTextCentresTheUserAndTheDeveloperModeShowsTheLogToCopyAndClear()
+        {
+            StartViewer();
+            Vector3 center = manager.Player.transform.position;
+            Run("key F1", "click DebugManager/DebugCanvas/Test Hover Mesh", "click DebugManager/DebugCanvas/Copy");
+            Assert.Contains("<b>GENERATE MESH</b>", GUIUtility.systemCopyBuffer);
+            Assert.Equal(host.Text("DebugManager/DebugCanvas/Text"), GUIUtility.systemCopyBuffer);
+            Run("key W 1", "wait 1.1", "click DebugManager/DebugCanvas/Center User");
+            Assert.Equal(center, manager.Player.transform.position);
+            Run("key F1", "wait 0.1");
+            Assert.Null(GameObject.Find("DebugManager/DebugCanvas"));
+
+            Assert.Null(GameObject.Find("Log/Console"));
+            Set("User", "DeveloperMode", "On");
+            Run("click Log/Menu/Clear");
+            Assert.Equal("Logs", host.Tree("Log/Console/Logs"));
+            Run("key W", "click Log/Menu/Copy");
+            Assert.Equal("<b>[ControllerScreen_GV][GetMovementDirection]: </b> Keyboard Input UP\n", GUIUtility.systemCopyBuffer);
+            Assert.Equal(GUIUtility.systemCopyBuffer, host.Text("Log/Console/Logs") + "\n");
+            Run("click DebugManager/DebugCanvas/Main Menu", "wait 0.1");
+            Assert.Equal("MainMenu_GV", host.Run("scene"));
+        }
     }
 }
