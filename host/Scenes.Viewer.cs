@@ -27,7 +27,19 @@ namespace Genome3D.Host
             gm.RenderSystem = Add<RenderSystem_GV>("RenderSystem", gm);
             gm.RenderSystem.GenomeManager = gm;
             gm.LoadingManager = Loading();
-            gm.DeveloperObjects.Add(LogConsole(null, false).transform.GetChild(0).gameObject);
+            LogSystem log = LogConsole(null, false);
+            log.Menu = LogMenu(log);
+            gm.DeveloperObjects.AddRange(new[] { log.transform.GetChild(0).gameObject, log.Menu });
+            // The debug panel (F1), shown in developer mode too
+            DebugManager_GV debug = Add<DebugManager_GV>("DebugManager");
+            debug.GenomeManager = gm;
+            debug.DebugCanvas = Object("DebugCanvas", debug, false);
+            debug.debugText = Add<TMPro.TextMeshProUGUI>("Text", debug.DebugCanvas);
+            Button("Test Hover Mesh", debug.DebugCanvas.transform, debug, "GenerateHoverMesh_Test1");
+            Button("Copy", debug.DebugCanvas.transform, debug, "CopyToClipboard");
+            Button("Center User", debug.DebugCanvas.transform, debug, "CenterUser");
+            Button("Main Menu", debug.DebugCanvas.transform, debug, "LoadLevel", "MainMenu_GV");
+            gm.DeveloperObjects.Add(debug.DebugCanvas);
             gm.Settings = Add<Settings_GV>("Settings", gm);
             gm.Settings.GenomeManager = gm;
             gm.Settings.EnableStart = false;
@@ -36,6 +48,7 @@ namespace Genome3D.Host
             ViewerMenu(gm);
             Screenshots(gm);
             gm.AudioManager = Add<AudioManager_GV>("Audio", gm);
+            gm.AudioManager.BackgroundMusicEnable = true;
             gm.AudioManager.BackgroundMusicAudioSource = gm.AudioManager.gameObject.AddComponent<AudioSource>();
             gm.AudioManager.SoundClip_prefab = Prefab(Add<AudioSource>("SoundClip").gameObject);
             foreach (string clip in new[] { "BackgroundMusic", "MouseSelect", "MouseOver", "HoverCheckpoint" })
@@ -61,7 +74,15 @@ namespace Genome3D.Host
             player.VrObj = Rig("Vr", player, out player.VrCam, out player.VrController);
             player.MobileObj = Rig("Mobile", player, out player.MobileCam, out player.MobileController);
             player.MobileInteraction = Object("Interaction", player.MobileObj.transform);
+            // On a phone one finger turns the view (RotateCamera3), two pinch it nearer (CameraMovement_GV); the lock stops the pinch
+            RotateCamera3 rotate = player.MobileController.AddComponent<RotateCamera3>();
+            (rotate.cam, rotate.NewMode, rotate.GenomeManager) = (player.MobileCam.GetComponent<Camera>(), true, gm);
+            CameraMovement_GV pinch = player.MobileController.AddComponent<CameraMovement_GV>();
+            (pinch.GenomeManager, pinch.Player, pinch.camera) = (gm, player.gameObject, rotate.cam);
+            Add<Toggle>("Lock", player.MobileController).onValueChanged.AddPersistentListener(player, "LockMovement_Btn");
             player.ArObj = Rig("Ar", player, out player.ArCam, out player.ArController);
+            // The phone held 1.5 above the floor the AR stand-in finds its plane on
+            player.ArCam.transform.localPosition = new Vector3(0f, 1.5f, 0f);
             ARManager ar = player.ArObj.AddComponent<ARManager>();
             ar.PlaceObjectsOnPlane = Add<PlaceObjectsOnPlane>("Marker", player.ArObj);
             gm.CenterTargetObject = ar.PlaceObjectsOnPlane.gameObject;
