@@ -106,6 +106,9 @@ namespace Genome3D.Tests
         [Fact]
         public void EachStepListsTheChoicesOfTheNextAndTheStatusShowsTheChoices()
         {
+            // Folders the catalogue passes over: the database tool's export, a cell type with annotations and no models
+            Directory.CreateDirectory(data.Folder + "/Genome Database/ExportJSON/Database");
+            Directory.CreateDirectory(data.Folder + "/Genome Database/Human/GRCh38/Cells/K562/Annotations/CTCF");
             host.Start("MainMenu");
             Run("click Canvas/MainMenu/Experience/2D", "wait 1.5");
             Assert.Equal("Development (Scene)_GV", host.Run("scene"));

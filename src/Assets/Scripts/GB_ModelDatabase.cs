@@ -161,10 +161,12 @@ public class GB_ModelDatabase : JsonManager<ModelData>
             foreach (string genomeSetDirectory in Directory.GetDirectories(speciesDirectory))
             {
                 string genomeSetName = Path.GetFileName(genomeSetDirectory);
+                if (!Directory.Exists(genomeSetDirectory + "/Cells")) continue;
 
                 foreach (string cellsDirectory in Directory.GetDirectories(genomeSetDirectory + "/Cells"))
                 {
                     string cellTypeName = Path.GetFileName(cellsDirectory);
+                    if (!Directory.Exists(cellsDirectory + "/Models")) continue;
 
                     foreach (string modelSetDirectory in Directory.GetDirectories(cellsDirectory + "/Models"))
                     {
@@ -191,9 +193,12 @@ public class GB_ModelDatabase : JsonManager<ModelData>
             foreach (string genomeSetDirectory in Directory.GetDirectories(speciesDirectory))
             {
                 string genomeSetName = Path.GetFileName(genomeSetDirectory);
+                if (!Directory.Exists(genomeSetDirectory + "/Cells")) continue;
                 foreach (string cellsDirectory in Directory.GetDirectories(genomeSetDirectory + "/Cells"))
                 {
                     string cellTypeName = Path.GetFileName(cellsDirectory);
+                    // A cell type without models is not in the database
+                    if (!database.ContainsKey(speciesName) || !database[speciesName].genomeSets.ContainsKey(genomeSetName) || !database[speciesName].genomeSets[genomeSetName].cellTypes.ContainsKey(cellTypeName)) continue;
 
                     // Make sure the cell type has an Annotations folder
                     string annotationsPath = cellsDirectory + "/Annotations";
