@@ -166,12 +166,16 @@ namespace Genome3D.Tests
             data.CopySample();
             string genes = Database("Human/GRCh38/Genes/hg38_refGene");
             string annotations = Database("Human/GRCh38/Cells/GM12878/Annotations/");
+            // A blank line between rows of one chromosome
+            File.WriteAllText(genes + ".bed", SampleText("Human/GRCh38/Genes/hg38_refGene.bed").Replace("\nchr1\t400000", "\n\nchr1\t400000"));
+            File.WriteAllText(annotations + "CTCF.bed", SampleText("Human/GRCh38/Cells/GM12878/Annotations/CTCF.bed").Replace("\nchr1\t1000000", "\n\nchr1\t1000000"));
 
             // The rebuild that RootManager_GV asks for: the end stage comes once genes and annotations are split
             PlayerPrefs.SetString("cache_reload_all", "true");
             host.Start("CacheManager (Demo)_GV");
             WaitFor(() => Shown("Canvas/End"));
-            Assert.Equal(SampleText("Human/GRCh38/Genes/hg38_refGene.bed").Split('\n').Where(line => line.StartsWith("chr2\t")), File.ReadAllLines(genes + "/chr2.bed"));
+            foreach (string chromosome in new[] { "chr1", "chr2" })
+                Assert.Equal(SampleText("Human/GRCh38/Genes/hg38_refGene.bed").Split('\n').Where(line => line.StartsWith(chromosome + "\t")), File.ReadAllLines(genes + "/" + chromosome + ".bed"));
             Assert.Equal(new[] { "chr1\t300000\t320000", "chr1\t1000000\t1010000\t7" }, File.ReadAllLines(annotations + "CTCF/chr1.bed"));
             Assert.True(File.Exists(genes + "/chr1.bed") && File.Exists(annotations + "H3K27ac/chr2.bed"));
 

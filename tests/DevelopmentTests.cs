@@ -159,6 +159,10 @@ namespace Genome3D.Tests
         [Fact]
         public void GenesComeOnWithTheModelAndTheGeneButtonsTurnThemOffAndOn()
         {
+            // The viewer splits the gene file itself, a blank line between rows of one chromosome and all
+            string genes = data.Folder + "/Genome Database/Human/GRCh38/Genes/hg38_refGene";
+            Directory.Delete(genes, true);
+            File.WriteAllText(genes + ".bed", File.ReadAllText(genes + ".bed").Replace("\nchr1\t400000", "\n\nchr1\t400000"));
             Start();
             Load();
             Transform set = host.Find("RenderSystem/GeneVisuals").transform.GetChild(0);

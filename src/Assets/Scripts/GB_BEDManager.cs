@@ -225,6 +225,7 @@ public class GB_BEDManager : FileManager {
                             }
                         } else {
                             line = sr.ReadLine();
+                            previousKey = null;
                             continue;
                         }
                     }
@@ -266,8 +267,8 @@ public class GB_BEDManager : FileManager {
                         row.Add(fields);
                         res.Add(key, row);
                     }
-                    rowStart = charaNumber + 2; // next row starts at charaNumber + 1 (\n) + 1 (range)
                 }
+                rowStart = charaNumber + 2; // next row starts at charaNumber + 1 (\n) + 1 (range)
             }
         }
 

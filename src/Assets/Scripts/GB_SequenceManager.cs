@@ -364,6 +364,7 @@ public class GB_SequenceManager : FileManager
                         else
                         {
                             line = sr.ReadLine();
+                            previousKey = null;
                         }
                     }
                     sw = null;
