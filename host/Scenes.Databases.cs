@@ -6,8 +6,8 @@ using UnityStandIn;
 namespace Genome3D.Host
 {
     // The databases: the downloaders Database (Scene) (with the first run's default download) and Database (Scene)_GV,
-    // the cache managers CacheManager (Demo) and CacheManager (Demo)_GV, the database tools (DatabaseTools_GV) and the
-    // file browser that adds a model from disk (FileBrowser).
+    // the cache managers CacheManager (Demo) and CacheManager (Demo)_GV, the database tools (DatabaseTools_GV), and the
+    // older viewer's panel that adds a model from disk through the file browser.
     static partial class Scenes
     {
         static void RegisterDatabases()
@@ -17,7 +17,6 @@ namespace Genome3D.Host
             Engine.RegisterScene("CacheManager (Demo)", () => CacheManager(false));
             Engine.RegisterScene("CacheManager (Demo)_GV", () => CacheManager(true));
             Engine.RegisterScene("DatabaseTools_GV", DatabaseTools_GV);
-            Engine.RegisterScene("FileBrowser", FileBrowser);
         }
 
         static void Database()
@@ -188,21 +187,11 @@ namespace Genome3D.Host
             Button("Sign In", canvas, api.ServerAPI, "user_login_bl");
         }
 
-        // The add-model panel of the older data menu (GB_ManageModelData in add mode) with the file browser it opens
-        // in front of the camera
-        static void FileBrowser()
+        // The add-model panel of the older viewer's data menu (GB_ManageModelData in add mode) with the file browser it
+        // opens in front of the camera
+        static void AddModelPanel(GB_ManageModelData data, GameObject section)
         {
-            Add<Camera>("Main Camera").tag = "MainCamera";
-            GameObject databases = Object("DatabaseManager");
-            databases.AddComponent<DatabaseManager>();
-            GB_ManageModelData data = Add<GB_ManageModelData>("ModelData");
-            data.modelDatabase = databases.AddComponent<GB_ModelDatabase>();
-
-            Canvas canvas = Add<Canvas>("Canvas");
-            GB_BrowseToGenomeDatabase add = Add<GB_BrowseToGenomeDatabase>("AddModel", canvas);
-            data.enableAddMode = true;
-            data.enableAddOnObj = new[] { add.gameObject };
-            data.enableAddOffObj = new GameObject[0];
+            GB_BrowseToGenomeDatabase add = Add<GB_BrowseToGenomeDatabase>("AddModel", section);
             add.data = data;
             add.speciesText = Add<InputField>("Species", add);
             add.genomeSetText = Add<InputField>("Genome Set", add);

@@ -53,7 +53,7 @@ namespace Genome3D.Host
             GB_ManageModelData data = gm.GB_ManageModelData = gm.modelDataManager = Add<GB_ManageModelData>("FileSystemData");
             data.modelDatabase = databases.ModelsManager;
             data.currentModel = new ModelItem("", "", "", "", "", "", "");
-            data.enableAddOnObj = new GameObject[0];
+            data.enableAddMode = true;
             data.enableAddOffObj = new GameObject[0];
             gm.database = Add<GV_Database>("Database");
             gm.database.LogSystem = log;
@@ -130,10 +130,14 @@ namespace Genome3D.Host
             GameObject measure = gm.Section_Measurement = Section("Measurements", menu, gm.openFileSystem);
             GameObject search = gm.Section_Search = Section("Search", menu, gm.openFileSystem);
             GameObject settings = gm.Section_Settings = Section("Settings", menu, gm.openFileSystem);
+            GameObject addData = Section("Add Data", menu, gm.openFileSystem);
             Button("Select Data", main.transform, main.GetComponent<GB_SwitchMenu>(), "switchMenu", status);
             Button("Measure", main.transform, main.GetComponent<GB_SwitchMenu>(), "switchMenu", measure);
             Button("Search", main.transform, main.GetComponent<GB_SwitchMenu>(), "switchMenu", search);
             Button("Settings", main.transform, main.GetComponent<GB_SwitchMenu>(), "switchMenu", settings);
+            data.enableAddOnObj = new[] { Button("Add Data", main.transform, main.GetComponent<GB_SwitchMenu>(), "switchMenu", addData).gameObject };
+            AddModelPanel(data, addData);
+            Button("Back", addData.transform, addData.GetComponent<GB_SwitchMenu>(), "switchMenu", main);
             GeneButton_GV geneButton = Button("Genes", main.transform, null, null).gameObject.AddComponent<GeneButton_GV>();
             Listen(geneButton.GetComponent<Button>(), geneButton, "Toggle");
             geneButton.geneVisuals = genes.gameObject;

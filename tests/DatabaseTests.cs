@@ -23,7 +23,6 @@ namespace Genome3D.Tests
             "Human/GRCh38/Genes/hg38_refGene.bed", "Human/GRCh38/Cells/GM12878/Annotations/H3K27ac.bed", "Human/GRCh38/Cells/GM12878/Annotations/CTCF.bed",
             "Human/GRCh38/Genes/GeneInfo_DiseaseGeneSearch.json"
         };
-        const string Content = "FileBrowser(Clone)/Canvas/Panel/ScrollView/Viewport/Content/";
 
         readonly TestData data = new TestData();
         readonly List<WebApplication> servers = new List<WebApplication>();
@@ -221,35 +220,5 @@ namespace Genome3D.Tests
 
         static Dictionary<string, string[]> DiseaseGenes(string file) =>
             JsonSerializer.Deserialize<Dictionary<string, Dictionary<string, string[]>>>(File.ReadAllText(file))["DiseaseGenes"];
-
-        [Fact]
-        public void AModelChosenInTheFileBrowserIsAddedToTheDatabaseAndCanBeRemoved()
-        {
-            data.CopySample();
-            string model = Path.Combine(data.Folder, "Imports", "chr7.csv");
-            Directory.CreateDirectory(Path.GetDirectoryName(model));
-            File.Copy(Database(Files[1]), model);
-            host.Start("FileBrowser");
-            host.Wait(10f / 60f);
-
-            // The browser opens on the database; up one folder to the file
-            host.Run("click Canvas/AddModel/Browse");
-            Assert.Equal("Genome Database", host.Text("FileBrowser(Clone)/Canvas/Panel/Title"));
-            host.Run("click FileBrowser(Clone)/Canvas/Panel/Up");
-            host.Run("click " + Content + "Imports");
-            host.Run("click " + Content + "chr7.csv");
-            Assert.False(Shown("FileBrowser(Clone)"));
-
-            foreach ((string field, string value) in new[] { ("Species", "Human"), ("Genome Set", "GRCh38"), ("Cell Type", "GM12878"), ("Model Set", "Imported"), ("Chromosome", "7") })
-                host.Run("type Canvas/AddModel/" + field + " " + value);
-            host.Run("click Canvas/AddModel/Add");
-            GB_ManageModelData manager = host.Find("ModelData").GetComponent<GB_ManageModelData>();
-            ModelItem added = manager.modelDatabase.GetModel("Human", "GRCh38", "GM12878", "Imported", "7");
-            Assert.Equal(("chr7", model), (added.label, added.file));
-
-            manager.RemoveModel(added);
-            Assert.Null(manager.modelDatabase.GetModel("Human", "GRCh38", "GM12878", "Imported", "7"));
-            Assert.DoesNotContain("chr7", File.ReadAllText(Database("ModelsDatabase.json")));
-        }
     }
 }

@@ -138,6 +138,39 @@ namespace Genome3D.Tests
         }
 
         [Fact]
+        public void AModelChosenInTheFileBrowserIsAddedDrawnAndCanBeRemoved()
+        {
+            string model = data.Folder + "/Imports/chr7.csv";
+            Directory.CreateDirectory(Path.GetDirectoryName(model));
+            File.Copy(data.Folder + "/Genome Database/Human/GRCh38/Cells/GM12878/Models/MDS/2.csv", model);
+            Start();
+
+            // The browser opens on the database; up one folder to the file
+            const string Content = "FileBrowser(Clone)/Canvas/Panel/ScrollView/Viewport/Content/";
+            Run("click MainMenu/Menu/Add Data", "wait 0.2", "click MainMenu/Add Data/AddModel/Browse");
+            Assert.Equal("Genome Database", host.Text("FileBrowser(Clone)/Canvas/Panel/Title"));
+            Run("click FileBrowser(Clone)/Canvas/Panel/Up", "click " + Content + "Imports", "click " + Content + "chr7.csv");
+            Assert.Null(GameObject.Find("FileBrowser(Clone)"));
+            foreach (string field in new[] { "Species Human", "Genome Set GRCh38", "Cell Type GM12878", "Model Set Imported", "Chromosome 7" })
+                Run("type MainMenu/Add Data/AddModel/" + field);
+            Run("click MainMenu/Add Data/AddModel/Add", "click MainMenu/Add Data/Back");
+
+            // Listed with the models of its cell type, and drawn when chosen
+            Run("click MainMenu/Menu/Select Data", "click MainMenu/Status/Species");
+            foreach (string step in new[] { "Species", "Genome Set", "Cell Type" })
+                Run("click MainMenu/FileSystem/Tabs/" + step, "click " + Panels + step + "/Enabled/Scroll/" + step + " Item(Clone)");
+            Run("click MainMenu/FileSystem/Tabs/Model Set", "click " + Panels + "Model Set/Enabled/Scroll/Imported");
+            Run("click MainMenu/FileSystem/Tabs/Chromosome", "click " + Panels + "Chromosome/Enabled/Scroll/7");
+            WaitFor(() => host.Find("RenderSystem/ModelVisuals").transform.Cast<Transform>().Any(drawn => drawn.name == model + "-Spline"));
+
+            // Nothing in the menus removes a model: the manager's RemoveModel takes it out of the database
+            GB_ManageModelData manager = host.Find("FileSystemData").GetComponent<GB_ManageModelData>();
+            manager.RemoveModel(manager.modelDatabase.GetModel("Human", "GRCh38", "GM12878", "Imported", "7"));
+            Assert.Null(manager.modelDatabase.GetModel("Human", "GRCh38", "GM12878", "Imported", "7"));
+            Assert.DoesNotContain("chr7", File.ReadAllText(data.Folder + "/Genome Database/ModelsDatabase.json"));
+        }
+
+        [Fact]
         public void TheChosenChromosomeIsDrawnAsATubeAndTheUserStandsAtItsCentre()
         {
             Start();
