@@ -41,6 +41,7 @@ namespace Genome3D.Host
             Button("Copy", debug.DebugCanvas.transform, debug, "CopyToClipboard");
             Button("Main Menu", debug.DebugCanvas.transform, debug, "LoadLevel", "MainMenu");
             Button("Developer Tests", debug.DebugCanvas.transform, debug, "LoadLevel", "Developer Tests");
+            Button("Database Tools", debug.DebugCanvas.transform, debug, "LoadLevel", "DatabaseTools_GV");
 
             DatabaseManager databases = Add<DatabaseManager>("DatabaseManager");
             databases.LogSystem = log;
