@@ -178,8 +178,9 @@ namespace Genome3D.Tests
             Assert.Equal(new[] { "chr1\t300000\t320000", "chr1\t1000000\t1010000\t7" }, File.ReadAllLines(annotations + "CTCF/chr1.bed"));
             Assert.True(File.Exists(genes + "/chr1.bed") && File.Exists(annotations + "H3K27ac/chr2.bed"));
 
-            // All Data, Clear: the end stage comes once the genes are cleared too
-            host.Start("CacheManager (Demo)");
+            // From the older menu, All Data, Clear: the end stage comes once the genes are cleared too
+            host.Start("MainMenu");
+            host.Run("click Canvas/MainMenu/Cache Manager");
             host.Run("click Canvas/Data/All Data");
             host.Run("click Canvas/Action/Clear");
             WaitFor(() => Shown("Canvas/End"));

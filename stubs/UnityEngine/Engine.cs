@@ -107,12 +107,7 @@ namespace UnityStandIn
             Time.Advance(FrameStep);
             Input.NextFrame();
             Broadcast("FixedUpdate");
-            foreach (MonoBehaviour mb in behaviours.ToList())
-                if (!mb.started && !mb.destroyed && mb.isActiveAndEnabled && mb.onEnableCalled)
-                {
-                    mb.started = true;
-                    Send(mb, "Start");
-                }
+            StartNew();
             SendMouseEvents();
             Broadcast("Update");
             foreach (var invoke in invokes.Where(i => i.time <= Time.time).ToList())
@@ -135,8 +130,20 @@ namespace UnityStandIn
                 string name = pendingScene;
                 pendingScene = null;
                 LoadSceneNow(name);
+                // The new scene's first frame starts its scripts before it takes the user's input
+                StartNew();
             }
             Settle();
+        }
+
+        static void StartNew()
+        {
+            foreach (MonoBehaviour mb in behaviours.ToList())
+                if (!mb.started && !mb.destroyed && mb.isActiveAndEnabled && mb.onEnableCalled)
+                {
+                    mb.started = true;
+                    Send(mb, "Start");
+                }
         }
 
         // Background work that the code started (Task.Run, file reads, web requests to this machine) ends between two
