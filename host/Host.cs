@@ -204,9 +204,8 @@ namespace Genome3D.Host
                 text += " background " + camera.backgroundColor;
             if (c is AudioSource source)
                 text += " " + Speakers.Sounding(source);
-            // A grid lays out as many cells a row as fit between its padding (Unity's flexible constraint)
             if (c is GridLayoutGroup grid)
-                text += " cells " + grid.cellSize + ", " + Math.Max(1, (int)((((RectTransform)grid.transform).rect.width - grid.padding.horizontal + grid.spacing.x + 0.001f) / (grid.cellSize.x + grid.spacing.x))) + " a row";
+                text += " cells " + grid.cellSize;
             return text;
         }
 

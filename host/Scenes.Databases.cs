@@ -6,8 +6,7 @@ using UnityStandIn;
 namespace Genome3D.Host
 {
     // The databases: the downloaders Database (Scene) (with the first run's default download) and Database (Scene)_GV,
-    // the cache managers CacheManager (Demo) and CacheManager (Demo)_GV, the database tools (DatabaseTools_GV), and the
-    // older viewer's panel that adds a model from disk through the file browser.
+    // the cache managers CacheManager (Demo) and CacheManager (Demo)_GV, and the database tools (DatabaseTools_GV).
     static partial class Scenes
     {
         static void RegisterDatabases()
@@ -82,13 +81,6 @@ namespace Genome3D.Host
             Button("Back", canvas, ui, "OpenScene", "MainMenu");
         }
 
-        // A message shown when the code turns it on
-        static GameObject Message(string name, Component parent, string text)
-        {
-            GameObject message = Object(name, parent, false);
-            Label("Text", message.transform, text);
-            return message;
-        }
 
         // An action button that stays off until a row is chosen
         static GameObject Idle(Button button)
@@ -117,19 +109,13 @@ namespace Genome3D.Host
             Canvas canvas = Add<Canvas>("Canvas");
             Component ui = newer ? Add<UI_Functions_GV>("UI_Functions") : Add<UI_Functions>("UI_Functions");
             LogSystem log = LogConsole(canvas);
-            GameObject databases = Object("DatabaseManager");
-            DatabaseManager manager = databases.AddComponent<DatabaseManager>();
-            manager.LogSystem = log;
-            manager.AnnotationsManager = databases.AddComponent<GB_BEDManager>();
-            manager.AnnotationsManager.LogSystem = log;
-            manager.GenesManager = databases.AddComponent<GB_SequenceManager>();
-            manager.ModelsManager = databases.AddComponent<GB_ModelDatabase>();
+            DatabaseManager manager = Databases(log);
 
             GameObject cache = Object("CacheManager");
             CacheSystem system = cache.AddComponent<CacheSystem>();
             CacheDatabase database = system.CacheDatabase = cache.AddComponent<CacheDatabase>();
             DevManager developer = cache.AddComponent<DevManager>();
-            database.CacheSystem = developer.CacheSystem = system;
+            database.CacheSystem = system;
             developer.CacheDatabase = database;
             database.LogSystem = developer.LogSystem = log;
             database.bedManager = manager.AnnotationsManager;
@@ -185,41 +171,6 @@ namespace Genome3D.Host
             Button("Get Gene Diseases", canvas, api, "GetGeneDiseases");
             Button("Export", canvas, api, "SaveDiseaseGeneJSON");
             Button("Sign In", canvas, api.ServerAPI, "user_login_bl");
-        }
-
-        // The add-model panel of the older viewer's data menu (GB_ManageModelData in add mode) with the file browser it
-        // opens in front of the camera
-        static void AddModelPanel(GB_ManageModelData data, GameObject section)
-        {
-            GB_BrowseToGenomeDatabase add = Add<GB_BrowseToGenomeDatabase>("AddModel", section);
-            add.data = data;
-            add.speciesText = Add<InputField>("Species", add);
-            add.genomeSetText = Add<InputField>("Genome Set", add);
-            add.cellTypeText = Add<InputField>("Cell Type", add);
-            add.modelSetText = Add<InputField>("Model Set", add);
-            add.chromosomeText = Add<InputField>("Chromosome", add);
-            Button("Browse", add, add, "BrowseModel");
-            Button("Add", add, add, "AddModel");
-            add.browser = Add<GB_OpenFileBrowserVR>("Browser", add);
-
-            // The browser: its rows sit six levels under it (GB_FileBrowserPrefab.GetBrowser) and show their name two levels down
-            GB_FileBrowser browser = Add<GB_FileBrowser>("FileBrowser");
-            Transform panel = Object("Panel", Add<Canvas>("Canvas", browser)).transform;
-            browser.titleTextBox = Label("Title", panel).gameObject;
-            browser.scrollContent = Object("Content", Object("Viewport", Object("ScrollView", panel).transform).transform);
-            browser.directoryPrefab = BrowserRow("Directory", "ChangeDirectory");
-            browser.filePrefab = BrowserRow("File", "ReturnFilePath");
-            Button("Up", panel, browser, "PrecedentFolder");
-            Button("Home", panel, browser, "DefaultFolder");
-            add.browser.fileBrowserPrefab = Prefab(browser.gameObject);
-        }
-
-        static GameObject BrowserRow(string name, string method)
-        {
-            Button row = Add<Button>(name);
-            Label("Text", Object("Name", row).transform);
-            Listen(row, row.gameObject.AddComponent<GB_FileBrowserPrefab>(), method);
-            return Prefab(row.gameObject);
         }
     }
 }

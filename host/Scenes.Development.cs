@@ -43,14 +43,7 @@ namespace Genome3D.Host
             Button("Developer Tests", debug.DebugCanvas.transform, debug, "LoadLevel", "Developer Tests");
             Button("Database Tools", debug.DebugCanvas.transform, debug, "LoadLevel", "DatabaseTools_GV");
 
-            DatabaseManager databases = Add<DatabaseManager>("DatabaseManager");
-            databases.LogSystem = log;
-            databases.ModelsManager = databases.gameObject.AddComponent<GB_ModelDatabase>();
-            databases.AnnotationsManager = databases.gameObject.AddComponent<GB_BEDManager>();
-            databases.AnnotationsManager.LogSystem = log;
-            databases.GenesManager = databases.gameObject.AddComponent<GB_SequenceManager>();
-            // The genome set's FASTA files (chr<n>.fa), which it splits into chr<n>/<part>.fa and reads ranges of bases back from
-            databases.GenesManager.currentDirectory = Application.persistentDataPath + "/Genome Database/Human/GRCh38/Sequence";
+            DatabaseManager databases = Databases(log);
             GB_ManageModelData data = gm.GB_ManageModelData = gm.modelDataManager = Add<GB_ManageModelData>("FileSystemData");
             data.modelDatabase = databases.ModelsManager;
             data.currentModel = new ModelItem("", "", "", "", "", "", "");
@@ -62,18 +55,16 @@ namespace Genome3D.Host
             // What is drawn: the model (its object is the parent the pointer's ray must hit), genes, annotations
             GV_RenderSystem render = gm.render = Add<GV_RenderSystem>("RenderSystem");
             GV_ModelVisuals models = gm.ModelVisuals = Add<GV_ModelVisuals>("ModelVisuals", render);
-            models.Models = render.ModelVisuals = render.Models = models.gameObject;
-            models.splineMaterial = render.splineMaterial = Paint(new Color(1f, 1f, 1f));
+            models.Models = models.gameObject;
+            models.splineMaterial = Paint(new Color(1f, 1f, 1f));
             GV_GeneVisuals genes = gm.GeneVisuals = Add<GV_GeneVisuals>("GeneVisuals", render);
             genes.RenderSystem = render.gameObject;
-            render.GeneVisuals = genes.gameObject;
-            genes.GenePrefab = Prefab(Drawn<GV_GenePrefab>("Gene"));
+            genes.GenePrefab = MeshPrefab("Gene", typeof(GV_GenePrefab));
             genes.posDirectionMaterial = Paint(new Color(0.9f, 0.3f, 0.2f));
             genes.negDirectionMaterial = Paint(new Color(0.2f, 0.4f, 0.9f));
             GV_AnnotationVIsuals annotations = gm.AnnotationVisuals = Add<GV_AnnotationVIsuals>("AnnotationVisuals", render);
             annotations.RenderSystem = render.gameObject;
-            render.AnnotationVisuals = annotations.gameObject;
-            annotations.AnnotationPrefab = Prefab(Drawn<GV_Annotation__Element>("Annotation"));
+            annotations.AnnotationPrefab = MeshPrefab("Annotation", typeof(GV_Annotation__Element));
             annotations.annotationMaterial = Paint(new Color(1f, 1f, 1f));
             annotations.annotationColors = new List<Color>
             {
@@ -83,7 +74,7 @@ namespace Genome3D.Host
             Object("HoverVisuals");
             gm.PanelToHoverManager = Add<PanelToHoverManager>("PanelToHover");
             gm.HoverMeshManager = Add<HoverMeshManager>("HoverMeshManager");
-            gm.HoverMeshManager.HoverMesh_prefab = Prefab(Drawn<HoverElement>("HoverMesh"));
+            gm.HoverMeshManager.HoverMesh_prefab = MeshPrefab("HoverMesh", typeof(HoverElement));
             gm.HoverMeshManager.searchMaterial = Paint(Color.green);
 
             GV_DataPanelManager panels = gm.GV_DataPanelManager = Add<GV_DataPanelManager>("DataPanels");
@@ -92,18 +83,20 @@ namespace Genome3D.Host
 
             GameObject menu = gm.MainMenu = Object("MainMenu");
             menu.AddComponent<Canvas>();
-            gm.SoundManager = Sounds(menu);
+            Sounds(menu);
             GV_MainMenu mainMenu = gm.GV_MainMenu = menu.AddComponent<GV_MainMenu>();
             mainMenu.VRObjs = new[] { menu };
             menu.AddComponent<VRTK_UICanvas>();
             mainMenu.LockScreenIcon = Object("Locked", menu.transform, false);
             gm.LoadingManager = Loading();
-            gm.Player = PlayerRigs(gm, panels.gameObject, templates);
+            gm.Player = PlayerRigs(gm, panels.gameObject);
             menu.AddComponent<GV_FollowUser>().user = gm.Player.gameObject;
             // The tutorial window in front of the user at start
             GV_Initialize initialize = gm.gameObject.AddComponent<GV_Initialize>();
-            (initialize.GenomeManager, initialize.user, initialize.VRCamera) = (gm.gameObject, gm.Player.gameObject, gm.Player.VrCam.GetComponent<Camera>());
-            (initialize.TutorialWindow2D, initialize.TutorialWindowVR) = (Tutorial("2D"), Tutorial("VR"));
+            initialize.GenomeManager = gm.gameObject;
+            initialize.user = gm.Player.gameObject;
+            initialize.TutorialWindow2D = Tutorial("2D");
+            initialize.TutorialWindowVR = Tutorial("VR");
             gm.GB_ArrowsContainer = ArrowSystem(gm.Player);
             gm.GV_DisplayGenes = Add<GV_DisplayGenes>("DisplayGenes");
             gm.GV_DisplayGenes.gameObject.AddComponent<Canvas>();
@@ -114,7 +107,8 @@ namespace Genome3D.Host
             gm.GV_SettingsManager = Add<GV_SettingsManager>("SettingsManager");
             // The viewer's music, at the volume of the settings
             gm.GV_SettingsManager.music = gm.GV_SettingsManager.gameObject.AddComponent<AudioSource>();
-            (gm.GV_SettingsManager.music.clip, gm.GV_SettingsManager.music.loop) = (Clip("Viewer Music"), true);
+            gm.GV_SettingsManager.music.clip = Clip("Viewer Music");
+            gm.GV_SettingsManager.music.loop = true;
             gm.GV_SettingsManager.gameObject.AddComponent<PlayBackgroundMusic>();
 
             BookmarkSystem_GV bookmarks = gm.BookmarkSystem = gm.BookmarkSystemElement = Add<BookmarkSystem_GV>("Bookmarks");
@@ -150,9 +144,9 @@ namespace Genome3D.Host
             FileSystem(gm, data, status, fileSystem, main, templates);
             Measurements(gm, measure, main);
             panels.DataPanelPrefab = DataPanel(gm.MeasureManager.MeasureManager_Measure, templates);
-            Search(gm, search, main, templates);
+            Search(gm, search, main);
             Settings(gm.GV_SettingsManager, settings, main);
-            Screenshots(templates);
+            Screenshots();
         }
 
         static GameObject Tutorial(string type)
@@ -171,26 +165,12 @@ namespace Genome3D.Host
             return grid;
         }
 
-        static Material Paint(Color color) => new Material(Shader.Find("Standard")) { color = color };
-
-        // A template drawn as a mesh: the hover, a gene, an annotation
-        static GameObject Drawn<T>(string name) where T : Component
-        {
-            GameObject go = Object(name);
-            go.AddComponent<MeshFilter>();
-            go.AddComponent<MeshRenderer>();
-            go.AddComponent<T>();
-            return go;
-        }
-
-
         // The player and a rig per experience: camera, pointer (GV_PlayerPointer on "Interaction"), controller
-        static Player PlayerRigs(GenomeManager gm, GameObject panels, Transform templates)
+        static Player PlayerRigs(GenomeManager gm, GameObject panels)
         {
             Player player = Add<Player>("Player");
             player.TestMode = false;
-            GameObject hover = Drawn<HoverElement>("Hover");
-            hover.transform.SetParent(templates);
+            GameObject hover = MeshPrefab("Hover", typeof(HoverElement));
             hover.GetComponent<MeshRenderer>().sharedMaterial = gm.hoverMaterial;
             GV_PlayerPointer Rig(string name, out GameObject rig, out GameObject cam, out GameObject interaction)
             {
@@ -219,12 +199,15 @@ namespace Genome3D.Host
             vr.pointerRenderer = vr.controllerEvents.gameObject.AddComponent<VRTK_StraightPointerRenderer>();
             // The VR user (GV_User: the player is its eyes) and its controls, which scale the models with the touchpads or the wheel
             GV_User user = player.gameObject.AddComponent<GV_User>();
-            (user.Eyes, user.KeyboardModeCamera) = (player.gameObject, player.ScreenCam.GetComponent<Camera>());
-            (user.LeftController, user.RightController) = (vr.controllerEventsLeft.gameObject, vr.controllerEvents.gameObject);
+            user.Eyes = player.gameObject;
+            user.KeyboardModeCamera = player.ScreenCam.GetComponent<Camera>();
+            user.LeftController = vr.controllerEventsLeft.gameObject;
+            user.RightController = vr.controllerEvents.gameObject;
             foreach (GameObject hand in new[] { user.LeftController, user.RightController })
                 hand.AddComponent<SteamVR_TrackedObject>();
             GV_UserControls controls = player.VrController.AddComponent<GV_UserControls>();
-            (controls.userGameObject, controls.modelsContainer) = (player.gameObject, gm.render.gameObject);
+            controls.userGameObject = player.gameObject;
+            controls.modelsContainer = gm.render.gameObject;
 
             MobileHover TouchRig(GameObject rig, out GameObject controller)
             {
@@ -265,7 +248,8 @@ namespace Genome3D.Host
             move.moveForward_btn.AddComponent<UiButtonMobile>();
             move.moveBackward_btn.AddComponent<UiButtonMobile>();
             CameraMovement pinch = mobile.ControllerMove.AddComponent<CameraMovement>();
-            (pinch.Player, pinch.camera) = (player.gameObject, cam);
+            pinch.Player = player.gameObject;
+            pinch.camera = cam;
             Add<Toggle>("Lock", mobile).onValueChanged.AddPersistentListener(mobile, "ToggleLockMode_Mobile");
         }
 
@@ -282,7 +266,6 @@ namespace Genome3D.Host
             GB_ArrowFunction arrow = Add<GB_ArrowFunction>("Chromosome", arrows.ArrowElement);
             arrow.GB_ArrowsContainer = arrows;
             arrows.chrArrow = arrow.gameObject;
-            Add<Image>("Arrow", arrow);
             return arrows;
         }
 
@@ -306,7 +289,12 @@ namespace Genome3D.Host
             state.info = Label("Info", status.transform);
             string[] names = { "Species", "Genome Set", "Cell Type", "Model Set", "Chromosome", "Annotation", "Gene" };
             Text[] values = names.Select(name => Label("Value", Button(name, status.transform, state, "Open" + name.Replace(" ", "") + "Menu"), name == "Gene" ? "Genes on or off" : "")).ToArray();
-            (state.speciesText, state.genomeSetText, state.cellTypeText, state.modelSetText, state.chromosomeText, state.annotationText) = (values[0], values[1], values[2], values[3], values[4], values[5]);
+            state.speciesText = values[0];
+            state.genomeSetText = values[1];
+            state.cellTypeText = values[2];
+            state.modelSetText = values[3];
+            state.chromosomeText = values[4];
+            state.annotationText = values[5];
             Button("Back", status.transform, status.GetComponent<GB_SwitchMenu>(), "switchMenu", main);
 
             Transform tabs = Object("Tabs", fileSystem.transform).transform;
@@ -362,31 +350,58 @@ namespace Genome3D.Host
             }
 
             GB_FileSystemSpecies species = Panel("Species", out GameObject on, out _, "").AddComponent<GB_FileSystemSpecies>();
-            (species.data, species.title, species.info, species.speciesButton, species.scrollContent) = (data, title, info, tab[0], Scroll(on));
+            species.data = data;
+            species.title = title;
+            species.info = info;
+            species.speciesButton = tab[0];
+            species.scrollContent = Scroll(on);
             species.speciesPrefab = Item("Species Item", "SetSpecies");
             // Three species a row, whatever the panel's width
             GridLayoutGroup grid = Grid(species.scrollContent);
-            (grid.spacing, grid.padding) = (new Vector2(10f, 10f), new RectOffset { left = 10, right = 10 });
+            grid.spacing = new Vector2(10f, 10f);
+            grid.padding = new RectOffset { left = 10, right = 10 };
             species.scrollContent.AddComponent<UIGridResponsive>().Container = species.scrollContent;
 
             GB_FileSystemGenomeSet genomeSet = Panel("Genome Set", out on, out GameObject off, "No species has been selected").AddComponent<GB_FileSystemGenomeSet>();
-            (genomeSet.data, genomeSet.title, genomeSet.info, genomeSet.genomeSetButton, genomeSet.panelEnabled, genomeSet.panelDisabled) = (data, title, info, tab[1], on, off);
+            genomeSet.data = data;
+            genomeSet.title = title;
+            genomeSet.info = info;
+            genomeSet.genomeSetButton = tab[1];
+            genomeSet.panelEnabled = on;
+            genomeSet.panelDisabled = off;
             genomeSet.scrollContent = Scroll(on);
             genomeSet.genomeSetPrefab = Item("Genome Set Item", "SetGenomeSet");
 
             GB_FileSystemCellType cellType = Panel("Cell Type", out on, out off, "No genome set has been selected").AddComponent<GB_FileSystemCellType>();
-            (cellType.data, cellType.title, cellType.info, cellType.cellTypeButton, cellType.panelEnabled, cellType.panelDisabled) = (data, title, info, tab[2], on, off);
-            (cellType.scrollContent, cellType.InfoPanel) = (Scroll(on), InfoPanel(on));
+            cellType.data = data;
+            cellType.title = title;
+            cellType.info = info;
+            cellType.cellTypeButton = tab[2];
+            cellType.panelEnabled = on;
+            cellType.panelDisabled = off;
+            cellType.scrollContent = Scroll(on);
+            cellType.InfoPanel = InfoPanel(on);
             cellType.cellTypePrefab = Item("Cell Type Item", "SetCellType", cellType);
 
             GB_FileSystemModelSet modelSet = Panel("Model Set", out on, out off, "No cell type has been selected").AddComponent<GB_FileSystemModelSet>();
-            (modelSet.data, modelSet.title, modelSet.info, modelSet.modelSetButton, modelSet.panelEnabled, modelSet.panelDisabled) = (data, title, info, tab[3], on, off);
-            (modelSet.scrollContent, modelSet.InfoPanel) = (Scroll(on), InfoPanel(on));
+            modelSet.data = data;
+            modelSet.title = title;
+            modelSet.info = info;
+            modelSet.modelSetButton = tab[3];
+            modelSet.panelEnabled = on;
+            modelSet.panelDisabled = off;
+            modelSet.scrollContent = Scroll(on);
+            modelSet.InfoPanel = InfoPanel(on);
             modelSet.modelSetPrefab = Item("Model Set Item", "SetModelSet", modelSet);
 
             // A chromosome chosen is drawn
             GB_FileSystemChromosome chromosome = Panel("Chromosome", out on, out off, "No model set has been selected").AddComponent<GB_FileSystemChromosome>();
-            (chromosome.data, chromosome.title, chromosome.info, chromosome.chromosomeButton, chromosome.panelEnabled, chromosome.panelDisabled) = (data, title, info, tab[4], on, off);
+            chromosome.data = data;
+            chromosome.title = title;
+            chromosome.info = info;
+            chromosome.chromosomeButton = tab[4];
+            chromosome.panelEnabled = on;
+            chromosome.panelDisabled = off;
             chromosome.scrollContent = Scroll(on);
             chromosome.chromosomePrefab = Item("Chromosome Item", "SetChromosome SetCurrentModel");
             chromosome.chromosomePrefab.AddComponent<GV_ChromosomeBtn>();
@@ -394,30 +409,45 @@ namespace Genome3D.Host
             Listen(chromosome.chromosomePrefab.GetComponent<Button>(), data, "AskForRendering");
 
             GV_FileSystemAnnotation annotation = gm.GV_FileSystemAnnotation = Panel("Annotation", out on, out off, "No chromosome has been selected").AddComponent<GV_FileSystemAnnotation>();
-            (annotation.data, annotation.title, annotation.info, annotation.annotationButton, annotation.panelEnabled, annotation.panelDisabled) = (data, title, info, tab[5], on, off);
+            annotation.data = data;
+            annotation.title = title;
+            annotation.info = info;
+            annotation.annotationButton = tab[5];
+            annotation.panelEnabled = on;
+            annotation.panelDisabled = off;
             annotation.scrollContent = Scroll(on);
             annotation.annotationPrefab = Item("Annotation Item", "SetAnnotation");
             annotation.annotationButtons = new List<GameObject>();
             AnnotationMenu(gm.AnnotationVisuals, annotation, on);
 
             GV_FileSystemGene gene = Panel("Gene", out on, out off, "No chromosome has been selected").AddComponent<GV_FileSystemGene>();
-            (gene.data, gene.title, gene.geneButton, gene.panelEnabled, gene.panelDisabled) = (data, title, tab[6], on, off);
+            gene.data = data;
+            gene.title = title;
+            gene.geneButton = tab[6];
+            gene.panelEnabled = on;
+            gene.panelDisabled = off;
             GV_GeneButton geneButton = Button("Genes", on.transform, null, null).gameObject.AddComponent<GV_GeneButton>();
             Listen(geneButton.GetComponent<Button>(), geneButton, "Toggle");
             geneButton.geneVisuals = gm.GeneVisuals.gameObject;
             geneButton.textObj = gm.GeneVisuals.textObj = Label("State", geneButton, "Off").gameObject;
 
-            (state.speciesMenu, state.genomeSetMenu, state.cellTypeMenu, state.modelSetMenu, state.chromosomeMenu, state.annotationMenu, state.geneMenu) =
-                (species.gameObject, genomeSet.gameObject, cellType.gameObject, modelSet.gameObject, chromosome.gameObject, annotation.gameObject, gene.gameObject);
+            state.speciesMenu = species.gameObject;
+            state.genomeSetMenu = genomeSet.gameObject;
+            state.cellTypeMenu = cellType.gameObject;
+            state.modelSetMenu = modelSet.gameObject;
+            state.chromosomeMenu = chromosome.gameObject;
+            state.annotationMenu = annotation.gameObject;
+            state.geneMenu = gene.gameObject;
         }
-            // Under the annotation list: enable, re-enable or disable the chosen set, and its colour through the colour menu
+
+        // Under the annotation list: enable, re-enable or disable the chosen set, and its colour through the colour menu
         static void AnnotationMenu(GV_AnnotationVIsuals visuals, GV_FileSystemAnnotation annotation, GameObject panel)
         {
             GameObject buttons = annotation.advancedButtonsContainer = Object("Advanced", panel.transform, false);
             GV_AnnotationColorMenu colors = annotation.GV_AnnotationColorMenu = buttons.AddComponent<GV_AnnotationColorMenu>();
             colors.GV_AnnotationVIsuals = visuals;
             Button swatch = Button("Color", buttons.transform, colors, "ToggleColorMenu");
-            annotation.ColorMenuSwatch = colors.activeColorSwatch = swatch.gameObject;
+            colors.activeColorSwatch = swatch.gameObject;
             swatch.gameObject.AddComponent<Image>();
             GameObject enable = annotation.enableAnnotation_btn = Button("Enable", buttons.transform, visuals, "ToggleOn").gameObject;
             GameObject reenable = annotation.reenableAnnotation_btn = Button("Re-enable", buttons.transform, visuals, "ToggleOn").gameObject;
@@ -446,8 +476,7 @@ namespace Genome3D.Host
         {
             MeasureManager manager = gm.MeasureManager = section.AddComponent<MeasureManager>();
             manager.databaseList = new List<MeasureManager.MeasureRecord>();
-            GameObject noModel = Object("NoModel", section.transform, false);
-            Label("Text", noModel.transform, "Load a chromosome to measure on it");
+            GameObject noModel = Message("NoModel", section.transform, "Load a chromosome to measure on it");
 
             MeasureManager_List list = manager.MeasureManager_List = Add<MeasureManager_List>("List", section);
             list.Items = new List<GameObject>();
@@ -455,12 +484,17 @@ namespace Genome3D.Host
             list.listContainer = Object("Items", list.containerActive.transform);
             list.containerInactive = Object("Empty", list);
             Label("Text", list.containerInactive.transform, "No measurements");
-            list.Add_btn = Button("Add", list.transform, list, "AddItem");
-            (list.Edit_btn, list.Delete_btn, list.Select_btn) = (Button("Edit", list.transform, list, "EditItem"), Button("Delete", list.transform, list, "DeleteItem"), Button("Select", list.transform, list, "SelectItem"));
+            Button("Add", list.transform, list, "AddItem");
+            list.Edit_btn = Button("Edit", list.transform, list, "EditItem");
+            list.Delete_btn = Button("Delete", list.transform, list, "DeleteItem");
+            list.Select_btn = Button("Select", list.transform, list, "SelectItem");
             list.Edit_btn.interactable = list.Delete_btn.interactable = list.Select_btn.interactable = false;
             MeasureManager_Button item = Add<MeasureManager_Button>("Measurement");
             Listen(item.gameObject.AddComponent<Button>(), item, "SelectItem");
-            (item.id_label, item.distance_label, item.position1_label, item.position2_label) = (Label("ID", item), Label("Distance", item), Label("Point 1", item), Label("Point 2", item));
+            item.id_label = Label("ID", item);
+            item.distance_label = Label("Distance", item);
+            item.position1_label = Label("Point 1", item);
+            item.position2_label = Label("Point 2", item);
             list.measurementButton_prefab = Prefab(item.gameObject);
 
             MeasureManager_Measure measure = manager.MeasureManager_Measure = Add<MeasureManager_Measure>("Measure", section);
@@ -474,8 +508,11 @@ namespace Genome3D.Host
             measure.measurementPrefab = Prefab(line.gameObject);
             measure.messages = new[] { "Keep a point on the model, then press Measure on its panel", "Now the second point", "Distance" }
                 .Select(text => Label("Message", measure, text).gameObject).ToArray();
-            (measure.position1_label, measure.position2_label, measure.distance_label) = (Label("Point 1", measure, "---"), Label("Point 2", measure, "---"), Label("Distance", measure, "---"));
-            (measure.point1_btn, measure.point2_btn) = (Button("First Point", measure.transform, null, null), Button("Second Point", measure.transform, null, null));
+            measure.position1_label = Label("Point 1", measure, "---");
+            measure.position2_label = Label("Point 2", measure, "---");
+            measure.distance_label = Label("Distance", measure, "---");
+            measure.point1_btn = Button("First Point", measure.transform, null, null);
+            measure.point2_btn = Button("Second Point", measure.transform, null, null);
             measure.distance_btn = Button("Done", measure.transform, manager, "EnableSection", 2);
             manager.sections = new[] { noModel, list.gameObject, measure.gameObject, Object("Edit", section.transform, false) };
             Button("Back", section.transform, section.GetComponent<GB_SwitchMenu>(), "switchMenu", main);
@@ -489,8 +526,7 @@ namespace Genome3D.Host
             panel.border = Add<Image>("Border", panel);
             panel.chromosome = Label("Chromosome", panel);
             panel.bases = Label("Bases", panel);
-            panel.NoDataPanel = Object("NoData", panel, false);
-            Label("Text", panel.NoDataPanel.transform, "No genes or annotations shown here");
+            panel.NoDataPanel = Message("NoData", panel, "No genes or annotations shown here");
             panel.btnContent = Add<RectTransform>("Buttons", panel);
             panel.tabContent = Add<RectTransform>("Tabs", panel);
             Button tab = Button("Tab", null, null, null);
@@ -509,16 +545,22 @@ namespace Genome3D.Host
         // Search: a position typed on the number pads (SearchManager_Model), or a gene by name (SearchManager_Gene). Until a
         // chromosome is chosen page 5 stands for the position's page 1, and while genes are off page 6 for the genes' page 2;
         // the number pads are pages 3 and 4.
-        static void Search(GenomeManager gm, GameObject section, GameObject main, Transform templates)
+        static void Search(GenomeManager gm, GameObject section, GameObject main)
         {
             SearchManager search = section.AddComponent<SearchManager>();
             Transform pages = Object("Pages", section.transform).transform;
             GameObject home = Object("Home", section.transform, false);
-            (search.species_txt, search.genomeSet_txt, search.modelSet_txt, search.chromosome_txt) = (Label("Species", home.transform), Label("Genome Set", home.transform), Label("Model Set", home.transform), Label("Chromosome", home.transform));
+            search.species_txt = Label("Species", home.transform);
+            search.genomeSet_txt = Label("Genome Set", home.transform);
+            search.modelSet_txt = Label("Model Set", home.transform);
+            search.chromosome_txt = Label("Chromosome", home.transform);
             GameObject position = Object("Position", section.transform, false), gene = Object("Gene", section.transform, false);
 
             SearchManager_Model form = position.AddComponent<SearchManager_Model>();
-            (form.Species, form.GenomeSet, form.ModelSet, form.Chromosome) = (Add<InputField>("Species", position), Add<InputField>("Genome Set", position), Add<InputField>("Model Set", position), Add<InputField>("Chromosome", position));
+            form.Species = Add<InputField>("Species", position);
+            form.GenomeSet = Add<InputField>("Genome Set", position);
+            form.ModelSet = Add<InputField>("Model Set", position);
+            form.Chromosome = Add<InputField>("Chromosome", position);
             form.ChromosomeList = Add<Dropdown>("Chromosome List", position);
             form.StartPos = form.startInputField = Add<InputField>("Start", position);
             form.EndPos = form.endInputField = Add<InputField>("End", position);
@@ -527,18 +569,15 @@ namespace Genome3D.Host
             {
                 field.onValueChanged.AddPersistentListener(form, "EnableSubmitBtnCheck");
                 Listen(field.gameObject.AddComponent<Button>(), form, "ActivateNumpad", type);
-                NumberPadManager pad = Add<NumberPadManager>(field.name + " Pad", section);
-                pad.inputField = field;
-                foreach (char key in "1234567890")
-                    Button(key.ToString(), pad.transform, pad, "UpdateInputField", key.ToString());
-                Button("Delete", pad.transform, pad, "DeleteTextField");
-                Button("Clear", pad.transform, pad, "ClearTextField");
+                NumberPadManager pad = NumberPad(field, field.name + " Pad", section.transform);
                 pad.gameObject.SetActive(false);
                 return pad.gameObject;
             }
-            (form.start_numPad, form.end_numPad) = (Pad(form.StartPos, 1), Pad(form.EndPos, 2));
+            form.start_numPad = Pad(form.StartPos, 1);
+            form.end_numPad = Pad(form.EndPos, 2);
             form.submitBtn = Button("Search", position.transform, form, "RunSearch");
-            (form.HoverMesh_prefab, form.searchMaterial) = (gm.HoverMeshManager.HoverMesh_prefab, gm.HoverMeshManager.searchMaterial);
+            form.HoverMesh_prefab = gm.HoverMeshManager.HoverMesh_prefab;
+            form.searchMaterial = gm.HoverMeshManager.searchMaterial;
 
             // Genes whose name holds the text typed (from 3 letters on), a row each; a row chosen is flown to
             SearchManager_Gene genes = gm.SearchManager_Gene = gene.AddComponent<SearchManager_Gene>();
@@ -546,16 +585,20 @@ namespace Genome3D.Host
             genes.Gene.onValueChanged.AddPersistentListener(genes, "EnableSubmitBtnCheck");
             genes.submitBtn = Button("Search", gene.transform, genes, "RunSearch");
             genes.container = Object("Results", gene.transform);
-            (genes.itemsButtons_list, genes.activeGenes) = (new List<GameObject>(), new List<string>());
-            GeneSearch_Button row = Add<GeneSearch_Button>("Gene", templates);
+            genes.itemsButtons_list = new List<GameObject>();
+            genes.activeGenes = new List<string>();
+            GeneSearch_Button row = Add<GeneSearch_Button>("Gene");
             Listen(row.gameObject.AddComponent<Button>(), row, "SelectItem");
-            (row.label, row.chromosome_label, row.startPos_label, row.endPos_label, row.direction_label, row.position_label) =
-                (Label("Name", row), Label("Chromosome", row), Label("Start", row), Label("End", row), Label("Strand", row), Label("Position", row));
-            genes.buttonPrefab = row.gameObject;
+            row.label = Label("Name", row);
+            row.chromosome_label = Label("Chromosome", row);
+            row.startPos_label = Label("Start", row);
+            row.endPos_label = Label("End", row);
+            row.direction_label = Label("Strand", row);
+            row.position_label = Label("Position", row);
+            genes.buttonPrefab = Prefab(row.gameObject);
 
-            GameObject noChromosome = Object("No Chromosome", section.transform), noGenes = Object("No Genes", section.transform, false);
-            Label("Text", noChromosome.transform, "Choose a chromosome to search in");
-            Label("Text", noGenes.transform, "Show the genes to search them");
+            GameObject noChromosome = Message("No Chromosome", section.transform, "Choose a chromosome to search in", true);
+            GameObject noGenes = Message("No Genes", section.transform, "Show the genes to search them");
             search.searchPanels = new[] { home, position, gene, form.start_numPad, form.end_numPad, noChromosome, noGenes };
             search.searchPanelsBtns = new[] { "Home", "Position", "Gene" }.Select((name, i) => Button(name, pages, search, "EnablePanel", i).gameObject).ToArray();
             search.searchPanelsDisabledBtns = new[] { "Position", "Gene" }.Select(name => Button(name + " (Off)", pages, null, null).gameObject).ToArray();
@@ -583,7 +626,7 @@ namespace Genome3D.Host
         }
 
         // Screenshots: the button to take one (hidden while it is taken), the gallery, one shown large, and its share form
-        static void Screenshots(Transform templates)
+        static void Screenshots()
         {
             ScreenshotSystem system = Add<ScreenshotSystem>("Screenshot [System]");
             system.gameObject.AddComponent<Canvas>();
@@ -593,35 +636,68 @@ namespace Genome3D.Host
             GameObject menu = system.ScreenshotSystemContainer = Object("Menu", system, false);
 
             ScreenshotSystem_ViewAll all = Add<ScreenshotSystem_ViewAll>("Gallery", menu);
-            (system.ScreenshotsContainer, all.ScreenshotSystem, all.imagesContainer) = (all.gameObject, system, Object("Images", all));
+            system.ScreenshotsContainer = all.gameObject;
+            all.ScreenshotSystem = system;
+            all.imagesContainer = Object("Images", all);
             // Square thumbnails, three a row
             all.gameObject.AddComponent<ResponsiveCells>().container = all.imagesContainer;
             Grid(all.imagesContainer);
-            ScreenshotSystem_Thumbnail thumbnail = Add<ScreenshotSystem_Thumbnail>("Screenshot", templates);
+            ScreenshotSystem_Thumbnail thumbnail = Add<ScreenshotSystem_Thumbnail>("Screenshot");
             Listen(thumbnail.gameObject.AddComponent<Button>(), thumbnail, "LoadImage");
-            (thumbnail.text, thumbnail.image) = (Label("Name", thumbnail), Add<Image>("Image", thumbnail));
-            all.screenshotSaved_prefab = thumbnail.gameObject;
+            thumbnail.text = Label("Name", thumbnail);
+            thumbnail.image = Add<Image>("Image", thumbnail);
+            all.screenshotSaved_prefab = Prefab(thumbnail.gameObject);
             Button("Delete All", all.transform, system, "DeleteAllScreenshots");
             Button("Close", menu.transform, system, "MinimizeScreenshotMenu");
 
             ScreenshotSystem_ViewSingle single = Add<ScreenshotSystem_ViewSingle>("View", menu);
-            (system.ScreenshotContainer, single.ScreenshotSystem) = (single.gameObject, system);
-            (single.image, single.file) = (Add<Image>("Image", single), Label("File", single));
+            system.ScreenshotContainer = single.gameObject;
+            single.ScreenshotSystem = system;
+            single.image = Add<Image>("Image", single);
+            single.file = Label("File", single);
             EmailManagerForm share = single.EmailManagerForm = Add<EmailManagerForm>("Share", menu);
             Listen(Button("Share", single.transform, single, "SetShare"), share.gameObject, "SetActive", true);
             Button("Close", single.transform, single.gameObject, "SetActive", false);
 
-            // Shared by e-mail through the server
-            share.EmailManager = share.gameObject.AddComponent<EmailManager_GV>();
-            (share.Form_Container, share.Message_Container) = (Object("Form", share), Object("Sent", share));
-            Label("Text", share.Message_Container.transform, "The screenshot is on its way");
-            share.File_InputField = Add<InputField>("File", share.Form_Container);
-            share.Email_InputField = Add<InputField>("Email", share.Form_Container);
-            share.Email_InputField.onValueChanged.AddPersistentListener(share, "CheckValidateForm");
-            share.Submit_Button = Button("Send", share.Form_Container.transform, share, "Submit");
+            ShareForm(share);
             Button("Close", share.transform, share.gameObject, "SetActive", false);
             single.gameObject.SetActive(false);
             share.gameObject.SetActive(false);
+        }
+
+        // The add-model panel of the older viewer's data menu (GB_ManageModelData in add mode) with the file browser it
+        // opens in front of the camera
+        static void AddModelPanel(GB_ManageModelData data, GameObject section)
+        {
+            GB_BrowseToGenomeDatabase add = Add<GB_BrowseToGenomeDatabase>("AddModel", section);
+            add.data = data;
+            add.speciesText = Add<InputField>("Species", add);
+            add.genomeSetText = Add<InputField>("Genome Set", add);
+            add.cellTypeText = Add<InputField>("Cell Type", add);
+            add.modelSetText = Add<InputField>("Model Set", add);
+            add.chromosomeText = Add<InputField>("Chromosome", add);
+            Button("Browse", add, add, "BrowseModel");
+            Button("Add", add, add, "AddModel");
+            add.browser = Add<GB_OpenFileBrowserVR>("Browser", add);
+
+            // The browser: its rows sit six levels under it (GB_FileBrowserPrefab.GetBrowser) and show their name two levels down
+            GB_FileBrowser browser = Add<GB_FileBrowser>("FileBrowser");
+            Transform panel = Object("Panel", Add<Canvas>("Canvas", browser)).transform;
+            browser.titleTextBox = Label("Title", panel).gameObject;
+            browser.scrollContent = Object("Content", Object("Viewport", Object("ScrollView", panel).transform).transform);
+            browser.directoryPrefab = BrowserRow("Directory", "ChangeDirectory");
+            browser.filePrefab = BrowserRow("File", "ReturnFilePath");
+            Button("Up", panel, browser, "PrecedentFolder");
+            Button("Home", panel, browser, "DefaultFolder");
+            add.browser.fileBrowserPrefab = Prefab(browser.gameObject);
+        }
+
+        static GameObject BrowserRow(string name, string method)
+        {
+            Button row = Add<Button>(name);
+            Label("Text", Object("Name", row).transform);
+            Listen(row, row.gameObject.AddComponent<GB_FileBrowserPrefab>(), method);
+            return Prefab(row.gameObject);
         }
 
         // The developers' test scene, which the debug panel opens: MelodyTest's file, Test_GV's centre marker, the log demo, the
@@ -655,12 +731,16 @@ namespace Genome3D.Host
 
             // The arrow at the screen's edge that points at a box behind the camera, on its right
             GameObject box = GameObject.CreatePrimitive(PrimitiveType.Cube);
-            (box.name, box.transform.position) = ("Tracked", new Vector3(10f, 0f, -20f));
+            box.name = "Tracked";
+            box.transform.position = new Vector3(10f, 0f, -20f);
             ArrowSystem_Demo demo = Add<ArrowSystem_Demo>("ArrowSystem_Demo", canvas);
             ArrowSystem_Manager arrows = demo.gameObject.AddComponent<ArrowSystem_Manager>();
-            (arrows.On_btn, arrows.Off_btn) = (Object("On", demo), Object("Off", demo));
+            arrows.On_btn = Object("On", demo);
+            arrows.Off_btn = Object("Off", demo);
             ArrowElement_GV arrow = Add<ArrowElement_GV>("Arrow", demo);
-            (arrow.ArrowSystem_Manager, arrow.MainCamera, arrow.TrackingObject) = (arrows, camera, box);
+            arrow.ArrowSystem_Manager = arrows;
+            arrow.MainCamera = camera;
+            arrow.TrackingObject = box;
             arrow.ArrowContainer = Object("Container", arrow);
             arrow.ArrowElement = Add<Image>("Arrow", arrow.ArrowContainer).gameObject;
             demo.ArrowElement = arrows.ArrowElement = arrow.gameObject;

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System;
 using System.Linq;
 using TMPro;
 using UnityEngine;
@@ -65,8 +66,7 @@ namespace Genome3D.Host
             UI_Functions_GV ui = functions.AddComponent<UI_Functions_GV>();
             SceneManager_GV scenes = functions.AddComponent<SceneManager_GV>();
             LoadingTransition_GV transition = Add<LoadingTransition_GV>("LoadingTransition");
-            transition.Container = Object("Container", transition, false);
-            Label("Text", transition.Container.transform, "Loading...");
+            transition.Container = Message("Container", transition, "Loading...");
 
             MainMenu_GV menu = Add<MainMenu_GV>("MainMenu", canvas);
             menu.Version = Label("Version", menu);
@@ -112,7 +112,9 @@ namespace Genome3D.Host
             {
                 HoverSound(button);
                 ButtonTextEffect effect = button.gameObject.AddComponent<ButtonTextEffect>();
-                (effect.label, effect.hoverOn_color, effect.hoverOff_color) = (button.GetComponentInChildren<Text>(), new Color(1f, 0.8f, 0f), new Color(1f, 1f, 1f));
+                effect.label = button.GetComponentInChildren<Text>();
+                effect.hoverOn_color = new Color(1f, 0.8f, 0f);
+                effect.hoverOff_color = new Color(1f, 1f, 1f);
             }
             // The menu's music, kept from scene to scene (the viewer plays its own), and the voice at start
             MusicManager music = Add<MusicManager>("Music");
@@ -120,7 +122,8 @@ namespace Genome3D.Host
             music.SceneAudioDict = new List<MusicManager.SceneAudio> { new MusicManager.SceneAudio { scene = "MainMenu", audio = Clip("Menu Music") }, new MusicManager.SceneAudio { scene = "Development (Scene)_GV" } };
             PlayStartVoice voice = Add<PlayStartVoice>("Voice");
             voice.gameObject.AddComponent<AudioSource>();
-            (voice.intro1, voice.intro2) = (Clip("Intro 1"), Clip("Intro 2"));
+            voice.intro1 = Clip("Intro 1");
+            voice.intro2 = Clip("Intro 2");
 
             TutorialMenu tutorial = controls.AddComponent<TutorialMenu>();
             Transform buttons = Object("Buttons", controls.transform).transform;
@@ -163,7 +166,7 @@ namespace Genome3D.Host
                 "AR: touch the floor to place the model, then walk around it."
             };
             GameObject panel = Object(type, parent, active);
-            Label("Text", panel.transform, texts[System.Array.IndexOf(Experiences, type)]);
+            Label("Text", panel.transform, texts[Array.IndexOf(Experiences, type)]);
             return panel;
         }
 

@@ -1,7 +1,9 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using ChartAndGraph;
+using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityStandIn;
@@ -25,7 +27,6 @@ namespace Genome3D.Host
             gm.Database = Add<Database_GV>("Database", gm);
             gm.Database.FileSystem = gm.Database.gameObject.AddComponent<FileSystem_GV>();
             gm.RenderSystem = Add<RenderSystem_GV>("RenderSystem", gm);
-            gm.RenderSystem.GenomeManager = gm;
             gm.LoadingManager = Loading();
             LogSystem log = LogConsole(null, false);
             log.Menu = LogMenu(log);
@@ -34,7 +35,7 @@ namespace Genome3D.Host
             DebugManager_GV debug = Add<DebugManager_GV>("DebugManager");
             debug.GenomeManager = gm;
             debug.DebugCanvas = Object("DebugCanvas", debug, false);
-            debug.debugText = Add<TMPro.TextMeshProUGUI>("Text", debug.DebugCanvas);
+            debug.debugText = Add<TextMeshProUGUI>("Text", debug.DebugCanvas);
             Button("Test Hover Mesh", debug.DebugCanvas.transform, debug, "GenerateHoverMesh_Test1");
             Button("Copy", debug.DebugCanvas.transform, debug, "CopyToClipboard");
             Button("Center User", debug.DebugCanvas.transform, debug, "CenterUser");
@@ -54,7 +55,6 @@ namespace Genome3D.Host
             foreach (string clip in new[] { "BackgroundMusic", "MouseSelect", "MouseOver", "HoverCheckpoint" })
                 gm.AudioManager.AudioClip[clip] = AudioClip.Create(clip, 4410, 1, 44100, false);
         }
-
 
         // Player_GV with a rig per experience; Setup turns on the one PlayerPrefs "experience" names
         static void ViewerPlayer(GenomeManager_GV gm)
@@ -76,9 +76,11 @@ namespace Genome3D.Host
             player.MobileInteraction = Object("Interaction", player.MobileObj.transform);
             // On a phone one finger turns the view (RotateCamera3), two pinch it nearer (CameraMovement_GV); the lock stops the pinch
             RotateCamera3 rotate = player.MobileController.AddComponent<RotateCamera3>();
-            (rotate.cam, rotate.NewMode, rotate.GenomeManager) = (player.MobileCam.GetComponent<Camera>(), true, gm);
+            rotate.cam = player.MobileCam.GetComponent<Camera>();
+            rotate.NewMode = true;
+            rotate.GenomeManager = gm;
             CameraMovement_GV pinch = player.MobileController.AddComponent<CameraMovement_GV>();
-            (pinch.GenomeManager, pinch.Player, pinch.camera) = (gm, player.gameObject, rotate.cam);
+            pinch.GenomeManager = gm;
             Add<Toggle>("Lock", player.MobileController).onValueChanged.AddPersistentListener(player, "LockMovement_Btn");
             player.ArObj = Rig("Ar", player, out player.ArCam, out player.ArController);
             // The phone held 1.5 above the floor the AR stand-in finds its plane on
@@ -97,16 +99,12 @@ namespace Genome3D.Host
             return rig;
         }
 
-        static Material Colored(string color)
+        static Material Colored(string color) => Paint(Html(color));
+
+        static Color Html(string color)
         {
             ColorUtility.TryParseHtmlString(color, out Color c);
-            return new Material(Shader.Find("Standard")) { color = c };
-        }
-
-        static GameObject MeshPrefab(string name, params System.Type[] components)
-        {
-            GameObject go = new GameObject(name, new[] { typeof(MeshFilter), typeof(MeshRenderer) }.Concat(components).ToArray());
-            return Prefab(go);
+            return c;
         }
 
         // The model, genes, annotations, hover meshes and checkpoints drawn in the world
@@ -114,37 +112,30 @@ namespace Genome3D.Host
         {
             ModelVisuals_GV models = gm.ModelVisuals = Add<ModelVisuals_GV>("ModelVisuals", gm);
             models.GenomeManager = gm;
-            models.RenderSystem = gm.RenderSystem;
             models.Models = Object("Models", models);
             models.ModelCenter_Obj = Object("ModelCenter", models);
             models.Model_prefab = MeshPrefab("Model", typeof(MeshCollider), typeof(GV_ModelRender__Element), typeof(Segment_GV), typeof(Model_GV));
             models.SplineMaterial = Colored("#4CAF50");
             models.ModelConfidence = Add<ModelConfidence_GV>("ModelConfidence", gm);
             models.ModelConfidence.GenomeManager = gm;
-            gm.RenderSystem.ModelVisuals = models.gameObject;
 
             GeneVisuals_GV genes = gm.GeneVisuals = Add<GeneVisuals_GV>("GeneVisuals", gm);
             genes.GenomeManager = gm;
-            genes.RenderSystem = gm.RenderSystem;
             genes.Genes = genes.gameObject;
             genes.Gene_prefab = MeshPrefab("Gene", typeof(GenePrefab_GV));
             genes.posDirectionMaterial = Colored("#2196F3");
             genes.negDirectionMaterial = Colored("#F44336");
-            gm.RenderSystem.GeneVisuals = genes.gameObject;
 
             AnnotationVisuals_GV annotations = gm.AnnotationVisuals = Add<AnnotationVisuals_GV>("AnnotationVisuals", gm);
             annotations.GenomeManager = gm;
-            annotations.RenderSystem = gm.RenderSystem;
             annotations.Annotations = annotations.gameObject;
             annotations.Annotation_prefab = Prefab(new GameObject("Annotation"));
             annotations.AnnotationPrefab = MeshPrefab("AnnotationSegment", typeof(AnnotationVisuals_Element_GV));
             annotations.annotationMaterial = Colored("#FFFFFF");
-            annotations.AnnotationColors = new[] { "#FFFFFF" }.Concat(SwatchColors).Select(color => Colored(color).color).ToList();
-            gm.RenderSystem.AnnotationVisuals = annotations.gameObject;
+            annotations.AnnotationColors = new[] { "#FFFFFF" }.Concat(SwatchColors).Select(Html).ToList();
 
             gm.HoverMeshManager = Add<HoverMeshManager_GV>("HoverMeshManager", gm);
             gm.HoverMeshManager.GenomeManager = gm;
-            gm.HoverMeshManager.RenderSystem = gm.RenderSystem;
             gm.HoverMeshManager.HoverMesh_prefab = MeshPrefab("HoverMesh", typeof(HoverMesh_GV));
             gm.HoverMeshManager.HoverMesh_prefab.GetComponent<MeshRenderer>().sharedMaterial = Colored("#FFEB3B");
             gm.HoverMeshManager.searchMaterial = Colored("#FF9800");
@@ -162,7 +153,6 @@ namespace Genome3D.Host
             checkPoints.CheckPoint_Prefab = Prefab(checkPoint);
             gm.DataPanelManager = gm.DataPanel_Manager = Add<DataPanelManager_GV>("DataPanelManager", gm);
             gm.DataPanelManager.GenomeManager = gm;
-            gm.DataPanelManager.DataPanel_Manager = gm.DataPanelManager;
             gm.DataPanelManager.CheckPointManager = checkPoints;
         }
 
@@ -199,7 +189,7 @@ namespace Genome3D.Host
             GameObject panel = Object("Settings", menu, false);
             Button("Settings", bar, panel, "SetActive", true);
             Button("Close", panel.transform, panel, "SetActive", false);
-            SettingsManager_GV settings = gm.Settings.SettingsManager = panel.AddComponent<SettingsManager_GV>();
+            SettingsManager_GV settings = panel.AddComponent<SettingsManager_GV>();
             settings.Settings = gm.Settings;
             Button("Reset", panel.transform, settings, "ResetSettingsToDefault");
             foreach (string section in settings.SectionContainers.Keys.ToList())
@@ -207,18 +197,24 @@ namespace Genome3D.Host
                 settings.SectionTabs[section] = Button(section, panel.transform, settings, "EnableSection", section).gameObject;
                 settings.SectionContainers[section] = Object(section + " Settings", panel.transform, section == "Genome");
             }
-            foreach (string key in settings.SettingItem.Keys.ToList())
+            // Each setting's section, and its slider's range (none: On / Off buttons)
+            (string key, string section, float min, float max)[] items =
             {
-                string section = key.Contains("Music") ? "Sound" : key.Contains("Speed") || key.Contains("Developer") || key.Contains("Tutorial") ? "User" : "Genome";
+                ("SETTING__UserSpeed", "User", 0, 10), ("SETTING__MusicVolume", "Sound", 0, 100), ("SETTING__GenomeScale", "Genome", 1, 10),
+                ("SETTING__AutoEnableGenes", "Genome", 0, 0), ("SETTING__AnnotationConfidenceMode", "Genome", 0, 0),
+                ("SETTING__HoverSelectionWidth", "Genome", 1, 100), ("SETTING__DeveloperMode", "User", 0, 0), ("SETTING__TutorialAutoMode", "User", 0, 0)
+            };
+            foreach ((string key, string section, float min, float max) in items)
+            {
                 SettingsManager_Item_GV item = Add<SettingsManager_Item_GV>(key.Substring("SETTING__".Length), settings.SectionContainers[section]);
                 item.SettingsManager = settings;
                 item.ID = key;
-                if (key.Contains("Speed") || key.Contains("Volume") || key.Contains("Scale") || key.Contains("Width"))
+                if (max > 0)
                 {
                     item.InputType = SettingsManager_Item_GV._InputType.Slider;
                     item.Slider = Add<Slider>("Slider", item);
-                    item.Slider.minValue = key.Contains("Scale") || key.Contains("Width") ? 1 : 0;
-                    item.Slider.maxValue = key.Contains("Volume") || key.Contains("Width") ? 100 : 10;
+                    item.Slider.minValue = min;
+                    item.Slider.maxValue = max;
                     item.Value_txt = Label("Value", item);
                     item.Slider.onValueChanged.AddPersistentListener(item, "UpdateSettings");
                 }
@@ -289,7 +285,7 @@ namespace Genome3D.Host
         }
 
         // An item of a data-selection section; the annotations' items also switch their set and show its colour
-        static GameObject MenuItem(string name, params System.Type[] components)
+        static GameObject MenuItem(string name, params Type[] components)
         {
             GameObject go = new GameObject(name, new[] { typeof(Button), typeof(GenomeMenu_Item_GV) }.Concat(components).ToArray());
             GenomeMenu_Item_GV item = go.GetComponent<GenomeMenu_Item_GV>();
@@ -300,7 +296,6 @@ namespace Genome3D.Host
             item.ToggleOff_btn = (annotation == null ? Object("Off", go.transform, false) : Button("Off", go.transform, annotation, "Enable_btn").gameObject);
             if (annotation != null)
             {
-                annotation.GenomeMenu_Item = item;
                 ColorSwatchSelector_Item_GV color = go.GetComponent<ColorSwatchSelector_Item_GV>();
                 Button chip = Button("Color", go.transform, item, "SelectItem");
                 color.SwatchImage = chip.gameObject.AddComponent<Image>();
@@ -332,22 +327,11 @@ namespace Genome3D.Host
             position.Submit_btn.interactable = false;
             position.HoverMesh_prefab = gm.HoverMeshManager.HoverMesh_prefab;
             position.searchMaterial = gm.HoverMeshManager.searchMaterial;
-            NumberPad(position.StartPosition_InputField, "StartPad");
-            NumberPad(position.EndPosition_InputField, "EndPad");
+            NumberPad(position.StartPosition_InputField, "StartPad", position);
+            NumberPad(position.EndPosition_InputField, "EndPad", position);
 
             GeneSearch(gm, search);
             DiseaseSearch(gm, search.Sections["SearchDisaese"]);
-        }
-
-        // A number pad beside an input field: its keys append their digit, delete the last one, or clear it
-        static void NumberPad(InputField field, string name)
-        {
-            NumberPadManager pad = Add<NumberPadManager>(name, field.transform.parent);
-            pad.inputField = field;
-            foreach (char key in "1234567890")
-                Button(key.ToString(), pad, pad, "UpdateInputField", key.ToString());
-            Button("Delete", pad, pad, "DeleteTextField");
-            Button("Clear", pad, pad, "ClearTextField");
         }
 
         // The gene search: by name in the chromosome's gene file (rows of SearchGene_Button_GV), and the list of the
@@ -366,9 +350,7 @@ namespace Genome3D.Host
             byName.activeGenes = new List<string>();
             byName.HoverMesh_prefab = gm.HoverMeshManager.HoverMesh_prefab;
             byName.searchMaterial = gm.HoverMeshManager.searchMaterial;
-            GameObject row = new GameObject("Gene", typeof(Button), typeof(SearchGene_Button_GV));
-            Labels(row.GetComponent<SearchGene_Button_GV>());
-            byName.buttonPrefab = Prefab(Listen(row.GetComponent<Button>(), row.GetComponent<SearchGene_Button_GV>(), "SelectItem").gameObject);
+            byName.buttonPrefab = Row<SearchGene_Button_GV>("Gene", "SelectItem");
 
             SearchGeneSystem_GV genes = Add<SearchGeneSystem_GV>("DiseaseGenes", byName);
             genes.GenomeManager = gm;
@@ -389,7 +371,7 @@ namespace Genome3D.Host
             list.Search_InputField = Add<InputField>("Search", list);
             Button("All", list, genes, "ResetSearch");
             list.Container = Object("Rows", list);
-            list.Row_Prefab = Row<GeneItem_GV>("Gene", (item, text) => item.Text = text);
+            list.Row_Prefab = Row<GeneItem_GV>("Gene");
             genes.Enable_button = Button("Enable", list, genes, "EnableGene_manual").gameObject;
             genes.Enable_button.SetActive(false);
             genes.Disable_button = Button("Disable", list, genes, "DisableGene_manual").gameObject;
@@ -423,23 +405,26 @@ namespace Genome3D.Host
             list.SearchDiseasesDatabase = database;
             list.Search_InputField = Add<InputField>("Search", list);
             list.Container = Object("Rows", list);
-            list.Row_Prefab = Row<DiseaseItem_GV>("Disease", (row, text) => row.Text = text);
+            list.Row_Prefab = Row<DiseaseItem_GV>("Disease");
 
             RecyclableScrollerDemo_DiseaseGenes genes = diseases.RecyclableScrollerDemo_DiseaseGenes = diseases.SectionContainers["DiseaseGenesSet"].AddComponent<RecyclableScrollerDemo_DiseaseGenes>();
             genes.SearchDiseaseGeneSystem = diseases;
             genes.SearchDiseasesDatabase = database;
             genes.Search_InputField = Add<InputField>("Disease", genes);
             genes.Container = Object("Rows", genes);
-            genes.Row_Prefab = Row<GeneItem_GV>("Gene", (row, text) => row.Text = text);
+            genes.Row_Prefab = Row<GeneItem_GV>("Gene");
             Button("Show", genes, diseases, "SelectGenes");
         }
 
-        // A list row: a button with the item's script and its text
-        static GameObject Row<T>(string name, System.Action<T, Text> setText) where T : Component
+        // A list row: a button with the item's script and its texts; a click runs the script's method if one is given
+        static GameObject Row<T>(string name, string method = null) where T : Component
         {
-            GameObject go = new GameObject(name, typeof(Button), typeof(T));
-            setText(go.GetComponent<T>(), Label("Text", go.transform));
-            return Prefab(go);
+            Button row = Add<Button>(name);
+            T item = row.gameObject.AddComponent<T>();
+            Labels(item);
+            if (method != null)
+                Listen(row, item, method);
+            return Prefab(row.gameObject);
         }
 
         // The data panels: the list of kept regions and the open panel with a tab per gene set or annotation set
@@ -453,14 +438,7 @@ namespace Genome3D.Host
             panels.DataPanel_ViewAll.DataPanelManager = gm.DataPanelManager;
             panels.DataPanel_ViewAll.DataPanelSystem = panels;
             panels.DataPanel_ViewAll.ItemContainer = Object("Items", panels.DataPanel_ViewAll);
-            GameObject listItem = new GameObject("DataPanelItem", typeof(Button), typeof(DataPanel_List_Item_GV));
-            DataPanel_List_Item_GV itemScript = listItem.GetComponent<DataPanel_List_Item_GV>();
-            itemScript.Id_text = Label("Id", listItem.transform);
-            itemScript.GenomeSettings_text = Label("Genome", listItem.transform);
-            itemScript.BasePairs_text = Label("BasePairs", listItem.transform);
-            itemScript.Type_text = Label("Type", listItem.transform);
-            Listen(listItem.GetComponent<Button>(), itemScript, "SelectItem");
-            panels.DataPanel_ViewAll.DataPanelElement_prefab = Prefab(listItem);
+            panels.DataPanel_ViewAll.DataPanelElement_prefab = Row<DataPanel_List_Item_GV>("DataPanelItem", "SelectItem");
             panels.DataPanel_Panels = Add<DataPanel_Panels_GV>("Panel", section);
             panels.DataPanel_Panels.gameObject.SetActive(false);
             panels.DataPanel_Panels.DataPanel_System = panels;
@@ -537,14 +515,7 @@ namespace Genome3D.Host
             Button("Back", single, shots, "LoadSection", "ViewScreenshots");
 
             EmailManagerForm form = single.EmailManagerForm = shots.Sections["ShareScreenshot"].AddComponent<EmailManagerForm>();
-            form.EmailManager = form.gameObject.AddComponent<EmailManager_GV>();
-            form.Form_Container = Object("Form", form);
-            form.File_InputField = Add<InputField>("File", form.Form_Container);
-            form.Email_InputField = Add<InputField>("Email", form.Form_Container);
-            form.Email_InputField.onValueChanged.AddPersistentListener(form, "CheckValidateForm");
-            form.Submit_Button = Button("Send", form.Form_Container.transform, form, "Submit");
-            form.Message_Container = Object("Message", form, false);
-            Label("Text", form.Message_Container.transform, "The screenshot is on its way.");
+            ShareForm(form);
             Button("Back", form, shots, "LoadSection", "ViewThumbnail");
         }
 
@@ -565,8 +536,7 @@ namespace Genome3D.Host
             Button("List", main, bookmarks, "LoadBookmarks");
             Button("Delete", main, bookmarks, "DeleteBookmark");
             bookmarks.container = Object("Rows", main);
-            GameObject row = new GameObject("Bookmark", typeof(Button), typeof(BookmarkSystem_Button));
-            bookmarks.BookmarkBtn_prefab = Prefab(Listen(row.GetComponent<Button>(), row.GetComponent<BookmarkSystem_Button>(), "SelectItem").gameObject);
+            bookmarks.BookmarkBtn_prefab = Row<BookmarkSystem_Button>("Bookmark", "SelectItem");
             bookmarks.BookmarkMessage_deleted = Label("Deleted", main, "Bookmark deleted.").gameObject;
             bookmarks.BookmarkMessage_deleted.SetActive(false);
             bookmarks.BookmarkTmp = Add<BookmarkSystem_Button>("BookmarkTmp", bookmarks);

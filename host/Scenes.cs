@@ -1,6 +1,9 @@
+using System;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityStandIn;
+using Object = UnityEngine.Object;
 
 namespace Genome3D.Host
 {
@@ -99,11 +102,63 @@ namespace Genome3D.Host
         static SoundManager Sounds(GameObject menu)
         {
             SoundManager sounds = menu.AddComponent<SoundManager>();
-            (sounds.itemHighlightSound, sounds.pressButtonSound, sounds.menuHighlightSound, sounds.previousSectionSound) = (Clip("Item Highlight"), Clip("Press"), Clip("Menu Highlight"), Clip("Back"));
+            sounds.itemHighlightSound = Clip("Item Highlight");
+            sounds.pressButtonSound = Clip("Press");
+            sounds.menuHighlightSound = Clip("Menu Highlight");
+            sounds.previousSectionSound = Clip("Back");
             return sounds;
         }
 
         static void HoverSound(Button button) => button.gameObject.AddComponent<GB_HighlightSound>().clip_id = 2;
+
+        // A message shown when the code turns it on
+        static GameObject Message(string name, Component parent, string text, bool active = false)
+        {
+            GameObject message = Object(name, parent, active);
+            Label("Text", message.transform, text);
+            return message;
+        }
+
+        static Material Paint(Color color) => new Material(Shader.Find("Standard")) { color = color };
+
+        // A template drawn as a mesh (a model, a gene, an annotation, a hover mesh)
+        static GameObject MeshPrefab(string name, params Type[] components) =>
+            Prefab(new GameObject(name, new[] { typeof(MeshFilter), typeof(MeshRenderer) }.Concat(components).ToArray()));
+
+        // A number pad for an input field: its keys append their digit, delete the last one, or clear it
+        static NumberPadManager NumberPad(InputField field, string name, Component parent)
+        {
+            NumberPadManager pad = Add<NumberPadManager>(name, parent);
+            pad.inputField = field;
+            foreach (char key in "1234567890")
+                Button(key.ToString(), pad, pad, "UpdateInputField", key.ToString());
+            Button("Delete", pad, pad, "DeleteTextField");
+            Button("Clear", pad, pad, "ClearTextField");
+            return pad;
+        }
+
+        // The form that mails a screenshot through the server (EmailManagerForm with EmailManager_GV)
+        static void ShareForm(EmailManagerForm form)
+        {
+            form.EmailManager = form.gameObject.AddComponent<EmailManager_GV>();
+            form.Form_Container = Object("Form", form);
+            form.File_InputField = Add<InputField>("File", form.Form_Container);
+            form.Email_InputField = Add<InputField>("Email", form.Form_Container);
+            form.Email_InputField.onValueChanged.AddPersistentListener(form, "CheckValidateForm");
+            form.Submit_Button = Button("Send", form.Form_Container.transform, form, "Submit");
+            form.Message_Container = Message("Message", form, "The screenshot is on its way.");
+        }
+
+        // DatabaseManager with the managers of the database on disk: models, annotations (GB_BEDManager), genes (GB_SequenceManager)
+        static DatabaseManager Databases(LogSystem log)
+        {
+            DatabaseManager manager = Add<DatabaseManager>("DatabaseManager");
+            manager.ModelsManager = manager.gameObject.AddComponent<GB_ModelDatabase>();
+            manager.AnnotationsManager = manager.gameObject.AddComponent<GB_BEDManager>();
+            manager.AnnotationsManager.LogSystem = log;
+            manager.GenesManager = manager.gameObject.AddComponent<GB_SequenceManager>();
+            return manager;
+        }
 
         // A prefab asset: out of the scene, only cloned
         static GameObject Prefab(GameObject go) => Engine.MakePrefab(go);

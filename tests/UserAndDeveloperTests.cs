@@ -210,10 +210,12 @@ namespace Genome3D.Tests
         public void ABaseRangeIsReadBackFromTheSplitFastaFile(int start, int end, string bases)
         {
             host.Start("Development (Scene)_GV");
+            // Nothing in the code calls these: the test points the scene's sequence manager at the genome set's FASTA files
             GB_SequenceManager sequences = host.Find("DatabaseManager").GetComponent<GB_SequenceManager>();
+            string folder = data.Folder + "/Genome Database/Human/GRCh38/Sequence/";
+            sequences.currentDirectory = folder.TrimEnd('/');
             sequences.StartCoroutine(sequences.ManageSequenceDataV2(new List<string> { "chr1.fa" }));
             WaitFor(() => sequences.complete);
-            string folder = data.Folder + "/Genome Database/Human/GRCh38/Sequence/";
             Assert.Equal(File.ReadAllLines(folder + "chr1.fa").Skip(1), File.ReadAllLines(folder + "chr1/0.fa"));
 
             Assert.Equal(bases, sequences.GiveSequence(1, start, end));
