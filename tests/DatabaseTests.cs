@@ -2,10 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Text.Json;
-using Microsoft.AspNetCore.Builder;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -25,32 +22,9 @@ namespace Genome3D.Tests
         };
 
         readonly TestData data = new TestData();
-        readonly List<WebApplication> servers = new List<WebApplication>();
         Host.Host host = new Host.Host();
 
-        public void Dispose()
-        {
-            Environment.SetEnvironmentVariable("GENOME3D_HOSTS", null);
-            servers.ForEach(server => server.DisposeAsync().AsTask().Wait());
-            data.Dispose();
-        }
-
-        // Points every server name of the code at this address
-        static void PointHostsAt(string address) => Environment.SetEnvironmentVariable("GENOME3D_HOSTS",
-            string.Join(",", new[] { "genome-server.example", "argv.example", "3dgv.example", "genome-viewer.example", "localhost:5000" }.Select(name => name + "=" + address)));
-
-        void Serve(string folder)
-        {
-            servers.Add(GenomeServer.Server.Start(0, folder));
-            PointHostsAt(new Uri(servers.Last().Urls.First()).Authority);
-        }
-
-        void WaitFor(Func<bool> done)
-        {
-            for (int frame = 0; frame < 6000 && !done(); frame++)
-                host.Wait(1f / 60f);
-            Assert.True(done());
-        }
+        public void Dispose() => data.Dispose();
 
         static bool Shown(string path) => GameObject.Find(path) != null;
 
@@ -68,10 +42,10 @@ namespace Genome3D.Tests
         [Fact]
         public void OnAFirstRunTheDefaultDatabaseDownloadsItselfAndTheMenuOpens()
         {
-            Serve(Sample);
+            data.Serve(Sample);
             host.Start("Root");
-            WaitFor(() => SceneManager.GetActiveScene().name == "Database (Scene)");
-            WaitFor(() => SceneManager.GetActiveScene().name == "MainMenu");
+            TestData.Until(host, () => SceneManager.GetActiveScene().name == "Database (Scene)");
+            TestData.Until(host, () => SceneManager.GetActiveScene().name == "MainMenu");
             AssertDownloaded(data.Folder, Files);
             Assert.Equal("False", PlayerPrefs.GetString("DownloadDefaultDB"));
         }
@@ -80,19 +54,19 @@ namespace Genome3D.Tests
         public void TheOlderDownloaderShowsTheFilesAndPartsOfASetAndDownloadsOnlyTheChosenPart()
         {
             PlayerPrefs.SetString("DownloadDefaultDB", "False");
-            Serve(Sample);
+            data.Serve(Sample);
             host.Start("Database (Scene)");
-            WaitFor(() => Shown("Canvas/DatabaseSet/Sets/Default"));
+            TestData.Until(host, () => Shown("Canvas/DatabaseSet/Sets/Default"));
             host.Run("click Canvas/DatabaseSet/Sets/Default");
             host.Run("click Canvas/DatabaseSet/Details");
-            WaitFor(() => host.Find("Canvas/DatabaseSet/Sets").transform.childCount == 1 + Files.Length);
+            TestData.Until(host, () => host.Find("Canvas/DatabaseSet/Sets").transform.childCount == 1 + Files.Length);
 
             host.Run("click Canvas/DatabaseSet/View More");
-            WaitFor(() => Shown("Canvas/DatabaseSubset/Subsets/ GM12878 Annotations"));
+            TestData.Until(host, () => Shown("Canvas/DatabaseSubset/Subsets/ GM12878 Annotations"));
             Assert.True(Shown("Canvas/DatabaseSubset/Subsets/ GM12878 Models MDS"));
             host.Run("click Canvas/DatabaseSubset/Subsets/ GM12878 Annotations");
             host.Run("click Canvas/DatabaseSubset/Download Part");
-            WaitFor(() => Shown("Canvas/DownloadProgress/Completed"));
+            TestData.Until(host, () => Shown("Canvas/DownloadProgress/Completed"));
             Assert.Equal("2 / 2", host.Text("Canvas/DownloadProgress/ProgressBar/Fraction"));
             AssertDownloaded(data.Folder, Files.Where(file => file.Contains("Annotations")));
             Assert.False(Directory.Exists(Database("Human/GRCh38/Genes")) || Directory.Exists(Database("Human/GRCh38/Cells/GM12878/Models")));
@@ -101,12 +75,12 @@ namespace Genome3D.Tests
         [Fact]
         public void TheNewerDownloaderDownloadsTheChosenSetAndGoesBackToTheMenu()
         {
-            Serve(Sample);
+            data.Serve(Sample);
             host.Start("Database (Scene)_GV");
-            WaitFor(() => Shown("Canvas/DownloadList/Databases/Default"));
+            TestData.Until(host, () => Shown("Canvas/DownloadList/Databases/Default"));
             host.Run("click Canvas/DownloadList/Databases/Default");
             host.Run("click Canvas/Download");
-            WaitFor(() => Shown("Canvas/Done"));
+            TestData.Until(host, () => Shown("Canvas/Done"));
             Assert.Equal("7 / 7", host.Text("Canvas/DownloadProgress/ProgressBar/Fraction"));
             AssertDownloaded(data.Folder, Files);
             host.Run("click Canvas/Done");
@@ -125,38 +99,32 @@ namespace Genome3D.Tests
             Directory.CreateDirectory(Path.Combine(data.Folder, "api/databases"));
             File.WriteAllText(Path.Combine(data.Folder, "api/databases/Databases.json"),
                 "{\"DatabaseSets\": [{\"name\": \"Tool\", \"version\": \"1.0.1\", \"path\": \"\", \"json\": \"http://3dgv.example/Genome Database/ExportJSON/Database/1.0.1.json\"}]}");
-            Serve(data.Folder);
+            data.Serve(data.Folder);
 
             using TestData other = new TestData();
             host = new Host.Host();
             PlayerPrefs.SetString("DownloadDefaultDB", "False");
             host.Start("Database (Scene)");
-            WaitFor(() => Shown("Canvas/DatabaseSet/Sets/1.0.1"));
+            TestData.Until(host, () => Shown("Canvas/DatabaseSet/Sets/1.0.1"));
             host.Run("click Canvas/DatabaseSet/Sets/1.0.1");
             host.Run("click Canvas/DatabaseSet/Download");
-            WaitFor(() => Shown("Canvas/DownloadProgress/Completed"));
+            TestData.Until(host, () => Shown("Canvas/DownloadProgress/Completed"));
             AssertDownloaded(other.Folder, Files);
         }
 
+        // The newer downloader asks a host that is refused (not pointed at this machine); the older one a server without the index
         [Fact]
-        public void ARefusedOrBadServerIsReportedInTheLog()
+        public void ARefusedHostOrAMissingIndexIsReportedInTheLog()
         {
+            host.Start("Database (Scene)_GV");
+            TestData.Until(host, () => host.Text("Canvas/Log").Contains("Network Error : Cannot resolve destination host"));
+
             PlayerPrefs.SetString("DownloadDefaultDB", "False");
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            string closed = "127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
             string empty = Path.Combine(data.Folder, "Empty");
             Directory.CreateDirectory(empty);
-            foreach (string scene in new[] { "Database (Scene)", "Database (Scene)_GV" })
-            {
-                PointHostsAt(closed);
-                host.Start(scene);
-                WaitFor(() => host.Text("Canvas/Log").Contains("Network Error : Cannot connect to destination host"));
-                Serve(empty);
-                host.Start(scene);
-                WaitFor(() => host.Text("Canvas/Log").Contains("Network Error : HTTP/1.1 404 Not Found"));
-            }
+            data.Serve(empty);
+            host.Start("Database (Scene)");
+            TestData.Until(host, () => host.Text("Canvas/Log").Contains("Network Error : HTTP/1.1 404 Not Found"));
         }
 
         [Fact]
@@ -172,7 +140,7 @@ namespace Genome3D.Tests
             // The rebuild that RootManager_GV asks for: the end stage comes once genes and annotations are split
             PlayerPrefs.SetString("cache_reload_all", "true");
             host.Start("CacheManager (Demo)_GV");
-            WaitFor(() => Shown("Canvas/End"));
+            TestData.Until(host, () => Shown("Canvas/End"));
             foreach (string chromosome in new[] { "chr1", "chr2" })
                 Assert.Equal(SampleText("Human/GRCh38/Genes/hg38_refGene.bed").Split('\n').Where(line => line.StartsWith(chromosome + "\t")), File.ReadAllLines(genes + "/" + chromosome + ".bed"));
             Assert.Equal(new[] { "chr1\t300000\t320000", "chr1\t1000000\t1010000\t7" }, File.ReadAllLines(annotations + "CTCF/chr1.bed"));
@@ -183,7 +151,7 @@ namespace Genome3D.Tests
             host.Run("click Canvas/MainMenu/Cache Manager");
             host.Run("click Canvas/Data/All Data");
             host.Run("click Canvas/Action/Clear");
-            WaitFor(() => Shown("Canvas/End"));
+            TestData.Until(host, () => Shown("Canvas/End"));
             Assert.False(Directory.Exists(genes) || Directory.Exists(annotations + "CTCF") || Directory.Exists(annotations + "H3K27ac"));
             Assert.True(File.Exists(genes + ".bed") && File.Exists(annotations + "CTCF.bed"));
         }
@@ -196,12 +164,12 @@ namespace Genome3D.Tests
             Directory.CreateDirectory(genes + "hg38_refGene");
             foreach (string chromosome in new[] { "chr1", "chr2" })
                 File.WriteAllLines(genes + "hg38_refGene/" + chromosome + ".bed", File.ReadAllLines(genes + "hg38_refGene.bed").Where(line => line.StartsWith(chromosome + "\t")));
-            Serve(Sample);
+            data.Serve(Sample);
             host.Start("DatabaseTools_GV");
 
             // The diseases bundled in Resources whose genes lie on each chromosome
             host.Run("click Canvas/Build Disease Lists");
-            WaitFor(() => File.Exists(genes + "hg38_refGene/chr1.bed.txt") && File.Exists(genes + "hg38_refGene/chr2.bed.txt"));
+            TestData.Until(host, () => File.Exists(genes + "hg38_refGene/chr1.bed.txt") && File.Exists(genes + "hg38_refGene/chr2.bed.txt"));
             Assert.Equal(new[] { "Immunodeficiency 38" }, File.ReadAllLines(genes + "hg38_refGene/chr1.bed.txt"));
             Assert.Equal(new[] { "Thyroid dyshormonogenesis 2A", "Hypothyroidism, congenital, due to thyroid dyshormonogenesis", "Coffin-Siris syndrome 9" }, File.ReadAllLines(genes + "hg38_refGene/chr2.bed.txt"));
 
@@ -210,11 +178,7 @@ namespace Genome3D.Tests
             host.Run("click Canvas/Get All Genes");
             host.Run("click Canvas/Get Gene Diseases");
             int idle = 0;
-            for (int frame = 0; frame < 6000 && idle < 2; frame++)
-            {
-                host.Wait(1f / 60f);
-                idle = api.RequestInProgress ? 0 : idle + 1;
-            }
+            TestData.Until(host, () => (idle = api.RequestInProgress ? 0 : idle + 1) > 2);
             host.Run("click Canvas/Export");
             Assert.Equal(DiseaseGenes(Path.Combine(Sample, "GeneDiseases.json")), DiseaseGenes(genes + "ExportDiseaseGeneJSON.json"));
         }

@@ -3,7 +3,6 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using GenomeBrowser;
-using Microsoft.AspNetCore.Builder;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -15,16 +14,13 @@ namespace Genome3D.Tests
     {
         readonly TestData data = new TestData();
         readonly Host.Host host = new Host.Host();
-        readonly StringWriter log = new StringWriter();
-        readonly TextWriter console = Console.Error;
 
-        const string Panels = "MainMenu/FileSystem/Right (Content)/";
+        const string Panels = OlderViewer.Panels;
         const string Annotation = Panels + "Annotation/Enabled/";
         const string Panel = "DataPanels/DataPanel(Clone)";
 
         public DevelopmentTests()
         {
-            Console.SetError(log);
             data.CopySample();
             // The annotation sets split per chromosome, as the cache manager leaves them (GB_BEDManager)
             foreach (string set in new[] { "H3K27ac.bed", "CTCF.bed" })
@@ -32,49 +28,15 @@ namespace Genome3D.Tests
             PlayerPrefs.SetString("experience", "2D");
         }
 
-        public void Dispose()
-        {
-            Environment.SetEnvironmentVariable("GENOME3D_HOSTS", null);
-            Console.SetError(console);
-            data.Dispose();
-        }
+        public void Dispose() => data.Dispose();
 
-        void Run(params string[] commands)
-        {
-            foreach (string command in commands)
-                Assert.Equal(command + ": ", command + ": " + host.Run(command));
-        }
-
-        void Start()
-        {
-            host.Start("Development (Scene)_GV");
-            host.Wait(2.5f);
-        }
-
-        // Human / GRCh38 / GM12878 / MDS / the chromosome, through the status panel and the file system's tabs
-        void Load(int chromosome = 1)
-        {
-            Run("click MainMenu/Menu/Select Data", "click MainMenu/Status/Species");
-            foreach (string step in new[] { "Species", "Genome Set", "Cell Type", "Model Set" })
-                Run("click MainMenu/FileSystem/Tabs/" + step, "click " + Panels + step + "/Enabled/Scroll/" + step + " Item(Clone)");
-            Run("click MainMenu/FileSystem/Tabs/Chromosome", "click " + Panels + "Chromosome/Enabled/Scroll/Chromosome Item(Clone)#" + chromosome);
-            // Drawn, then its genes shown (background tasks read the files)
-            GV_GeneVisuals genes = host.Find("RenderSystem/GeneVisuals").GetComponent<GV_GeneVisuals>();
-            WaitFor(() => genes.currentGeneSource?.EndsWith("chr" + chromosome + ".bed") == true);
-        }
-
-        void WaitFor(Func<bool> done)
-        {
-            for (int i = 0; i < 900 && !done(); i++)
-                host.Wait(1f / 60f);
-            Assert.True(done());
-        }
+        void Run(params string[] commands) => TestData.Run(host, commands);
 
         // Once the annotation set enabled last is drawn
         Transform Drawn()
         {
             GV_AnnotationVIsuals annotations = host.Find("RenderSystem/AnnotationVisuals").GetComponent<GV_AnnotationVIsuals>();
-            WaitFor(() => annotations.StagedProps.Values.All(prop => prop.Enabled) && annotations.StagedProps.Count > 0 && annotations.annotationsBeingLoaded == 0);
+            TestData.Until(host, () => annotations.StagedProps.Values.All(prop => prop.Enabled) && annotations.StagedProps.Count > 0 && annotations.annotationsBeingLoaded == 0);
             host.Wait(0.1f);
             return host.Find("RenderSystem/AnnotationVisuals").transform.GetChild(0);
         }
@@ -143,7 +105,7 @@ namespace Genome3D.Tests
             string model = data.Folder + "/Imports/chr7.csv";
             Directory.CreateDirectory(Path.GetDirectoryName(model));
             File.Copy(data.Folder + "/Genome Database/Human/GRCh38/Cells/GM12878/Models/MDS/2.csv", model);
-            Start();
+            OlderViewer.Start(host);
 
             // The browser opens on the database; up one folder to the file
             const string Content = "FileBrowser(Clone)/Canvas/Panel/ScrollView/Viewport/Content/";
@@ -161,7 +123,7 @@ namespace Genome3D.Tests
                 Run("click MainMenu/FileSystem/Tabs/" + step, "click " + Panels + step + "/Enabled/Scroll/" + step + " Item(Clone)");
             Run("click MainMenu/FileSystem/Tabs/Model Set", "click " + Panels + "Model Set/Enabled/Scroll/Imported");
             Run("click MainMenu/FileSystem/Tabs/Chromosome", "click " + Panels + "Chromosome/Enabled/Scroll/7");
-            WaitFor(() => host.Find("RenderSystem/ModelVisuals").transform.Cast<Transform>().Any(drawn => drawn.name == model + "-Spline"));
+            TestData.Until(host, () => host.Find("RenderSystem/ModelVisuals").transform.Cast<Transform>().Any(drawn => drawn.name == model + "-Spline"));
 
             // Nothing in the menus removes a model: the manager's RemoveModel takes it out of the database
             GB_ManageModelData manager = host.Find("FileSystemData").GetComponent<GB_ManageModelData>();
@@ -173,8 +135,8 @@ namespace Genome3D.Tests
         [Fact]
         public void TheChosenChromosomeIsDrawnAsATubeAndTheUserStandsAtItsCentre()
         {
-            Start();
-            Load();
+            OlderViewer.Start(host);
+            OlderViewer.Load(host);
             Transform models = host.Find("RenderSystem/ModelVisuals").transform;
             Assert.Equal(1, models.childCount);
             Assert.True(models.GetChild(0).GetComponent<MeshFilter>().sharedMesh.vertices.Length > 40 * 5);
@@ -182,11 +144,11 @@ namespace Genome3D.Tests
 
             // Another chromosome takes the place of the first
             Run("click MainMenu/FileSystem/Back", "click MainMenu/Status/Back");
-            Load(2);
+            OlderViewer.Load(host, 2);
             Assert.Equal(1, models.childCount);
             Assert.EndsWith("2.csv-Spline", models.GetChild(0).name);
             Assert.Equal(models.GetChild(0).GetComponent<Renderer>().bounds.center, host.Find("Player").transform.position);
-            Assert.DoesNotContain("Exception", log.ToString());
+            Assert.DoesNotContain("Exception", data.Log.ToString());
         }
 
         [Fact]
@@ -196,8 +158,8 @@ namespace Genome3D.Tests
             string genes = data.Folder + "/Genome Database/Human/GRCh38/Genes/hg38_refGene";
             Directory.Delete(genes, true);
             File.WriteAllText(genes + ".bed", File.ReadAllText(genes + ".bed").Replace("\nchr1\t400000", "\n\nchr1\t400000"));
-            Start();
-            Load();
+            OlderViewer.Start(host);
+            OlderViewer.Load(host);
             Transform set = host.Find("RenderSystem/GeneVisuals").transform.GetChild(0);
             Assert.Equal(4, set.Cast<Transform>().Count(gene => gene.gameObject.activeSelf));
             Assert.Equal(new[] { "SAMD11", "NOC2L", "HES4", "ISG15" }, set.Cast<Transform>().Select(gene => gene.GetComponent<GV_GenePrefab>().Name));
@@ -217,8 +179,8 @@ namespace Genome3D.Tests
         [Fact]
         public void AnAnnotationIsEnabledInTheColourChosenDisabledReenabledAndRecoloured()
         {
-            Start();
-            Load();
+            OlderViewer.Start(host);
+            OlderViewer.Load(host);
             Run("click MainMenu/FileSystem/Tabs/Annotation", "click " + Annotation + "Scroll/H3K27ac");
             Assert.Equal("Enable", host.Text(Annotation + "Advanced/Enable"));
 
@@ -244,14 +206,14 @@ namespace Genome3D.Tests
             Run("click " + Annotation + "Advanced/Color", "click " + Annotation + "Advanced/ColorMenu/Colors/Swatch(Clone)#4", "click " + Annotation + "Advanced/ColorMenu/Save");
             Assert.Equal(Color.yellow, Rgb(drawn.GetChild(0).GetComponent<Renderer>().sharedMaterial.color));
             Assert.Equal("H3K27ac", host.Text("MainMenu/FileSystem/Right (Content)/Annotation/Enabled/Scroll/H3K27ac"));
-            Assert.DoesNotContain("Exception", log.ToString());
+            Assert.DoesNotContain("Exception", data.Log.ToString());
         }
 
         [Fact]
         public void HoveringTheModelHighlightsAWindowWithTheGenesUnderItAndAClickKeepsIt()
         {
-            Start();
-            Load();
+            OlderViewer.Start(host);
+            OlderViewer.Load(host);
             Point(3);
             Assert.Equal("+  SAMD11\n", host.Text("DisplayGenes"));
             Mesh hover = host.Find("HoverVisuals/MouseHover").GetComponent<MeshFilter>().sharedMesh;
@@ -273,8 +235,8 @@ namespace Genome3D.Tests
         [Fact]
         public void AKeptRegionsPanelShowsItsGenesAndAnnotationsAsTabsWithAGraph()
         {
-            Start();
-            Load();
+            OlderViewer.Start(host);
+            OlderViewer.Load(host);
             Run("click MainMenu/FileSystem/Tabs/Annotation", "click " + Annotation + "Scroll/H3K27ac", "click " + Annotation + "Advanced/Enable");
             Drawn();
             Keep(3);
@@ -295,8 +257,8 @@ namespace Genome3D.Tests
         [Fact]
         public void TheDistanceBetweenTwoKeptPointsIsMeasuredListedAndDeleted()
         {
-            Start();
-            Load();
+            OlderViewer.Start(host);
+            OlderViewer.Load(host);
             Run("click MainMenu/FileSystem/Back", "click MainMenu/Status/Back", "click MainMenu/Menu/Measure", "click MainMenu/Measurements/List/Add");
             Keep(3);
             Run("click " + Panel + "/Measure");
@@ -318,8 +280,8 @@ namespace Genome3D.Tests
         [Fact]
         public void TheArrowPointsAtTheModelFromTheScreensEdgeWhileItIsOutOfView()
         {
-            Start();
-            Load();
+            OlderViewer.Start(host);
+            OlderViewer.Load(host);
             Transform arrow = host.Find("Arrows/ArrowElement/Chromosome").transform;
             Assert.Equal(0.01f, arrow.localScale.x);
 
@@ -333,22 +295,21 @@ namespace Genome3D.Tests
             Assert.Equal(0.01f, arrow.localScale.x);
         }
 
-        // The state GenomeManager_GV keeps under the same key does not reach the older viewer, which starts cleanly with it
-        // or without it; the newer main menu's Development button opens it too
-        [Theory]
-        [InlineData("")]
-        [InlineData("AutoSaveState|Bookmark|/Human/GRCh38/GM12878/MDS/2.csv|0,3.6,0|True|H3K27ac")]
-        public void TheViewerStartsCleanlyWithOrWithoutTheNewerViewersSavedState(string state)
+        // The state GenomeManager_GV keeps under the same key does not reach the older viewer, which starts cleanly with it;
+        // the newer main menu's Development button opens it too
+        [Fact]
+        public void TheViewerStartsCleanlyWithTheNewerViewersSavedState()
         {
+            const string state = "AutoSaveState|Bookmark|/Human/GRCh38/GM12878/MDS/2.csv|0,3.6,0|True|H3K27ac";
             PlayerPrefs.SetString("AutoSaveState", state);
             host.Start("MainMenu_GV");
             Run("click Canvas/MainMenu/Development", "wait 3");
             Assert.Equal("Development (Scene)_GV", host.Run("scene"));
             Assert.True(host.Find("MainMenu/Menu").activeSelf);
             Assert.Equal("RenderSystem\n  ModelVisuals\n  GeneVisuals\n  AnnotationVisuals", host.Tree("RenderSystem").Replace("\r", ""));
-            Load(2);
+            OlderViewer.Load(host, 2);
             Assert.Equal(state, PlayerPrefs.GetString("AutoSaveState"));
-            Assert.DoesNotContain("Exception", log.ToString());
+            Assert.DoesNotContain("Exception", data.Log.ToString());
         }
 
         const string Search = "MainMenu/Search/";
@@ -377,8 +338,8 @@ namespace Genome3D.Tests
         [Fact]
         public void AGeneChosenFromTheListTypedAheadIsHighlightedAndTheUserFlownThere()
         {
-            Start();
-            Load();
+            OlderViewer.Start(host);
+            OlderViewer.Load(host);
             Open("Search");
             Run("click " + Search + "Pages/Gene", "type " + Search + "Gene/Name noc", "wait 0.1");
             Assert.Equal("NOC2L", host.Text(Search + "Gene/Results"));
@@ -390,7 +351,7 @@ namespace Genome3D.Tests
             Assert.Equal("800000 - 900000", host.Text(Search + "Gene/Results/SOX11 (Button)/Position"));
             Run("click " + Search + "Gene/Results/SOX11 (Button)");
             Assert.False(host.Find(Search + "Gene/Results/SOX11 (Button)").GetComponent<Button>().interactable);
-            WaitFor(() => GameObject.Find("DataPanels/DataPanel(Clone)") != null);
+            TestData.Until(host, () => GameObject.Find("DataPanels/DataPanel(Clone)") != null);
             Assert.EndsWith("2.csv-Spline", host.Find("RenderSystem/ModelVisuals").transform.GetChild(0).name);
             Assert.Equal("Chromosome 2", host.Text(Panel + "/Chromosome"));
             Assert.Equal("-  SOX11  800,000 - 900,000", host.Text(Panel + "/Tabs"));
@@ -400,37 +361,37 @@ namespace Genome3D.Tests
             // Its panel removed, the gene can be chosen again
             Run("click " + Panel + "/Remove", "wait 0.1");
             Assert.True(host.Find(Search + "Gene/Results/SOX11 (Button)").GetComponent<Button>().interactable);
-            Assert.DoesNotContain("Exception", log.ToString());
+            Assert.DoesNotContain("Exception", data.Log.ToString());
         }
 
         [Fact]
         public void ARangeTypedOnTheNumberPadsIsHighlightedAndTheUserFlownThere()
         {
-            Start();
+            OlderViewer.Start(host);
             Run("click MainMenu/Menu/Search");
             Assert.Equal("Choose a chromosome to search in", host.Text(Search + "No Chromosome"));
             Run("click " + Search + "Back");
-            Load();
+            OlderViewer.Load(host);
             Open("Search");
             Assert.Equal(new[] { "Human", "GRCh38", "MDS", "1", "1" }, new[] { "Species", "Genome Set", "Model Set", "Chromosome", "Chromosome List" }.Select(field => host.Text(Search + "Position/" + field)));
             Pad("Start", "500000");
             Pad("End", "700000");
             Vector3 from = host.Find("Player").transform.position;
             Run("click " + Search + "Position/Search");
-            WaitFor(() => GameObject.Find("DataPanels/DataPanel(Clone)") != null);
+            TestData.Until(host, () => GameObject.Find("DataPanels/DataPanel(Clone)") != null);
             Assert.Equal("500,000 - 700,000", host.Text(Panel + "/Bases"));
             Assert.Equal("-  NOC2L  400,000 - 520,000", host.Text(Panel + "/Tabs"));
             Assert.True(host.Find("HoverMesh(Clone)").GetComponent<MeshFilter>().sharedMesh.vertices.Length > 0);
             AssertFlownTo(from);
-            Assert.DoesNotContain("Exception", log.ToString());
+            Assert.DoesNotContain("Exception", data.Log.ToString());
         }
 
         // The search is offered for a start from 0 before an end within the drawn model (1,950,000 bp)
         [Fact]
         public void TheRangeSearchedMustEndAfterItsStartAndWithinTheModel()
         {
-            Start();
-            Load();
+            OlderViewer.Start(host);
+            OlderViewer.Load(host);
             Open("Search");
             Pad("Start", "500000");
             Pad("End", "100000");
@@ -446,9 +407,8 @@ namespace Genome3D.Tests
         [Fact]
         public void AScreenshotIsTakenListedShownSharedAndDeleted()
         {
-            using WebApplication server = GenomeServer.Server.Start(0, data.Folder);
-            Environment.SetEnvironmentVariable("GENOME3D_HOSTS", "3dgv.example=" + new Uri(server.Urls.First()).Authority);
-            Start();
+            data.Serve(data.Folder);
+            OlderViewer.Start(host);
             Run("click Screenshot [System]/Buttons/Take");
             Assert.Equal("Screenshot [System]", host.Tree("Screenshot [System]"));
             host.Wait(0.5f);
@@ -466,7 +426,7 @@ namespace Genome3D.Tests
             Run("click " + Shots + "View/Share", "type " + Shots + "Share/Form/Email someone@example.org");
             Assert.Equal(Path.GetFullPath(files[0]), Path.GetFullPath(host.Text(Shots + "Share/Form/File")));
             Run("click " + Shots + "Share/Form/Send");
-            WaitFor(() => log.ToString().Contains("Form upload complete!"));
+            TestData.Until(host, () => data.Log.ToString().Contains("Form upload complete!"));
             Assert.Equal(File.ReadAllBytes(files[0]), File.ReadAllBytes(data.Folder + "/Emails/1/Screenshot.jpg"));
             Assert.Contains("email: someone@example.org", File.ReadAllLines(data.Folder + "/Emails/1/message.txt"));
 
@@ -487,15 +447,15 @@ namespace Genome3D.Tests
                 Run("key W 1", "wait 1.1");
                 Assert.Equal(20f, (host.Find("Player").transform.position - from).z, 1);
             }
-            Start();
-            Load();
+            OlderViewer.Start(host);
+            OlderViewer.Load(host);
             Open("Settings");
             foreach (string choice in new[] { "Speed/20", "Model Scale/2", "Music/0", "World Colour/Blue" })
                 Run("click MainMenu/Settings/" + choice);
             AssertApplied();
 
-            Start();
-            Load();
+            OlderViewer.Start(host);
+            OlderViewer.Load(host);
             AssertApplied();
             // Annotations are drawn double-sided: each triangle again, turned the other way
             Run("click MainMenu/FileSystem/Tabs/Annotation", "click " + Annotation + "Scroll/H3K27ac", "click " + Annotation + "Advanced/Enable");

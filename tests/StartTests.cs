@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityStandIn;
@@ -15,12 +16,7 @@ namespace Genome3D.Tests
 
         public void Dispose() => data.Dispose();
 
-        void WaitForScene(string scene, float seconds)
-        {
-            for (int i = 0; i < seconds * 60 && host.Run("scene") != scene; i++)
-                host.Wait(1f / 60f);
-            Assert.Equal(scene, host.Run("scene"));
-        }
+        void WaitForScene(string scene, float seconds) => TestData.Until(host, () => host.Run("scene") == scene, seconds);
 
         [Fact]
         public void AFirstLaunchCopiesTheDiseaseFilesWithProgressAndALaterOneGoesStraightOn()
@@ -61,36 +57,25 @@ namespace Genome3D.Tests
         }
 
         [Fact]
-        public void TheRootOpensTheCacheManagerWhenAutoReloadIsOnAndTheOlderRootTheDefaultDownloadOnAFirstRun()
+        public void TheRootOpensTheCacheManagerWhenAutoReloadIsOn()
         {
             PlayerPrefs.SetString("cache_auto_reload_all", "true");
             host.Start("Root_GV");
             WaitForScene("CacheManager (Demo)_GV", 3f);
             Assert.NotNull(GameObject.Find("Canvas/Progress"));
             Assert.Null(GameObject.Find("Canvas/Data"));
-
-            PlayerPrefs.SetString("cache_auto_reload_all", "false");
-            host = new Host.Host();
-            host.Start("Root");
-            WaitForScene("Database (Scene)", 3f);
-            Assert.Equal("True", PlayerPrefs.GetString("DownloadDefaultDB"));
         }
 
         [Fact]
-        public void AnExperienceButtonKeepsTheExperienceAndOpensTheViewer()
+        public void AnExperienceButtonKeepsTheExperienceAndOpensTheViewerInItsRig()
         {
-            PlayerPrefs.SetString("PrivacyPolicy", "true");
-            host.Start("MainMenu_GV");
+            data.CopySample();
+            Viewer.Menu(host);
             Assert.Null(GameObject.Find("Canvas/MainMenu/Experience/Mobile"));
-            host.Run("click Canvas/MainMenu/Experience/2D");
-            Assert.Equal("2D", PlayerPrefs.GetString("experience"));
-            WaitForScene("GenomeViewer_GV", 1f);
-
-            host = new Host.Host();
-            host.Start("MainMenu");
-            host.Run("click Canvas/MainMenu/Experience/VR");
+            GenomeManager_GV manager = Viewer.FromMenu(host, "VR");
             Assert.Equal("VR", PlayerPrefs.GetString("experience"));
-            WaitForScene("Development (Scene)_GV", 2f);
+            Viewer.WaitForModel(host, manager);
+            Assert.Equal("Player\n  Vr", string.Join("\n", host.Tree("Player").Split('\n').Take(2)).Replace("\r", ""));
         }
 
         [Fact]

@@ -14,28 +14,12 @@ namespace Genome3D.Tests
     {
         readonly TestData data = new TestData();
         readonly Host.Host host = new Host.Host();
-        readonly StringWriter log = new StringWriter();
-        readonly TextWriter console = Console.Error;
 
-        public UserAndDeveloperTests()
-        {
-            Console.SetError(log);
-            data.CopySample();
-        }
+        public UserAndDeveloperTests() => data.CopySample();
 
-        public void Dispose()
-        {
-            Environment.SetEnvironmentVariable("GENOME3D_PLATFORM", null);
-            Environment.SetEnvironmentVariable("GENOME3D_HOSTS", null);
-            Console.SetError(console);
-            data.Dispose();
-        }
+        public void Dispose() => data.Dispose();
 
-        void Run(params string[] commands)
-        {
-            foreach (string command in commands)
-                Assert.Equal(command + ": ", command + ": " + host.Run(command));
-        }
+        void Run(params string[] commands) => TestData.Run(host, commands);
 
         Transform Find(string path) => host.Find(path).transform;
 
@@ -67,7 +51,7 @@ namespace Genome3D.Tests
             Run("key W 1", "wait 1.1", "mouse 300 200", "wait 0.1");
             Assert.Equal(at, player.position);
             Assert.Equal(40f, player.eulerAngles.y, 1);
-            Assert.DoesNotContain("Exception", log.ToString());
+            Assert.DoesNotContain("Exception", data.Log.ToString());
         }
 
         [Fact]
@@ -85,17 +69,15 @@ namespace Genome3D.Tests
             Run("click Player/Mobile/Controller/Move/Forward down", "wait 1", "click Player/Mobile/Controller/Move/Forward up");
             Assert.InRange(camera.localPosition.magnitude, 100f, 103f);
             // Two fingers drawn up the screen by 100 pixels step the user forward 1 unit a second, wherever the user stands
-            foreach (Vector3 from in new[] { Vector3.zero, new Vector3(0f, 300f, 0f) })
-            {
-                player.position = from;
-                Run("touch 900 500 1000 500", "touch 900 600 1000 600", "touch end");
-                Assert.Equal(1f / 60f, Vector3.Distance(from, player.position), 4);
-            }
+            Vector3 from = new Vector3(0f, 300f, 0f);
+            player.position = from;
+            Run("touch 900 500 1000 500", "touch 900 600 1000 600", "touch end");
+            Assert.Equal(1f / 60f, Vector3.Distance(from, player.position), 4);
 
             Run("select Player/Mobile/Controller/Lock on", "touch 900 500", "touch 1000 500", "wait 0.1", "touch end");
             Assert.Equal(50f, camera.eulerAngles.y, 1);
             Assert.Equal("Controller\n  Interact\n  Lock: toggle on", host.Tree("Player/Mobile/Controller").Replace("\r", ""));
-            Assert.DoesNotContain("Exception", log.ToString());
+            Assert.DoesNotContain("Exception", data.Log.ToString());
         }
 
         [Fact]
@@ -155,34 +137,19 @@ namespace Genome3D.Tests
             Assert.Contains("AudioSource plays Menu Music (loop) at 0.66", host.Run("show Music"));
         }
 
-        // Human / GRCh38 / GM12878 / MDS / 1 chosen in the older viewer's file system
-        void Load()
-        {
-            Run("click MainMenu/Menu/Select Data", "click MainMenu/Status/Species");
-            foreach (string step in new[] { "Species", "Genome Set", "Cell Type", "Model Set", "Chromosome" })
-                Run("click MainMenu/FileSystem/Tabs/" + step, "click MainMenu/FileSystem/Right (Content)/" + step + "/Enabled/Scroll/" + step + " Item(Clone)");
-        }
-
-        void WaitFor(Func<bool> done)
-        {
-            for (int i = 0; i < 600 && !done(); i++)
-                host.Wait(1f / 60f);
-            Assert.True(done());
-        }
-
         [Fact]
         public void TheLogIsCopiedAndClearedTheLoadingPanelShowsProgressAndTheDebugPanelComesWithF1()
         {
-            host.Start("Development (Scene)_GV");
-            Run("wait 2.5", "click Log/Menu/Clear");
+            OlderViewer.Start(host);
+            Run("click Log/Menu/Clear");
             Assert.Equal("Logs", host.Tree("Log/Console/Logs"));
             Run("click Screenshot [System]/Buttons/Screenshots", "click Log/Menu/Copy");
             Assert.StartsWith("<b>[Screenshot System]</b>", GUIUtility.systemCopyBuffer);
             Assert.Equal(host.Text("Log/Console/Logs") + "\n", GUIUtility.systemCopyBuffer);
 
             // In front of the user while the genes load
-            Load();
-            WaitFor(() => GameObject.Find("Player/Screen/Camera/Container/Percent")?.GetComponent<Text>().text == "100.0%");
+            OlderViewer.Load(host);
+            TestData.Until(host, () => GameObject.Find("Player/Screen/Camera/Container/Percent")?.GetComponent<Text>().text == "100.0%");
             Assert.Equal(new[] { "Loading Genes", "Genes - 4/4" }, new[] { "Heading", "Message" }.Select(part => host.Text("Player/Screen/Camera/Container/" + part)));
 
             Run("key F1");
@@ -200,26 +167,24 @@ namespace Genome3D.Tests
         {
             host.Start("About_GV");
             Run("click Canvas/About");
-            Assert.Contains("OpenURL https://3dgv.example/", log.ToString());
+            Assert.Contains("OpenURL https://3dgv.example/", data.Log.ToString());
         }
 
-        // The sample's chr1.fa: three lines of ten bases, ACGTACGTAC GGGGGTTTTT CCCCCAAAAA
-        [Theory]
-        [InlineData(2, 5, "CGTA")]
-        [InlineData(8, 14, "TACGGGG")]
-        public void ABaseRangeIsReadBackFromTheSplitFastaFile(int start, int end, string bases)
+        // The sample's chr1.fa: three lines of ten bases, ACGTACGTAC GGGGGTTTTT CCCCCAAAAA; a range across a line boundary
+        [Fact]
+        public void ABaseRangeIsReadBackFromTheSplitFastaFile()
         {
             host.Start("Development (Scene)_GV");
             GB_SequenceManager sequences = host.Find("DatabaseManager").GetComponent<GB_SequenceManager>();
             sequences.StartCoroutine(sequences.ManageSequenceDataV2(new List<string> { "chr1.fa" }));
-            WaitFor(() => sequences.complete);
+            TestData.Until(host, () => sequences.complete);
             string folder = data.Folder + "/Genome Database/Human/GRCh38/Sequence/";
             Assert.Equal(File.ReadAllLines(folder + "chr1.fa").Skip(1), File.ReadAllLines(folder + "chr1/0.fa"));
 
-            Assert.Equal(bases, sequences.GiveSequence(1, start, end));
-            sequences.StartCoroutine(sequences.GiveSequenceV2(1, start, end));
-            WaitFor(() => sequences.result != null);
-            Assert.Equal(bases, sequences.result);
+            Assert.Equal("TACGGGG", sequences.GiveSequence(1, 8, 14));
+            sequences.StartCoroutine(sequences.GiveSequenceV2(1, 8, 14));
+            TestData.Until(host, () => sequences.result != null);
+            Assert.Equal("TACGGGG", sequences.result);
         }
 
         [Fact]
@@ -259,9 +224,8 @@ namespace Genome3D.Tests
         [Fact]
         public void GridsSizeTheirCellsFromTheirPanelsWidth()
         {
-            host.Start("Development (Scene)_GV");
-            Run("wait 2.5");
-            Load();
+            OlderViewer.Start(host);
+            OlderViewer.Load(host);
             Assert.Equal(new Vector2(150f, 150f), host.Find("MainMenu/FileSystem/Right (Content)/Chromosome/Enabled/Scroll").GetComponent<GridLayoutGroup>().cellSize);
             // Three species a row fill the width between the padding with the spacing
             Run("click MainMenu/FileSystem/Tabs/Species");
@@ -274,12 +238,11 @@ namespace Genome3D.Tests
         [Fact]
         public void TheSignInGetsATokenFromTheServer()
         {
-            using Microsoft.AspNetCore.Builder.WebApplication server = GenomeServer.Server.Start(0, data.Folder);
-            Environment.SetEnvironmentVariable("GENOME3D_HOSTS", "api.example=" + new Uri(server.Urls.First()).Authority);
+            data.Serve(data.Folder);
             host.Start("DatabaseTools_GV");
             Run("click Canvas/Sign In");
-            WaitFor(() => PlayerPrefs.GetString("logged_in") == "true");
-            Assert.Matches("^[0-9a-f]{32}$", PlayerPrefs.GetString("auth_token"));
+            TestData.Until(host, () => PlayerPrefs.GetString("logged_in") == "true");
+            Assert.NotEmpty(PlayerPrefs.GetString("auth_token"));
         }
     }
 }

@@ -1,7 +1,5 @@
-using System;
 using System.Linq;
 using UnityEngine;
-using Xunit;
 
 namespace Genome3D.Tests
 {
@@ -10,25 +8,36 @@ namespace Genome3D.Tests
     {
         public const string Genome = "Menu/Genome/DataSelection/";
 
-        public static GenomeManager_GV Start(Host.Host host, string experience = "2D")
+        // Started in 2D, with its first model and its genes (when the setting has them on) drawn
+        public static GenomeManager_GV Start(Host.Host host)
         {
-            PlayerPrefs.SetString("experience", experience);
+            PlayerPrefs.SetString("experience", "2D");
             host.Start("GenomeViewer_GV");
-            return UnityEngine.Object.FindObjectOfType<GenomeManager_GV>();
+            GenomeManager_GV manager = Object.FindObjectOfType<GenomeManager_GV>();
+            WaitForModel(host, manager);
+            TestData.Until(host, () => !manager.GeneVisuals.GenesEnabled || manager.GeneVisuals.FinishedGeneRenders.Count == 1);
+            return manager;
         }
 
-        // Runs frames until the condition holds (at most the given seconds)
-        public static void Until(Host.Host host, Func<bool> condition, float seconds = 10f)
+        // The main menu, its privacy policy accepted
+        public static void Menu(Host.Host host)
         {
-            for (int i = 0; i < seconds * 60 && !condition(); i++)
-                host.Wait(1f / 60f);
-            Assert.True(condition());
+            PlayerPrefs.SetString("PrivacyPolicy", "true");
+            host.Start("MainMenu_GV");
+        }
+
+        // The experience's button of the main menu, which opens the viewer
+        public static GenomeManager_GV FromMenu(Host.Host host, string experience)
+        {
+            TestData.Run(host, "click Canvas/MainMenu/Experience/" + experience);
+            TestData.Until(host, () => host.Run("scene") == "GenomeViewer_GV", 3f);
+            return Object.FindObjectOfType<GenomeManager_GV>();
         }
 
         // The model drawn, the user placed and the state saved
         public static void WaitForModel(Host.Host host, GenomeManager_GV manager)
         {
-            Until(host, () => manager.ModelVisuals.ModelGeneratedComplete, 30f);
+            TestData.Until(host, () => manager.ModelVisuals.ModelGeneratedComplete);
             host.Wait(0.5f);
         }
 
@@ -39,6 +48,23 @@ namespace Genome3D.Tests
             host.Run("click Menu/Genome/Sections/Chromosome");
             host.Run("click " + Genome + "Chromosome/" + chromosome);
             WaitForModel(host, manager);
+        }
+
+        // An annotation set switched on from its item, and drawn
+        public static void EnableAnnotation(Host.Host host, GenomeManager_GV manager, string key)
+        {
+            host.Run("click Menu/Bar/Genome");
+            host.Run("click Menu/Genome/Sections/Annotations");
+            host.Run("click " + Genome + "Annotations/Items/" + key + "/Off");
+            TestData.Until(host, () => manager.AnnotationVisuals.GetAnnotationKeyState(key) == 1);
+        }
+
+        // A setting's slider value or On / Off button, in its section of the settings
+        public static void Set(Host.Host host, string section, string setting, string value)
+        {
+            TestData.Run(host, "click Menu/Bar/Settings", "click Menu/Settings/" + section);
+            string item = "Menu/Settings/" + section + " Settings/" + setting;
+            TestData.Run(host, char.IsDigit(value[0]) ? "select " + item + "/Slider " + value : "click " + item + "/" + value + " (Button)");
         }
 
         // Where a point of the model with this base pair shows on the screen

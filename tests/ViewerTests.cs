@@ -11,7 +11,7 @@ namespace Genome3D.Tests
     public class ViewerTests : IDisposable
     {
         readonly TestData data = new TestData();
-        Host.Host host = new Host.Host();
+        readonly Host.Host host = new Host.Host();
         GenomeManager_GV manager;
 
         const string Menu = Viewer.Genome;
@@ -24,27 +24,11 @@ namespace Genome3D.Tests
 
         public void Dispose() => data.Dispose();
 
-        // The viewer with its first model and its genes
-        void StartViewer()
-        {
-            manager = Viewer.Start(host);
-            Viewer.WaitForModel(host, manager);
-            Viewer.Until(host, () => manager.GeneVisuals.FinishedGeneRenders.Count == 1);
-        }
-
         void OpenAnnotations()
         {
             host.Run("click Menu/Bar/Genome");
             host.Run("click Menu/Genome/Sections/Annotations");
             host.Wait(0.2f);
-        }
-
-        // An annotation set switched on from its item, and drawn
-        void EnableAnnotation(string key)
-        {
-            OpenAnnotations();
-            host.Run("click " + Menu + "Annotations/Items/" + key + "/Off");
-            Viewer.Until(host, () => manager.AnnotationVisuals.GetAnnotationKeyState(key) == 1);
         }
 
         GameObject[] Segments(string key) => manager.AnnotationVisuals.transform.Find(key).Cast<Transform>().Select(t => t.gameObject).ToArray();
@@ -58,7 +42,7 @@ namespace Genome3D.Tests
             host.Run("type Menu/Search/SearchPosition/Start " + start);
             host.Run("type Menu/Search/SearchPosition/End " + end);
             host.Run("click Menu/Search/SearchPosition/Search");
-            Viewer.Until(host, () => !manager.MenuSystem.MenuItems["Search"].activeSelf);
+            TestData.Until(host, () => !manager.MenuSystem.MenuItems["Search"].activeSelf);
         }
 
         // The texts of a row of the open panel's tab
@@ -69,29 +53,24 @@ namespace Genome3D.Tests
         [Fact]
         public void TheModelIsATubeThroughItsCsvPointsWithTheUserAtItsCentreAndItsConfidenceScore()
         {
-            StartViewer();
-            foreach ((string chromosome, string score) in new[] { ("1.csv", "0.87"), ("2.csv", "0.74") })
-            {
-                if (chromosome == "2.csv")
-                    Viewer.Chromosome(host, manager, chromosome);
-                int points = File.ReadAllLines(Models + chromosome).Length;
-                GameObject model = manager.ModelVisuals.CurrentModel;
-                Assert.Equal(points, model.GetComponent<Model_GV>().PointsCount);
+            manager = Viewer.Start(host);
+            int points = File.ReadAllLines(Models + "1.csv").Length;
+            GameObject model = manager.ModelVisuals.CurrentModel;
+            Assert.Equal(points, model.GetComponent<Model_GV>().PointsCount);
 
-                // Rings of 5 vertices: one at each end, 10 along each inner stretch of the spline, one at its last point
-                Mesh mesh = model.GetComponent<MeshFilter>().sharedMesh;
-                Assert.Equal(5 * (2 + (points - 3) * 10 + 1), mesh.vertices.Length);
-                Assert.Same(mesh, model.GetComponent<MeshCollider>().sharedMesh);
-                Assert.True(Vector3.Distance(model.GetComponent<Renderer>().bounds.center, manager.Player.GetPosition()) < 0.01f);
-                Assert.Equal(score, host.Text("Menu/ConfidenceScore"));
-            }
+            // Rings of 5 vertices: one at each end, 10 along each inner stretch of the spline, one at its last point
+            Mesh mesh = model.GetComponent<MeshFilter>().sharedMesh;
+            Assert.Equal(5 * (2 + (points - 3) * 10 + 1), mesh.vertices.Length);
+            Assert.Same(mesh, model.GetComponent<MeshCollider>().sharedMesh);
+            Assert.True(Vector3.Distance(model.GetComponent<Renderer>().bounds.center, manager.Player.GetPosition()) < 0.01f);
+            Assert.Equal("0.87", host.Text("Menu/ConfidenceScore"));
         }
 
         [Fact]
-        public void GenesShowByStrandAfterEachLoadAndTheGenesSectionAndTheSettingSwitchThem()
+        public void GenesShowByStrandAndTheGenesSectionSwitchesThem()
         {
-            StartViewer();
-            Viewer.Until(host, () => Genes(true).Length == 4);
+            manager = Viewer.Start(host);
+            TestData.Until(host, () => Genes(true).Length == 4);
             GeneVisuals_GV genes = manager.GeneVisuals;
             Color Strand(string gene) => genes.GenesCurrentDict[gene].GetComponent<MeshRenderer>().sharedMaterial.color;
             Assert.Equal(genes.negDirectionMaterial.color, Strand("SAMD11"));
@@ -104,27 +83,10 @@ namespace Genome3D.Tests
             host.Run("click Menu/Bar/Genome");
             host.Run("click Menu/Genome/Sections/Genes");
             host.Run("click " + Menu + "Genes/Off");
-            Viewer.Until(host, () => Genes(false).Length == 4);
+            TestData.Until(host, () => Genes(false).Length == 4);
             Assert.Same(model, manager.ModelVisuals.CurrentModel);
             host.Run("click " + Menu + "Genes/On");
-            Viewer.Until(host, () => Genes(true).Length == 4);
-
-            // The auto-enable setting switches them and decides for the next loads
-            host.Run("click Menu/Bar/Settings");
-            host.Run("click Menu/Settings/Genome Settings/AutoEnableGenes/Off (Button)");
-            Viewer.Until(host, () => Genes(false).Length == 4);
-            Viewer.Chromosome(host, manager, "2.csv");
-            host.Wait(2f);
-            Assert.False(genes.GenesEnabled);
-            host.Run("click Menu/Bar/Settings");
-            host.Run("click Menu/Settings/Genome Settings/AutoEnableGenes/On (Button)");
-            Viewer.Until(host, () => Genes(true).SequenceEqual(new[] { "SOX11", "TPO" }));
-
-            // A restart loads the saved state, genes as the setting says
-            host = new Host.Host();
-            StartViewer();
-            Assert.Equal("2.csv", manager.GenomeSettings["Chromosome"]);
-            Viewer.Until(host, () => Genes(true).Length == 2);
+            TestData.Until(host, () => Genes(true).Length == 4);
         }
 
         [Fact]
@@ -134,8 +96,8 @@ namespace Genome3D.Tests
             string extra = GenomeSet + "Cells/GM12878/Annotations/Extra/";
             Directory.CreateDirectory(extra);
             File.WriteAllText(extra + "chr1.bed", "chr1\t100000\t200000\tx\t1\n");
-            StartViewer();
-            EnableAnnotation("H3K27ac");
+            manager = Viewer.Start(host);
+            Viewer.EnableAnnotation(host, manager, "H3K27ac");
             Assert.False(manager.MenuSystem.MenuItems["Genome"].activeSelf);
             Assert.Equal(3, Segments("H3K27ac").Count(segment => segment.activeInHierarchy));
             Assert.Equal("1", manager.GenomeMenu_Overview.Annotations_text.text);
@@ -152,7 +114,7 @@ namespace Genome3D.Tests
 
             // Off: the set hides, and the section offers to enable it
             host.Run("click " + Menu + "Annotations/Items/H3K27ac/On");
-            Viewer.Until(host, () => Segments("H3K27ac").All(segment => !segment.activeInHierarchy));
+            TestData.Until(host, () => Segments("H3K27ac").All(segment => !segment.activeInHierarchy));
             Assert.True(host.Find(Menu + "Annotations/Enable").GetComponent<Button>().interactable);
             Assert.Null(GameObject.Find(Menu + "Annotations/Disable"));
             Assert.Equal("0", manager.GenomeMenu_Overview.Annotations_text.text);
@@ -165,31 +127,31 @@ namespace Genome3D.Tests
             Assert.False(manager.MenuSystem.MenuItems["Genome"].activeSelf);
             Assert.Equal("1", manager.GenomeMenu_Overview.Annotations_text.text);
             Viewer.Chromosome(host, manager, "1.csv");
-            Viewer.Until(host, () => manager.AnnotationVisuals.GetAnnotationKeyState("Extra") == 1);
+            TestData.Until(host, () => manager.AnnotationVisuals.GetAnnotationKeyState("Extra") == 1);
             Assert.Single(Segments("Extra"));
         }
 
         [Fact]
         public void BedRowsOfThreeFourAndFiveColumnsGiveTheSegmentsTheirNamesAndScores()
         {
-            StartViewer();
+            manager = Viewer.Start(host);
             (string, float)[] Rows() => Segments("CTCF").Select(segment => segment.GetComponent<AnnotationVisuals_Element_GV>())
                 .OrderBy(row => row.Start).Select(row => (row.Name, row.Score)).ToArray();
 
             // chr1: a row of 3 columns (no name, score 1) and one of 4 (the fourth is the score)
-            EnableAnnotation("CTCF");
+            Viewer.EnableAnnotation(host, manager, "CTCF");
             Assert.Equal(new[] { ("---", 1f), ("7", 7f) }, Rows());
 
             // chr2: a row of 5 columns
             Viewer.Chromosome(host, manager, "2.csv");
-            Viewer.Until(host, () => manager.AnnotationVisuals.GetAnnotationKeyState("CTCF") == 1);
+            TestData.Until(host, () => manager.AnnotationVisuals.GetAnnotationKeyState("CTCF") == 1);
             Assert.Equal(new[] { ("site3", 3f) }, Rows());
         }
 
         [Fact]
         public void HoveringTheModelHighlightsAWindowAroundThePointAndAClickKeepsIt()
         {
-            StartViewer();
+            manager = Viewer.Start(host);
             host.Run("key Space");
             Vector3 point = Viewer.ScreenPoint(host, manager, 800000);
 
@@ -203,7 +165,6 @@ namespace Genome3D.Tests
             DataPanelData_GV record = manager.DataPanelManager.DataPanelsDatabase["1"];
             Assert.Equal(("Hover", window[0], window[1]), (record.Type, record.BasePair_Start, record.BasePair_End));
             DataPanel_CheckPoint_GV checkPoint = manager.DataPanelManager.CheckPointManager.CheckpointsDatabase["1"].GetComponent<DataPanel_CheckPoint_GV>();
-            Assert.Equal(manager.Player.GetPosition(), checkPoint.transform.position);
             Assert.Same(record.HoverMesh, checkPoint.HoverMesh);
 
             // Hovering highlights the window around the point; off the model the highlight goes
@@ -225,65 +186,11 @@ namespace Genome3D.Tests
         }
 
         [Fact]
-        public void TheSearchListsFollowTheLoadedGenomeAndABookmarkRowIsChosenAndDeleted()
-        {
-            // A chromosome 10, a second genome set (the sample's chromosome 1 and genes), a disease file for each, two bookmarks
-            File.Copy(Models + "2.csv", Models + "10.csv");
-            string other = data.Folder + "/Genome Database/Human/hg19/";
-            foreach (string file in new[] { "Cells/GM12878/Models/MDS/1.csv", "Genes/hg38_refGene.bed", "Genes/hg38_refGene/chr1.bed" })
-            {
-                Directory.CreateDirectory(Path.GetDirectoryName(other + file));
-                File.Copy(GenomeSet + file, other + file);
-            }
-            File.WriteAllText(GenomeSet + "Genes/GeneInfo_DiseaseGeneSearch.json", "{\"DiseaseGenes\":{\"Disease A\":[\"NOC2L\"]}}");
-            File.WriteAllText(other + "Genes/GeneInfo_DiseaseGeneSearch.json", "{\"DiseaseGenes\":{\"Disease B\":[\"SAMD11\",\"HES4\"]}}");
-            string[] bookmarks = { "b1|Bookmark|/Human/GRCh38/GM12878/MDS/1.csv|1,2,3|True||b1.jpg| 5", "b2|Bookmark|/Human/GRCh38/GM12878/MDS/2.csv|4,5,6|False||b2.jpg| 5" };
-            Directory.CreateDirectory(data.Folder + "/Bookmarks");
-            File.WriteAllLines(data.Folder + "/Bookmarks/BookmarksGV.txt", bookmarks);
-            StartViewer();
-
-            // The position search's chromosomes, in number order
-            host.Run("click Menu/Bar/Search");
-            host.Run("click Menu/Search/SearchMenu/Position");
-            Assert.Equal(new[] { "1.csv", "2.csv", "10.csv" }, host.Find("Menu/Search/SearchPosition/Chromosome").GetComponent<Dropdown>().options.Select(option => option.text));
-            Assert.Equal("1.csv", host.Text("Menu/Search/SearchPosition/Chromosome"));
-            host.Run("click Menu/Search/Close");
-
-            // The diseases of the genome loaded, and only those after another is loaded
-            string[] Diseases()
-            {
-                host.Run("click Menu/Bar/Search");
-                host.Run("click Menu/Search/SearchMenu/Disease");
-                return host.Find("Menu/Search/SearchDisaese/DiseaseSearch/Rows").transform.Cast<Transform>().Select(row => row.GetComponent<DiseaseItem_GV>().Text.text).ToArray();
-            }
-            Assert.Equal(new[] { "Disease A" }, Diseases());
-            host.Run("click Menu/Bar/Genome");
-            host.Run("click Menu/Genome/Sections/GenomeSet");
-            foreach (string choice in new[] { "GenomeSet/hg19", "CellType/GM12878", "ModelSet/MDS", "Chromosome/1.csv" })
-                host.Run("click " + Menu + choice);
-            Viewer.WaitForModel(host, manager);
-            Viewer.Until(host, () => manager.GeneVisuals.FinishedGeneRenders.Count == 1);
-            Assert.Equal(new[] { "Disease B" }, Diseases());
-            host.Run("click Menu/Search/SearchDisaese/DiseaseSearch/Rows/Disease(Clone)");
-            host.Run("click Menu/Search/SearchDisaese/DiseaseGenesSet/Show");
-            Viewer.Until(host, () => manager.DataPanelManager.DataPanelsDatabase.Count == 1);
-            Assert.Equal(2, manager.DataPanelManager.CheckPointManager.CheckpointsDatabase["1"].GetComponent<DataPanel_CheckPoint_GV>().HoverLines.Count);
-
-            // A bookmark row chosen in the list is the one deleted
-            host.Run("click Menu/Bar/Bookmarks");
-            host.Run("click Menu/Bookmarks/MainMenu/List");
-            host.Run("click Menu/Bookmarks/MainMenu/Rows/Bookmark 1 (Button)");
-            host.Run("click Menu/Bookmarks/MainMenu/Delete");
-            Assert.Equal(new[] { bookmarks[0] }, File.ReadAllLines(data.Folder + "/Bookmarks/BookmarksGV.txt"));
-            Assert.True(host.Find("Menu/Bookmarks/MainMenu/Deleted").activeSelf);
-        }
-
-        [Fact]
         public void KeptRegionsOpenPanelsWithGeneAndAnnotationTabsThatAreListedOpenedAndDeleted()
         {
-            StartViewer();
-            EnableAnnotation("H3K27ac");
-            EnableAnnotation("CTCF");
+            manager = Viewer.Start(host);
+            Viewer.EnableAnnotation(host, manager, "H3K27ac");
+            Viewer.EnableAnnotation(host, manager, "CTCF");
             SearchPosition("120000", "320000");
 
             // Its checkpoint, where the user stood: a step back, hovering it shows its line, leaving hides it

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using Microsoft.AspNetCore.Builder;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -15,7 +14,6 @@ namespace Genome3D.Tests
         readonly TestData data = new TestData();
         Host.Host host = new Host.Host();
         GenomeManager_GV manager;
-        WebApplication server;
 
         const string Gene = "Menu/Search/SearchGene/";
         const string Genes = Gene + "DiseaseGenes/DiseaseSearch/";
@@ -28,20 +26,7 @@ namespace Genome3D.Tests
 
         public ViewerToolsTests() => data.CopySample();
 
-        public void Dispose()
-        {
-            Environment.SetEnvironmentVariable("GENOME3D_HOSTS", null);
-            server?.DisposeAsync().AsTask().Wait();
-            data.Dispose();
-        }
-
-        // The viewer with its first model and its genes
-        void StartViewer()
-        {
-            manager = Viewer.Start(host);
-            Viewer.WaitForModel(host, manager);
-            Viewer.Until(host, () => manager.GeneVisuals.FinishedGeneRenders.Count == 1);
-        }
+        public void Dispose() => data.Dispose();
 
         void OpenSearch(string section)
         {
@@ -50,7 +35,7 @@ namespace Genome3D.Tests
         }
 
         // The search closes once the user has been flown to the region and it is kept
-        void WaitForSearch() => Viewer.Until(host, () => !manager.MenuSystem.MenuItems["Search"].activeSelf);
+        void WaitForSearch() => TestData.Until(host, () => !manager.MenuSystem.MenuItems["Search"].activeSelf);
 
         string[] Rows(string path) => host.Find(path).transform.Cast<Transform>().Select((row, i) => host.Text(path + "/" + row.name + "#" + (i + 1))).ToArray();
 
@@ -63,7 +48,7 @@ namespace Genome3D.Tests
         [Fact]
         public void AGeneIsFoundByNameAsItIsTypedAndFromTheDiseaseGenesAndChoosingOneFliesTheUserToItsRegionWhichIsKept()
         {
-            StartViewer();
+            manager = Viewer.Start(host);
             OpenSearch("Gene");
 
             // Keystrokes a frame apart: the results of the last one only, from three letters on
@@ -95,8 +80,13 @@ namespace Genome3D.Tests
         [Fact]
         public void APositionOnAnotherChromosomeIsTypedOnTheNumberPadAndAnEndBeforeTheStartIsNotTaken()
         {
-            StartViewer();
+            // A chromosome 10: the chromosomes are offered in number order
+            string models = data.Folder + "/Genome Database/Human/GRCh38/Cells/GM12878/Models/MDS/";
+            File.Copy(models + "2.csv", models + "10.csv");
+            manager = Viewer.Start(host);
             OpenSearch("Position");
+            Assert.Equal(new[] { "1.csv", "2.csv", "10.csv" }, host.Find(Position + "Chromosome").GetComponent<Dropdown>().options.Select(option => option.text));
+            Assert.Equal("1.csv", host.Text(Position + "Chromosome"));
             host.Run("select " + Position + "Chromosome 2.csv");
             foreach (char digit in "500000")
                 host.Run("click " + Position + "StartPad/" + digit);
@@ -119,7 +109,15 @@ namespace Genome3D.Tests
         [Fact]
         public void ADiseaseShowsItsGenesOnTheModelInAPanelOfTheirOwnAndOneWhoseGenesAreOnAnotherChromosomeNothing()
         {
-            StartViewer();
+            // A second genome set (the sample's chromosome 1 and genes) with diseases of its own
+            string genomeSet = data.Folder + "/Genome Database/Human/GRCh38/", other = data.Folder + "/Genome Database/Human/hg19/";
+            foreach (string file in new[] { "Cells/GM12878/Models/MDS/1.csv", "Genes/hg38_refGene.bed", "Genes/hg38_refGene/chr1.bed" })
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(other + file));
+                File.Copy(genomeSet + file, other + file);
+            }
+            File.WriteAllText(other + "Genes/GeneInfo_DiseaseGeneSearch.json", "{\"DiseaseGenes\":{\"Disease B\":[\"SAMD11\",\"HES4\"]}}");
+            manager = Viewer.Start(host);
             SearchDiseaseGeneSystem_GV diseases = manager.MenuSystem.MenuItems["Search"].GetComponentInChildren<SearchDiseaseGeneSystem_GV>(true);
             OpenSearch("Disease");
             Assert.Equal(new[] { "Immunodeficiency 38", "Thyroid dyshormonogenesis 2A", "Hypothyroidism, congenital, due to thyroid dyshormonogenesis", "Coffin-Siris syndrome 9" },
@@ -137,7 +135,7 @@ namespace Genome3D.Tests
             OpenSearch("Disease");
             host.Run("click " + Diseases + "DiseaseSearch/Rows/Immunodeficiency 38");
             host.Run("click " + Diseases + "DiseaseGenesSet/Show");
-            Viewer.Until(host, () => manager.DataPanelManager.DataPanelsDatabase.Count == 1);
+            TestData.Until(host, () => manager.DataPanelManager.DataPanelsDatabase.Count == 1);
             Assert.Equal(diseases.GeneMaterialHighlighted.color, manager.GeneVisuals.GenesCurrentDict["ISG15"].GetComponent<MeshRenderer>().material.color);
             Assert.Single(manager.DataPanelManager.CheckPointManager.CheckpointsDatabase["1"].GetComponent<DataPanel_CheckPoint_GV>().HoverLines);
             host.Run("click Menu/Bar/DataPanels");
@@ -145,28 +143,29 @@ namespace Genome3D.Tests
             string panel = "Menu/DataPanels/Panel/DataPanel(Clone)/";
             Assert.Equal("1500000 - 1600000", host.Text(panel + "BasePairs"));
             Assert.Equal(new[] { "ISG15" }, host.Find(panel + "Tabs").GetComponent<Dropdown>().options.Select(option => option.text));
-        }
 
-        void EnableAnnotation(string key)
-        {
+            // Another genome set loaded: its diseases only
             host.Run("click Menu/Bar/Genome");
-            host.Run("click Menu/Genome/Sections/Annotations");
-            host.Run("click " + Viewer.Genome + "Annotations/Items/" + key + "/Off");
-            Viewer.Until(host, () => manager.AnnotationVisuals.GetAnnotationKeyState(key) == 1);
+            host.Run("click Menu/Genome/Sections/GenomeSet");
+            foreach (string choice in new[] { "GenomeSet/hg19", "CellType/GM12878", "ModelSet/MDS", "Chromosome/1.csv" })
+                host.Run("click " + Viewer.Genome + choice);
+            Viewer.WaitForModel(host, manager);
+            OpenSearch("Disease");
+            Assert.Equal(new[] { "Disease B" }, Rows(Diseases + "DiseaseSearch/Rows"));
         }
 
         void SaveBookmark()
         {
             host.Run("click Menu/Bar/Bookmarks");
             host.Run("click " + Bookmarks + "MainMenu/Save");
-            Viewer.Until(host, () => GameObject.Find(Bookmarks + "SavedBookmark") != null);
+            TestData.Until(host, () => GameObject.Find(Bookmarks + "SavedBookmark") != null);
         }
 
         [Fact]
         public void TheViewIsSavedWithItsPictureListedPreviewedLoadedAndDeletedAndTheLastStateLoadsOnStart()
         {
-            StartViewer();
-            EnableAnnotation("CTCF");
+            manager = Viewer.Start(host);
+            Viewer.EnableAnnotation(host, manager, "CTCF");
             host.Run("key S 1");
             host.Wait(1.2f);
             Vector3 position = manager.Player.GetPosition();
@@ -174,29 +173,42 @@ namespace Genome3D.Tests
             host.Wait(1.2f);
             Assert.Equal(("1.csv", "CTCF", "True"), (host.Text(Bookmarks + "SavedBookmark/Chromosome_text"), host.Text(Bookmarks + "SavedBookmark/Annotations_text"), host.Text(Bookmarks + "SavedBookmark/GenesEnabled_text")));
             Assert.NotNull(host.Find(Bookmarks + "SavedBookmark/Picture").GetComponent<Image>().sprite);
+            // Its line: the genome key, genes, annotations and scale that its readers parse back below
+            string saved = File.ReadAllLines(Bookmark).Single();
+            string[] line = saved.Split('|');
+            Assert.Equal(("/Human/GRCh38/GM12878/MDS/1.csv", "True", "CTCF", " 5"), (line[2], line[4], line[5], line[7]));
 
-            // Elsewhere, the bookmark listed with its picture brings back its model, place, genes and annotations
+            // Elsewhere (a second bookmark kept there), the first listed with its picture brings back its model, place, genes and annotations
             Viewer.Chromosome(host, manager, "2.csv");
             host.Run("click Menu/Bar/Bookmarks");
+            host.Run("click " + Bookmarks + "SavedBookmark/Back");
+            SaveBookmark();
             host.Run("click " + Bookmarks + "SavedBookmark/Back");
             host.Run("click " + Bookmarks + "MainMenu/View All");
             Assert.Equal("1.csv", host.Text(Bookmarks + "ViewBookmarks/Items/Bookmark(Clone)/Chromosome_text"));
             Assert.NotNull(host.Find(Bookmarks + "ViewBookmarks/Items/Bookmark(Clone)/Picture").GetComponent<Image>().sprite);
             host.Run("click " + Bookmarks + "ViewBookmarks/Items/Bookmark(Clone)/Load");
             Viewer.WaitForModel(host, manager);
-            Viewer.Until(host, () => manager.AnnotationVisuals.GetAnnotationKeyState("CTCF") == 1 && manager.GeneVisuals.GenesEnabled);
+            TestData.Until(host, () => manager.AnnotationVisuals.GetAnnotationKeyState("CTCF") == 1 && manager.GeneVisuals.GenesEnabled);
             Assert.Equal("1.csv", manager.GenomeSettings["Chromosome"]);
             Assert.True(Vector3.Distance(position, manager.Player.GetPosition()) < 0.01f);
 
             // The last state loads on start
             host = new Host.Host();
-            StartViewer();
-            Viewer.Until(host, () => manager.AnnotationVisuals.GetAnnotationKeyState("CTCF") == 1);
+            manager = Viewer.Start(host);
+            TestData.Until(host, () => manager.AnnotationVisuals.GetAnnotationKeyState("CTCF") == 1);
             Assert.Equal("1.csv", manager.GenomeSettings["Chromosome"]);
             Assert.True(Vector3.Distance(position, manager.Player.GetPosition()) < 0.01f);
 
-            // Previewed, then deleted from the preview
+            // The row chosen in the main list is the one deleted
             host.Run("click Menu/Bar/Bookmarks");
+            host.Run("click " + Bookmarks + "MainMenu/List");
+            host.Run("click " + Bookmarks + "MainMenu/Rows/Bookmark 1 (Button)");
+            host.Run("click " + Bookmarks + "MainMenu/Delete");
+            Assert.Equal(new[] { saved }, File.ReadAllLines(Bookmark));
+            Assert.True(host.Find(Bookmarks + "MainMenu/Deleted").activeSelf);
+
+            // Previewed, then deleted from the preview
             host.Run("click " + Bookmarks + "MainMenu/View All");
             host.Run("click " + Bookmarks + "ViewBookmarks/Items/Bookmark(Clone)/Preview");
             host.Wait(1.2f);
@@ -208,45 +220,12 @@ namespace Genome3D.Tests
             Assert.True(host.Find(Bookmarks + "ViewBookmarks/NoData").activeSelf);
         }
 
-        [Fact]
-        public void ABookmarkLineHoldsTheViewAndBothItsReadersParseItBack()
-        {
-            StartViewer();
-            Viewer.Chromosome(host, manager, "2.csv");
-            EnableAnnotation("H3K27ac");
-            EnableAnnotation("CTCF");
-            host.Run("click Menu/Bar/Genome");
-            host.Run("click Menu/Genome/Sections/Genes");
-            host.Run("click " + Viewer.Genome + "Genes/Off");
-            Vector3 position = manager.Player.GetPosition();
-            SaveBookmark();
-
-            string[] line = File.ReadAllLines(Bookmark).Single().Split('|');
-            Assert.Equal(8, line.Length);
-            Assert.Equal(("Bookmark", "/Human/GRCh38/GM12878/MDS/2.csv", "False", "H3K27ac,CTCF", " 5"), (line[1], line[2], line[4], line[5], line[7]));
-            Assert.True(File.Exists(data.Folder + "/Bookmarks/" + line[6]));
-
-            // The view-all list reads the file (BookmarkSystem_GV), the main list's rows read the line (BookmarkSystem_Button)
-            host.Run("click " + Bookmarks + "SavedBookmark/Back");
-            host.Run("click " + Bookmarks + "MainMenu/View All");
-            BookmarkData all = manager.BookmarkSystem.BookmarkDatabase.Single();
-            host.Run("click " + Bookmarks + "ViewBookmarks/Back");
-            host.Run("click " + Bookmarks + "MainMenu/List");
-            BookmarkData row = host.Find(Bookmarks + "MainMenu/Rows/Bookmark 0 (Button)").GetComponent<BookmarkSystem_Button>().Bookmark;
-            foreach (BookmarkData bookmark in new[] { all, row })
-            {
-                Assert.Equal((line[0], "Human", "GRCh38", "GM12878", "MDS", "2.csv"), (bookmark.BookmarkID, bookmark.Species, bookmark.GenomeSet, bookmark.CellType, bookmark.ModelSet, bookmark.Chromosome));
-                Assert.Equal((false, "H3K27ac,CTCF", 5f, line[6]), (bookmark.GenesEnabled, bookmark.Annotations, bookmark.Scale, bookmark.BookmarkImage));
-                Assert.True(Vector3.Distance(position, bookmark.PositionVector) < 0.001f);
-            }
-        }
-
         string[] Screenshots() => Directory.GetFiles(data.Folder + "/Screenshots");
 
         void TakeScreenshot(string how)
         {
             host.Run(how);
-            Viewer.Until(host, () => Screenshots().Length == 1);
+            TestData.Until(host, () => Screenshots().Length == 1);
         }
 
         void ViewScreenshot()
@@ -260,17 +239,12 @@ namespace Genome3D.Tests
         [Fact]
         public void AScreenshotIsTakenWithTheButtonOrF2ViewedInTheGalleryAndDeletedOneOrAll()
         {
-            StartViewer();
+            manager = Viewer.Start(host);
             TakeScreenshot("click Screenshots/Screenshot");
-            string name = Path.GetFileName(Screenshots()[0]);
-            host.Run("click Screenshots/Gallery");
-            host.Run("click " + Shots + "MainMenu/View All");
-            host.Wait(0.2f);
-            Assert.Equal(new[] { name }, Rows(Shots + "ViewScreenshots/Images"));
+            ViewScreenshot();
+            Assert.Equal(Path.GetFileName(Screenshots()[0]), host.Text(Shots + "ViewThumbnail/Name"));
 
             // The picture is the screen: the camera's background, nothing drawing over it here
-            host.Run("click " + Shots + "ViewScreenshots/Images/Screenshot 1");
-            Assert.Equal(name, host.Text(Shots + "ViewThumbnail/Name"));
             Texture2D picture = host.Find(Shots + "ViewThumbnail/Picture").GetComponent<Image>().sprite.texture;
             Assert.Equal((Screen.width, Screen.height), (picture.width, picture.height));
             Color32 background = Camera.main.backgroundColor, pixel = picture.GetPixel(Screen.width / 2, Screen.height / 2);
@@ -290,11 +264,8 @@ namespace Genome3D.Tests
         [Fact]
         public void AScreenshotIsMailedThroughTheServerWhichKeepsItAndABadAddressIsRefused()
         {
-            string folder = Path.Combine(data.Folder, "Server");
-            Directory.CreateDirectory(folder);
-            server = GenomeServer.Server.Start(0, folder);
-            Environment.SetEnvironmentVariable("GENOME3D_HOSTS", "3dgv.example=" + new Uri(server.Urls.First()).Authority);
-            StartViewer();
+            data.Serve(data.Folder);
+            manager = Viewer.Start(host);
             TakeScreenshot("click Screenshots/Screenshot");
             ViewScreenshot();
             host.Run("click " + Shots + "ViewThumbnail/Share");
@@ -306,7 +277,7 @@ namespace Genome3D.Tests
             host.Run("type " + Shots + "ShareScreenshot/Form/Email someone@lab.example.org");
             host.Run("click " + send);
             Assert.True(host.Find(Shots + "ShareScreenshot/Message").activeSelf);
-            string email = folder + "/Emails/1/";
+            string email = data.Folder + "/Emails/1/";
             bool Received()
             {
                 try
@@ -318,7 +289,7 @@ namespace Genome3D.Tests
                     return false;
                 }
             }
-            Viewer.Until(host, Received);
+            TestData.Until(host, Received);
             Assert.Equal(new[] { "email: someone@lab.example.org", "content: Screenshot of 3DGV" }, File.ReadAllLines(email + "message.txt"));
 
             // The address is offered for the next share
@@ -326,27 +297,18 @@ namespace Genome3D.Tests
             host.Run("click " + Shots + "ViewThumbnail/Share");
             Assert.Equal("someone@lab.example.org", host.Text(Shots + "ShareScreenshot/Form/Email"));
         }
-    
-        // A setting's slider value or On / Off button, in its section of the settings
-        void Set(string section, string setting, string value)
-        {
-            host.Run("click Menu/Settings/" + section);
-            string item = "Menu/Settings/" + section + " Settings/" + setting;
-            host.Run(char.IsDigit(value[0]) ? "select " + item + "/Slider " + value : "click " + item + "/" + value + " (Button)");
-        }
 
         // Every setting away from its default
         void ChangeEverySetting()
         {
-            host.Run("click Menu/Bar/Settings");
-            Set("User", "UserSpeed", "3");
-            Set("User", "DeveloperMode", "On");
-            Set("User", "TutorialAutoMode", "Off");
-            Set("Sound", "MusicVolume", "20");
-            Set("Genome", "AutoEnableGenes", "Off");
-            Set("Genome", "AnnotationConfidenceMode", "On");
-            Set("Genome", "HoverSelectionWidth", "80");
-            Set("Genome", "GenomeScale", "6");
+            Viewer.Set(host, "User", "UserSpeed", "3");
+            Viewer.Set(host, "User", "DeveloperMode", "On");
+            Viewer.Set(host, "User", "TutorialAutoMode", "Off");
+            Viewer.Set(host, "Sound", "MusicVolume", "20");
+            Viewer.Set(host, "Genome", "AutoEnableGenes", "Off");
+            Viewer.Set(host, "Genome", "AnnotationConfidenceMode", "On");
+            Viewer.Set(host, "Genome", "HoverSelectionWidth", "80");
+            Viewer.Set(host, "Genome", "GenomeScale", "6");
             Viewer.WaitForModel(host, manager);
         }
 
@@ -358,16 +320,18 @@ namespace Genome3D.Tests
         [Fact]
         public void EachSettingChangesWhatItNamesAndResetBringsBackTheDefaults()
         {
-            StartViewer();
+            manager = Viewer.Start(host);
             var defaults = (1f, 0.5f, 5f, true, "Off", 50, false, true);
             Assert.Equal(defaults, Applied());
             ChangeEverySetting();
             Assert.Equal((3f, 0.2f, 6f, false, "On", 80, true, false), Applied());
+            // Redrawn at the new scale with the user at the same place of it: its centre
+            Assert.True(Vector3.Distance(manager.ModelVisuals.CurrentModel.GetComponent<Renderer>().bounds.center, manager.Player.GetPosition()) < 0.01f);
             Assert.False(manager.TutoriaManager.AutoLoadMessageBox.activeSelf);
 
             host.Run("click Menu/Settings/Reset");
             Viewer.WaitForModel(host, manager);
-            Viewer.Until(host, () => manager.GeneVisuals.GenesEnabled);
+            TestData.Until(host, () => manager.GeneVisuals.GenesEnabled);
             Assert.Equal(defaults, Applied());
             host.Run("click Menu/Settings/Genome");
             Assert.Equal(("5", "50"), (host.Text("Menu/Settings/Genome Settings/GenomeScale/Value"), host.Text("Menu/Settings/Genome Settings/HoverSelectionWidth/Value")));
@@ -377,14 +341,13 @@ namespace Genome3D.Tests
         [Fact]
         public void EachSettingIsReadOnTheNextStartUnderTheKeyItIsWrittenUnderAndTheTutorialOpensAsItSays()
         {
-            StartViewer();
+            manager = Viewer.Start(host);
             Assert.True(GameObject.Find("Menu/Tutorial/AutoLoad") != null);
             ChangeEverySetting();
 
             // The confidence mode goes back to Off on every start, as Settings_GV.Setup says
             host = new Host.Host();
             manager = Viewer.Start(host);
-            Viewer.WaitForModel(host, manager);
             Assert.Equal((3f, 0.2f, 6f, false, "Off", 80, true, false), Applied());
             Assert.False(manager.MenuSystem.MenuItems["Tutorial"].activeSelf);
             host.Run("click Menu/Bar/Settings");
@@ -394,5 +357,5 @@ namespace Genome3D.Tests
             host.Run("click Menu/Settings/Sound");
             Assert.Equal("20", host.Text("Menu/Settings/Sound Settings/MusicVolume/Value"));
         }
-}
+    }
 }

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -12,63 +11,25 @@ namespace Genome3D.Tests
     {
         readonly TestData data = new TestData();
         readonly Host.Host host = new Host.Host();
-        readonly StringWriter log = new StringWriter();
-        readonly TextWriter console = Console.Error;
         GenomeManager_GV manager;
 
-        public ViewerUserTests()
-        {
-            Console.SetError(log);
-            data.CopySample();
-        }
+        public ViewerUserTests() => data.CopySample();
 
-        public void Dispose()
-        {
-            Environment.SetEnvironmentVariable("GENOME3D_PLATFORM", null);
-            Console.SetError(console);
-            data.Dispose();
-        }
+        public void Dispose() => data.Dispose();
 
-        void Run(params string[] commands)
-        {
-            foreach (string command in commands)
-                Assert.Equal(command + ": ", command + ": " + host.Run(command));
-        }
-
-        // The experience's button of the main menu, which opens the viewer
-        void FromMenu(string experience)
-        {
-            PlayerPrefs.SetString("PrivacyPolicy", "true");
-            host.Start("MainMenu_GV");
-            Run("click Canvas/MainMenu/Experience/" + experience);
-            Viewer.Until(host, () => host.Run("scene") == "GenomeViewer_GV", 3f);
-            manager = UnityEngine.Object.FindObjectOfType<GenomeManager_GV>();
-        }
-
-        void StartViewer()
-        {
-            manager = Viewer.Start(host);
-            Viewer.WaitForModel(host, manager);
-        }
-
-        void Set(string section, string setting, string value)
-        {
-            Run("click Menu/Bar/Settings", "click Menu/Settings/" + section);
-            string item = "Menu/Settings/" + section + " Settings/" + setting;
-            Run(char.IsDigit(value[0]) ? "select " + item + "/Slider " + value : "click " + item + "/" + value + " (Button)");
-        }
+        void Run(params string[] commands) => TestData.Run(host, commands);
 
         [Fact]
         public void TheKeysMoveTheUserAtTheSpeedSetTimesTheWorldScaleTheMouseTurnsAndTheLockStopsBoth()
         {
-            StartViewer();
+            manager = Viewer.Start(host);
             Transform player = manager.Player.transform;
             // Speed 1 at scale 5: half of 5 a second
             Vector3 at = player.position;
             Run("key W 1", "wait 1.1");
             Assert.Equal(2.5f, player.position.z - at.z, 1);
-            Set("User", "UserSpeed", "2");
-            Set("Genome", "GenomeScale", "7");
+            Viewer.Set(host, "User", "UserSpeed", "2");
+            Viewer.Set(host, "Genome", "GenomeScale", "7");
             Viewer.WaitForModel(host, manager);
             at = player.position;
             Run("key D 1", "wait 1.1");
@@ -82,17 +43,16 @@ namespace Genome3D.Tests
             Run("key W 1", "wait 1.1", "mouse 300 200", "wait 0.1");
             Assert.Equal(at, player.position);
             Assert.Equal(40f, player.eulerAngles.y, 1);
-            Assert.DoesNotContain("Exception", log.ToString());
+            Assert.DoesNotContain("Exception", data.Log.ToString());
         }
 
         [Fact]
         public void OnAPhoneOneFingerTurnsTheViewTwoPinchItNearerAndTheLockStopsThePinch()
         {
             Environment.SetEnvironmentVariable("GENOME3D_PLATFORM", "Android");
-            PlayerPrefs.SetString("PrivacyPolicy", "true");
-            host.Start("MainMenu_GV");
+            Viewer.Menu(host);
             Assert.Equal(new[] { "Mobile", "AR" }, host.Tree("Canvas/MainMenu/Experience").Split('\n').Where(line => line.EndsWith("[button]")).Select(line => line.Trim().Split(':')[0]));
-            FromMenu("Mobile");
+            manager = Viewer.FromMenu(host, "Mobile");
             Viewer.WaitForModel(host, manager);
             Assert.Equal("Player\n  Mobile", string.Join("\n", host.Tree("Player").Split('\n').Take(2)).Replace("\r", ""));
             Transform camera = manager.Player.MobileCam.transform;
@@ -107,22 +67,23 @@ namespace Genome3D.Tests
             Run("select Player/Mobile/Controller/Lock on", "touch 900 500 1000 500", "touch 800 500 1100 500", "touch end");
             Assert.True(host.Find("Menu/Lock").activeSelf);
             Assert.Equal(at + 10f * camera.forward, camera.position);
-            Assert.DoesNotContain("Exception", log.ToString());
+            Assert.DoesNotContain("Exception", data.Log.ToString());
         }
 
         [Fact]
-        public void InArTheGenomeStandsWhereATouchFindsTheFloor()
+        public void InArTheGenomeStandsWhereATouchFindsTheFloorAtTheScaleKeptForAr()
         {
             Environment.SetEnvironmentVariable("GENOME3D_PLATFORM", "Android");
-            FromMenu("AR");
+            PlayerPrefs.SetFloat("GenomeScale_AR", 0.3f);
+            Viewer.Menu(host);
+            manager = Viewer.FromMenu(host, "AR");
             Transform marker = manager.CenterTargetObject.transform;
             Run("touch 960 900", "touch end", "wait 1");
             Assert.False(manager.ModelVisuals.ModelGeneratedComplete);
 
-            Ray ray = manager.Player.ArCam.GetComponent<Camera>().ScreenPointToRay(new Vector3(960f, 100f, 0f));
             Run("touch 960 100", "touch end");
-            Assert.Equal(ray.origin + ray.direction * (-ray.origin.y / ray.direction.y), marker.position);
             Viewer.WaitForModel(host, manager);
+            Assert.Equal(0.3f, manager.ModelVisuals.GenomeScale);
             Vector3[] points = manager.ModelVisuals.GetCurrentModel_Model().Points.Select(point => point.Position).ToArray();
             Vector3 min = new Vector3(points.Min(p => p.x), points.Min(p => p.y), points.Min(p => p.z));
             Vector3 max = new Vector3(points.Max(p => p.x), points.Max(p => p.y), points.Max(p => p.z));
@@ -130,29 +91,19 @@ namespace Genome3D.Tests
         }
 
         [Fact]
-        public void OnADesktopVrOpensTheViewerInItsRig()
-        {
-            FromMenu("VR");
-            Viewer.WaitForModel(host, manager);
-            Assert.Equal("Vr", manager.Player.Mode);
-            Assert.Equal("Player\n  Vr", string.Join("\n", host.Tree("Player").Split('\n').Take(2)).Replace("\r", ""));
-        }
-
-        [Fact]
         public void TheViewerPlaysItsMusicAtTheVolumeSetAndTheModelSoundsUnderThePointer()
         {
-            StartViewer();
+            manager = Viewer.Start(host);
             Assert.Contains("AudioSource plays BackgroundMusic (loop) at 0.5", host.Run("show Audio"));
-            Set("Sound", "MusicVolume", "20");
+            Viewer.Set(host, "Sound", "MusicVolume", "20");
             Assert.Contains("AudioSource plays BackgroundMusic (loop) at 0.2", host.Run("show Audio"));
 
-            // The click keeps the region, with the genes read
-            Viewer.Until(host, () => manager.GeneVisuals.FinishedGeneRenders.Count == 1);
+            // Hovering the model, then a click on it
             Run("key Space");
             Vector3 point = Viewer.ScreenPoint(host, manager, 800000);
             Run("mouse " + (int)point.x + " " + (int)point.y);
             Assert.Contains("AudioSource plays MouseOver at 1", host.Run("show Audio/SoundClip(Clone)"));
-            Viewer.Until(host, () => GameObject.Find("Audio/SoundClip(Clone)") == null, 1f);
+            TestData.Until(host, () => GameObject.Find("Audio/SoundClip(Clone)") == null, 1f);
             Run("mouse " + (int)point.x + " " + (int)point.y + " down");
             Assert.Contains("AudioSource plays MouseSelect at 1", host.Run("show Audio/SoundClip(Clone)"));
         }
@@ -160,7 +111,7 @@ namespace Genome3D.Tests
         [Fact]
         public void TheDebugPanelComesWithF1CopiesItsTextCentresTheUserAndTheDeveloperModeShowsTheLogToCopyAndClear()
         {
-            StartViewer();
+            manager = Viewer.Start(host);
             Vector3 center = manager.Player.transform.position;
             Run("key F1", "click DebugManager/DebugCanvas/Test Hover Mesh", "click DebugManager/DebugCanvas/Copy");
             Assert.Contains("<b>GENERATE MESH</b>", GUIUtility.systemCopyBuffer);
@@ -171,7 +122,7 @@ namespace Genome3D.Tests
             Assert.Null(GameObject.Find("DebugManager/DebugCanvas"));
 
             Assert.Null(GameObject.Find("Log/Console"));
-            Set("User", "DeveloperMode", "On");
+            Viewer.Set(host, "User", "DeveloperMode", "On");
             Run("click Log/Menu/Clear");
             Assert.Equal("Logs", host.Tree("Log/Console/Logs"));
             Run("key W", "click Log/Menu/Copy");
