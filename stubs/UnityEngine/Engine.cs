@@ -65,6 +65,9 @@ namespace UnityStandIn
             mouseDownOn = null;
             ActiveScene = "";
             QuitRequested = false;
+            // Threads enough that the code's background work starts at once beside any that blocks (a test runner's own)
+            ThreadPool.GetMinThreads(out int workers, out int ports);
+            ThreadPool.SetMinThreads(Math.Max(workers, 16), ports);
             idleWorking = Working();
             Time.Reset();
             PlayerPrefs.Reload();
@@ -165,7 +168,7 @@ namespace UnityStandIn
             return max - available;
         }
 
-        static bool Busy() => Working() > idleWorking || UnityEngine.Networking.UnityWebRequest.InFlight > 0;
+        static bool Busy() => Working() > idleWorking || ThreadPool.PendingWorkItemCount > 0 || UnityEngine.Networking.UnityWebRequest.InFlight > 0;
 
         // Unity's mouse messages to the object whose collider is under the mouse (Camera.main's ray): OnMouseDown as the left
         // button goes down on it, then OnMouseDrag each frame while the button stays down.
