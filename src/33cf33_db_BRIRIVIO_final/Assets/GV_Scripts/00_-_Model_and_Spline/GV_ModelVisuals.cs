@@ -139,7 +139,7 @@ namespace GenomeBrowser
 
 
             // Delete all the objects and remove them from dict
-            StartCoroutine(deleteExistingModelsGenesAnnotationsAndDataPanels());
+            yield return StartCoroutine(deleteExistingModelsGenesAnnotationsAndDataPanels());
             yield return null;
             print("Render3DModelAsync C");
             LogSystem.Instance.Log("<b>[Render3DModelAsync C]</b>");
