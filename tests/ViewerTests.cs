@@ -149,6 +149,44 @@ namespace Genome3D.Tests
         }
 
         [Fact]
+        public void ALoadChosenWhileTheLastOneDrawsItsGenesAndAnnotationsWinsAndLaterLoadsDrawNormally()
+        {
+            manager = Viewer.Start(host);
+            Viewer.EnableAnnotation(host, manager, "H3K27ac");
+            Viewer.EnableAnnotation(host, manager, "CTCF");
+            string[] Drawn() => manager.GeneVisuals.transform.Cast<Transform>().Concat(manager.AnnotationVisuals.transform.Cast<Transform>())
+                .SelectMany(set => set.Cast<Transform>()).Where(item => item.gameObject.activeInHierarchy).Select(item => item.name).OrderBy(name => name, StringComparer.Ordinal).ToArray();
+            bool Loaded() => manager.GeneVisuals.FinishedGeneRenders.Count == 1 && manager.AnnotationVisuals.GetAnnotationsEnabledCount() == 2 && !manager.LoadingManager.IsLoading();
+
+            string[] One = { "HES4", "ISG15", "NOC2L", "SAMD11", "[1000000, 1010000] CTCF", "[120000, 160000] H3K27ac", "[1200000, 1250000] H3K27ac", "[300000, 320000] CTCF", "[600000, 700000] H3K27ac" };
+            string[] Two = { "SOX11", "TPO", "[250000, 350000] H3K27ac", "[500000, 520000] CTCF" };
+
+            // Chromosome 2, then 1 before 2's genes are drawn; 2, then 1, then 2 while 1's annotations are drawn
+            Viewer.Chromosome(host, manager, "2.csv");
+            host.Wait(0.3f);
+            Viewer.Chromosome(host, manager, "1.csv");
+            TestData.Until(host, Loaded);
+            host.Wait(1f);
+            Assert.Equal(One, Drawn());
+            Viewer.Chromosome(host, manager, "2.csv");
+            TestData.Until(host, Loaded);
+            Assert.Equal(Two, Drawn());
+            Viewer.Chromosome(host, manager, "1.csv");
+            TestData.Until(host, manager.LoadingManager.IsLoading);
+            Viewer.Chromosome(host, manager, "2.csv");
+            TestData.Until(host, Loaded);
+            Assert.Equal(Two, Drawn());
+
+            // Two steps of the scale within a second
+            Viewer.Set(host, "Genome", "GenomeScale", "6");
+            host.Wait(0.5f);
+            Viewer.Set(host, "Genome", "GenomeScale", "7");
+            TestData.Until(host, Loaded);
+            Assert.Equal(Two, Drawn());
+            Assert.DoesNotContain("Exception", data.Log.ToString());
+        }
+
+        [Fact]
         public void HoveringTheModelHighlightsAWindowAroundThePointAndAClickKeepsIt()
         {
             manager = Viewer.Start(host);

@@ -177,6 +177,7 @@ public class AnnotationVisuals_GV : SerializedMonoBehaviour
 		annotationObjects.Clear ();
 		FinishedAnnotationRenders.Clear ();
 		EnabledAnnotations.Clear();
+		asyncPropEnableValue.Clear();
     }
 
     public List<string> GetEnabledSets()

@@ -254,6 +254,10 @@ public class GenomeManager_GV : SerializedMonoBehaviour
             StopCoroutine(LoadingGenome);
         }
         ModelVisuals.StopAllCoroutines();
+        GeneVisuals.StopAllCoroutines();
+        AnnotationVisuals.StopAllCoroutines();
+        LoadingManager.SetFraction(0, 0);
+        LoadingManager.EndLoading();
 
         // What belongs to the model shown so far
         GeneVisuals.DeleteAllGenes();

@@ -129,6 +129,7 @@ public class GeneVisuals_GV : SerializedMonoBehaviour
 		StagedProps.Clear();
 		GeneObjects.Clear();
 		FinishedGeneRenders.Clear();
+		asyncPropEnableValue.Clear();
 	}
 
 	/// <summary>
