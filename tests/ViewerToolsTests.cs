@@ -104,6 +104,11 @@ namespace Genome3D.Tests
             Assert.Equal(("SearchPosition", 200000, 300000, "2.csv"), (Kept("1").Type, Kept("1").BasePair_Start, Kept("1").BasePair_End, Kept("1").Chromosome));
             Assert.Single(manager.HoverMeshSelectedManager.SelectedRegions);
             Assert.True(DistanceTo(200000, 300000) < 5f);
+
+            // The searched region is the one kept: Delete All takes it
+            host.Run("click Menu/Bar/DataPanels");
+            host.Run("click Menu/DataPanels/Delete All");
+            Assert.DoesNotContain("Search Position", host.Tree());
         }
 
         [Fact]

@@ -38,8 +38,8 @@ public class HoverMeshSelectedManager_GV : MonoBehaviour
 
     public GameObject SaveSelectedRegion(GameObject obj)
     {
-        GameObject selectedRegion = Instantiate(obj, transform, true);
-        SelectedRegions.Add(selectedRegion);
-        return selectedRegion;
+        obj.transform.SetParent(transform);
+        SelectedRegions.Add(obj);
+        return obj;
     }
 }

@@ -123,7 +123,7 @@ public class Interaction_GV : MonoBehaviour
 
     public void SaveHoverEffectSearch(GameObject hoverMeshObj)
     {
-        hoverMeshObj = HoverMeshSelectedManager.SaveSelectedRegion(hoverMeshObj);
+        HoverMeshSelectedManager.SaveSelectedRegion(hoverMeshObj);
 
         Vector3 userPosition = GenomeManager.Player.GetPosition();
         Vector3 interactionPosition = NearestVertexTo(userPosition, hoverMeshObj);
