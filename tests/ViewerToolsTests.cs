@@ -65,16 +65,20 @@ namespace Genome3D.Tests
             Assert.Equal(("SearchPosition", 1500000, 1600000), (Kept("1").Type, Kept("1").BasePair_Start, Kept("1").BasePair_End));
             Assert.True(before > 20f && DistanceTo(1500000, 1600000) < 5f);
 
-            // The genes of the genome's diseases, filtered as typed; the chosen one is flown to with its Enable button
+            // The genes of the genome's diseases, filtered as typed; the chosen one is flown to with its Enable button, on a
+            // chromosome loaded with genes off too
+            Viewer.Set(host, "Genome", "AutoEnableGenes", "Off");
+            Viewer.Chromosome(host, manager, "2.csv");
             OpenSearch("Gene");
             host.Run("type " + Genes + "Search S");
             Assert.Equal(new[] { "ISG15", "SOX11" }, Rows(Genes + "Rows"));
             host.Run("click " + Genes + "All");
             Assert.Equal(new[] { "ISG15", "TPO", "SOX11" }, Rows(Genes + "Rows"));
-            host.Run("click " + Genes + "Rows/ISG15");
+            host.Run("click " + Genes + "Rows/TPO");
             host.Run("click " + Genes + "Enable");
             WaitForSearch();
-            Assert.Equal(("SearchPosition", 1500000, 1600000), (Kept("2").Type, Kept("2").BasePair_Start, Kept("2").BasePair_End));
+            Assert.Equal(("SearchPosition", 200000, 300000), (Kept("1").Type, Kept("1").BasePair_Start, Kept("1").BasePair_End));
+            Assert.True(DistanceTo(200000, 300000) < 5f);
         }
 
         [Fact]

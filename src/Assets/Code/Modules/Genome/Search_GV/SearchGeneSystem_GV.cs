@@ -271,6 +271,10 @@ public class SearchGeneSystem_GV : SerializedMonoBehaviour
         int endPosition = 10000;
 
         GenomeManager.GeneVisuals.ToggleOn();
+        while (GenomeManager.GeneVisuals.GenesEnabled && GenomeManager.GeneVisuals.FinishedGeneRenders.Count == 0)
+        {
+            yield return null;
+        }
 
         GameObject Gene_GO = GenomeManager.GeneVisuals.GetGeneObject(key);
         if(Gene_GO == null){
