@@ -541,6 +541,7 @@ namespace Genome3D.Host
             bookmarks.BookmarkMessage_deleted.SetActive(false);
             bookmarks.BookmarkTmp = Add<BookmarkSystem_Button>("BookmarkTmp", bookmarks);
             bookmarks.BookmarkTmp.BookmarkSystem = bookmarks;
+            Labels(bookmarks.BookmarkTmp);
 
             // All bookmarks with their pictures, each loaded or previewed
             BookmarkSystem_ViewAll_GV all = bookmarks.Sections["ViewBookmarks"].AddComponent<BookmarkSystem_ViewAll_GV>();

@@ -209,9 +209,11 @@ namespace Genome3D.Tests
             Assert.Equal("1.csv", manager.GenomeSettings["Chromosome"]);
             Assert.True(Vector3.Distance(position, manager.Player.GetPosition()) < 0.01f);
 
-            // The row chosen in the main list is the one deleted
+            // The main list's rows show the bookmarks' IDs; the row chosen there is the one deleted
+            string[] ids = File.ReadAllLines(Bookmark).Select(row => row.Split('|')[0]).ToArray();
             host.Run("click Menu/Bar/Bookmarks");
             host.Run("click " + Bookmarks + "MainMenu/List");
+            Assert.Equal(ids, ids.Select((id, row) => host.Text(Bookmarks + "MainMenu/Rows/Bookmark " + row + " (Button)")));
             host.Run("click " + Bookmarks + "MainMenu/Rows/Bookmark 1 (Button)");
             host.Run("click " + Bookmarks + "MainMenu/Delete");
             Assert.Equal(new[] { saved }, File.ReadAllLines(Bookmark));

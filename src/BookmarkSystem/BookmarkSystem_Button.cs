@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.UI;
 
 public class BookmarkSystem_Button : MonoBehaviour
 {
@@ -9,6 +10,7 @@ public class BookmarkSystem_Button : MonoBehaviour
     public int index;
     public string ID;
     public BookmarkData Bookmark;
+    public Text BookmarkID_text;
 
     // A bookmark line: ID|Bookmark|genomeKey|x,y,z|genesEnabled|annotations[|image| scale] (the auto-saved state has no image and scale)
     public void Setup(int index, string bookmarkLine)
@@ -36,6 +38,7 @@ public class BookmarkSystem_Button : MonoBehaviour
         Bookmark.Scale = str.Length > 7 ? float.Parse(str[7]) : BookmarkSystem.GenomeManager.GenomeScale;
 
         ID = Bookmark.BookmarkID;
+        BookmarkID_text.text = ID;
     }
 
     // The row chosen in the list, for BookmarkSystem_GV.DeleteBookmark
