@@ -36,17 +36,17 @@ namespace Genome3D.Tests
         Transform Drawn()
         {
             GV_AnnotationVIsuals annotations = host.Find("RenderSystem/AnnotationVisuals").GetComponent<GV_AnnotationVIsuals>();
-            TestData.Until(host, () => annotations.StagedProps.Values.All(prop => prop.Enabled) && annotations.StagedProps.Count > 0 && annotations.annotationsBeingLoaded == 0);
+            TestData.Until(host, () => annotations.StagedProps.Count > 0 && annotations.StagedProps.Values.Last().Enabled && annotations.annotationsBeingLoaded == 0);
             host.Wait(0.1f);
-            return host.Find("RenderSystem/AnnotationVisuals").transform.GetChild(0);
+            return annotations.StagedProps.Values.Last().Container.transform;
         }
 
-        // Back from the model, the view locked (Space), the pointer on a point of the model (rows index,bp,x,y,z of 1.csv)
-        string Point(int index)
+        // Back from the model, the view locked (Space), the pointer on a point of the model (rows index,bp,x,y,z of its CSV)
+        string Point(int index, int chromosome = 1)
         {
             if (host.Find("Player").transform.position.z > -5f)
                 Run("key S 1", "wait 1.2", "key Space");
-            string[] row = File.ReadAllLines(data.Folder + "/Genome Database/Human/GRCh38/Cells/GM12878/Models/MDS/1.csv")[index].Split(',');
+            string[] row = File.ReadAllLines(data.Folder + "/Genome Database/Human/GRCh38/Cells/GM12878/Models/MDS/" + chromosome + ".csv")[index].Split(',');
             Vector3 point = new Vector3(float.Parse(row[2], CultureInfo.InvariantCulture), float.Parse(row[3], CultureInfo.InvariantCulture), float.Parse(row[4], CultureInfo.InvariantCulture));
             Vector3 screen = host.Find("Player/Screen/Camera").GetComponent<Camera>().WorldToScreenPoint(point);
             string at = screen.x.ToString(CultureInfo.InvariantCulture) + " " + screen.y.ToString(CultureInfo.InvariantCulture);
@@ -55,11 +55,14 @@ namespace Genome3D.Tests
         }
 
         // A click on the point keeps its window, with a data panel
-        void Keep(int index)
+        void Keep(int index, int chromosome = 1)
         {
-            string at = Point(index);
+            string at = Point(index, chromosome);
             Run("mouse " + at + " down", "mouse " + at + " up", "wait 0.1");
         }
+
+        // The annotation set H3K27ac enabled from the file system's Annotation tab
+        void EnableH3K27ac() => Run("click MainMenu/FileSystem/Tabs/Annotation", "click " + Annotation + "Scroll/H3K27ac", "click " + Annotation + "Advanced/Enable");
 
         Color Swatch() => host.Find(Annotation + "Advanced/Color").GetComponent<Image>().color;
 
@@ -232,15 +235,18 @@ namespace Genome3D.Tests
             Assert.Null(host.Find("HoverVisuals/MouseHover").GetComponent<MeshFilter>().sharedMesh);
         }
 
+        // Tabs of the kept region's panel, as shown
+        string[] Tabs() => host.Find(Panel + "/Buttons").transform.Cast<Transform>().Select(tab => host.Text(Panel + "/Buttons/Tab(Clone)#" + (tab.GetSiblingIndex() + 1))).ToArray();
+
         [Fact]
         public void AKeptRegionsPanelShowsItsGenesAndAnnotationsAsTabsWithAGraph()
         {
             OlderViewer.Start(host);
             OlderViewer.Load(host);
-            Run("click MainMenu/FileSystem/Tabs/Annotation", "click " + Annotation + "Scroll/H3K27ac", "click " + Annotation + "Advanced/Enable");
+            EnableH3K27ac();
             Drawn();
             Keep(3);
-            Assert.Equal(new[] { "Genes", "H3K27ac", "Graph" }, host.Find(Panel + "/Buttons").transform.Cast<Transform>().Select(tab => host.Text(Panel + "/Buttons/Tab(Clone)#" + (tab.GetSiblingIndex() + 1))));
+            Assert.Equal(new[] { "Genes", "H3K27ac", "Graph" }, Tabs());
             Assert.Equal("+  SAMD11  100,000 - 180,000", host.Text(Panel + "/Tabs"));
             Assert.DoesNotContain("NoData", host.Tree(Panel));
 
@@ -252,6 +258,18 @@ namespace Genome3D.Tests
             Run("click " + Panel + "/Remove", "wait 0.1");
             Assert.Equal("DataPanels", host.Tree("DataPanels"));
             Assert.Equal("HoverVisuals\n  MouseHover", host.Tree("HoverVisuals").Replace("\r", ""));
+
+            // Another chromosome drawn: the set is off there, enabled again it is drawn on it, and a region kept there shows it
+            Run("click MainMenu/FileSystem/Back", "click MainMenu/Status/Back");
+            OlderViewer.Load(host, 2);
+            EnableH3K27ac();
+            Assert.Equal(1, Drawn().Cast<Transform>().Count(peak => peak.gameObject.activeSelf));
+            // The view unlocked to step back from the new model
+            Run("key Space");
+            Keep(6, 2);
+            Assert.Equal(new[] { "Genes", "H3K27ac", "Graph" }, Tabs());
+            Run("click " + Panel + "/Buttons/Tab(Clone)#2");
+            Assert.Equal("peak4  250,000 - 350,000  6", host.Text(Panel + "/Tabs"));
         }
 
         [Fact]
@@ -458,7 +476,7 @@ namespace Genome3D.Tests
             OlderViewer.Load(host);
             AssertApplied();
             // Annotations are drawn double-sided: each triangle again, turned the other way
-            Run("click MainMenu/FileSystem/Tabs/Annotation", "click " + Annotation + "Scroll/H3K27ac", "click " + Annotation + "Advanced/Enable");
+            EnableH3K27ac();
             int[] triangles = Drawn().GetChild(0).GetComponent<MeshFilter>().sharedMesh.triangles;
             int half = triangles.Length / 2;
             Assert.Equal(triangles.Take(half).Select((vertex, i) => triangles[i - i % 3 + (3 - i % 3) % 3]), triangles.Skip(half));

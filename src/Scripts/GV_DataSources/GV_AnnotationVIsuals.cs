@@ -386,7 +386,7 @@ public class GV_AnnotationVIsuals : MonoBehaviour
             fileSystemAnnotation.disabled.Add(disableAnnoTitle);
             annotationsBeingDisabled--;
             currentAnnotationSourceFile = null;
-            enabledAnnotations.Remove(firstPart);
+            enabledAnnotations.Remove(Path.GetDirectoryName(firstPart) + ".bed");
             GenomeManager.Instance.enabledAnnotations = enabledAnnotations.Select(Path.GetFileNameWithoutExtension).ToList<string>();
             currentAnnotationSourceFile = null;
          }
