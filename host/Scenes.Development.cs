@@ -701,7 +701,7 @@ namespace Genome3D.Host
         }
 
         // The developers' test scene, which the debug panel opens: MelodyTest's file, Test_GV's centre marker, the log demo, the
-        // arrow demo, an object dragged with the mouse, a model CSV drawn as a line
+        // arrow demo, an object dragged with the mouse, a model CSV typed in drawn as a line
         static void DeveloperTests()
         {
             Camera camera = Add<Camera>("Main Camera");
@@ -753,7 +753,7 @@ namespace Genome3D.Host
 
             Model_LineRender_GV line = Add<Model_LineRender_GV>("Model Line");
             line.LineRender = line.gameObject.AddComponent<LineRenderer>();
-            Button("Draw Model", canvas, line, "Setup", Application.persistentDataPath + "/Genome Database/Human/GRCh38/Cells/GM12878/Models/MDS/1.csv");
+            Add<InputField>("Model File", canvas).onEndEdit.AddPersistentListener(line, "Setup");
         }
     }
 }

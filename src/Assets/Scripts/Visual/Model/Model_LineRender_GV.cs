@@ -31,6 +31,7 @@ public class Model_LineRender_GV : MonoBehaviour
     public void Setup(string modelFileCSV)
     {
         ModelFileCSV = modelFileCSV;
+        ModelPoints.Clear();
         LoadFile(ModelFileCSV);
         CreateModel();
     }
