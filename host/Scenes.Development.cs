@@ -618,6 +618,7 @@ namespace Genome3D.Host
             }
             Row("Speed", "SetPlayerSpeed", 5, 10, 20);
             Row("Model Scale", "SetModelScale", 1, 2, 3);
+            Row("Sequence Selection", "SetSequenceSelection", 10, 50, 100);
             Row("Music", "SetSoundVolume", 0, 50, 100);
             Transform colours = Object("World Colour", section.transform).transform;
             foreach ((string name, int red, int green, int blue) in new[] { ("White", 255, 255, 255), ("Black", 0, 0, 0), ("Blue", 40, 60, 120) })
@@ -655,6 +656,7 @@ namespace Genome3D.Host
             single.ScreenshotSystem = system;
             single.image = Add<Image>("Image", single);
             single.file = Label("File", single);
+            Button("Open Folder", single.transform, single, "OpenImagesFolder");
             EmailManagerForm share = single.EmailManagerForm = Add<EmailManagerForm>("Share", menu);
             Listen(Button("Share", single.transform, single, "SetShare"), share.gameObject, "SetActive", true);
             Button("Close", single.transform, single.gameObject, "SetActive", false);

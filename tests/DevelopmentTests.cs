@@ -233,6 +233,13 @@ namespace Genome3D.Tests
             Run("mouse 5 5", "wait 0.1");
             Assert.Equal("", host.Text("DisplayGenes"));
             Assert.Null(host.Find("HoverVisuals/MouseHover").GetComponent<MeshFilter>().sharedMesh);
+
+            // A width chosen in the settings (10 × 2,000 bp) is the window of the next hover
+            Open("Settings");
+            Run("click MainMenu/Settings/Sequence Selection/10");
+            Keep(3);
+            panel = host.Find(Panel + "#2").GetComponent<GV_DataPanel>();
+            Assert.Equal(20000, panel.bp_end - panel.bp_start);
         }
 
         // Tabs of the kept region's panel, as shown
@@ -441,7 +448,8 @@ namespace Genome3D.Tests
             Texture2D shown = host.Find(Shots + "View/Image").GetComponent<Image>().sprite.texture;
             Assert.Equal((Color32)host.Find("Player/Screen/Camera").GetComponent<Camera>().backgroundColor, (Color32)shown.GetPixel(10, 10));
 
-            Run("click " + Shots + "View/Share", "type " + Shots + "Share/Form/Email someone@example.org");
+            // The folder opens in the system's file browser, which this machine has not
+            Run("click " + Shots + "View/Open Folder", "click " + Shots + "View/Share", "type " + Shots + "Share/Form/Email someone@example.org");
             Assert.Equal(Path.GetFullPath(files[0]), Path.GetFullPath(host.Text(Shots + "Share/Form/File")));
             Run("click " + Shots + "Share/Form/Send");
             TestData.Until(host, () => data.Log.ToString().Contains("Form upload complete!"));
