@@ -42,6 +42,23 @@ namespace Genome3D.Host
             Button("Main Menu", debug.DebugCanvas.transform, debug, "LoadLevel", "MainMenu");
             Button("Developer Tests", debug.DebugCanvas.transform, debug, "LoadLevel", "Developer Tests");
             Button("Database Tools", debug.DebugCanvas.transform, debug, "LoadLevel", "DatabaseTools_GV");
+            // A field for each handler that takes a name, a button for each that takes nothing
+            foreach (string setter in new[] { "SetCurrentSpecies", "SetCurrentGenomeSet", "SetCurrentCellType", "SetCurrentModelSet", "SetCurrentChromosome" })
+                Add<InputField>(setter, debug.DebugCanvas).onEndEdit.AddPersistentListener(debug, setter);
+            string[] handlers =
+            {
+                "CearText", "RenderModel", "GetCurrentSpecies", "GetCurrentGenomeSet", "GetCurrentCellType", "GetCurrentModelSet", "GetCurrentChromosome",
+                "GetCurrentGeneActiveStatus", "GetCurrentCompatibleAnnotations", "GetCurrentActiveAnnotations", "GetNumberOfGenomeSets", "GetCurrentModelFile",
+                "GetAllSpecies", "GetAllGenomeSets", "GetCurrentKey_test", "GetColorByKey_test", "GetAllColorKeys_test", "GetAllColorKeysInAV_test",
+                "GetAnnotationInfo", "GetAnnotationsOfModels", "GetActiveAnnotationsOfModels", "GetCurrentAnnotationDataPath", "GetCurrentAnnotationMainFile",
+                "GetCurrentAnnotationSubFile", "GetCurrentAnnotation2", "GetStagedProps", "GetAnnotationsKeyColor", "GetActiveAnnotations", "SetCurrentAnnotation",
+                "SetCurrentAnnotation_1", "SetCurrentAnnotation_2", "SetCurrentAnnotation_3", "GetGenomeOffset", "GetGenomeScale", "GetTargetPlaceholder",
+                "GetModelName", "GetModelPoints", "GetModelCenter", "GetChromosomePointsDistanceAverage", "GetChromosomePointsCount",
+                "GB_ModelDatabase__GetSpecies", "GB_ModelDatabase__GetModels", "GB_ModelDatabase__GetModel", "GB_ModelDatabase__GetCompatibleAnnotations",
+                "GB_ModelDatabase__SaveDatabase", "TotalModelsEnabled"
+            };
+            foreach (string handler in handlers)
+                Button(handler, debug.DebugCanvas.transform, debug, handler);
 
             DatabaseManager databases = Databases(log);
             GB_ManageModelData data = gm.GB_ManageModelData = gm.modelDataManager = Add<GB_ManageModelData>("FileSystemData");
@@ -55,6 +72,7 @@ namespace Genome3D.Host
             // What is drawn: the model (its object is the parent the pointer's ray must hit), genes, annotations
             GV_RenderSystem render = gm.render = Add<GV_RenderSystem>("RenderSystem");
             GV_ModelVisuals models = gm.ModelVisuals = Add<GV_ModelVisuals>("ModelVisuals", render);
+            debug.ModelVisuals = models.gameObject;
             models.Models = models.gameObject;
             models.splineMaterial = Paint(new Color(1f, 1f, 1f));
             GV_GeneVisuals genes = gm.GeneVisuals = Add<GV_GeneVisuals>("GeneVisuals", render);

@@ -156,6 +156,16 @@ namespace Genome3D.Tests
             Assert.EndsWith("]  Enable Main Menu", host.Text("DebugManager/DebugCanvas/Text"));
             Run("click DebugManager/DebugCanvas/Copy");
             Assert.Equal(host.Text("DebugManager/DebugCanvas/Text"), GUIUtility.systemCopyBuffer);
+
+            // The model named in its fields drawn in place of the one shown, and read back: a handler's answer is its text's second line
+            foreach (string field in new[] { "Species Human", "GenomeSet GRCh38", "CellType GM12878", "ModelSet MDS", "Chromosome 2" })
+                Run("type DebugManager/DebugCanvas/SetCurrent" + field);
+            Run("click DebugManager/DebugCanvas/RenderModel");
+            TestData.Until(host, () => host.Find("RenderSystem/ModelVisuals").transform.Cast<Transform>().Any(model => model.name.EndsWith("2.csv-Spline")));
+            Run("click DebugManager/DebugCanvas/GetCurrentSpecies");
+            Assert.Equal("Human", host.Text("DebugManager/DebugCanvas/Text").Split('\n')[1]);
+            Run("click DebugManager/DebugCanvas/TotalModelsEnabled");
+            Assert.Equal("childCount : 1", host.Text("DebugManager/DebugCanvas/Text").Split('\n')[1]);
             Run("key F1", "wait 0.1");
             Assert.Null(GameObject.Find("DebugManager/DebugCanvas"));
             Run("key F1", "click DebugManager/DebugCanvas/Developer Tests");
