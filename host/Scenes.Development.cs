@@ -42,6 +42,23 @@ namespace Genome3D.Host
             Button("Main Menu", debug.DebugCanvas.transform, debug, "LoadLevel", "MainMenu");
             Button("Developer Tests", debug.DebugCanvas.transform, debug, "LoadLevel", "Developer Tests");
             Button("Database Tools", debug.DebugCanvas.transform, debug, "LoadLevel", "DatabaseTools_GV");
+            // A field for each handler that takes a name, a button for each that takes nothing
+            foreach (string setter in new[] { "SetCurrentSpecies", "SetCurrentGenomeSet", "SetCurrentCellType", "SetCurrentModelSet", "SetCurrentChromosome" })
+                Add<InputField>(setter, debug.DebugCanvas).onEndEdit.AddPersistentListener(debug, setter);
+            string[] handlers =
+            {
+                "CearText", "RenderModel", "GetCurrentSpecies", "GetCurrentGenomeSet", "GetCurrentCellType", "GetCurrentModelSet", "GetCurrentChromosome",
+                "GetCurrentGeneActiveStatus", "GetCurrentCompatibleAnnotations", "GetCurrentActiveAnnotations", "GetNumberOfGenomeSets", "GetCurrentModelFile",
+                "GetAllSpecies", "GetAllGenomeSets", "GetCurrentKey_test", "GetColorByKey_test", "GetAllColorKeys_test", "GetAllColorKeysInAV_test",
+                "GetAnnotationInfo", "GetAnnotationsOfModels", "GetActiveAnnotationsOfModels", "GetCurrentAnnotationDataPath", "GetCurrentAnnotationMainFile",
+                "GetCurrentAnnotationSubFile", "GetCurrentAnnotation2", "GetStagedProps", "GetAnnotationsKeyColor", "GetActiveAnnotations", "SetCurrentAnnotation",
+                "SetCurrentAnnotation_1", "SetCurrentAnnotation_2", "SetCurrentAnnotation_3", "GetGenomeOffset", "GetGenomeScale", "GetTargetPlaceholder",
+                "GetModelName", "GetModelPoints", "GetModelCenter", "GetChromosomePointsDistanceAverage", "GetChromosomePointsCount",
+                "GB_ModelDatabase__GetSpecies", "GB_ModelDatabase__GetModels", "GB_ModelDatabase__GetModel", "GB_ModelDatabase__GetCompatibleAnnotations",
+                "GB_ModelDatabase__SaveDatabase", "TotalModelsEnabled"
+            };
+            foreach (string handler in handlers)
+                Button(handler, debug.DebugCanvas.transform, debug, handler);
 
             DatabaseManager databases = Databases(log);
             GB_ManageModelData data = gm.GB_ManageModelData = gm.modelDataManager = Add<GB_ManageModelData>("FileSystemData");
@@ -55,6 +72,7 @@ namespace Genome3D.Host
             // What is drawn: the model (its object is the parent the pointer's ray must hit), genes, annotations
             GV_RenderSystem render = gm.render = Add<GV_RenderSystem>("RenderSystem");
             GV_ModelVisuals models = gm.ModelVisuals = Add<GV_ModelVisuals>("ModelVisuals", render);
+            debug.ModelVisuals = models.gameObject;
             models.Models = models.gameObject;
             models.splineMaterial = Paint(new Color(1f, 1f, 1f));
             GV_GeneVisuals genes = gm.GeneVisuals = Add<GV_GeneVisuals>("GeneVisuals", render);
@@ -618,6 +636,7 @@ namespace Genome3D.Host
             }
             Row("Speed", "SetPlayerSpeed", 5, 10, 20);
             Row("Model Scale", "SetModelScale", 1, 2, 3);
+            Row("Sequence Selection", "SetSequenceSelection", 10, 50, 100);
             Row("Music", "SetSoundVolume", 0, 50, 100);
             Transform colours = Object("World Colour", section.transform).transform;
             foreach ((string name, int red, int green, int blue) in new[] { ("White", 255, 255, 255), ("Black", 0, 0, 0), ("Blue", 40, 60, 120) })
@@ -655,6 +674,7 @@ namespace Genome3D.Host
             single.ScreenshotSystem = system;
             single.image = Add<Image>("Image", single);
             single.file = Label("File", single);
+            Button("Open Folder", single.transform, single, "OpenImagesFolder");
             EmailManagerForm share = single.EmailManagerForm = Add<EmailManagerForm>("Share", menu);
             Listen(Button("Share", single.transform, single, "SetShare"), share.gameObject, "SetActive", true);
             Button("Close", single.transform, single.gameObject, "SetActive", false);
@@ -701,7 +721,7 @@ namespace Genome3D.Host
         }
 
         // The developers' test scene, which the debug panel opens: MelodyTest's file, Test_GV's centre marker, the log demo, the
-        // arrow demo, an object dragged with the mouse, a model CSV drawn as a line
+        // arrow demo, an object dragged with the mouse, a model CSV typed in drawn as a line
         static void DeveloperTests()
         {
             Camera camera = Add<Camera>("Main Camera");
@@ -753,7 +773,7 @@ namespace Genome3D.Host
 
             Model_LineRender_GV line = Add<Model_LineRender_GV>("Model Line");
             line.LineRender = line.gameObject.AddComponent<LineRenderer>();
-            Button("Draw Model", canvas, line, "Setup", Application.persistentDataPath + "/Genome Database/Human/GRCh38/Cells/GM12878/Models/MDS/1.csv");
+            Add<InputField>("Model File", canvas).onEndEdit.AddPersistentListener(line, "Setup");
         }
     }
 }

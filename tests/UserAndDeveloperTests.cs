@@ -156,6 +156,16 @@ namespace Genome3D.Tests
             Assert.EndsWith("]  Enable Main Menu", host.Text("DebugManager/DebugCanvas/Text"));
             Run("click DebugManager/DebugCanvas/Copy");
             Assert.Equal(host.Text("DebugManager/DebugCanvas/Text"), GUIUtility.systemCopyBuffer);
+
+            // The model named in its fields drawn in place of the one shown, and read back: a handler's answer is its text's second line
+            foreach (string field in new[] { "Species Human", "GenomeSet GRCh38", "CellType GM12878", "ModelSet MDS", "Chromosome 2" })
+                Run("type DebugManager/DebugCanvas/SetCurrent" + field);
+            Run("click DebugManager/DebugCanvas/RenderModel");
+            TestData.Until(host, () => host.Find("RenderSystem/ModelVisuals").transform.Cast<Transform>().Any(model => model.name.EndsWith("2.csv-Spline")));
+            Run("click DebugManager/DebugCanvas/GetCurrentSpecies");
+            Assert.Equal("Human", host.Text("DebugManager/DebugCanvas/Text").Split('\n')[1]);
+            Run("click DebugManager/DebugCanvas/TotalModelsEnabled");
+            Assert.Equal("childCount : 1", host.Text("DebugManager/DebugCanvas/Text").Split('\n')[1]);
             Run("key F1", "wait 0.1");
             Assert.Null(GameObject.Find("DebugManager/DebugCanvas"));
             Run("key F1", "click DebugManager/DebugCanvas/Developer Tests");
@@ -217,7 +227,9 @@ namespace Genome3D.Tests
             Run("mouse 960 540", "mouse 960 540 down", "mouse 1060 540", "mouse 1160 640", "mouse 1160 640 up");
             Assert.Equal(camera.ScreenToWorldPoint(new Vector3(1160f, 640f, 10f)) - camera.ScreenToWorldPoint(new Vector3(960f, 540f, 10f)), Find("Draggable").position);
 
-            Run("click Canvas/Draw Model");
+            // Drawn again from the same file, its points once
+            string model = data.Folder + "/Genome Database/Human/GRCh38/Cells/GM12878/Models/MDS/1.csv";
+            Run("type Canvas/Model File " + model, "type Canvas/Model File " + model);
             Assert.Equal(40, host.Find("Model Line").GetComponent<LineRenderer>().positionCount);
             // The points of the CSV's rows index,bp,x,y,z at the model scale, 200
             Assert.Equal(new Vector3(400f, 0f, 0f), host.Find("Model Line").GetComponent<Model_LineRender_GV>().ModelPoints[0]);
