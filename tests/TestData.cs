@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Microsoft.AspNetCore.Builder;
@@ -16,6 +17,7 @@ namespace Genome3D.Tests
         public readonly string Folder = Path.Combine(Path.GetTempPath(), "genome3d-test-" + Guid.NewGuid().ToString("N"));
         public readonly StringWriter Log = new StringWriter();
         readonly TextWriter console = Console.Error;
+        readonly CultureInfo culture = CultureInfo.CurrentCulture;
         readonly List<WebApplication> servers = new List<WebApplication>();
 
         public TestData()
@@ -61,8 +63,16 @@ namespace Genome3D.Tests
             Assert.True(condition());
         }
 
+        // The machine's culture (its number format) for the rest of the test, background work included
+        public void Culture(string name)
+        {
+            CultureInfo.CurrentCulture = CultureInfo.DefaultThreadCurrentCulture = new CultureInfo(name);
+        }
+
         public void Dispose()
         {
+            CultureInfo.CurrentCulture = culture;
+            CultureInfo.DefaultThreadCurrentCulture = null;
             servers.ForEach(server => server.DisposeAsync().AsTask().Wait());
             foreach (string setting in new[] { "GENOME3D_DATA", "GENOME3D_HOSTS", "GENOME3D_PLATFORM" })
                 Environment.SetEnvironmentVariable(setting, null);
