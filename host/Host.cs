@@ -133,18 +133,18 @@ namespace Genome3D.Host
         }
 
         // "a/b#n/c": b is the n-th (from 1) of the siblings named b, as cloned list items are
-        public GameObject Find(string path)
+        public GameObject Find(string path, bool required = true)
         {
             Match indexed = Regex.Match(path, "^(.+?)#([0-9]+)(?:/(.+))?$");
             GameObject go = GameObject.Find(indexed.Success ? indexed.Groups[1].Value : path) ?? FindShown(path);
             if (go != null && indexed.Success)
             {
-                go = go.transform.parent.Cast<Transform>().Select(t => t.gameObject).Where(g => g.name == go.name && g.activeInHierarchy).ElementAtOrDefault(int.Parse(indexed.Groups[2].Value) - 1);
+                go = (go.transform.parent?.Cast<Transform>().Select(t => t.gameObject) ?? Engine.Roots).Where(g => g.name == go.name && g.activeInHierarchy).ElementAtOrDefault(int.Parse(indexed.Groups[2].Value) - 1);
                 if (go != null && indexed.Groups[3].Success)
                     go = go.transform.Find(indexed.Groups[3].Value)?.gameObject;
             }
             if (go == null || !go.activeInHierarchy)
-                throw new ArgumentException("no active object at " + path);
+                return required ? throw new ArgumentException("no active object at " + path) : null;
             return go;
         }
 
@@ -248,11 +248,11 @@ namespace Genome3D.Host
         static string ShownText(GameObject go) =>
             go.GetComponentsInChildren<Component>().Where(c => !(c is Behaviour b) || b.enabled).Select(Shown).FirstOrDefault(s => s != null) ?? "";
 
-        // "path value" where names in the path may hold spaces: the longest leading part that names an active object is the path.
-        static (string, string) PathAndValue(string rest)
+        // "path value" where names in the path may hold spaces: the longest leading part that names an active object (as Find reads it) is the path.
+        (string, string) PathAndValue(string rest)
         {
             for (int space = rest.LastIndexOf(' '); space > 0; space = rest.LastIndexOf(' ', space - 1))
-                if (GameObject.Find(rest.Substring(0, space)) != null)
+                if (Find(rest.Substring(0, space), false) != null)
                     return (rest.Substring(0, space), rest.Substring(space + 1));
             return (rest, "");
         }

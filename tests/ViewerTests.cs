@@ -262,7 +262,8 @@ namespace Genome3D.Tests
             Assert.Equal(new[] { "chr1", "SAMD11", "100000", "180000", "+" }, Row(0));
             host.Run("select " + Panel + "/Tabs H3K27ac");
             Assert.Equal(new[] { "chr1", "120000", "160000", "12.5" }, Row(0));
-            host.Run("select " + Panel + "/Tabs CTCF");
+            // (the panel named as the first of the clones of its template)
+            host.Run("select " + Panel + "#1/Tabs CTCF");
             Assert.Equal(new[] { "chr1", "300000", "320000", "1" }, Row(0));
 
             // Deleted while open: the list shows the other one, the checkpoint goes with its line
