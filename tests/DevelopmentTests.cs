@@ -461,6 +461,21 @@ namespace Genome3D.Tests
             Assert.Equal("Images", host.Tree(Shots + "Gallery/Images"));
         }
 
+        // In AR the screen is captured while the AR camera is off; it is on again afterwards
+        [Fact]
+        public void InArTheScreenshotIsCapturedWithTheArCameraOff()
+        {
+            PlayerPrefs.SetString("experience", "AR");
+            OlderViewer.Start(host);
+            ARManager ar = host.Find("Player/Ar").GetComponent<ARManager>();
+            Run("click Screenshot [System]/Buttons/Take");
+            TestData.Until(host, () => Directory.GetFiles(data.Folder + "/Screenshots").Length == 1);
+            Assert.False(ar.ArCameraEnabled);
+            host.Wait(0.1f);
+            Assert.True(ar.ArCameraEnabled);
+            Assert.True(host.Find("Screenshot [System]/Buttons").activeSelf);
+        }
+
         [Fact]
         public void SettingsApplyAtOnceAndAgainOnTheNextStart()
         {

@@ -70,7 +70,7 @@ public class ScreenshotSystem : MonoBehaviour
 
         string filename = GenerateFilename();
         LogSystem.Instance.Log("<b>[Screenshot System]</b> generated filename : "+filename);
-        TakeScreenshotAction(filename);
+        yield return TakeScreenshotAction(filename);
 
         yield return null;
 
@@ -86,12 +86,12 @@ public class ScreenshotSystem : MonoBehaviour
         ScreenshotButtonContainer.SetActive(true);
     }
 
-    private void TakeScreenshotAction(string filename)
+    private Coroutine TakeScreenshotAction(string filename)
     {
         CreateFolderIfNotExist(screenshot_folder);
         string full_filename = GetScreenshotFolder() + filename;
         LogSystem.Instance.Log("<b>[Screenshot System]</b> TakeScreenshotAction : " + full_filename);
-        StartCoroutine(CaptureScreenshot_enum(full_filename));
+        return StartCoroutine(CaptureScreenshot_enum(full_filename));
     }
 
 
