@@ -461,6 +461,18 @@ namespace Genome3D.Tests
             Assert.Equal("Images", host.Tree(Shots + "Gallery/Images"));
         }
 
+        // A screenshot taken at another window size (1280 x 720; the screen is 1920 x 1080) is shown whole, in the gallery and large
+        [Fact]
+        public void AScreenshotTakenAtAnotherWindowSizeIsShownWhole()
+        {
+            OlderViewer.Start(host);
+            File.WriteAllBytes(data.Folder + "/Screenshots/earlier.jpg", new Texture2D(1280, 720).EncodeToPNG());
+            Run("click Screenshot [System]/Buttons/Screenshots");
+            Assert.Equal(new Rect(0f, 0f, 1280f, 720f), host.Find(Shots + "Gallery/Images/Screenshot 1/Image").GetComponent<Image>().sprite.rect);
+            Run("click " + Shots + "Gallery/Images/Screenshot 1");
+            Assert.Equal(new Rect(0f, 0f, 1280f, 720f), host.Find(Shots + "View/Image").GetComponent<Image>().sprite.rect);
+        }
+
         // In AR the screen is captured while the AR camera is off; it is on again afterwards
         [Fact]
         public void InArTheScreenshotIsCapturedWithTheArCameraOff()
