@@ -447,6 +447,11 @@ namespace Genome3D.Tests
             // What the screen showed: the world's colour
             Texture2D shown = host.Find(Shots + "View/Image").GetComponent<Image>().sprite.texture;
             Assert.Equal((Color32)host.Find("Player/Screen/Camera").GetComponent<Camera>().backgroundColor, (Color32)shown.GetPixel(10, 10));
+            // The picture shown is released when the next is shown, the gallery's when the gallery loads again
+            Texture2D thumbnail = host.Find(Shots + "Gallery/Images/Screenshot 1/Image").GetComponent<Image>().sprite.texture;
+            Run("click " + Shots + "Gallery/Images/Screenshot 1", "click Screenshot [System]/Buttons/Screenshots", "click Screenshot [System]/Buttons/Screenshots", "wait 0.1");
+            Assert.True(shown == null && thumbnail == null);
+            Assert.True(host.Find(Shots + "View/Image").GetComponent<Image>().sprite.texture != null);
 
             // The folder opens in the system's file browser, which this machine has not
             Run("click " + Shots + "View/Open Folder", "click " + Shots + "View/Share", "type " + Shots + "Share/Form/Email someone@example.org");

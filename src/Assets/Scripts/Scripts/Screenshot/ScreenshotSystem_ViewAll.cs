@@ -49,6 +49,13 @@ public class ScreenshotSystem_ViewAll : MonoBehaviour
         // 1 : Destroy
         foreach (Transform child in imagesContainer.transform)
         {
+            // The thumbnail's texture and sprite, made when it was loaded
+            Sprite sprite = child.GetComponent<ScreenshotSystem_Thumbnail>().image.sprite;
+            if (sprite != null)
+            {
+                Destroy(sprite.texture);
+                Destroy(sprite);
+            }
             Destroy(child.gameObject);
         }
 

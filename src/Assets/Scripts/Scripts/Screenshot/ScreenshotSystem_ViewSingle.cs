@@ -56,6 +56,12 @@ public class ScreenshotSystem_ViewSingle : MonoBehaviour
         filepath = screenshot_folder + filename;
 
         var bytes = File.ReadAllBytes(filepath);
+        // The screenshot shown before, released
+        if (image.sprite != null)
+        {
+            Destroy(image.sprite.texture);
+            Destroy(image.sprite);
+        }
         var texture = new Texture2D(Screen.width, Screen.height);
         texture.LoadImage(bytes);
         var sprite1 = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(.5f, .5f));
