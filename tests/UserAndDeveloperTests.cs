@@ -51,6 +51,10 @@ namespace Genome3D.Tests
             Run("key W 1", "wait 1.1", "mouse 300 200", "wait 0.1");
             Assert.Equal(at, player.position);
             Assert.Equal(40f, player.eulerAngles.y, 1);
+            // A rotate command for the user (GV_User) turns them on from where they face, by its rate for the frame
+            player.GetComponent<GenomeBrowser.GV_User>().Commands.Add(GenomeBrowser.GV_User.CreateRotateCommand(new Vector3(0f, 60f, 0f)));
+            host.Wait(1f / 60f);
+            Assert.Equal(41f, player.eulerAngles.y, 1);
             Assert.DoesNotContain("Exception", data.Log.ToString());
         }
 

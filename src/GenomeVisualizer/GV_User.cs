@@ -35,7 +35,7 @@ namespace GenomeBrowser
                         Eyes.transform.position += c.value_v3.Value * Time.deltaTime;
                         break;
                     case GV_Command.Type.Rotate:
-                        Eyes.transform.eulerAngles = c.value_v3.Value * Time.deltaTime;
+                        Eyes.transform.eulerAngles += c.value_v3.Value * Time.deltaTime;
                         break;
                     case GV_Command.Type.Spawn:
                         GameObject go;
