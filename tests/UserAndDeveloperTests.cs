@@ -58,6 +58,16 @@ namespace Genome3D.Tests
             Assert.DoesNotContain("Exception", data.Log.ToString());
         }
 
+        // Nothing in the menus switches the experience at run time: Player.UpdateModeType leaves only the new one's rig active
+        [Fact]
+        public void SwitchingTheExperienceLeavesOnlyTheNewRigActive()
+        {
+            Experience("2D");
+            Player player = host.Find("Player").GetComponent<Player>();
+            player.UpdateModeType("VR");
+            Assert.Equal((false, true), (player.ScreenObj.activeSelf, player.VrObj.activeSelf));
+        }
+
         [Fact]
         public void OnAPhoneOneFingerTurnsTheViewTwoMoveTheUserAndTheLockLeavesTheFingerToThePointer()
         {

@@ -87,6 +87,7 @@ public class Player : MonoBehaviour {
     public void UpdateModeType(string experience) {
         PlayerPrefs.SetString("experience", experience);
         GenomeManager.Instance.DebugManager.DebugText("Experience : " + experience);
+        GetActiveModeObj().SetActive(false);
         SetModeType(experience);
         EnableViewMode();
         if (mode != Mode.Vr) {
