@@ -131,7 +131,7 @@ public class UIManager : MonoBehaviour {
         panel.GetComponent<RectTransform>().anchorMax = sampleWorldSpace.GetComponent<RectTransform>().anchorMax;
         panel.GetComponent<RectTransform>().sizeDelta = sampleWorldSpace.GetComponent<RectTransform>().sizeDelta;
         panel.GetComponent<RectTransform>().localScale = sampleWorldSpace.GetComponent<RectTransform>().localScale;
-        panel.GetComponent<Canvas>().renderMode = RenderMode.ScreenSpaceCamera;
+        panel.GetComponent<Canvas>().renderMode = RenderMode.WorldSpace;
 
         panel.transform.localScale = sampleWorldSpace.transform.localScale;
     }
@@ -160,10 +160,10 @@ public class UIManager : MonoBehaviour {
     }
 
     /// <summary>
-    /// Sets the panel canvas to camera space and places it in front of the player
+    /// Sets the panel canvas to world space and places it in front of the player
     /// </summary>
     public void ShrinkPanelUI(GameObject panel) {
-        panel.GetComponent<Canvas>().renderMode = RenderMode.ScreenSpaceCamera;
+        panel.GetComponent<Canvas>().renderMode = RenderMode.WorldSpace;
 
         panel.transform.localScale = sampleWorldSpace.transform.localScale;
         panel.GetComponent<RectTransform>().anchoredPosition = sampleWorldSpace.GetComponent<RectTransform>().anchoredPosition;
