@@ -64,6 +64,8 @@ namespace UnityEngine.Networking
 
         public Result result { get; private set; }
 
+        public bool isDone => Poll();
+
         public string error { get; private set; }
 
         public long responseCode { get; private set; }

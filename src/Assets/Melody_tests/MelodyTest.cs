@@ -39,6 +39,9 @@ public class MelodyTest : MonoBehaviour
 
         UnityWebRequest webRequest = UnityWebRequest.Get(dataPath);
         webRequest.SendWebRequest();
+        while (!webRequest.isDone)
+        {
+        }
         string fileContents = System.Text.Encoding.UTF8.GetString(webRequest.downloadHandler.data);
     }
 
