@@ -13,6 +13,7 @@ public class PlayBackgroundMusic : MonoBehaviour {
         m_MyAudioSource = GetComponent<AudioSource>();
         //Ensure the toggle is set to true for the music to play at start-up
         m_Play = true;
+        m_ToggleChange = true;
     }
 	
 	// Update is called once per frame

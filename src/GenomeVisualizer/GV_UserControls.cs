@@ -150,7 +150,7 @@ namespace GenomeBrowser
 
                     var VrInput = deviceL.GetAxis(Valve.VR.EVRButtonId.k_EButton_Axis0);
 
-                    if (deviceL.GetTouch(SteamVR_Controller.ButtonMask.Touchpad) && deviceR.GetPress(SteamVR_Controller.ButtonMask.Touchpad))
+                    if (deviceL.GetTouch(SteamVR_Controller.ButtonMask.Touchpad) && deviceL.GetPress(SteamVR_Controller.ButtonMask.Touchpad))
                     {
                         this.ReadTrackL(VrInput);
                     }

@@ -121,7 +121,8 @@ public class SearchManager_Gene : MonoBehaviour
 
     public void RunSearch()
     {
-        StartCoroutine(RunSearch__enum());
+        StopCoroutine("RunSearch__enum");
+        StartCoroutine("RunSearch__enum");
     }
 
     public IEnumerator RunSearch__enum()

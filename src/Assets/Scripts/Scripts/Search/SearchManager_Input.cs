@@ -124,11 +124,11 @@ public class SearchManager_Model : MonoBehaviour
 
         if (startInputField.text != "")
         {
-            startValue = int.Parse(startInputField.text);
+            startValue = int.TryParse(startInputField.text, out int start) ? start : -1;
         }
         if (endInputField.text != "")
         {
-            endValue = int.Parse(endInputField.text);
+            endValue = int.TryParse(endInputField.text, out int end) ? end : -1;
         }
 
         // Have to calulate length to fix highlight zero distance error
