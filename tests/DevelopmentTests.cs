@@ -447,6 +447,11 @@ namespace Genome3D.Tests
             // What the screen showed: the world's colour
             Texture2D shown = host.Find(Shots + "View/Image").GetComponent<Image>().sprite.texture;
             Assert.Equal((Color32)host.Find("Player/Screen/Camera").GetComponent<Camera>().backgroundColor, (Color32)shown.GetPixel(10, 10));
+            // The picture shown is released when the next is shown, the gallery's when the gallery loads again
+            Texture2D thumbnail = host.Find(Shots + "Gallery/Images/Screenshot 1/Image").GetComponent<Image>().sprite.texture;
+            Run("click " + Shots + "Gallery/Images/Screenshot 1", "click Screenshot [System]/Buttons/Screenshots", "click Screenshot [System]/Buttons/Screenshots", "wait 0.1");
+            Assert.True(shown == null && thumbnail == null);
+            Assert.True(host.Find(Shots + "View/Image").GetComponent<Image>().sprite.texture != null);
 
             // The folder opens in the system's file browser, which this machine has not
             Run("click " + Shots + "View/Open Folder", "click " + Shots + "View/Share", "type " + Shots + "Share/Form/Email someone@example.org");
@@ -459,6 +464,33 @@ namespace Genome3D.Tests
             Run("click " + Shots + "Gallery/Delete All", "wait 0.1");
             Assert.Empty(Directory.GetFiles(data.Folder + "/Screenshots"));
             Assert.Equal("Images", host.Tree(Shots + "Gallery/Images"));
+        }
+
+        // A screenshot taken at another window size (1280 x 720; the screen is 1920 x 1080) is shown whole, in the gallery and large
+        [Fact]
+        public void AScreenshotTakenAtAnotherWindowSizeIsShownWhole()
+        {
+            OlderViewer.Start(host);
+            File.WriteAllBytes(data.Folder + "/Screenshots/earlier.jpg", new Texture2D(1280, 720).EncodeToPNG());
+            Run("click Screenshot [System]/Buttons/Screenshots");
+            Assert.Equal(new Rect(0f, 0f, 1280f, 720f), host.Find(Shots + "Gallery/Images/Screenshot 1/Image").GetComponent<Image>().sprite.rect);
+            Run("click " + Shots + "Gallery/Images/Screenshot 1");
+            Assert.Equal(new Rect(0f, 0f, 1280f, 720f), host.Find(Shots + "View/Image").GetComponent<Image>().sprite.rect);
+        }
+
+        // In AR the screen is captured while the AR camera is off; it is on again afterwards
+        [Fact]
+        public void InArTheScreenshotIsCapturedWithTheArCameraOff()
+        {
+            PlayerPrefs.SetString("experience", "AR");
+            OlderViewer.Start(host);
+            ARManager ar = host.Find("Player/Ar").GetComponent<ARManager>();
+            Run("click Screenshot [System]/Buttons/Take");
+            TestData.Until(host, () => Directory.GetFiles(data.Folder + "/Screenshots").Length == 1);
+            Assert.False(ar.ArCameraEnabled);
+            host.Wait(0.1f);
+            Assert.True(ar.ArCameraEnabled);
+            Assert.True(host.Find("Screenshot [System]/Buttons").activeSelf);
         }
 
         [Fact]
