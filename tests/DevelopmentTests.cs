@@ -138,10 +138,13 @@ namespace Genome3D.Tests
         [Fact]
         public void TheChosenChromosomeIsDrawnAsATubeAndTheUserStandsAtItsCentre()
         {
+            // A machine whose numbers take a decimal comma reads the model's dotted coordinates as written
+            data.Culture("de-DE");
             OlderViewer.Start(host);
             OlderViewer.Load(host);
             Transform models = host.Find("RenderSystem/ModelVisuals").transform;
             Assert.Equal(1, models.childCount);
+            Assert.Equal(new Vector3(1.755f, 0.25f, 0.959f) * GenomeManager.Instance.GenomeScale, GenomeManager.Instance.enabledModelClass.Points[1].Position);
             Assert.True(models.GetChild(0).GetComponent<MeshFilter>().sharedMesh.vertices.Length > 40 * 5);
             Assert.Equal(models.GetChild(0).GetComponent<Renderer>().bounds.center, host.Find("Player").transform.position);
 
@@ -152,6 +155,24 @@ namespace Genome3D.Tests
             Assert.EndsWith("2.csv-Spline", models.GetChild(0).name);
             Assert.Equal(models.GetChild(0).GetComponent<Renderer>().bounds.center, host.Find("Player").transform.position);
             Assert.DoesNotContain("Exception", data.Log.ToString());
+        }
+
+        // A model file that fails to read is read again when chosen again, once mended
+        [Fact]
+        public void AModelThatFailsToReadIsReadAgainWhenChosenAgain()
+        {
+            string model = data.Folder + "/Genome Database/Human/GRCh38/Cells/GM12878/Models/MDS/2.csv";
+            string[] rows = File.ReadAllLines(model);
+            File.WriteAllLines(model, rows.Select((row, i) => i == 3 ? "3,150000,,0.75,2.2" : row));
+            OlderViewer.Start(host);
+            OlderViewer.Load(host);
+            Run("click " + Panels + "Chromosome/Enabled/Scroll/Chromosome Item(Clone)#2", "wait 3");
+            Transform models = host.Find("RenderSystem/ModelVisuals").transform;
+            Assert.EndsWith("1.csv-Spline", models.GetChild(0).name);
+
+            File.WriteAllLines(model, rows);
+            Run("click " + Panels + "Chromosome/Enabled/Scroll/Chromosome Item(Clone)#2");
+            TestData.Until(host, () => models.childCount == 1 && models.GetChild(0).name.EndsWith("2.csv-Spline"));
         }
 
         [Fact]

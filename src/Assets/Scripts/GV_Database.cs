@@ -56,61 +56,64 @@ namespace GenomeBrowser
 			LogSystem.Log("<b>GetModel() CurrentProcesses Add : </b> " + file);
 			CurrentProcesses.Add(file);
 			LogSystem.Log("<b>GetModel() CurrentProcesses Added </b> ");
-
-
-			LogSystem.Log("<b>GetModel() Read Data START </b> ");
-			string data = null;
-			using (System.IO.StreamReader reader = new System.IO.StreamReader(file))
+			try
 			{
-				LogSystem.Log("<b>GetModel() Read Data MIDDLE </b> ");
-				data = await reader.ReadToEndAsync();
-			}
-
-			LogSystem.Log("<b>GetModel() Read Data END </b> " + data.Length);
-
-			GV_Model model = null;
-
-			if (data != null)
-			{
-				LogSystem.Log("<b>GetModel() Data Null 1</b> ");
-
-				String sourceFile = file;
-				
-				
-				if (GenomeManager.Instance.Player.mode == Player.Mode.Ar && !CenteringTest)
+				LogSystem.Log("<b>GetModel() Read Data START </b> ");
+				string data = null;
+				using (System.IO.StreamReader reader = new System.IO.StreamReader(file))
 				{
-					TargetMarker = GenomeManager.Instance.GenomeOffset;
+					LogSystem.Log("<b>GetModel() Read Data MIDDLE </b> ");
+					data = await reader.ReadToEndAsync();
+				}
+
+				LogSystem.Log("<b>GetModel() Read Data END </b> " + data.Length);
+
+				GV_Model model = null;
+
+				if (data != null)
+				{
+					LogSystem.Log("<b>GetModel() Data Null 1</b> ");
+
+					String sourceFile = file;
+				
+				
+					if (GenomeManager.Instance.Player.mode == Player.Mode.Ar && !CenteringTest)
+					{
+						TargetMarker = GenomeManager.Instance.GenomeOffset;
+					}
+					else
+					{
+						TargetMarker = GenomeManager.Instance.CenterTargetObject.transform.position; 
+					}
+
+					LogSystem.Instance.Log("<b>[AR - TargetMarker]</b>" + TargetMarker);
+				
+					LogSystem.Log("<b>GetModel() A</b> ");
+
+					List<GV_DataPoint> dataPoints = await Task.Run(()=> ParseModel(data, file));
+
+					LogSystem.Log("<b>GetModel() B</b> ");
+
+					model = new GV_Model(sourceFile, dataPoints);
+				
+					LogSystem.Log("<b>GetModel() C</b> ");
+
+				
+					modelData.Add(file,model);
+
 				}
 				else
 				{
-					TargetMarker = GenomeManager.Instance.CenterTargetObject.transform.position; 
+					LogSystem.Log("<b>GetModel() Data is Null</b> ");
+					Debug.LogError($"File path {file} not found.");
 				}
-
-				LogSystem.Instance.Log("<b>[AR - TargetMarker]</b>" + TargetMarker);
-				
-				LogSystem.Log("<b>GetModel() A</b> ");
-
-				List<GV_DataPoint> dataPoints = await Task.Run(()=> ParseModel(data, file));
-
-				LogSystem.Log("<b>GetModel() B</b> ");
-
-				model = new GV_Model(sourceFile, dataPoints);
-				
-				LogSystem.Log("<b>GetModel() C</b> ");
-
-				
-				modelData.Add(file,model);
-
 			}
-			else
+			finally
 			{
-				LogSystem.Log("<b>GetModel() Data is Null</b> ");
-				Debug.LogError($"File path {file} not found.");
+				LogSystem.Log("<b>GetModel() CurrentProcesses Remove : </b> " + file);
+				CurrentProcesses.Remove(file);
+				LogSystem.Log("<b>GetModel() CurrentProcesses Remove </b> ");
 			}
-
-			LogSystem.Log("<b>GetModel() CurrentProcesses Remove : </b> " + file);
-			CurrentProcesses.Remove(file);
-			LogSystem.Log("<b>GetModel() CurrentProcesses Remove </b> ");
 		}
 
 		private List<GV_DataPoint> ParseModel(string data, string sourceFile)
@@ -135,11 +138,11 @@ namespace GenomeBrowser
 				if (values.Length == 5)
 				{
 					int index = int.Parse(values[0]);
-					int bp_index = (int)float.Parse(values[1], System.Globalization.NumberStyles.Float);
+					int bp_index = (int)float.Parse(values[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture);
 
-					float x = (float)(float.Parse(values[2]));
-					float y = (float)(float.Parse(values[3]));
-					float z = (float)(float.Parse(values[4]));
+					float x = (float)(float.Parse(values[2], System.Globalization.CultureInfo.InvariantCulture));
+					float y = (float)(float.Parse(values[3], System.Globalization.CultureInfo.InvariantCulture));
+					float z = (float)(float.Parse(values[4], System.Globalization.CultureInfo.InvariantCulture));
 					Vector3 position = new Vector3(x, y , z);
 					if(scaleEnabled)
 						position *= GenomeManager.Instance.GenomeScale;
