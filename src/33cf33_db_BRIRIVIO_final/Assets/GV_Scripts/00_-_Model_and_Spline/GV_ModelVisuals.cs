@@ -117,6 +117,7 @@ namespace GenomeBrowser
             var model = GenomeManager.Instance.database.GetModel(sourceFile);
             if ( model == null){
                 LogSystem.Instance.Log("MODL NULL");
+                yield break;
             }else{
              LogSystem.Instance.Log("MODL NOT NULL");
 
