@@ -175,6 +175,22 @@ namespace Genome3D.Tests
             TestData.Until(host, () => models.childCount == 1 && models.GetChild(0).name.EndsWith("2.csv-Spline"));
         }
 
+        // A model of many points: its tube takes more vertices than 16-bit indices reach, and is drawn whole
+        [Fact]
+        public void AModelOfManyPointsIsDrawnWhole()
+        {
+            string model = data.Folder + "/Genome Database/Human/GRCh38/Cells/GM12878/Models/MDS/3.csv";
+            File.WriteAllLines(model, Enumerable.Range(0, 8000).Select(i => i + "," + i * 100 + "," + (i % 40 * 0.25f).ToString(CultureInfo.InvariantCulture) + "," + (i / 40 * 0.1f).ToString(CultureInfo.InvariantCulture) + ",0"));
+            OlderViewer.Start(host);
+            OlderViewer.Load(host);
+            Run("click " + Panels + "Chromosome/Enabled/Scroll/Chromosome Item(Clone)#3");
+            Transform models = host.Find("RenderSystem/ModelVisuals").transform;
+            TestData.Until(host, () => models.childCount == 1 && models.GetChild(0).name.EndsWith("3.csv-Spline"));
+            Mesh mesh = models.GetChild(0).GetComponent<MeshFilter>().sharedMesh;
+            Assert.True(mesh.vertices.Length > 65535);
+            Assert.Equal(mesh.vertices.Length - 1, mesh.triangles.Max());
+        }
+
         [Fact]
         public void GenesComeOnWithTheModelAndTheGeneButtonsTurnThemOffAndOn()
         {

@@ -18,6 +18,9 @@ namespace UnityEngine
         Vector2[] uvArray = new Vector2[0];
         Bounds localBounds;
 
+        // 16-bit indices (Unity's default) reach 65535 vertices; UInt32 lifts the limit.
+        public Rendering.IndexFormat indexFormat { get; set; }
+
         // Unity hands out copies of the arrays: changing a returned array does not change the mesh.
         public Vector3[] vertices
         {
@@ -25,6 +28,11 @@ namespace UnityEngine
             set
             {
                 Vector3[] next = value == null ? new Vector3[0] : (Vector3[])value.Clone();
+                if (indexFormat == Rendering.IndexFormat.UInt16 && next.Length > 65535)
+                {
+                    Debug.LogError("Mesh.vertices is too large. A mesh may not have more than 65535 vertices.");
+                    return;
+                }
                 if (indexArray.Any(i => i >= next.Length))
                 {
                     Debug.LogError("Mesh.vertices is too small. The supplied vertex array has less vertices than are referenced by the triangles array.");
@@ -634,7 +642,7 @@ namespace UnityEngine
 
 namespace UnityEngine.Rendering
 {
-    // The scripts import this namespace without using anything from it; Unity keeps the mesh index format here.
+    // Unity keeps the mesh index format here (Mesh.indexFormat).
     public enum IndexFormat
     {
         UInt16,

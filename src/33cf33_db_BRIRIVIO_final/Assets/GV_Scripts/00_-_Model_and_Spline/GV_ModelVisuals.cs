@@ -185,6 +185,7 @@ namespace GenomeBrowser
              
             Mesh mesh = new Mesh
             {
+                indexFormat = UnityEngine.Rendering.IndexFormat.UInt32,
                 vertices = verticesTask.Result,
                 triangles = trianglesTask.Result,
                 uv = uvsTask.Result
