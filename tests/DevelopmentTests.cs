@@ -216,6 +216,26 @@ namespace Genome3D.Tests
             Assert.Equal(4, set.Cast<Transform>().Count(gene => gene.gameObject.activeSelf));
         }
 
+        // A gene file that fails to load leaves nothing half loaded: once mended, the gene buttons load it
+        [Fact]
+        public void AGeneFileThatFailsToLoadIsLoadedWhenTheGenesAreTurnedOnAgain()
+        {
+            string genes = data.Folder + "/Genome Database/Human/GRCh38/Genes/hg38_refGene/chr2.bed";
+            string rows = File.ReadAllText(genes);
+            File.WriteAllText(genes, "chrom\tchromStart\tchromEnd\tname\tscore\tstrand\n" + rows);
+            OlderViewer.Start(host);
+            OlderViewer.Load(host);
+            Run("click " + Panels + "Chromosome/Enabled/Scroll/Chromosome Item(Clone)#2");
+            TestData.Until(host, () => data.Log.ToString().Contains("chr2.bed failed during loading"));
+
+            File.WriteAllText(genes, rows);
+            Run("click MainMenu/FileSystem/Tabs/Gene", "click " + Panels + "Gene/Enabled/Genes", "click " + Panels + "Gene/Enabled/Genes");
+            GV_GeneVisuals visuals = host.Find("RenderSystem/GeneVisuals").GetComponent<GV_GeneVisuals>();
+            TestData.Until(host, () => visuals.currentGeneSource?.EndsWith("chr2.bed") == true);
+            host.Wait(0.5f);
+            Assert.Equal(new[] { "TPO", "SOX11" }, host.Find("RenderSystem/GeneVisuals").GetComponentsInChildren<GV_GenePrefab>().Select(gene => gene.Name));
+        }
+
         [Fact]
         public void AnAnnotationIsEnabledInTheColourChosenDisabledReenabledAndRecoloured()
         {

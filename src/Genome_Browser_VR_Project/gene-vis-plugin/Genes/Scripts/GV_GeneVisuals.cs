@@ -181,6 +181,10 @@ public class GV_GeneVisuals : MonoBehaviour {
                 if (loadTask.IsFaulted)
                 {
                     Debug.LogError(string.Format("Load task {0} failed during loading.", sourceFile));
+                    CurrentGeneProcesses.Remove(sourceFile);
+                    asyncPropEnableValue.Remove(combinedKey);
+                    geneBeingLoaded--;
+                    yield break;
                 }
             }
 
