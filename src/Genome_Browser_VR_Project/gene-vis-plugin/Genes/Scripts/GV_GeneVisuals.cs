@@ -118,7 +118,7 @@ public class GV_GeneVisuals : MonoBehaviour {
             newSet.Genes = genes;
             geneData.Add(file, newSet);
 
-            await Task.Run(() => RemoveDuplicateGenes(geneData));
+            await Task.Run(() => RemoveDuplicateGenes(new Dictionary<string, GV_GeneSet> { { file, newSet } }));
         }
         else
         {
