@@ -239,6 +239,10 @@ namespace Genome3D.Tests
         [Fact]
         public void AnAnnotationIsEnabledInTheColourChosenDisabledReenabledAndRecoloured()
         {
+            // The set's file opens with a header line, and the machine's numbers take a decimal comma
+            string set = data.Folder + "/Genome Database/Human/GRCh38/Cells/GM12878/Annotations/H3K27ac/chr1.bed";
+            File.WriteAllText(set, "chrom\tchromStart\tchromEnd\tname\tscore\n" + File.ReadAllText(set));
+            data.Culture("de-DE");
             OlderViewer.Start(host);
             OlderViewer.Load(host);
             Run("click MainMenu/FileSystem/Tabs/Annotation", "click " + Annotation + "Scroll/H3K27ac");
@@ -250,6 +254,7 @@ namespace Genome3D.Tests
             Run("click " + Annotation + "Advanced/ColorMenu/Save And Enable");
             Transform drawn = Drawn();
             Assert.Equal(3, drawn.Cast<Transform>().Count(peak => peak.gameObject.activeSelf));
+            Assert.Equal(12.5f, drawn.GetChild(0).GetComponent<GV_Annotation__Element>().Score);
             Assert.Equal(Color.blue, Rgb(drawn.GetChild(0).GetComponent<Renderer>().sharedMaterial.color));
             Assert.Equal(Color.blue, host.Find(Annotation + "Scroll/H3K27ac/Item/Lamp").GetComponent<Image>().color);
 
@@ -266,6 +271,20 @@ namespace Genome3D.Tests
             Run("click " + Annotation + "Advanced/Color", "click " + Annotation + "Advanced/ColorMenu/Colors/Swatch(Clone)#4", "click " + Annotation + "Advanced/ColorMenu/Save");
             Assert.Equal(Color.yellow, Rgb(drawn.GetChild(0).GetComponent<Renderer>().sharedMaterial.color));
             Assert.Equal("H3K27ac", host.Text("MainMenu/FileSystem/Right (Content)/Annotation/Enabled/Scroll/H3K27ac"));
+
+            // The only set enabled, disabled while it is still being drawn, is drawn all the same and shown when enabled again
+            GV_AnnotationVIsuals annotations = host.Find("RenderSystem/AnnotationVisuals").GetComponent<GV_AnnotationVIsuals>();
+            Run("click " + Annotation + "Advanced/Disable", "click " + Annotation + "Scroll/CTCF", "click " + Annotation + "Advanced/Enable", "wait 0.5", "click " + Annotation + "Advanced/Disable", "wait 2");
+            Assert.Equal(0, annotations.annotationsBeingLoaded);
+            Run("click " + Annotation + "Advanced/Re-enable");
+            Transform ctcf = Drawn();
+            Assert.Equal(2, ctcf.Cast<Transform>().Count(peak => peak.gameObject.activeSelf));
+
+            // All sets disabled at once
+            annotations.disableAll();
+            host.Wait(0.5f);
+            Assert.Empty(annotations.enabledAnnotations);
+            Assert.DoesNotContain(drawn.Cast<Transform>().Concat(ctcf.Cast<Transform>()), peak => peak.gameObject.activeSelf);
             Assert.DoesNotContain("Exception", data.Log.ToString());
         }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Threading.Tasks;
 using UnityEngine;
@@ -218,6 +219,8 @@ public class GV_AnnotationVIsuals : MonoBehaviour
                 if (enabledModelClass == null)
                 {
                     Debug.LogError("Model not yet loaded for annotation " + sourceFile);
+                    annotationsBeingLoaded--;
+                    asyncPropEnableValue.Remove(combinedKey);
                     yield break;
                 }
             }
@@ -355,7 +358,7 @@ public class GV_AnnotationVIsuals : MonoBehaviour
              tmp = tmp + ".bed";
             print("annotationSourceFile4 : " + tmp);
 
-            ToggleOff(annotationSourceFile);
+            ToggleOff(directory);
         }
     }
 
@@ -483,8 +486,8 @@ public class GV_AnnotationVIsuals : MonoBehaviour
             Annotation_GV a = new Annotation_GV();
 
             a.Chr = stats[0];
-            a.Start = int.Parse(stats[1]);
-            a.End = int.Parse(stats[2]);
+            if (!int.TryParse(stats[1], out a.Start) || !int.TryParse(stats[2], out a.End))
+                continue;
 
             if (stats.Length == 3)
                 a.Name = "---";
@@ -496,7 +499,7 @@ public class GV_AnnotationVIsuals : MonoBehaviour
                 a.Score = 1f;
 
             if (stats.Length >= 5)
-                a.Score = float.Parse(stats[4]);
+                a.Score = float.Parse(stats[4], CultureInfo.InvariantCulture);
 
             annotations.Add(a);
         }
@@ -932,7 +935,7 @@ public class GV_AnnotationVIsuals : MonoBehaviour
 
         float indexValue = enabledAnnotations.IndexOf(currentAnnotationSourceFile)* 0.3f;
         print(currentAnnotationSourceFile);
-        print(enabledAnnotations[0]);
+        print(enabledAnnotations.FirstOrDefault());
         print("ANNOTATION OFFSET: " + indexValue);
 
         return RenderSystem.GetComponent<GV_RenderSystem>().geneSpline.CreateMesh(
