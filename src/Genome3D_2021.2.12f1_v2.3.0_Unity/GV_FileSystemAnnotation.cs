@@ -223,8 +223,7 @@ public class GV_FileSystemAnnotation : MonoBehaviour
   public void changeEnabledAnnotationColor(string x, Color c)
   {
     string annoModelKey = x + GenomeManager.Instance.enabledModel;
-    if (!annotationColors.ContainsKey(annoModelKey))
-      annotationColors.Add(annoModelKey, c);
+    annotationColors[annoModelKey] = c;
     changeEnabledAnnotationColorButton(annoModelKey, c);
   }
 
