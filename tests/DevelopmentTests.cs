@@ -305,6 +305,11 @@ namespace Genome3D.Tests
             Assert.Equal(100000, panel.bp_end - panel.bp_start);
             Assert.InRange(panel.bp_start, 95000, 105000);
             Assert.Equal(panel.bp_start.ToString("#,##0") + " - " + panel.bp_end.ToString("#,##0"), host.Text(Panel + "/Bases"));
+            // Clicked again, the window kept stays the one kept
+            Keep(3);
+            Assert.Equal(1, host.Find("HoverVisuals").transform.Cast<Transform>().Count(h => h.name == "saved"));
+            Assert.Equal(1, host.Find("DataPanels").transform.childCount);
+            Assert.DoesNotContain("Exception", data.Log.ToString());
 
             Run("mouse 5 5", "wait 0.1");
             Assert.Equal("", host.Text("DisplayGenes"));

@@ -669,7 +669,11 @@ namespace GenomeBrowser
             k.name = "saved";
             k.GetComponent<MeshFilter>().sharedMesh = hoverObj.GetComponent<MeshFilter>().sharedMesh;
             k.GetComponent<HoverElement>().hitPosition = hoverObj.GetComponent<HoverElement>().hitPosition;
-            savedHovers.Add((bp_Start).ToString() + "-" + (bp_End).ToString(), k);
+            if (!savedHovers.TryAdd((bp_Start).ToString() + "-" + (bp_End).ToString(), k))
+            {
+                Destroy(k);
+                return;
+            }
 
             try
             {
@@ -728,7 +732,11 @@ namespace GenomeBrowser
 
         public void generateDataPanelAndHover(GameObject k, int start, int end)
         {
-            savedHovers.Add((start).ToString() + "-" + (end).ToString(), k);
+            if (!savedHovers.TryAdd((start).ToString() + "-" + (end).ToString(), k))
+            {
+                Destroy(k);
+                return;
+            }
             try
             {
                 panelMan.GetComponent<GV_DataPanelManager>().GenerateDataPanel(start, end, k, "Pointer", "");
