@@ -440,7 +440,7 @@ namespace GenomeBrowser
         {
             if (m == "Vr" || m == "Vr/Left" || m == "Vr/Right")
             {
-                return GetHitPointVR(controller);
+                return GetHitPointVR(m);
             }
             else if (m == "Mobile") {
                 return GetHitPointMobile();
