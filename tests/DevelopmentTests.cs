@@ -138,10 +138,13 @@ namespace Genome3D.Tests
         [Fact]
         public void TheChosenChromosomeIsDrawnAsATubeAndTheUserStandsAtItsCentre()
         {
+            // A machine whose numbers take a decimal comma reads the model's dotted coordinates as written
+            data.Culture("de-DE");
             OlderViewer.Start(host);
             OlderViewer.Load(host);
             Transform models = host.Find("RenderSystem/ModelVisuals").transform;
             Assert.Equal(1, models.childCount);
+            Assert.Equal(new Vector3(1.755f, 0.25f, 0.959f) * GenomeManager.Instance.GenomeScale, GenomeManager.Instance.enabledModelClass.Points[1].Position);
             Assert.True(models.GetChild(0).GetComponent<MeshFilter>().sharedMesh.vertices.Length > 40 * 5);
             Assert.Equal(models.GetChild(0).GetComponent<Renderer>().bounds.center, host.Find("Player").transform.position);
 
@@ -152,6 +155,40 @@ namespace Genome3D.Tests
             Assert.EndsWith("2.csv-Spline", models.GetChild(0).name);
             Assert.Equal(models.GetChild(0).GetComponent<Renderer>().bounds.center, host.Find("Player").transform.position);
             Assert.DoesNotContain("Exception", data.Log.ToString());
+        }
+
+        // A model file that fails to read is read again when chosen again, once mended
+        [Fact]
+        public void AModelThatFailsToReadIsReadAgainWhenChosenAgain()
+        {
+            string model = data.Folder + "/Genome Database/Human/GRCh38/Cells/GM12878/Models/MDS/2.csv";
+            string[] rows = File.ReadAllLines(model);
+            File.WriteAllLines(model, rows.Select((row, i) => i == 3 ? "3,150000,,0.75,2.2" : row));
+            OlderViewer.Start(host);
+            OlderViewer.Load(host);
+            Run("click " + Panels + "Chromosome/Enabled/Scroll/Chromosome Item(Clone)#2", "wait 3");
+            Transform models = host.Find("RenderSystem/ModelVisuals").transform;
+            Assert.EndsWith("1.csv-Spline", models.GetChild(0).name);
+
+            File.WriteAllLines(model, rows);
+            Run("click " + Panels + "Chromosome/Enabled/Scroll/Chromosome Item(Clone)#2");
+            TestData.Until(host, () => models.childCount == 1 && models.GetChild(0).name.EndsWith("2.csv-Spline"));
+        }
+
+        // A model of many points: its tube takes more vertices than 16-bit indices reach, and is drawn whole
+        [Fact]
+        public void AModelOfManyPointsIsDrawnWhole()
+        {
+            string model = data.Folder + "/Genome Database/Human/GRCh38/Cells/GM12878/Models/MDS/3.csv";
+            File.WriteAllLines(model, Enumerable.Range(0, 8000).Select(i => i + "," + i * 100 + "," + (i % 40 * 0.25f).ToString(CultureInfo.InvariantCulture) + "," + (i / 40 * 0.1f).ToString(CultureInfo.InvariantCulture) + ",0"));
+            OlderViewer.Start(host);
+            OlderViewer.Load(host);
+            Run("click " + Panels + "Chromosome/Enabled/Scroll/Chromosome Item(Clone)#3");
+            Transform models = host.Find("RenderSystem/ModelVisuals").transform;
+            TestData.Until(host, () => models.childCount == 1 && models.GetChild(0).name.EndsWith("3.csv-Spline"));
+            Mesh mesh = models.GetChild(0).GetComponent<MeshFilter>().sharedMesh;
+            Assert.True(mesh.vertices.Length > 65535);
+            Assert.Equal(mesh.vertices.Length - 1, mesh.triangles.Max());
         }
 
         [Fact]
@@ -179,9 +216,33 @@ namespace Genome3D.Tests
             Assert.Equal(4, set.Cast<Transform>().Count(gene => gene.gameObject.activeSelf));
         }
 
+        // A gene file that fails to load leaves nothing half loaded: once mended, the gene buttons load it
+        [Fact]
+        public void AGeneFileThatFailsToLoadIsLoadedWhenTheGenesAreTurnedOnAgain()
+        {
+            string genes = data.Folder + "/Genome Database/Human/GRCh38/Genes/hg38_refGene/chr2.bed";
+            string rows = File.ReadAllText(genes);
+            File.WriteAllText(genes, "chrom\tchromStart\tchromEnd\tname\tscore\tstrand\n" + rows);
+            OlderViewer.Start(host);
+            OlderViewer.Load(host);
+            Run("click " + Panels + "Chromosome/Enabled/Scroll/Chromosome Item(Clone)#2");
+            TestData.Until(host, () => data.Log.ToString().Contains("chr2.bed failed during loading"));
+
+            File.WriteAllText(genes, rows);
+            Run("click MainMenu/FileSystem/Tabs/Gene", "click " + Panels + "Gene/Enabled/Genes", "click " + Panels + "Gene/Enabled/Genes");
+            GV_GeneVisuals visuals = host.Find("RenderSystem/GeneVisuals").GetComponent<GV_GeneVisuals>();
+            TestData.Until(host, () => visuals.currentGeneSource?.EndsWith("chr2.bed") == true);
+            host.Wait(0.5f);
+            Assert.Equal(new[] { "TPO", "SOX11" }, host.Find("RenderSystem/GeneVisuals").GetComponentsInChildren<GV_GenePrefab>().Select(gene => gene.Name));
+        }
+
         [Fact]
         public void AnAnnotationIsEnabledInTheColourChosenDisabledReenabledAndRecoloured()
         {
+            // The set's file opens with a header line, and the machine's numbers take a decimal comma
+            string set = data.Folder + "/Genome Database/Human/GRCh38/Cells/GM12878/Annotations/H3K27ac/chr1.bed";
+            File.WriteAllText(set, "chrom\tchromStart\tchromEnd\tname\tscore\n" + File.ReadAllText(set));
+            data.Culture("de-DE");
             OlderViewer.Start(host);
             OlderViewer.Load(host);
             Run("click MainMenu/FileSystem/Tabs/Annotation", "click " + Annotation + "Scroll/H3K27ac");
@@ -193,6 +254,7 @@ namespace Genome3D.Tests
             Run("click " + Annotation + "Advanced/ColorMenu/Save And Enable");
             Transform drawn = Drawn();
             Assert.Equal(3, drawn.Cast<Transform>().Count(peak => peak.gameObject.activeSelf));
+            Assert.Equal(12.5f, drawn.GetChild(0).GetComponent<GV_Annotation__Element>().Score);
             Assert.Equal(Color.blue, Rgb(drawn.GetChild(0).GetComponent<Renderer>().sharedMaterial.color));
             Assert.Equal(Color.blue, host.Find(Annotation + "Scroll/H3K27ac/Item/Lamp").GetComponent<Image>().color);
 
@@ -209,6 +271,20 @@ namespace Genome3D.Tests
             Run("click " + Annotation + "Advanced/Color", "click " + Annotation + "Advanced/ColorMenu/Colors/Swatch(Clone)#4", "click " + Annotation + "Advanced/ColorMenu/Save");
             Assert.Equal(Color.yellow, Rgb(drawn.GetChild(0).GetComponent<Renderer>().sharedMaterial.color));
             Assert.Equal("H3K27ac", host.Text("MainMenu/FileSystem/Right (Content)/Annotation/Enabled/Scroll/H3K27ac"));
+
+            // The only set enabled, disabled while it is still being drawn, is drawn all the same and shown when enabled again
+            GV_AnnotationVIsuals annotations = host.Find("RenderSystem/AnnotationVisuals").GetComponent<GV_AnnotationVIsuals>();
+            Run("click " + Annotation + "Advanced/Disable", "click " + Annotation + "Scroll/CTCF", "click " + Annotation + "Advanced/Enable", "wait 0.5", "click " + Annotation + "Advanced/Disable", "wait 2");
+            Assert.Equal(0, annotations.annotationsBeingLoaded);
+            Run("click " + Annotation + "Advanced/Re-enable");
+            Transform ctcf = Drawn();
+            Assert.Equal(2, ctcf.Cast<Transform>().Count(peak => peak.gameObject.activeSelf));
+
+            // All sets disabled at once
+            annotations.disableAll();
+            host.Wait(0.5f);
+            Assert.Empty(annotations.enabledAnnotations);
+            Assert.DoesNotContain(drawn.Cast<Transform>().Concat(ctcf.Cast<Transform>()), peak => peak.gameObject.activeSelf);
             Assert.DoesNotContain("Exception", data.Log.ToString());
         }
 
@@ -229,6 +305,11 @@ namespace Genome3D.Tests
             Assert.Equal(100000, panel.bp_end - panel.bp_start);
             Assert.InRange(panel.bp_start, 95000, 105000);
             Assert.Equal(panel.bp_start.ToString("#,##0") + " - " + panel.bp_end.ToString("#,##0"), host.Text(Panel + "/Bases"));
+            // Clicked again, the window kept stays the one kept
+            Keep(3);
+            Assert.Equal(1, host.Find("HoverVisuals").transform.Cast<Transform>().Count(h => h.name == "saved"));
+            Assert.Equal(1, host.Find("DataPanels").transform.childCount);
+            Assert.DoesNotContain("Exception", data.Log.ToString());
 
             Run("mouse 5 5", "wait 0.1");
             Assert.Equal("", host.Text("DisplayGenes"));

@@ -117,6 +117,7 @@ namespace GenomeBrowser
             var model = GenomeManager.Instance.database.GetModel(sourceFile);
             if ( model == null){
                 LogSystem.Instance.Log("MODL NULL");
+                yield break;
             }else{
              LogSystem.Instance.Log("MODL NOT NULL");
 
@@ -184,6 +185,7 @@ namespace GenomeBrowser
              
             Mesh mesh = new Mesh
             {
+                indexFormat = UnityEngine.Rendering.IndexFormat.UInt32,
                 vertices = verticesTask.Result,
                 triangles = trianglesTask.Result,
                 uv = uvsTask.Result

@@ -118,7 +118,7 @@ public class GV_GeneVisuals : MonoBehaviour {
             newSet.Genes = genes;
             geneData.Add(file, newSet);
 
-            await Task.Run(() => RemoveDuplicateGenes(geneData));
+            await Task.Run(() => RemoveDuplicateGenes(new Dictionary<string, GV_GeneSet> { { file, newSet } }));
         }
         else
         {
@@ -181,6 +181,10 @@ public class GV_GeneVisuals : MonoBehaviour {
                 if (loadTask.IsFaulted)
                 {
                     Debug.LogError(string.Format("Load task {0} failed during loading.", sourceFile));
+                    CurrentGeneProcesses.Remove(sourceFile);
+                    asyncPropEnableValue.Remove(combinedKey);
+                    geneBeingLoaded--;
+                    yield break;
                 }
             }
 
