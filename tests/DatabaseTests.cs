@@ -127,6 +127,45 @@ namespace Genome3D.Tests
             TestData.Until(host, () => host.Text("Canvas/Log").Contains("Network Error : HTTP/1.1 404 Not Found"));
         }
 
+        // A set whose index the server lacks, and a set listing a file the server has (its local path relative) and one it
+        // lacks: the missing index is reported, the file lands in the database and no error page is saved in place of the other
+        [Fact]
+        public void WhatTheServerLacksIsReportedAndNotSavedAsAFile()
+        {
+            string served = Path.Combine(data.Folder, "Served"), set = "http://genome-server.example/api/databases/Broken/";
+            Directory.CreateDirectory(Path.Combine(served, "api/databases/Broken/Human"));
+            File.WriteAllText(Path.Combine(served, "api/databases/Broken/Human/a.csv"), "0,100,1,2,3");
+            File.WriteAllText(Path.Combine(served, "api/databases/Broken/Database.json"), "{\"Info\": [{\"database_path\": \"" + set + "\"}], \"Database\": [" +
+                "{\"full_path\": \"" + set + "Human/a.csv\", \"local_path\": \"Human/a.csv\"}, {\"full_path\": \"" + set + "Human/b.csv\", \"local_path\": \"/Human/b.csv\"}]}");
+            File.WriteAllText(Path.Combine(served, "api/databases/Databases.json"), "{\"DatabaseSets\": [" +
+                "{\"name\": \"Gone\", \"version\": \"Gone\", \"path\": \"\", \"json\": \"http://genome-server.example/api/databases/Gone/Database.json\"}, " +
+                "{\"name\": \"Broken\", \"version\": \"Broken\", \"path\": \"\", \"json\": \"" + set + "Database.json\"}], " +
+                "\"Databases\": [{\"version\": \"Broken\", \"path\": \"\", \"json\": \"" + set + "Database.json\"}]}");
+            data.Serve(served);
+
+            PlayerPrefs.SetString("DownloadDefaultDB", "False");
+            host.Start("Database (Scene)");
+            TestData.Until(host, () => Shown("Canvas/DatabaseSet/Sets/Gone"));
+            host.Run("click Canvas/DatabaseSet/Sets/Gone");
+            host.Run("click Canvas/DatabaseSet/Details");
+            TestData.Until(host, () => host.Text("Canvas/Log").Contains("Network Error : HTTP/1.1 404 Not Found"));
+            host.Run("click Canvas/DatabaseSet/Sets/Broken");
+            host.Run("click Canvas/DatabaseSet/Download");
+            TestData.Until(host, () => Shown("Canvas/DownloadProgress/Completed"));
+            Assert.Equal("0,100,1,2,3", File.ReadAllText(Database("Human/a.csv")).TrimEnd());
+            Assert.False(File.Exists(Database("Human/b.csv")));
+
+            Directory.Delete(Database("Human"), true);
+            host = new Host.Host();
+            host.Start("Database (Scene)_GV");
+            TestData.Until(host, () => Shown("Canvas/DownloadList/Databases/Broken"));
+            host.Run("click Canvas/DownloadList/Databases/Broken");
+            host.Run("click Canvas/Download");
+            TestData.Until(host, () => Shown("Canvas/Done"));
+            Assert.Equal("0,100,1,2,3", File.ReadAllText(Database("Human/a.csv")).TrimEnd());
+            Assert.False(File.Exists(Database("Human/b.csv")));
+        }
+
         [Fact]
         public void TheCacheSplitsTheBedFilesByChromosomeAndClearRemovesTheSplitFiles()
         {

@@ -168,7 +168,7 @@ public class DatabaseDownloader_GV : MonoBehaviour
             string[] pages = url.Split('/');
             int page = pages.Length - 1;
 
-            if (webRequest.isNetworkError)
+            if (webRequest.result != UnityWebRequest.Result.Success)
             {
                 print(pages[page] + ": Error: " + webRequest.error);
             }
@@ -191,7 +191,7 @@ public class DatabaseDownloader_GV : MonoBehaviour
             string url = data["Database"][i]["full_path"].ToString();
             string local_path = data["Database"][i]["local_path"].ToString();
             if (root_folder != "")
-                local_path = root_folder + local_path;
+                local_path = root_folder + "/" + local_path.TrimStart('/');
 
             string uri = url;
 
@@ -204,7 +204,7 @@ public class DatabaseDownloader_GV : MonoBehaviour
 
                 string[] pages = uri.Split('/');
                 int page = pages.Length - 1;
-                if (webRequest.isNetworkError)
+                if (webRequest.result != UnityWebRequest.Result.Success)
                 {
                     print(pages[page] + ": Error: " + webRequest.error);
                 }
@@ -306,7 +306,7 @@ public class DatabaseDownloader_GV : MonoBehaviour
 
                 string[] pages = uri.Split('/');
                 int page = pages.Length - 1;
-                if (webRequest.isNetworkError)
+                if (webRequest.result != UnityWebRequest.Result.Success)
                 {
                     print(pages[page] + ": Error: " + webRequest.error);
                 }

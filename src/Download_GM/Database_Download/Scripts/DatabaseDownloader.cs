@@ -245,7 +245,7 @@ public class DatabaseDownloader : MonoBehaviour
             int page = pages.Length - 1;
 
 
-            if (webRequest.isNetworkError) {
+            if (webRequest.result != UnityWebRequest.Result.Success) {
                 LogSystem.Log("Network Error : " + webRequest.error);
             }
             else {
@@ -377,7 +377,7 @@ public class DatabaseDownloader : MonoBehaviour
             int page = pages.Length - 1;
 
 
-            if (webRequest.isNetworkError)
+            if (webRequest.result != UnityWebRequest.Result.Success)
             {
                 Debug.Log(pages[page] + ": Error: " + webRequest.error);
             }
@@ -449,7 +449,7 @@ public class DatabaseDownloader : MonoBehaviour
             string fullPath = database_path + databaseList[i];
 
             if (root_folder != "") {
-                urlPath = root_folder + urlPath;
+                urlPath = root_folder + "/" + urlPath.TrimStart('/');
             }
 
             LogSystem.Log("Saving File f: " + fullPath);
@@ -479,7 +479,7 @@ public class DatabaseDownloader : MonoBehaviour
             string localPath = database_path + urlPath;
 
             if (root_folder != "") {
-                urlPath = root_folder + urlPath;
+                urlPath = root_folder + "/" + urlPath.TrimStart('/');
             }
 
             LogSystem.Log("Saving File f: " + localPath);
@@ -502,7 +502,7 @@ public class DatabaseDownloader : MonoBehaviour
             string[] pages = uri.Split('/');
             int page = pages.Length - 1;
 
-            if (webRequest.isNetworkError) {
+            if (webRequest.result != UnityWebRequest.Result.Success) {
                 Debug.Log(pages[page] + ": Error: " + webRequest.error);
             }
             else {

@@ -53,7 +53,7 @@ public class DatabaseDownloader_Details : MonoBehaviour
             int page = pages.Length - 1;
 
 
-            if (webRequest.isNetworkError) {
+            if (webRequest.result != UnityWebRequest.Result.Success) {
                 LogSystem.Log("Network Error : " + webRequest.error);
             }
             else {
