@@ -48,6 +48,14 @@ namespace Genome3D.Tests
             TestData.Until(host, () => SceneManager.GetActiveScene().name == "MainMenu");
             AssertDownloaded(data.Folder, Files);
             Assert.Equal("False", PlayerPrefs.GetString("DownloadDefaultDB"));
+
+            // The downloader opened straight on a first run, before the setting is kept, does the same
+            using TestData other = new TestData();
+            host = new Host.Host();
+            host.Start("Database (Scene)");
+            TestData.Until(host, () => SceneManager.GetActiveScene().name == "MainMenu");
+            AssertDownloaded(other.Folder, Files);
+            Assert.Equal("False", PlayerPrefs.GetString("DownloadDefaultDB"));
         }
 
         [Fact]

@@ -20,6 +20,7 @@ public class DatabaseDownload_AutoDownload : MonoBehaviour
     void Start()
     {
         if (!PlayerPrefs.HasKey("DownloadDefaultDB") || (PlayerPrefs.GetString("DownloadDefaultDB") == "True")) {
+            PlayerPrefs.SetString("DownloadDefaultDB", "True");
             AutoDownloadStatusInitialize();
             DatabaseDownloader.DownloadDatabase(DefaultDatabaseURL, "DatabaseSet");
         }
