@@ -69,9 +69,12 @@ namespace Genome3D.Tests
             host.Run("click Canvas/DatabaseSet/Details");
             TestData.Until(host, () => host.Find("Canvas/DatabaseSet/Sets").transform.childCount == 1 + Files.Length);
 
+            DatabaseDownloader downloader = host.Find("DatabaseDownloader").GetComponent<DatabaseDownloader>();
             host.Run("click Canvas/DatabaseSet/View More");
             TestData.Until(host, () => Shown("Canvas/DatabaseSubset/Subsets/ GM12878 Annotations"));
             Assert.True(Shown("Canvas/DatabaseSubset/Subsets/ GM12878 Models MDS"));
+            // The list of sets is cleared as it is left
+            Assert.Equal(0, downloader.DB_DownloadButtons_container.transform.childCount);
             host.Run("click Canvas/DatabaseSubset/Subsets/ GM12878 Annotations");
             host.Run("click Canvas/DatabaseSubset/Download Part");
             TestData.Until(host, () => Shown("Canvas/DownloadProgress/Completed"));

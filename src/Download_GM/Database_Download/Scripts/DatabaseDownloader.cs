@@ -101,6 +101,9 @@ public class DatabaseDownloader : MonoBehaviour
                 GetAvailableDatabaseSets();
                 DB_CancelBtn_action.GetComponent<Button>().interactable = false;
                 SectionDownloadProgress.SetActive(false);
+                SectionDatabaseSet.SetActive(true);
+                DB_DownloadBtn_action.SetActive(true);
+                DB_DownloadViewMoreBtn_action.SetActive(true);
                 DB_DownloadBtn_action.GetComponent<Button>().interactable = true;
                 DB_DownloadViewMoreBtn_action.GetComponent<Button>().interactable = true;
                 break;
@@ -317,7 +320,7 @@ public class DatabaseDownloader : MonoBehaviour
             DB_DownloadSubsetButtons.Clear();
         }
         else if (section == "DatabaseSet") {
-            foreach (Transform child in DB_DownloadSubsetButtons_container.transform) {
+            foreach (Transform child in DB_DownloadButtons_container.transform) {
                 Destroy(child.gameObject);
             }
             DB_DownloadButtons.Clear();
