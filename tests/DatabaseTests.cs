@@ -98,13 +98,23 @@ namespace Genome3D.Tests
             Assert.Equal("MainMenu_GV", SceneManager.GetActiveScene().name);
         }
 
-        // The index that DatabaseToJson_GV writes of a database, served with that database, is what the downloader reads
+        // The index that DatabaseToJson_GV writes of a database, served with that database, is what the downloader reads;
+        // the parts' indexes come first, with a file beside the species and a file name that holds quotes
         [Fact]
         public void TheIndexTheToolWritesLetsTheDownloaderFetchTheWholeDatabase()
         {
             data.CopySample();
-            Directory.CreateDirectory(Database("ExportJSON/Databases"));
+            File.WriteAllText(Database("Notes.txt"), "notes");
+            string quoted = "Human/GRCh38/Cells/GM12878/Annotations/The \"CTCF\" peaks.bed";
+            File.Copy(Database("Human/GRCh38/Cells/GM12878/Annotations/CTCF.bed"), Database(quoted));
             host.Start("DatabaseTools_GV");
+            host.Run("click Canvas/Generate Datasubsets");
+            string part = Database("ExportJSON/Databases/_Human_GRCh38_Cells_GM12878_Models_MDS.json");
+            TestData.Until(host, () => File.Exists(part), 60f);
+            Assert.Contains("/" + quoted, JsonDocument.Parse(File.ReadAllText(part)).RootElement.GetProperty("Annotations").EnumerateObject()
+                .SelectMany(set => set.Value.EnumerateArray()).Select(file => file.GetProperty("local_path").GetString()));
+            // Written again, the index replaces the one before
+            host.Run("click Canvas/Generate Dataset");
             host.Run("click Canvas/Generate Dataset");
             Assert.True(File.Exists(Database("ExportJSON/Database/1.0.1.json")));
             Directory.CreateDirectory(Path.Combine(data.Folder, "api/databases"));
@@ -121,6 +131,7 @@ namespace Genome3D.Tests
             host.Run("click Canvas/DatabaseSet/Download");
             TestData.Until(host, () => Shown("Canvas/DownloadProgress/Completed"));
             AssertDownloaded(other.Folder, Files);
+            Assert.Equal(SampleText("Human/GRCh38/Cells/GM12878/Annotations/CTCF.bed"), File.ReadAllText(Path.Combine(other.Folder, "Genome Database", quoted)).TrimEnd());
         }
 
         // The newer downloader asks a host that is refused (not pointed at this machine); the older one a server without the index

@@ -96,12 +96,12 @@ public class DatabaseToJson_GV : MonoBehaviour
             string data = "";
             if (HideFullPath == false)
             {
-                data = "{\"full_path\" : \"" + APIPath + "/databases/" + Version + "/" + DatabaseList[j] +
-                    "\"" + ",\"local_path\" : \"" + DatabaseList[j] + "\"" + "}";
+                data = "{\"full_path\" : \"" + APIPath + "/databases/" + Version + "/" + JsonText(DatabaseList[j]) +
+                    "\"" + ",\"local_path\" : \"" + JsonText(DatabaseList[j]) + "\"" + "}";
             }
             else
             {
-                data = "{\"local_path\" : \"" + DatabaseList[j] + "\"" + "}";
+                data = "{\"local_path\" : \"" + JsonText(DatabaseList[j]) + "\"" + "}";
             }
 
             list.Add(data);
@@ -117,7 +117,7 @@ public class DatabaseToJson_GV : MonoBehaviour
         for (int j = 0; j < DatabasesList.Count; j++)
         {
             string data = "";
-            data = "{\"local_path\" : \"" + DatabasesList[j] + "\"" + "}";
+            data = "{\"local_path\" : \"" + JsonText(DatabasesList[j]) + "\"" + "}";
 
             list.Add(data);
         }
@@ -292,11 +292,11 @@ public class DatabaseToJson_GV : MonoBehaviour
         List<string> list = new List<string>();
         string output = "";
 
-        string startSection = "\"" + key + "\":" + "[";
+        string startSection = "\"" + JsonText(key) + "\":" + "[";
         foreach (string path in modelSets)
         {
             string data = "";
-            data = "{\"local_path\" : \"" + path + "\"" + "}";
+            data = "{\"local_path\" : \"" + JsonText(path) + "\"" + "}";
 
             list.Add(data);
         }
@@ -313,11 +313,11 @@ public class DatabaseToJson_GV : MonoBehaviour
 
         foreach (string geneSetkey in geneSetKeys)
         {
-            output = "\"" + geneSetkey + "\" : [";
+            output = "\"" + JsonText(geneSetkey) + "\" : [";
             List<string> _list = new List<string>();
             foreach (string geneSet in geneSets[geneSetkey])
             {
-                string data = "{\"local_path\" : \"" + geneSet + "\"" + "}";
+                string data = "{\"local_path\" : \"" + JsonText(geneSet) + "\"" + "}";
                 _list.Add(data);
             }
 
@@ -339,11 +339,11 @@ public class DatabaseToJson_GV : MonoBehaviour
 
         foreach (string geneSetkey in geneSetKeys)
         {
-            output = "\"" + geneSetkey + "\" : [";
+            output = "\"" + JsonText(geneSetkey) + "\" : [";
             List<string> _list = new List<string>();
             foreach (string geneSet in geneSets[geneSetkey])
             {
-                string data = "{\"local_path\" : \"" + geneSet + "\"" + "}";
+                string data = "{\"local_path\" : \"" + JsonText(geneSet) + "\"" + "}";
                 _list.Add(data);
             }
 
@@ -472,8 +472,8 @@ public class DatabaseToJson_GV : MonoBehaviour
         else
         {
             output.Add("Type", "Json");
-            output.Add("Species", keywords[1]);
-            output.Add("GenomeSet", keywords[2]);
+            output.Add("Species", keywords.ElementAtOrDefault(1));
+            output.Add("GenomeSet", keywords.ElementAtOrDefault(2));
             output.Add("ExperimentMeta", key);
         }
 
@@ -513,6 +513,12 @@ public class DatabaseToJson_GV : MonoBehaviour
         return filesPaths;
     }
 
+    // A path as the text of a JSON string: its backslashes and quotes escaped
+    private string JsonText(string text)
+    {
+        return text.Replace("\\", "\\\\").Replace("\"", "\\\"");
+    }
+
     private void SaveJson(string json)
     {
         string filename = Version + ".json";
@@ -527,7 +533,7 @@ public class DatabaseToJson_GV : MonoBehaviour
         {
             Directory.CreateDirectory(dirPath);
         }
-        StreamWriter writer = new StreamWriter(filepath, true);
+        StreamWriter writer = new StreamWriter(filepath, false);
         writer.Write(text);
         writer.Close();
     }
