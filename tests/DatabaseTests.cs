@@ -241,6 +241,7 @@ namespace Genome3D.Tests
             int idle = 0;
             TestData.Until(host, () => (idle = api.RequestInProgress ? 0 : idle + 1) > 2);
             host.Run("click Canvas/Export");
+            host.Run("click Canvas/Export");
             Assert.Equal(DiseaseGenes(Path.Combine(Sample, "GeneDiseases.json")), DiseaseGenes(genes + "ExportDiseaseGeneJSON.json"));
         }
 

@@ -212,7 +212,7 @@ public class GeneDiseaseAPI_GV : SerializedMonoBehaviour
 
     public void SaveDiseaseGeneJSON()
     {
-        StreamWriter writer = new StreamWriter(Application.persistentDataPath + "/Genome Database/Human/GRCh38/Genes/ExportDiseaseGeneJSON.json", true);
+        StreamWriter writer = new StreamWriter(Application.persistentDataPath + "/Genome Database/Human/GRCh38/Genes/ExportDiseaseGeneJSON.json", false);
 
         writer.WriteLine("{");
         writer.WriteLine("\"DiseaseGenes\" : {");
