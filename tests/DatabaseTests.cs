@@ -197,11 +197,16 @@ namespace Genome3D.Tests
             // A blank line between rows of one chromosome
             File.WriteAllText(genes + ".bed", SampleText("Human/GRCh38/Genes/hg38_refGene.bed").Replace("\nchr1\t400000", "\n\nchr1\t400000"));
             File.WriteAllText(annotations + "CTCF.bed", SampleText("Human/GRCh38/Cells/GM12878/Annotations/CTCF.bed").Replace("\nchr1\t1000000", "\n\nchr1\t1000000"));
+            // A second cell type of the genome set
+            Directory.CreateDirectory(Database("Human/GRCh38/Cells/K562/Models/MDS"));
+            File.Copy(Database("Human/GRCh38/Cells/GM12878/Models/MDS/1.csv"), Database("Human/GRCh38/Cells/K562/Models/MDS/1.csv"));
 
             // The rebuild that RootManager_GV asks for: the end stage comes once genes and annotations are split
             PlayerPrefs.SetString("cache_reload_all", "true");
             host.Start("CacheManager (Demo)_GV");
             TestData.Until(host, () => Shown("Canvas/End"));
+            // The genome set's one gene file is split once, whatever its cell types
+            Assert.Equal(1, host.Find("CacheManager").GetComponent<CacheDatabase>().sequenceManager.file_count);
             foreach (string chromosome in new[] { "chr1", "chr2" })
                 Assert.Equal(SampleText("Human/GRCh38/Genes/hg38_refGene.bed").Split('\n').Where(line => line.StartsWith(chromosome + "\t")), File.ReadAllLines(genes + "/" + chromosome + ".bed"));
             Assert.Equal(new[] { "chr1\t300000\t320000", "chr1\t1000000\t1010000\t7" }, File.ReadAllLines(annotations + "CTCF/chr1.bed"));

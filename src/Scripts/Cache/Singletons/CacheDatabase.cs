@@ -288,7 +288,7 @@ public class CacheDatabase : MonoBehaviour {
 
                     if (Directory.Exists(url)) {
                         foreach (string file in Directory.GetFiles(url)) {
-                            if (Path.GetExtension(file) == ".bed") {
+                            if (Path.GetExtension(file) == ".bed" && !list.Contains(file)) {
                                 list.Add(file);
                                 this.LogSystem.Log(file);
                             }
