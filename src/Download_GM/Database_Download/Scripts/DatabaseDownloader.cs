@@ -22,7 +22,7 @@ public class DatabaseDownloader : MonoBehaviour
     [Header("Server URL")]
     public readonly string serverUrl = "https://genome-server.example/";
     public readonly string serverApiUrl = "https://genome-server.example/api/";
-    private string UrlDatabasesJson = "http://genome-server.example/api/databases/Databases.json";
+    private string UrlDatabasesJson = "https://genome-server.example/api/databases/Databases.json";
     
     [Header("Database Samples")]
     public TextAsset databasePartial_sample;
