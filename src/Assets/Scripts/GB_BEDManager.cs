@@ -331,8 +331,8 @@ public class GB_BEDManager : FileManager {
                               row.Add(fields);
                         res.Add(key, row);
                     }
-                    rowStart = charaNumber + 2; // next row starts at charaNumber + 1 (\n) + 1 (range)
                 }
+                rowStart = charaNumber + 2; // next row starts at charaNumber + 1 (\n) + 1 (range)
                 if (counter >= 200) {
                     counter = 0;
                     yield return null;
