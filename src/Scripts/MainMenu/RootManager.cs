@@ -44,6 +44,7 @@ public class RootManager : MonoBehaviour {
     public void DatabaseDownloadInitial() {
         if (!PlayerPrefs.HasKey("DownloadDefaultDB") || PlayerPrefs.GetString("DownloadDefaultDB") == "True") {
             PlayerPrefs.SetString("DownloadDefaultDB", "True");
+            StopAllCoroutines();
             StartCoroutine(LoadScene_enum(SceneName3));
         }
     }
