@@ -81,7 +81,7 @@ public class GB_FileBrowser : MonoBehaviour
 	}
 
 	public void PrecedentFolder(){
-		currentDirectory = Path.GetDirectoryName(currentDirectory);
+		currentDirectory = Path.GetDirectoryName(currentDirectory) ?? currentDirectory;
 		UpdateBrowser();
 	}
 

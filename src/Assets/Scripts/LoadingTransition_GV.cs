@@ -43,7 +43,7 @@ public class LoadingTransition_GV : MonoBehaviour
     private void StartTimer()
     {
         EnableTimer = true;
-        Timer = Time.time;
+        Timer = 0f;
     }
 
     private void EndTimer()

@@ -151,7 +151,7 @@ public class ServerAPI_GV : MonoBehaviour
 
         JsonData json = JsonMapper.ToObject(server_response_str);
 
-        if (json["access_token"] != null)
+        if (json.Keys.Contains("access_token") && json["access_token"] != null)
         {
             auth_token = json["access_token"].ToString();
             PlayerPrefs.SetString("auth_token", auth_token);
