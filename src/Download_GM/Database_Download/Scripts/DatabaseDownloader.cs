@@ -22,7 +22,7 @@ public class DatabaseDownloader : MonoBehaviour
     [Header("Server URL")]
     public readonly string serverUrl = "https://genome-server.example/";
     public readonly string serverApiUrl = "https://genome-server.example/api/";
-    private string UrlDatabasesJson = "http://genome-server.example/api/databases/Databases.json";
+    private string UrlDatabasesJson = "https://genome-server.example/api/databases/Databases.json";
     
     [Header("Database Samples")]
     public TextAsset databasePartial_sample;
@@ -101,6 +101,9 @@ public class DatabaseDownloader : MonoBehaviour
                 GetAvailableDatabaseSets();
                 DB_CancelBtn_action.GetComponent<Button>().interactable = false;
                 SectionDownloadProgress.SetActive(false);
+                SectionDatabaseSet.SetActive(true);
+                DB_DownloadBtn_action.SetActive(true);
+                DB_DownloadViewMoreBtn_action.SetActive(true);
                 DB_DownloadBtn_action.GetComponent<Button>().interactable = true;
                 DB_DownloadViewMoreBtn_action.GetComponent<Button>().interactable = true;
                 break;
@@ -245,7 +248,7 @@ public class DatabaseDownloader : MonoBehaviour
             int page = pages.Length - 1;
 
 
-            if (webRequest.isNetworkError) {
+            if (webRequest.result != UnityWebRequest.Result.Success) {
                 LogSystem.Log("Network Error : " + webRequest.error);
             }
             else {
@@ -317,7 +320,7 @@ public class DatabaseDownloader : MonoBehaviour
             DB_DownloadSubsetButtons.Clear();
         }
         else if (section == "DatabaseSet") {
-            foreach (Transform child in DB_DownloadSubsetButtons_container.transform) {
+            foreach (Transform child in DB_DownloadButtons_container.transform) {
                 Destroy(child.gameObject);
             }
             DB_DownloadButtons.Clear();
@@ -377,7 +380,7 @@ public class DatabaseDownloader : MonoBehaviour
             int page = pages.Length - 1;
 
 
-            if (webRequest.isNetworkError)
+            if (webRequest.result != UnityWebRequest.Result.Success)
             {
                 Debug.Log(pages[page] + ": Error: " + webRequest.error);
             }
@@ -449,7 +452,7 @@ public class DatabaseDownloader : MonoBehaviour
             string fullPath = database_path + databaseList[i];
 
             if (root_folder != "") {
-                urlPath = root_folder + urlPath;
+                urlPath = root_folder + "/" + urlPath.TrimStart('/');
             }
 
             LogSystem.Log("Saving File f: " + fullPath);
@@ -479,7 +482,7 @@ public class DatabaseDownloader : MonoBehaviour
             string localPath = database_path + urlPath;
 
             if (root_folder != "") {
-                urlPath = root_folder + urlPath;
+                urlPath = root_folder + "/" + urlPath.TrimStart('/');
             }
 
             LogSystem.Log("Saving File f: " + localPath);
@@ -502,7 +505,7 @@ public class DatabaseDownloader : MonoBehaviour
             string[] pages = uri.Split('/');
             int page = pages.Length - 1;
 
-            if (webRequest.isNetworkError) {
+            if (webRequest.result != UnityWebRequest.Result.Success) {
                 Debug.Log(pages[page] + ": Error: " + webRequest.error);
             }
             else {
