@@ -229,6 +229,18 @@ namespace Genome3D.Tests
             Assert.Empty(File.ReadAllLines(Bookmark));
             host.Run("click " + Bookmarks + "MainMenu/View All");
             Assert.True(host.Find(Bookmarks + "ViewBookmarks/NoData").activeSelf);
+
+            // Two saved since the list was read: the row chosen is deleted, the other kept
+            host.Run("click " + Bookmarks + "ViewBookmarks/Back");
+            SaveBookmark();
+            host.Run("click " + Bookmarks + "SavedBookmark/Back");
+            SaveBookmark();
+            host.Run("click " + Bookmarks + "SavedBookmark/Back");
+            string[] lines = File.ReadAllLines(Bookmark);
+            host.Run("click " + Bookmarks + "MainMenu/List");
+            host.Run("click " + Bookmarks + "MainMenu/Rows/Bookmark 0 (Button)");
+            host.Run("click " + Bookmarks + "MainMenu/Delete");
+            Assert.Equal(new[] { lines[1] }, File.ReadAllLines(Bookmark));
         }
 
         string[] Screenshots() => Directory.GetFiles(data.Folder + "/Screenshots");

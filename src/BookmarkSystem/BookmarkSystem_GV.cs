@@ -220,6 +220,7 @@ public class BookmarkSystem_GV : SerializedMonoBehaviour
             }
         }
         File.WriteAllLines(Filepath, lines);
+        DatabaseList = lines;
     }
 
     public void DeleteLinesFromFile(string strLineToDelete)
@@ -329,6 +330,7 @@ public class BookmarkSystem_GV : SerializedMonoBehaviour
         StreamWriter file = File.AppendText(Filepath);
         file.WriteLine(s);
         file.Close();
+        DatabaseList.Add(s);
     }
 
     public string TakeScreenshot()
@@ -422,8 +424,8 @@ public class BookmarkSystem_GV : SerializedMonoBehaviour
 
     public void DeleteBookmark_updateFile(int row)
     {
-        StreamWriter file = File.CreateText(Filepath);
         DatabaseList.RemoveAt(row);
+        StreamWriter file = File.CreateText(Filepath);
 
         for (int i = 0; i < DatabaseList.Count; i++)
         {
