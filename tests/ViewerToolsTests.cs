@@ -241,6 +241,15 @@ namespace Genome3D.Tests
             host.Run("click " + Bookmarks + "MainMenu/Rows/Bookmark 0 (Button)");
             host.Run("click " + Bookmarks + "MainMenu/Delete");
             Assert.Equal(new[] { lines[1] }, File.ReadAllLines(Bookmark));
+
+            // Saved where numbers take a decimal comma, a bookmark brings the user back to the same place
+            data.Culture("de-DE");
+            SaveBookmark();
+            host.Run("click " + Bookmarks + "SavedBookmark/Back");
+            host.Run("click " + Bookmarks + "MainMenu/View All");
+            host.Run("click " + Bookmarks + "ViewBookmarks/Items/Bookmark(Clone)#2/Load");
+            Viewer.WaitForModel(host, manager);
+            Assert.True(Vector3.Distance(position, manager.Player.GetPosition()) < 0.01f);
         }
 
         string[] Screenshots() => Directory.GetFiles(data.Folder + "/Screenshots");

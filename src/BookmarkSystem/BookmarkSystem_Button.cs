@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -31,11 +32,11 @@ public class BookmarkSystem_Button : MonoBehaviour
         Bookmark.ModelSet = genomeKey[4];
         Bookmark.Chromosome = genomeKey[5];
         Bookmark.Position = str[3];
-        Bookmark.PositionVector = new Vector3(float.Parse(position[0]), float.Parse(position[1]), float.Parse(position[2]));
+        Bookmark.PositionVector = new Vector3(float.Parse(position[0], CultureInfo.InvariantCulture), float.Parse(position[1], CultureInfo.InvariantCulture), float.Parse(position[2], CultureInfo.InvariantCulture));
         Bookmark.GenesEnabled = bool.Parse(str[4]);
         Bookmark.Annotations = str[5];
         Bookmark.BookmarkImage = str.Length > 6 ? str[6] : "";
-        Bookmark.Scale = str.Length > 7 ? float.Parse(str[7]) : BookmarkSystem.GenomeManager.GenomeScale;
+        Bookmark.Scale = str.Length > 7 ? float.Parse(str[7], CultureInfo.InvariantCulture) : BookmarkSystem.GenomeManager.GenomeScale;
 
         ID = Bookmark.BookmarkID;
         BookmarkID_text.text = ID;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Sirenix.OdinInspector;
@@ -169,10 +170,10 @@ public class BookmarkSystem_GV : SerializedMonoBehaviour
             BookmarkData.Chromosome = geneStr[5];
 
             string[] posStr = str[3].Split(',');
-            BookmarkData.PositionVector = new Vector3( float.Parse(posStr[0]), float.Parse(posStr[1]), float.Parse(posStr[2]));
+            BookmarkData.PositionVector = new Vector3( float.Parse(posStr[0], CultureInfo.InvariantCulture), float.Parse(posStr[1], CultureInfo.InvariantCulture), float.Parse(posStr[2], CultureInfo.InvariantCulture));
             BookmarkData.Position = str[3];
             print("SCALE "+str[7]);
-            BookmarkData.Scale = float.Parse(str[7]);
+            BookmarkData.Scale = float.Parse(str[7], CultureInfo.InvariantCulture);
 
             BookmarkData.GenesEnabled = bool.Parse(str[4]);
             BookmarkData.Annotations = str[5];
@@ -280,7 +281,7 @@ public class BookmarkSystem_GV : SerializedMonoBehaviour
         LogSystem.Instance.Log("<b>[BookmarkSystem_GV][TakeBookmark_enum][genomeKey] : </b> " + genomeKey);
 
         Vector3 playerPosition = Player.GetPosition();
-        string playerPosition_str = playerPosition.x + "," + playerPosition.y + "," + playerPosition.z;
+        string playerPosition_str = playerPosition.x.ToString(CultureInfo.InvariantCulture) + "," + playerPosition.y.ToString(CultureInfo.InvariantCulture) + "," + playerPosition.z.ToString(CultureInfo.InvariantCulture);
         LogSystem.Instance.Log("<b>[BookmarkSystem_GV][TakeBookmark_enum][playerPosition] : </b> " + playerPosition);
         yield return null;
 
@@ -293,7 +294,7 @@ public class BookmarkSystem_GV : SerializedMonoBehaviour
 
         LogSystem.Instance.Log("<b>[BookmarkSystem_GV][TakeBookmark_enum][bookmarkScreenshot] : </b> " + bookmarkScreenshot);
 
-        string bookmarkRecord = index + "|" + "Bookmark" + "|" + genomeKey + "|" + playerPosition_str + "|" + geneEnabled.ToString() + "|" + annotationsEnabled + "|" + bookmarkScreenshot + "| " + scale;
+        string bookmarkRecord = index + "|" + "Bookmark" + "|" + genomeKey + "|" + playerPosition_str + "|" + geneEnabled.ToString() + "|" + annotationsEnabled + "|" + bookmarkScreenshot + "| " + scale.ToString(CultureInfo.InvariantCulture);
 
         LogSystem.Instance.Log("<b>[BookmarkSystem_GV][TakeBookmark_enum][bookmarkRecord] : </b> " + bookmarkRecord);
 
@@ -476,7 +477,7 @@ public class BookmarkSystem_GV : SerializedMonoBehaviour
         var geneEnabled = GenomeManager.GeneVisuals.GenesEnabled;
 
         Vector3 playerPosition = this.GenomeManager.Player.transform.position;
-        string playerPosition_str = playerPosition.x + "," + playerPosition.y + "," + playerPosition.z;
+        string playerPosition_str = playerPosition.x.ToString(CultureInfo.InvariantCulture) + "," + playerPosition.y.ToString(CultureInfo.InvariantCulture) + "," + playerPosition.z.ToString(CultureInfo.InvariantCulture);
         string autoSaveState = bookmarkID + "|Bookmark|" + genomeKey + "|" + playerPosition_str + "|" + geneEnabled.ToString() + "|" + annotationsEnabled;
 
         PlayerPrefs.SetString("AutoSaveState", autoSaveState);
