@@ -215,7 +215,7 @@ public class BookmarkSystem_GV : SerializedMonoBehaviour
         List<string> lines = new List<string>();
         for (int i = 0; i < arrLine.Length; i++)
         {
-            if(!arrLine[i].Contains(s))
+            if(arrLine[i].Split('|')[0] != s)
             {
                 lines.Add(arrLine[i]);
             }
