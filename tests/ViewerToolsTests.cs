@@ -94,6 +94,9 @@ namespace Genome3D.Tests
             host.Run("select " + Position + "Chromosome 2.csv");
             foreach (char digit in "500000")
                 host.Run("click " + Position + "StartPad/" + digit);
+            // An end past chromosome 2's last base pair (1450000), though not past chromosome 1's, is not taken either
+            host.Run("type " + Position + "End 1500000");
+            Assert.False(host.Find(Position + "Search").GetComponent<Button>().interactable);
             host.Run("type " + Position + "End 300000");
             Assert.False(host.Find(Position + "Search").GetComponent<Button>().interactable);
 

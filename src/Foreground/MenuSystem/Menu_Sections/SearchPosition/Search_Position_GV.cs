@@ -1,5 +1,8 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Sirenix.OdinInspector;
@@ -82,6 +85,14 @@ public class Search_Position_GV : SerializedMonoBehaviour
     {
         MinPosition = 0;
         MaxPosition = GenomeManager.ModelVisuals.CurrentModel.GetComponent<Model_GV>().GetMaxPointBP();
+
+        // Another chromosome chosen in the list: the highest base pair of its model file (rows index,bp,x,y,z)
+        if (_Chromosome != GenomeSettings["Chromosome"])
+        {
+            Dictionary<string, string> settings = new Dictionary<string, string>(GenomeSettings) { ["Chromosome"] = _Chromosome };
+            MaxPosition = File.ReadLines(GenomeManager.Database.GetModelFile(settings, true)).Select(line => line.Split(',')).Where(values => values.Length == 5)
+                .Max(values => (int)float.Parse(values[1], NumberStyles.Float, CultureInfo.InvariantCulture));
+        }
     }
 
     private void SetupChromomosomeList()
@@ -139,6 +150,7 @@ public class Search_Position_GV : SerializedMonoBehaviour
     public void EnableSubmitBtnCheck()
     {
         GetInputData();
+        SetMinMaxPositions();
         int startPosVal = -1;
         int endPosVal = -1;
 
