@@ -154,13 +154,13 @@ public class Search_Position_GV : SerializedMonoBehaviour
         int startPosVal = -1;
         int endPosVal = -1;
 
-        if (_StartPosition != "")
+        if (!int.TryParse(_StartPosition, out startPosVal))
         {
-            startPosVal = int.Parse(_StartPosition);
+            startPosVal = -1;
         }
-        if (_EndPosition != "")
+        if (!int.TryParse(_EndPosition, out endPosVal))
         {
-            endPosVal = int.Parse(_EndPosition);
+            endPosVal = -1;
         }
 
         if (startPosVal >= MinPosition 
