@@ -292,6 +292,16 @@ namespace Genome3D.Tests
             Assert.Empty(host.Find(Shots + "ViewScreenshots/Images").transform.Cast<Transform>());
             host.Run("click " + Shots + "ViewScreenshots/Back");
             TakeScreenshot("key F2");
+
+            // The gallery opened again makes its thumbnails anew: the pictures of those it clears go with them
+            host.Run("click " + Shots + "MainMenu/View All");
+            host.Wait(0.2f);
+            Texture2D thumbnail = host.Find(Shots + "ViewScreenshots/Images/Screenshot 1/Picture").GetComponent<Image>().sprite.texture;
+            host.Run("click " + Shots + "ViewScreenshots/Back");
+            host.Run("click " + Shots + "MainMenu/View All");
+            host.Wait(0.2f);
+            Assert.True(thumbnail == null);
+            host.Run("click " + Shots + "ViewScreenshots/Back");
             host.Run("click " + Shots + "MainMenu/Delete All");
             Assert.Empty(Screenshots());
         }

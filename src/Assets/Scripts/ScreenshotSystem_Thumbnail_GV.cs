@@ -77,5 +77,14 @@ public class ScreenshotSystem_Thumbnail_GV : MonoBehaviour
         
     }
 
+    // The gallery clears its thumbnails by destroying them: the picture's texture goes with its thumbnail
+    void OnDestroy()
+    {
+        if (image.sprite != null)
+        {
+            Destroy(image.sprite.texture);
+        }
+    }
+
 
 }
