@@ -246,7 +246,7 @@ public class Search_Gene_GV : SerializedMonoBehaviour
     {
         for(int i=0;i<ItemsButtons_List.Count;i++)
         {
-            if(ItemsButtons_List[i].GetComponent<GeneSearch_Button>().key == key)
+            if(ItemsButtons_List[i].GetComponent<SearchGene_Button_GV>().key == key)
             {
                 ItemsButtons_List[i].GetComponent<UnityEngine.UI.Button>().interactable = true;
             }
