@@ -383,7 +383,7 @@ public class SearchGeneSystem_GV : SerializedMonoBehaviour
 
         for(int i = 0; i < (diseaseGenesList.Count); i++){
             string key = diseaseGenesList[i];
-            GameObject Gene_GO = GenomeManager.GeneVisuals.GenesCurrentDict[key];
+            GameObject Gene_GO = GenomeManager.GeneVisuals.GenesCurrentDict.GetValueOrDefault(key);
 
             if(Gene_GO != null){
                 gameObjects.Add(diseaseGenesList[i], Gene_GO);
