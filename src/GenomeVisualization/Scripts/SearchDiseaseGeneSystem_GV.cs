@@ -183,6 +183,7 @@ public class SearchDiseaseGeneSystem_GV : SerializedMonoBehaviour
     void EnableDiseaseGeneCheckpoint(List<string> diseaseGenesList)
     {
         int numToDisplay = 15;
+        diseaseGenesList = new List<string>(diseaseGenesList);
 
         if (diseaseGenesList.Count == 0)
         {          

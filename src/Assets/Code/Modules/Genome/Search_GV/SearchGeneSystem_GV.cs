@@ -354,6 +354,7 @@ public class SearchGeneSystem_GV : SerializedMonoBehaviour
 
     private void EnableDiseaseGeneCheckpoint(List<string> diseaseGenesList){
         int nChekpoints = 15;
+        diseaseGenesList = new List<string>(diseaseGenesList);
 
         if(diseaseGenesList.Count == 0){
             return;
