@@ -121,6 +121,7 @@ public class SearchDiseaseGeneSystem_GV : SerializedMonoBehaviour
             }
             else
             {
+                GenomeSettings = "";
                 EnableSection("DiseaseSearchDataNotExist");
             }
         }

@@ -176,6 +176,7 @@ public class SearchGeneSystem_GV : SerializedMonoBehaviour
                 EnableSection("DiseaseSearch");
             }
             else{
+                GenomeSettings = "";
                 EnableSection("DiseaseSearchDataNotExist");
             }
         
