@@ -24,7 +24,7 @@ public class DebugManager_GV : MonoBehaviour {
     }
 
     public void DebugText(string txt, bool enableTimestamp = true) {
-        string currentTime = " [ " + DateTime.Now.ToString() + " ] ";
+        string currentTime = enableTimestamp ? " [ " + DateTime.Now.ToString() + " ] " : "";
 
         debugText.text += "\n" + currentTime + " " + txt;
         return;
