@@ -94,6 +94,9 @@ namespace Genome3D.Tests
             host.Run("select " + Position + "Chromosome 2.csv");
             foreach (char digit in "500000")
                 host.Run("click " + Position + "StartPad/" + digit);
+            // An end past chromosome 2's last base pair (1450000), though not past chromosome 1's, is not taken either
+            host.Run("type " + Position + "End 1500000");
+            Assert.False(host.Find(Position + "Search").GetComponent<Button>().interactable);
             host.Run("type " + Position + "End 300000");
             Assert.False(host.Find(Position + "Search").GetComponent<Button>().interactable);
 
@@ -229,6 +232,27 @@ namespace Genome3D.Tests
             Assert.Empty(File.ReadAllLines(Bookmark));
             host.Run("click " + Bookmarks + "MainMenu/View All");
             Assert.True(host.Find(Bookmarks + "ViewBookmarks/NoData").activeSelf);
+
+            // Two saved since the list was read: the row chosen is deleted, the other kept
+            host.Run("click " + Bookmarks + "ViewBookmarks/Back");
+            SaveBookmark();
+            host.Run("click " + Bookmarks + "SavedBookmark/Back");
+            SaveBookmark();
+            host.Run("click " + Bookmarks + "SavedBookmark/Back");
+            string[] lines = File.ReadAllLines(Bookmark);
+            host.Run("click " + Bookmarks + "MainMenu/List");
+            host.Run("click " + Bookmarks + "MainMenu/Rows/Bookmark 0 (Button)");
+            host.Run("click " + Bookmarks + "MainMenu/Delete");
+            Assert.Equal(new[] { lines[1] }, File.ReadAllLines(Bookmark));
+
+            // Saved where numbers take a decimal comma, a bookmark brings the user back to the same place
+            data.Culture("de-DE");
+            SaveBookmark();
+            host.Run("click " + Bookmarks + "SavedBookmark/Back");
+            host.Run("click " + Bookmarks + "MainMenu/View All");
+            host.Run("click " + Bookmarks + "ViewBookmarks/Items/Bookmark(Clone)#2/Load");
+            Viewer.WaitForModel(host, manager);
+            Assert.True(Vector3.Distance(position, manager.Player.GetPosition()) < 0.01f);
         }
 
         string[] Screenshots() => Directory.GetFiles(data.Folder + "/Screenshots");
@@ -268,6 +292,16 @@ namespace Genome3D.Tests
             Assert.Empty(host.Find(Shots + "ViewScreenshots/Images").transform.Cast<Transform>());
             host.Run("click " + Shots + "ViewScreenshots/Back");
             TakeScreenshot("key F2");
+
+            // The gallery opened again makes its thumbnails anew: the pictures of those it clears go with them
+            host.Run("click " + Shots + "MainMenu/View All");
+            host.Wait(0.2f);
+            Texture2D thumbnail = host.Find(Shots + "ViewScreenshots/Images/Screenshot 1/Picture").GetComponent<Image>().sprite.texture;
+            host.Run("click " + Shots + "ViewScreenshots/Back");
+            host.Run("click " + Shots + "MainMenu/View All");
+            host.Wait(0.2f);
+            Assert.True(thumbnail == null);
+            host.Run("click " + Shots + "ViewScreenshots/Back");
             host.Run("click " + Shots + "MainMenu/Delete All");
             Assert.Empty(Screenshots());
         }

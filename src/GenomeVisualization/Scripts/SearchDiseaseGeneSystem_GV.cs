@@ -121,6 +121,7 @@ public class SearchDiseaseGeneSystem_GV : SerializedMonoBehaviour
             }
             else
             {
+                GenomeSettings = "";
                 EnableSection("DiseaseSearchDataNotExist");
             }
         }
@@ -183,6 +184,7 @@ public class SearchDiseaseGeneSystem_GV : SerializedMonoBehaviour
     void EnableDiseaseGeneCheckpoint(List<string> diseaseGenesList)
     {
         int numToDisplay = 15;
+        diseaseGenesList = new List<string>(diseaseGenesList);
 
         if (diseaseGenesList.Count == 0)
         {          

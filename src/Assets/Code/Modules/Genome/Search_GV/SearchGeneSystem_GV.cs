@@ -176,6 +176,7 @@ public class SearchGeneSystem_GV : SerializedMonoBehaviour
                 EnableSection("DiseaseSearch");
             }
             else{
+                GenomeSettings = "";
                 EnableSection("DiseaseSearchDataNotExist");
             }
         
@@ -354,6 +355,7 @@ public class SearchGeneSystem_GV : SerializedMonoBehaviour
 
     private void EnableDiseaseGeneCheckpoint(List<string> diseaseGenesList){
         int nChekpoints = 15;
+        diseaseGenesList = new List<string>(diseaseGenesList);
 
         if(diseaseGenesList.Count == 0){
             return;
@@ -383,7 +385,7 @@ public class SearchGeneSystem_GV : SerializedMonoBehaviour
 
         for(int i = 0; i < (diseaseGenesList.Count); i++){
             string key = diseaseGenesList[i];
-            GameObject Gene_GO = GenomeManager.GeneVisuals.GenesCurrentDict[key];
+            GameObject Gene_GO = GenomeManager.GeneVisuals.GenesCurrentDict.GetValueOrDefault(key);
 
             if(Gene_GO != null){
                 gameObjects.Add(diseaseGenesList[i], Gene_GO);
