@@ -227,7 +227,8 @@ namespace Genome3D.Tests
             Run("mouse 960 540", "mouse 960 540 down", "mouse 1060 540", "mouse 1160 640", "mouse 1160 640 up");
             Assert.Equal(camera.ScreenToWorldPoint(new Vector3(1160f, 640f, 10f)) - camera.ScreenToWorldPoint(new Vector3(960f, 540f, 10f)), Find("Draggable").position);
 
-            // Drawn again from the same file, its points once
+            // Drawn again from the same file, its points once, on a machine whose decimal separator is a comma too
+            data.Culture("de-DE");
             string model = data.Folder + "/Genome Database/Human/GRCh38/Cells/GM12878/Models/MDS/1.csv";
             Run("type Canvas/Model File " + model, "type Canvas/Model File " + model);
             Assert.Equal(40, host.Find("Model Line").GetComponent<LineRenderer>().positionCount);

@@ -53,10 +53,14 @@ namespace Genome3D.Tests
         [Fact]
         public void TheModelIsATubeThroughItsCsvPointsWithTheUserAtItsCentreAndItsConfidenceScore()
         {
+            // On a machine whose decimal separator is a comma, the CSV's points all the same (row 1,50000,1.755,0.250,0.959)
+            data.Culture("de-DE");
             manager = Viewer.Start(host);
             int points = File.ReadAllLines(Models + "1.csv").Length;
             GameObject model = manager.ModelVisuals.CurrentModel;
             Assert.Equal(points, model.GetComponent<Model_GV>().PointsCount);
+            float scale = manager.GetGenomeScale() * manager.GetGenomeScale();
+            Assert.True(Vector3.Distance(new Vector3(1.755f, 0.25f, 0.959f) * scale, model.GetComponent<Model_GV>().Points[1].Position) < 0.01f);
 
             // Rings of 5 vertices: one at each end, 10 along each inner stretch of the spline, one at its last point
             Mesh mesh = model.GetComponent<MeshFilter>().sharedMesh;

@@ -129,9 +129,9 @@ public class ModelVisuals_GV : MonoBehaviour
 
 			int index = Int32.Parse(values[0]);
 
-            float x = float.Parse(values[2]);
-            float y = float.Parse(values[3]);
-            float z = float.Parse(values[4]);
+            float x = float.Parse(values[2], System.Globalization.CultureInfo.InvariantCulture);
+            float y = float.Parse(values[3], System.Globalization.CultureInfo.InvariantCulture);
+            float z = float.Parse(values[4], System.Globalization.CultureInfo.InvariantCulture);
 
             Vector3 position = new Vector3(x, y, z);
 
@@ -140,7 +140,7 @@ public class ModelVisuals_GV : MonoBehaviour
                 position *= GenomeScale * GenomeScale;
             }
 
-            int bp = (int)float.Parse(values[1], System.Globalization.NumberStyles.Float);
+            int bp = (int)float.Parse(values[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture);
 
             DataPoint_GV dataPoint = new()
             {

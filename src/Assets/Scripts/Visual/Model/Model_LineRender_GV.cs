@@ -54,9 +54,9 @@ public class Model_LineRender_GV : MonoBehaviour
     {
         string[] values = line.Split(',');
 
-        float x = float.Parse(values[2]);
-        float y = float.Parse(values[3]);
-        float z = float.Parse(values[4]);
+        float x = float.Parse(values[2], System.Globalization.CultureInfo.InvariantCulture);
+        float y = float.Parse(values[3], System.Globalization.CultureInfo.InvariantCulture);
+        float z = float.Parse(values[4], System.Globalization.CultureInfo.InvariantCulture);
 
         Vector3 pointPosition = new Vector3(x, y, z);
         float scaleMultiplier = ModelScale;
