@@ -138,13 +138,23 @@ namespace Genome3D.Tests
         [Fact]
         public void BedRowsOfThreeFourAndFiveColumnsGiveTheSegmentsTheirNamesAndScores()
         {
+            // A set of 4 columns whose fourth is a name
+            string named = GenomeSet + "Cells/GM12878/Annotations/Named/";
+            Directory.CreateDirectory(named);
+            File.WriteAllText(named + "chr1.bed", "chr1\t20000\t80000\tpeakA\n");
             manager = Viewer.Start(host);
-            (string, float)[] Rows() => Segments("CTCF").Select(segment => segment.GetComponent<AnnotationVisuals_Element_GV>())
+            (string, float)[] Rows(string key = "CTCF") => Segments(key).Select(segment => segment.GetComponent<AnnotationVisuals_Element_GV>())
                 .OrderBy(row => row.Start).Select(row => (row.Name, row.Score)).ToArray();
 
             // chr1: a row of 3 columns (no name, score 1) and one of 4 (the fourth is the score)
             Viewer.EnableAnnotation(host, manager, "CTCF");
             Assert.Equal(new[] { ("---", 1f), ("7", 7f) }, Rows());
+
+            // A row of 4 whose fourth is a name (score 1), from the model's first stretch (bp 0-50000) into its second: rings of
+            // 5 vertices, at its start, at each tenth of the second stretch up to its end (0.6), and at its end
+            Viewer.EnableAnnotation(host, manager, "Named");
+            Assert.Equal(new[] { ("peakA", 1f) }, Rows("Named"));
+            Assert.Equal(5 * (1 + 7 + 1), Segments("Named").Single().GetComponent<MeshFilter>().sharedMesh.vertices.Length);
 
             // chr2: a row of 5 columns
             Viewer.Chromosome(host, manager, "2.csv");

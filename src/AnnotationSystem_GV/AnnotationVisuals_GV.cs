@@ -5,6 +5,7 @@ using System.Linq;
 using System.IO;
 using System.Threading.Tasks;
 using System;
+using System.Globalization;
 using Sirenix.OdinInspector;
 using Sirenix.Serialization;
 
@@ -894,12 +895,12 @@ public class AnnotationVisuals_GV : SerializedMonoBehaviour
 
             if (elements.Length >= 5)
             {
-                annotation.Score = float.Parse(elements[4]);
+                annotation.Score = float.Parse(elements[4], CultureInfo.InvariantCulture);
             }
 
-            if (elements.Length == 4)
+            if (elements.Length == 4 && float.TryParse(elements[3], NumberStyles.Float, CultureInfo.InvariantCulture, out float score))
             {
-                annotation.Score = float.Parse(elements[3]);
+                annotation.Score = score;
             }
 
             annotations.Add(annotation);

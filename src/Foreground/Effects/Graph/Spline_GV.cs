@@ -146,7 +146,7 @@ public class Spline_GV
                 {
 
                     float t = 1f / interpolateSteps * j;
-                    if (t > endT || t < startT)
+                    if (t > endT || (paddedLeft && t < startT))
                     {
                         continue;
                     }
