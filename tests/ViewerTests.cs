@@ -201,6 +201,48 @@ namespace Genome3D.Tests
         }
 
         [Fact]
+        public void AGeneOrAnnotationFileThatFailsToLoadDrawsNothingAndLoadsOnceMendedAndTwoSetsOfOneFileBothDraw()
+        {
+            // A header row the numbers can't be read from
+            string genes = GenomeSet + "Genes/hg38_refGene/chr1.bed";
+            string rows = File.ReadAllText(genes);
+            File.WriteAllText(genes, "#chrom\tstart\tend\tname\tscore\tstrand\n" + rows);
+            string bad = GenomeSet + "Cells/GM12878/Annotations/Bad/";
+            Directory.CreateDirectory(bad);
+            File.WriteAllText(bad + "chr1.bed", "#chrom\tstart\tend\nchr1\t100000\t200000\n");
+            manager = Viewer.Start(host);
+            Assert.False(manager.GeneVisuals.GenesEnabled);
+            OpenAnnotations();
+            host.Run("click " + Menu + "Annotations/Items/Bad/Off");
+            host.Wait(2f);
+            Assert.Equal(-1, manager.AnnotationVisuals.GetAnnotationKeyState("Bad"));
+
+            // A region kept shows no genes
+            host.Run("key Space");
+            Mouse(Viewer.ScreenPoint(host, manager, 800000), "down");
+            host.Run("mouse 0 0 up");
+            Assert.Equal(new[] { "1" }, manager.DataPanelManager.DataPanelsDatabase.Keys);
+            Assert.DoesNotContain("Exception", data.Log.ToString());
+
+            // Mended, both are drawn with the next load
+            File.WriteAllText(genes, rows);
+            File.WriteAllText(bad + "chr1.bed", "chr1\t100000\t200000\n");
+            Viewer.Chromosome(host, manager, "2.csv");
+            Viewer.Chromosome(host, manager, "1.csv");
+            TestData.Until(host, () => Genes(true).Length == 4 && manager.AnnotationVisuals.GetAnnotationKeyState("Bad") == 1);
+            Assert.Single(Segments("Bad"));
+
+            // Two sets enabled at once from one file
+            string file = GenomeSet + "Cells/GM12878/Annotations/H3K27ac/chr1.bed";
+            manager.AnnotationVisuals.EnableAnnotation("One", file);
+            manager.AnnotationVisuals.EnableAnnotation("Other", file);
+            TestData.Until(host, () => manager.AnnotationVisuals.GetAnnotationKeyState("Other") == 1);
+            Assert.Equal(3, Segments("One").Length);
+            Assert.Equal(3, Segments("Other").Length);
+            Assert.DoesNotContain("Exception", data.Log.ToString());
+        }
+
+        [Fact]
         public void HoveringTheModelHighlightsAWindowAroundThePointAndAClickKeepsIt()
         {
             manager = Viewer.Start(host);

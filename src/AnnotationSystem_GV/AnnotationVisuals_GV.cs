@@ -283,7 +283,7 @@ public class AnnotationVisuals_GV : SerializedMonoBehaviour
             {
 				Task loadTask = LoadAnnotationAsync(sourceFile);
 
-                yield return new WaitUntil(() => loadTask.IsCompleted == true);
+                yield return new WaitUntil(() => loadTask.IsCompleted == true && !CurrentAnnotationProcesses.Contains(sourceFile));
 
                 if (loadTask.IsFaulted)
                 {
@@ -295,6 +295,12 @@ public class AnnotationVisuals_GV : SerializedMonoBehaviour
 
 
             AnnotationSet_GV annotationSet = GetAnnotationSet(sourceFile);
+            if (annotationSet == null)
+            {
+                asyncPropEnableValue.Remove(annotationKey);
+                EnabledAnnotations[annotationKey].Processing = false;
+                yield break;
+            }
 
 
             Model_GV currentModel = this.GenomeManager.ModelVisuals.CurrentModel.GetComponent<Model_GV>();
@@ -306,6 +312,8 @@ public class AnnotationVisuals_GV : SerializedMonoBehaviour
 
                 if (currentModel == null)
                 {
+                    asyncPropEnableValue.Remove(annotationKey);
+                    EnabledAnnotations[annotationKey].Processing = false;
                     yield break;
                 }
             }
@@ -405,28 +413,34 @@ public class AnnotationVisuals_GV : SerializedMonoBehaviour
 			return;
 		}
 		CurrentAnnotationProcesses.Add(file);
-        string data;
-		using (StreamReader reader = File.OpenText(file))
-        {
-			string content = await reader.ReadToEndAsync();
+		try
+		{
+            string data;
+			using (StreamReader reader = File.OpenText(file))
+            {
+				string content = await reader.ReadToEndAsync();
 
-            data = content;
-        }
+                data = content;
+            }
 		
-		if (data != null)
-		{
-			AnnotationSet_GV annotationSet = new AnnotationSet_GV();
-			annotationSet.SourceFile = file;
-            List<Annotation_GV> annotations = await Task.Run(()=>ParseAnnotation(data));
-            annotationSet.Annotations = annotations;
+			if (data != null)
+			{
+				AnnotationSet_GV annotationSet = new AnnotationSet_GV();
+				annotationSet.SourceFile = file;
+                List<Annotation_GV> annotations = await Task.Run(()=>ParseAnnotation(data));
+                annotationSet.Annotations = annotations;
 
-            annotationData.Add(file, annotationSet);
+                annotationData.Add(file, annotationSet);
+			}
+			else
+			{
+				Debug.LogError($"File path {file} not found.");
+			} 
 		}
-		else
+		finally
 		{
-			Debug.LogError($"File path {file} not found.");
-		} 
-		CurrentAnnotationProcesses.Remove(file);
+			CurrentAnnotationProcesses.Remove(file);
+		}
     }
 
 	/// <summary>

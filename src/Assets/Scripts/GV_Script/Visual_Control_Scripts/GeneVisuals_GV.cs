@@ -289,7 +289,7 @@ public class GeneVisuals_GV : SerializedMonoBehaviour
 				{
 					//Extract Data From File
 					Task loadTask = ExtractDataFromFile(sourceFile);
-					yield return new WaitUntil(() => loadTask.IsCompleted);
+					yield return new WaitUntil(() => loadTask.IsCompleted && !CurrentGeneProcesses.Contains(sourceFile));
 					if (loadTask.IsFaulted)
 					{
 						Debug.LogError(string.Format("Load task {0} failed during loading.", sourceFile));
@@ -298,6 +298,12 @@ public class GeneVisuals_GV : SerializedMonoBehaviour
 
 				//Get the genome set
 				GeneSet_GV geneSet = GetGeneSet(sourceFile);
+				if (geneSet == null)
+				{
+					asyncPropEnableValue.Remove(sourceFile);
+					GenesEnabled = false;
+					yield break;
+				}
 
 				// Get the current GenomeVisual
 				Model_GV genomeModel = GenomeManager.ModelVisuals.GetCurrentModel_Model();
@@ -309,6 +315,8 @@ public class GeneVisuals_GV : SerializedMonoBehaviour
 					if (genomeModel == null)
 					{
 						Debug.LogError("Model not yet loaded for gene " + sourceFile);
+						asyncPropEnableValue.Remove(sourceFile);
+						GenesEnabled = false;
 						yield break;
 					}
 				}
@@ -674,29 +682,34 @@ public class GeneVisuals_GV : SerializedMonoBehaviour
 		{
 			float v = Time.time;
 			CurrentGeneProcesses.Add(source);
-			string data = "";
-
-			using (StreamReader reader = File.OpenText(source))
+			try
 			{
-				string fileContents = await reader.ReadToEndAsync();
-				data = fileContents;
-			}
+				string data = "";
 
-			if (data != null)
-			{
-				GeneSet_GV geneSet = new GeneSet_GV();
-				geneSet.SourceFile = source;
-				List<Gene_GV> l = await Task.Run(() => ParseGene(data));
-				geneSet.Genes = l;
-				geneData.Add(source, geneSet);
-				await Task.Run(() => RemoveDuplicateGenes(geneData));
-			}
-			else
-			{
-				Debug.LogError(string.Format("File path {0} not found.", source));
-			}
+				using (StreamReader reader = File.OpenText(source))
+				{
+					string fileContents = await reader.ReadToEndAsync();
+					data = fileContents;
+				}
 
-			CurrentGeneProcesses.Remove(source);
+				if (data != null)
+				{
+					GeneSet_GV geneSet = new GeneSet_GV();
+					geneSet.SourceFile = source;
+					List<Gene_GV> l = await Task.Run(() => ParseGene(data));
+					geneSet.Genes = l;
+					geneData.Add(source, geneSet);
+					await Task.Run(() => RemoveDuplicateGenes(geneData));
+				}
+				else
+				{
+					Debug.LogError(string.Format("File path {0} not found.", source));
+				}
+			}
+			finally
+			{
+				CurrentGeneProcesses.Remove(source);
+			}
 			Debug.Log("TIME TAKEN FOR DATA PARSING AND STUFF: " + (Time.time - v));
 		}
 	}
