@@ -271,6 +271,17 @@ namespace Genome3D.Tests
             Assert.Null(hover.GetComponent<MeshFilter>().sharedMesh);
             Assert.False(manager.Interaction.HoverObj.activeSelf);
 
+            // Each frame's hover mesh goes with the next one, and the last as the pointer leaves; the kept region keeps its own
+            Mouse(point);
+            Mesh first = hover.GetComponent<MeshFilter>().sharedMesh;
+            host.Wait(0.05f);
+            Mesh last = hover.GetComponent<MeshFilter>().sharedMesh;
+            host.Run("mouse 0 0");
+            host.Wait(0.05f);
+            Assert.True(first == null && last == null);
+            Mesh kept = record.HoverMesh.GetComponent<MeshFilter>().sharedMesh;
+            Assert.True(kept != null && kept.vertices.Length > 0);
+
             // Another click while the panel shows keeps that region too
             Mouse(point, "down");
             host.Run("mouse 0 0 up");

@@ -103,6 +103,7 @@ public class HoverMeshManager_GV : MonoBehaviour
     public void DisableHoverEffect()
     {
         IsHovering = false;
+        Destroy(HoverMeshObj.GetComponent<MeshFilter>().sharedMesh);
         HoverMeshObj.GetComponent<MeshFilter>().sharedMesh = null;
     }
 
@@ -164,6 +165,7 @@ public class HoverMeshManager_GV : MonoBehaviour
         mesh.triangles = newTriangles.ToArray();
 
         touched = segment;
+        Destroy(HoverMeshObj.GetComponent<MeshFilter>().sharedMesh);
         HoverMeshObj.GetComponent<MeshFilter>().sharedMesh = mesh;
         HoverMeshObj.GetComponent<HoverMesh_GV>().Setup(bp_Start, bp_End);
         HoverMeshObj.GetComponent<HoverMesh_GV>().SetInteractionPoint(position);

@@ -74,6 +74,8 @@ public class Interaction_GV : MonoBehaviour
         //Set it be selected region
         cloneHoverObj_Main.GetComponent<HoverMesh_GV>().HoverType = "Hover";
         GameObject cloneHoverObj = Instantiate(cloneHoverObj_Main);
+        // The kept region takes the hover mesh; the next hover makes a new one
+        cloneHoverObj_Main.GetComponent<MeshFilter>().sharedMesh = null;
 
 
         Vector3 userPosition = GenomeManager.Player.GetPosition();
@@ -146,7 +148,7 @@ public class Interaction_GV : MonoBehaviour
         // scan all vertices to find nearest
         foreach (Vector3 vertex in mesh.vertices)
         {
-            float distSqr = Vector3.Distance(vertex, point);
+            float distSqr = Vector3.Distance(meshObj.transform.TransformPoint(vertex), point);
             if (distSqr < minDistanceSqr)
             {
 
@@ -155,7 +157,7 @@ public class Interaction_GV : MonoBehaviour
             }
         }
 
-        return nearestVertex;
+        return meshObj.transform.TransformPoint(nearestVertex);
     }
 
 
