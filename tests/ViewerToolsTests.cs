@@ -60,8 +60,13 @@ namespace Genome3D.Tests
             host.Wait(0.2f);
             Assert.Equal(new[] { "ISG15" }, Rows(Gene + "Results"));
             float before = DistanceTo(1500000, 1600000);
+            GameObject controller = host.Find("Player/Screen/Controller");
             host.Run("click " + Gene + "Results/ISG15 (Button)");
+            // The keys and mouse don't move the user while the flight does
+            TestData.Until(host, () => manager.Player.MovingPlayer);
+            Assert.False(controller.activeSelf);
             WaitForSearch();
+            Assert.True(controller.activeSelf);
             Assert.Equal(("SearchPosition", 1500000, 1600000), (Kept("1").Type, Kept("1").BasePair_Start, Kept("1").BasePair_End));
             Assert.True(before > 20f && DistanceTo(1500000, 1600000) < 5f);
 

@@ -264,6 +264,7 @@ public class Player_GV : MonoBehaviour
         CurrentObj.transform.Find("Controller").gameObject.SetActive(false);
 
         MoveToPosition(GenomeManager.Player.gameObject, targetPos, 1.5f);
+        yield return new WaitWhile(() => MovingPlayer);
 
         CurrentObj.transform.Find("Controller").gameObject.SetActive(true);
     }
