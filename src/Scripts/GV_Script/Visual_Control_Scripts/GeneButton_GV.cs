@@ -15,5 +15,9 @@ public class GeneButton_GV : MonoBehaviour
         {
 			textObj.GetComponent<Text>().text = "off";
         }
+		else if(textObj.GetComponent<Text>().text == "off")
+        {
+			textObj.GetComponent<Text>().text = "on";
+        }
 	}
 }

@@ -327,8 +327,7 @@ public class DataPanel_Panel_GV : SerializedMonoBehaviour
             points[index] = new Vector2(endPosition, 0);
             points[index+1] = new Vector2(endPosition, 0);
 
-            dataPoints.Add(points[index]);
-            dataPoints.Add(points[index+1]);
+            dataPoints.AddRange(points);
         }
 
         return dataPoints;

@@ -89,7 +89,7 @@ public class DataPanel_System_GV : SerializedMonoBehaviour
         LoadSection("DataPanels");
 
         if(DataPanels.Count > 0) {
-            string lastKey = DataPanels.Keys.Last();
+            string lastKey = DataPanels.Keys.OrderBy(int.Parse).Last();
             if(DataPanels[lastKey].GetComponent<DataPanel_Panel_GV>().Type == "Hover") {
                 Delete(lastKey);
             }

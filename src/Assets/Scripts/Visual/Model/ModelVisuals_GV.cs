@@ -729,7 +729,7 @@ public class ModelVisuals_GV : MonoBehaviour
 
     public GameObject GetCurrentModel_Object()
     {
-        return gameObject;
+        return CurrentModel;
 
     }
     public string GetCurrentModel_File()

@@ -14,5 +14,9 @@ public class GV_GeneButton : MonoBehaviour
         {
             textObj.GetComponent<Text>().text = "off";
         }
+        else if (textObj.GetComponent<Text>().text == "off")
+        {
+            textObj.GetComponent<Text>().text = "on";
+        }
     }
 }
