@@ -53,10 +53,14 @@ namespace Genome3D.Tests
         [Fact]
         public void TheModelIsATubeThroughItsCsvPointsWithTheUserAtItsCentreAndItsConfidenceScore()
         {
+            // On a machine whose decimal separator is a comma, the CSV's points all the same (row 1,50000,1.755,0.250,0.959)
+            data.Culture("de-DE");
             manager = Viewer.Start(host);
             int points = File.ReadAllLines(Models + "1.csv").Length;
             GameObject model = manager.ModelVisuals.CurrentModel;
             Assert.Equal(points, model.GetComponent<Model_GV>().PointsCount);
+            float scale = manager.GetGenomeScale() * manager.GetGenomeScale();
+            Assert.True(Vector3.Distance(new Vector3(1.755f, 0.25f, 0.959f) * scale, model.GetComponent<Model_GV>().Points[1].Position) < 0.01f);
 
             // Rings of 5 vertices: one at each end, 10 along each inner stretch of the spline, one at its last point
             Mesh mesh = model.GetComponent<MeshFilter>().sharedMesh;
@@ -134,13 +138,23 @@ namespace Genome3D.Tests
         [Fact]
         public void BedRowsOfThreeFourAndFiveColumnsGiveTheSegmentsTheirNamesAndScores()
         {
+            // A set of 4 columns whose fourth is a name
+            string named = GenomeSet + "Cells/GM12878/Annotations/Named/";
+            Directory.CreateDirectory(named);
+            File.WriteAllText(named + "chr1.bed", "chr1\t20000\t80000\tpeakA\n");
             manager = Viewer.Start(host);
-            (string, float)[] Rows() => Segments("CTCF").Select(segment => segment.GetComponent<AnnotationVisuals_Element_GV>())
+            (string, float)[] Rows(string key = "CTCF") => Segments(key).Select(segment => segment.GetComponent<AnnotationVisuals_Element_GV>())
                 .OrderBy(row => row.Start).Select(row => (row.Name, row.Score)).ToArray();
 
             // chr1: a row of 3 columns (no name, score 1) and one of 4 (the fourth is the score)
             Viewer.EnableAnnotation(host, manager, "CTCF");
             Assert.Equal(new[] { ("---", 1f), ("7", 7f) }, Rows());
+
+            // A row of 4 whose fourth is a name (score 1), from the model's first stretch (bp 0-50000) into its second: rings of
+            // 5 vertices, at its start, at each tenth of the second stretch up to its end (0.6), and at its end
+            Viewer.EnableAnnotation(host, manager, "Named");
+            Assert.Equal(new[] { ("peakA", 1f) }, Rows("Named"));
+            Assert.Equal(5 * (1 + 7 + 1), Segments("Named").Single().GetComponent<MeshFilter>().sharedMesh.vertices.Length);
 
             // chr2: a row of 5 columns
             Viewer.Chromosome(host, manager, "2.csv");
@@ -187,6 +201,48 @@ namespace Genome3D.Tests
         }
 
         [Fact]
+        public void AGeneOrAnnotationFileThatFailsToLoadDrawsNothingAndLoadsOnceMendedAndTwoSetsOfOneFileBothDraw()
+        {
+            // A header row the numbers can't be read from
+            string genes = GenomeSet + "Genes/hg38_refGene/chr1.bed";
+            string rows = File.ReadAllText(genes);
+            File.WriteAllText(genes, "#chrom\tstart\tend\tname\tscore\tstrand\n" + rows);
+            string bad = GenomeSet + "Cells/GM12878/Annotations/Bad/";
+            Directory.CreateDirectory(bad);
+            File.WriteAllText(bad + "chr1.bed", "#chrom\tstart\tend\nchr1\t100000\t200000\n");
+            manager = Viewer.Start(host);
+            Assert.False(manager.GeneVisuals.GenesEnabled);
+            OpenAnnotations();
+            host.Run("click " + Menu + "Annotations/Items/Bad/Off");
+            host.Wait(2f);
+            Assert.Equal(-1, manager.AnnotationVisuals.GetAnnotationKeyState("Bad"));
+
+            // A region kept shows no genes
+            host.Run("key Space");
+            Mouse(Viewer.ScreenPoint(host, manager, 800000), "down");
+            host.Run("mouse 0 0 up");
+            Assert.Equal(new[] { "1" }, manager.DataPanelManager.DataPanelsDatabase.Keys);
+            Assert.DoesNotContain("Exception", data.Log.ToString());
+
+            // Mended, both are drawn with the next load
+            File.WriteAllText(genes, rows);
+            File.WriteAllText(bad + "chr1.bed", "chr1\t100000\t200000\n");
+            Viewer.Chromosome(host, manager, "2.csv");
+            Viewer.Chromosome(host, manager, "1.csv");
+            TestData.Until(host, () => Genes(true).Length == 4 && manager.AnnotationVisuals.GetAnnotationKeyState("Bad") == 1);
+            Assert.Single(Segments("Bad"));
+
+            // Two sets enabled at once from one file
+            string file = GenomeSet + "Cells/GM12878/Annotations/H3K27ac/chr1.bed";
+            manager.AnnotationVisuals.EnableAnnotation("One", file);
+            manager.AnnotationVisuals.EnableAnnotation("Other", file);
+            TestData.Until(host, () => manager.AnnotationVisuals.GetAnnotationKeyState("Other") == 1);
+            Assert.Equal(3, Segments("One").Length);
+            Assert.Equal(3, Segments("Other").Length);
+            Assert.DoesNotContain("Exception", data.Log.ToString());
+        }
+
+        [Fact]
         public void HoveringTheModelHighlightsAWindowAroundThePointAndAClickKeepsIt()
         {
             manager = Viewer.Start(host);
@@ -214,6 +270,17 @@ namespace Genome3D.Tests
             host.Run("mouse 0 0");
             Assert.Null(hover.GetComponent<MeshFilter>().sharedMesh);
             Assert.False(manager.Interaction.HoverObj.activeSelf);
+
+            // Each frame's hover mesh goes with the next one, and the last as the pointer leaves; the kept region keeps its own
+            Mouse(point);
+            Mesh first = hover.GetComponent<MeshFilter>().sharedMesh;
+            host.Wait(0.05f);
+            Mesh last = hover.GetComponent<MeshFilter>().sharedMesh;
+            host.Run("mouse 0 0");
+            host.Wait(0.05f);
+            Assert.True(first == null && last == null);
+            Mesh kept = record.HoverMesh.GetComponent<MeshFilter>().sharedMesh;
+            Assert.True(kept != null && kept.vertices.Length > 0);
 
             // Another click while the panel shows keeps that region too
             Mouse(point, "down");
