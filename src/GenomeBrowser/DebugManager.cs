@@ -27,7 +27,7 @@ namespace GenomeBrowser
         public void DebugText(string txt, bool enableTimestamp = true)
         {
             DateTime currentDateTime = DateTime.Now;
-            string timeStamp = " [ " + currentDateTime.ToString() + " ] ";
+            string timeStamp = enableTimestamp ? " [ " + currentDateTime.ToString() + " ] " : "";
             debugText.text += "\n" + timeStamp + " " + txt;
         }
 
