@@ -144,8 +144,7 @@ public class DatabaseDownloader : MonoBehaviour
         mode = DatabaseDownloader.Mode.Downloading;
 
         SetPhase("Download_DatabaseSet");
-        var local_path = DB_DownloadBtn_selected.GetComponent<DB_DownloadButton>().local_path;
-        DownloadDatabase(local_path, "DatabaseSet");
+        DownloadDatabase(DB_DownloadBtn_selected.GetComponent<DB_DownloadButton>().local_path, "DatabaseSet");
     }
 
     public void DownloadSelectedDatabaseSet()
@@ -153,8 +152,7 @@ public class DatabaseDownloader : MonoBehaviour
         mode = DatabaseDownloader.Mode.Downloading;
 
         SetPhase("Download_DatabaseSet");
-        var local_path = DB_DownloadBtn_selected.GetComponent<DB_DownloadButton>().local_path;
-        DownloadDatabase(local_path, "DatabaseSet");
+        DownloadDatabase(DB_DownloadBtn_selected.GetComponent<DB_DownloadButton>().local_path, "DatabaseSet");
     }
 
     public void DownloadSelectedDatabaseSubset()
@@ -448,17 +446,17 @@ public class DatabaseDownloader : MonoBehaviour
 
         // Iterate through the full database list and download
         for (int i = 0; i < databaseList.Count; i++) {
-            string urlPath = databaseList[i];
+            string localPath = databaseList[i];
             string fullPath = database_path + databaseList[i];
 
             if (root_folder != "") {
-                urlPath = root_folder + "/" + urlPath.TrimStart('/');
+                localPath = root_folder + "/" + localPath.TrimStart('/');
             }
 
             LogSystem.Log("Saving File f: " + fullPath);
-            LogSystem.Log("Saving File t: " + urlPath);
+            LogSystem.Log("Saving File t: " + localPath);
 
-            StartCoroutine(DownloadFile_enum(i, count, urlPath, fullPath));
+            StartCoroutine(DownloadFile_enum(i, count, localPath, fullPath));
         }
     }
 
@@ -478,16 +476,16 @@ public class DatabaseDownloader : MonoBehaviour
         
         // Iterate through the database list and download
         for (int i = 0; i < jsonMap["Database"].Count; i++) {
-            string urlPath = jsonMap["Database"][i]["local_path"].ToString();
-            string localPath = database_path + urlPath;
+            string localPath = jsonMap["Database"][i]["local_path"].ToString();
+            string fullPath = database_path + localPath;
 
             if (root_folder != "") {
-                urlPath = root_folder + "/" + urlPath.TrimStart('/');
+                localPath = root_folder + "/" + localPath.TrimStart('/');
             }
 
-            LogSystem.Log("Saving File f: " + localPath);
-            LogSystem.Log("Saving File t: " + urlPath);
-            StartCoroutine(DownloadFile_enum(i, count, urlPath, localPath));
+            LogSystem.Log("Saving File f: " + fullPath);
+            LogSystem.Log("Saving File t: " + localPath);
+            StartCoroutine(DownloadFile_enum(i, count, localPath, fullPath));
         }
        
     }
@@ -497,12 +495,11 @@ public class DatabaseDownloader : MonoBehaviour
     {
         yield return null;
 
-        string uri = fullPath;
         using (UnityEngine.Networking.UnityWebRequest webRequest = UnityEngine.Networking.UnityWebRequest.Get(fullPath)) {
             // Request and wait for the desired page.
             yield return webRequest.SendWebRequest();
 
-            string[] pages = uri.Split('/');
+            string[] pages = fullPath.Split('/');
             int page = pages.Length - 1;
 
             if (webRequest.result != UnityWebRequest.Result.Success) {
@@ -516,8 +513,7 @@ public class DatabaseDownloader : MonoBehaviour
 
             ProgressBarElement.SetHeading("Downloading database ...");
             ProgressBarElement.SetDetail(local_path ?? "");
-            float pecentage = (countDownloaded+1) / (float)(count);
-            ProgressBarElement.SetPercentage(pecentage);
+            ProgressBarElement.SetPercentage((countDownloaded+1) / (float)(count));
             
             ProgressBarElement.SetFraction((countDownloaded + 1).ToString() + " / " + count.ToString());
 
@@ -546,8 +542,7 @@ public class DatabaseDownloader : MonoBehaviour
 
     private void SaveFile(string path, string txt)
     {
-        string uri = path;
-        string full = Path.GetFullPath(Path.Combine(Application.persistentDataPath + "/" + uri));
+        string full = Path.GetFullPath(Path.Combine(Application.persistentDataPath + "/" + path));
 
         if (!IsInsideFolder(Application.persistentDataPath, full)) {
             LogSystem.Log("Skipping file outside data folder: " + path);

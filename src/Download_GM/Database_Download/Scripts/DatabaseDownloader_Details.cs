@@ -27,8 +27,7 @@ public class DatabaseDownloader_Details : MonoBehaviour
 
     public void LoadSelectedDatabaseDetails()
     {
-        var local_path = DatabaseDownloader.DB_DownloadBtn_selected.GetComponent<DB_DownloadButton>().local_path;
-        GetAvailableDatabaseDetails(local_path);
+        GetAvailableDatabaseDetails(DatabaseDownloader.DB_DownloadBtn_selected.GetComponent<DB_DownloadButton>().local_path);
     }
 
 
