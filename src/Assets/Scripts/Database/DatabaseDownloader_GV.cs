@@ -193,8 +193,6 @@ public class DatabaseDownloader_GV : MonoBehaviour
             if (root_folder != "")
                 local_path = root_folder + "/" + local_path.TrimStart('/');
 
-            string uri = url;
-
             LogSystem.Log("Saving File f: " + url);
             LogSystem.Log("Saving File t: " + local_path);
 
@@ -202,7 +200,7 @@ public class DatabaseDownloader_GV : MonoBehaviour
             {
                 yield return webRequest.SendWebRequest();
 
-                string[] pages = uri.Split('/');
+                string[] pages = url.Split('/');
                 int page = pages.Length - 1;
                 if (webRequest.result != UnityWebRequest.Result.Success)
                 {
@@ -216,8 +214,7 @@ public class DatabaseDownloader_GV : MonoBehaviour
 
                 ProgressBarElement.SetHeading("Downloading database ...");
                 ProgressBarElement.SetDetail(data["Database"][i]["full_path"].ToString()??"");
-                float percentage = (float)(i+1) / (float)data["Database"].Count;
-                ProgressBarElement.SetPercentage(percentage);
+                ProgressBarElement.SetPercentage((float)(i+1) / data["Database"].Count);
                 ProgressBarElement.SetFraction((i + 1).ToString() + " / " + data["Database"].Count.ToString());
 
                 if (i + 1 == data["Database"].Count)
@@ -297,14 +294,12 @@ public class DatabaseDownloader_GV : MonoBehaviour
             string url = data["Database"][i]["full_path"].ToString();
             string local_path = data["Database"][i]["local_path"].ToString();
 
-            string uri = url;
-
             using (UnityWebRequest webRequest = UnityWebRequest.Get(url))
             {
                 // Request and wait for the desired page.
                 yield return webRequest.SendWebRequest();
 
-                string[] pages = uri.Split('/');
+                string[] pages = url.Split('/');
                 int page = pages.Length - 1;
                 if (webRequest.result != UnityWebRequest.Result.Success)
                 {
@@ -328,8 +323,7 @@ public class DatabaseDownloader_GV : MonoBehaviour
 
     void SaveFile(string path, string txt)
     {
-        string fp = path;
-        string dataPath = Path.Combine(Application.persistentDataPath + '/' + fp);
+        string dataPath = Path.Combine(Application.persistentDataPath + '/' + path);
         string directoryPath = Path.Combine(Application.persistentDataPath + '/' + Path.GetDirectoryName(path));
         print("dataPath : " + dataPath);
         if (!IsInsidePersistentDataPath(dataPath))
