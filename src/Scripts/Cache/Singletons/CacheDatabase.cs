@@ -247,10 +247,10 @@ public class CacheDatabase : MonoBehaviour {
 
         foreach (string orgName in this.modelDB.database.Keys) {
             foreach (string gsName in this.modelDB.database[orgName].genomeSets.Keys) {
-                string url = this.databaseDirectory + "/" + orgName + "/" + gsName + "/" + "Genes";
+                string folder = this.databaseDirectory + "/" + orgName + "/" + gsName + "/" + "Genes";
 
-                if (Directory.Exists(url)) {
-                    foreach (string directory in Directory.GetDirectories(url)) {
+                if (Directory.Exists(folder)) {
+                    foreach (string directory in Directory.GetDirectories(folder)) {
                         foreach (string file in Directory.GetFiles(directory)) {
 
                             list.Add(file);
@@ -283,11 +283,11 @@ public class CacheDatabase : MonoBehaviour {
         foreach (string orgName in this.modelDB.database.Keys) {
             foreach (string gsName in this.modelDB.database[orgName].genomeSets.Keys) {
                 foreach (string cName in this.modelDB.database[orgName].genomeSets[gsName].cellTypes.Keys) {
-                    string url = this.databaseDirectory + "/" + orgName + "/" + gsName + "/" + "Genes";
-                    this.LogSystem.Log("<color=#000000><b>" + url + "</b></color>");
+                    string folder = this.databaseDirectory + "/" + orgName + "/" + gsName + "/" + "Genes";
+                    this.LogSystem.Log("<color=#000000><b>" + folder + "</b></color>");
 
-                    if (Directory.Exists(url)) {
-                        foreach (string file in Directory.GetFiles(url)) {
+                    if (Directory.Exists(folder)) {
+                        foreach (string file in Directory.GetFiles(folder)) {
                             if (Path.GetExtension(file) == ".bed" && !list.Contains(file)) {
                                 list.Add(file);
                                 this.LogSystem.Log(file);
@@ -360,9 +360,9 @@ public class CacheDatabase : MonoBehaviour {
             foreach (string gsName in this.modelDB.database[orgName].genomeSets.Keys) {
                 foreach (string cName in this.modelDB.database[orgName].genomeSets[gsName].cellTypes.Keys) {
 
-                    string url = this.databaseDirectory + "/" + orgName + "/" + gsName + "/Cells/" + cName + "/" + "Annotations";
-                    if (Directory.Exists(url)) {
-                        foreach (string directory in Directory.GetDirectories(url)) {
+                    string folder = this.databaseDirectory + "/" + orgName + "/" + gsName + "/Cells/" + cName + "/" + "Annotations";
+                    if (Directory.Exists(folder)) {
+                        foreach (string directory in Directory.GetDirectories(folder)) {
                             foreach (string file in Directory.GetFiles(directory)) {
 
                                 list.Add(file);
@@ -394,11 +394,11 @@ public class CacheDatabase : MonoBehaviour {
         foreach (string orgName in this.modelDB.database.Keys) {
             foreach (string gsName in this.modelDB.database[orgName].genomeSets.Keys) {
                 foreach (string cName in this.modelDB.database[orgName].genomeSets[gsName].cellTypes.Keys) {
-                    string url = this.databaseDirectory + "/" + orgName + "/" + gsName + "/Cells/" + cName + "/" + "Annotations";
-                    this.LogSystem.Log("<color=#000000><b>" + url + "</b></color>");
+                    string folder = this.databaseDirectory + "/" + orgName + "/" + gsName + "/Cells/" + cName + "/" + "Annotations";
+                    this.LogSystem.Log("<color=#000000><b>" + folder + "</b></color>");
 
-                    if (Directory.Exists(url)) {
-                        foreach (string file in Directory.GetFiles(url)) {
+                    if (Directory.Exists(folder)) {
+                        foreach (string file in Directory.GetFiles(folder)) {
                             if (Path.GetExtension(file) == ".bed" && Path.GetFileName(file).Substring(0, 2) != "._") {
                                 list.Add(file);
                                 this.LogSystem.Log(file);
