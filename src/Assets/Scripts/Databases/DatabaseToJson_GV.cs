@@ -47,8 +47,7 @@ public class DatabaseToJson_GV : MonoBehaviour
         DatabaseList = GetFilesRelativePaths(DatabasePath, new string[] { ".txt", ".csv", ".bed", ".json" });
 
 
-        string filespath = GetDestinationPath() + "/" + DestinationPath_Database;
-        DatabasesList = GetFilesRelativePaths(filespath, new string[] { ".json" });
+        DatabasesList = GetFilesRelativePaths(GetDestinationPath() + "/" + DestinationPath_Database, new string[] { ".json" });
 
         GetFullJSON_DatabaseSet();
     }
@@ -315,9 +314,9 @@ public class DatabaseToJson_GV : MonoBehaviour
         {
             output = "\"" + JsonText(geneSetkey) + "\" : [";
             List<string> _list = new List<string>();
-            foreach (string geneSet in geneSets[geneSetkey])
+            foreach (string geneFile in geneSets[geneSetkey])
             {
-                string data = "{\"local_path\" : \"" + JsonText(geneSet) + "\"" + "}";
+                string data = "{\"local_path\" : \"" + JsonText(geneFile) + "\"" + "}";
                 _list.Add(data);
             }
 
@@ -332,18 +331,18 @@ public class DatabaseToJson_GV : MonoBehaviour
         return string.Join(",", list);
     }
 
-    private string GetAnnotationSetJSON(List<string> geneSetKeys, Dictionary<string, List<string>> geneSets)
+    private string GetAnnotationSetJSON(List<string> annotationSetKeys, Dictionary<string, List<string>> annotationSets)
     {
         List<string> list = new List<string>();
         string output = "";
 
-        foreach (string geneSetkey in geneSetKeys)
+        foreach (string annotationSetKey in annotationSetKeys)
         {
-            output = "\"" + JsonText(geneSetkey) + "\" : [";
+            output = "\"" + JsonText(annotationSetKey) + "\" : [";
             List<string> _list = new List<string>();
-            foreach (string geneSet in geneSets[geneSetkey])
+            foreach (string annotationFile in annotationSets[annotationSetKey])
             {
-                string data = "{\"local_path\" : \"" + JsonText(geneSet) + "\"" + "}";
+                string data = "{\"local_path\" : \"" + JsonText(annotationFile) + "\"" + "}";
                 _list.Add(data);
             }
 
@@ -482,8 +481,7 @@ public class DatabaseToJson_GV : MonoBehaviour
 
     private string GetDatabasePath()
     {
-        string path = Application.persistentDataPath + "/Genome Database";
-        return path;
+        return Application.persistentDataPath + "/Genome Database";
     }
 
     private string GetDestinationPath()
