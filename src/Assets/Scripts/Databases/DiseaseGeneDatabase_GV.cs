@@ -58,8 +58,7 @@ public class DiseaseGeneDatabase_GV : MonoBehaviour
     void GetAllGeneFiles()
     {
         string folder = Application.persistentDataPath + "/Genome Database";
-        string folder2 = folder + "/Human/GRCh38/Genes/hg38_refGene/";
-        GenesetFileList = GetGeneFileList(folder2);
+        GenesetFileList = GetGeneFileList(folder + "/Human/GRCh38/Genes/hg38_refGene/");
     }
     List<string> GetGeneFileList(string geneFileFolder)
     {
@@ -108,8 +107,7 @@ public class DiseaseGeneDatabase_GV : MonoBehaviour
                 if (hit)
                 {
                     
-                    string diseaseName = GetDiseaseName(id);
-                    diseaseSetHits.Add(diseaseName);
+                    diseaseSetHits.Add(GetDiseaseName(id));
                 }
             }
         }

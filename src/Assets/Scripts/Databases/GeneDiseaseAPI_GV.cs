@@ -227,8 +227,7 @@ public class GeneDiseaseAPI_GV : SerializedMonoBehaviour
             print("TEST123 " + kvpair.Value.Count);
             for (int j = 0; j < kvpair.Value.Count; j++)
             {
-                string gene = "\"" + kvpair.Value[j] + "\"";
-                list.Add(gene);
+                list.Add("\"" + kvpair.Value[j] + "\"");
             }
             genes = string.Join(",", list);
             writer.WriteLine("\"" + key + "\"" + " : [" + genes + "]" + (i < DiseasesGenesDict.Count - 1 ? "," : ""));
