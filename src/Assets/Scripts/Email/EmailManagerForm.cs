@@ -73,15 +73,15 @@ public class EmailManagerForm : MonoBehaviour
 
     public void Submit()
     {
-        string sender = Email_InputField.text;
+        string receiver = Email_InputField.text;
         string file = File_InputField.text;
 
-        EmailManager.Setup(sender, file);
+        EmailManager.Setup(receiver, file);
         EmailManager.SendMessage();
 
         EnableSection("message");
 
-        SaveEmail_PlayerPref(sender);
+        SaveEmail_PlayerPref(receiver);
     }
 
     
