@@ -77,8 +77,7 @@ public class Settings_GV : MonoBehaviour
                         PlayerPrefs.SetString(saved.Key, value);
                         break;
                     case "float":
-                        var valueFloat = float.Parse(saved.Value[1]);
-                        PlayerPrefs.SetFloat(saved.Key, valueFloat);
+                        PlayerPrefs.SetFloat(saved.Key, float.Parse(saved.Value[1]));
                         break;
                     default:
                         break;
@@ -98,8 +97,7 @@ public class Settings_GV : MonoBehaviour
             switch (type)
             {
                 case "string":
-                    string valueString = PlayerPrefs.GetString(key);
-                    UpdateSettings(key, valueString);
+                    UpdateSettings(key, PlayerPrefs.GetString(key));
                     break;
                 case "float":
                     break;
@@ -174,8 +172,7 @@ public class Settings_GV : MonoBehaviour
 
                     break;
                 case "float":
-                    var valueFloat = float.Parse(saved.Value[1]);
-                    PlayerPrefs.SetFloat(saved.Key, valueFloat);
+                    PlayerPrefs.SetFloat(saved.Key, float.Parse(saved.Value[1]));
                     break;
                 default:
                     break;
@@ -187,8 +184,7 @@ public class Settings_GV : MonoBehaviour
     {
         foreach (var setting in DefaultSettings)
         {
-            var value = setting.Value[1];
-            UpdateSettings(setting.Key, value);
+            UpdateSettings(setting.Key, setting.Value[1]);
         }
     }
     #endregion
@@ -242,10 +238,10 @@ public class Settings_GV : MonoBehaviour
         PlayerPrefs.SetString(settingType, value);
         GenomeManager.TutoriaManager.SetAutoLoadTutorial(value);
 
-        StartCoroutine(Test(value));
+        StartCoroutine(HideModelCenter_enum(value));
     }
 
-    IEnumerator Test(string value)
+    IEnumerator HideModelCenter_enum(string value)
     {
         yield return new WaitForSeconds(1f);
         if (value == "On")
@@ -261,12 +257,12 @@ public class Settings_GV : MonoBehaviour
         GenomeManager.SetHoverSelectionWidth(hoverSelectionWidthInt);
     }
 
-    void SetBackgroundColor(string settingType, string hoverSelectionWidth)
+    void SetBackgroundColor(string settingType, string value)
     {
 
     }
 
-    void SetVrControls(string settingType, string hoverSelectionWidth)
+    void SetVrControls(string settingType, string value)
     {
 
     }
