@@ -63,12 +63,12 @@ public class GB_FileBrowser : MonoBehaviour
 	public void ShowBrowser(){
 		titleTextBox.GetComponent<Text>().text = title;
 		foreach(string s in directoryList){
-			GameObject prefab = Instantiate(directoryPrefab, new Vector3(0,0,0), new Quaternion(0,0,0,0));
+			GameObject prefab = Instantiate(directoryPrefab, Vector3.zero, new Quaternion(0,0,0,0));
 			prefab.transform.SetParent(scrollContent.transform, false);
 			prefab.transform.GetChild(0).transform.GetChild(0).GetComponent<Text>().text = Path.GetFileName(s);
 		}
 		foreach(string s in fileList){
-			GameObject prefab = Instantiate(filePrefab, new Vector3(0,0,0), new Quaternion(0,0,0,0));
+			GameObject prefab = Instantiate(filePrefab, Vector3.zero, new Quaternion(0,0,0,0));
 			prefab.transform.SetParent(scrollContent.transform, false);
 			prefab.transform.GetChild(0).transform.GetChild(0).GetComponent<Text>().text = Path.GetFileName(s);
 		}
