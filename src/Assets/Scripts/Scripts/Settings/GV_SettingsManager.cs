@@ -175,8 +175,7 @@ public class GV_SettingsManager : MonoBehaviour
 
     public static Color getColorRGB(int red, int green, int blue)
     {
-        Color myColor = new Color(red / 255f, green / 255f, blue / 255f, 1f);
-        return myColor;
+        return new Color(red / 255f, green / 255f, blue / 255f, 1f);
     }
     public void SetColor(Color c)
     {
