@@ -80,9 +80,9 @@ public class SettingsManager_GV : SerializedMonoBehaviour
         LogSystem.Instance.Log("<b>[SettingsManager_GV][UpdateSettings] :</b> " + ID + " / " + Value);
     }
 
-    public void UpdateSettings(string settingManagerItem, string value)
+    public void UpdateSettings(string key, string value)
     {
-        var item = SettingItem[settingManagerItem];
+        var item = SettingItem[key];
         item.GetComponent<SettingsManager_Item_GV>().SetSettings(value);
         item.GetComponent<SettingsManager_Item_GV>().UpdateSettings();
     }
