@@ -5,7 +5,7 @@ public class GB_FileBrowserPrefab : MonoBehaviour
 {
 	public GB_FileBrowser fileBrowser;
 
-	void GetBrowser2(){
+	void GetBrowserByName(){
 		GameObject fileBrowser = GameObject.Find("FileBrowser");
 		this.fileBrowser = fileBrowser.GetComponent<GB_FileBrowser>();
     }
