@@ -23,7 +23,7 @@ public class DownloadDiseaseSearchFiles_GV : MonoBehaviour
 
     void Start()
     {
-        Test();
+        LoadDiseaseSearchFiles();
 
         if (DownloadDatabases)
         {
@@ -44,8 +44,8 @@ public class DownloadDiseaseSearchFiles_GV : MonoBehaviour
 
 
 
-    //Test section
-    void Test()
+    //Load section
+    void LoadDiseaseSearchFiles()
     {
         string folderPath = "DiseaseGenesDB_JSON";
         string persistantDataPath = Application.persistentDataPath + "/" + "DiseaseGenesDB_JSON/";
@@ -109,7 +109,7 @@ public class DownloadDiseaseSearchFiles_GV : MonoBehaviour
         yield return null;
         this.ProgressBarElement.ResetLoading();
 
-        StartCoroutine(ImportDiseaseSearchDatabase2());
+        StartCoroutine(SaveDiseaseSearchFiles());
 
         //wait until no longer isUpdating
         while (this.ProgressBarElement.isUpdating)
@@ -124,7 +124,7 @@ public class DownloadDiseaseSearchFiles_GV : MonoBehaviour
 
     public List<TextAsset> TextAssets = new List<TextAsset>();
 
-    IEnumerator ImportDiseaseSearchDatabase2()
+    IEnumerator SaveDiseaseSearchFiles()
     {
         yield return null;
 
@@ -199,8 +199,7 @@ public class DownloadDiseaseSearchFiles_GV : MonoBehaviour
 
     void SaveFile(string path, TextAsset textasset)
     {
-        string text = textasset.text;
-        File.WriteAllText(path, text);
+        File.WriteAllText(path, textasset.text);
     }
 
     void SetProgressBar(int n, int d, string detail)
@@ -211,9 +210,8 @@ public class DownloadDiseaseSearchFiles_GV : MonoBehaviour
 
         string s1 = "[" + n + " of " + d + "] ";
         string s2 = n.ToString("#,##0") + " / " + d.ToString("#,##0");
-        string sAll = s1 + s2;
 
-        ProgressBarElement.SetFraction(sAll);
+        ProgressBarElement.SetFraction(s1 + s2);
 
         float percent = ((float)n) / ((float)d);
         print(percent);
