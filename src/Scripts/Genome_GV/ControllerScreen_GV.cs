@@ -136,25 +136,25 @@ public class ControllerScreen_GV : MonoBehaviour
         if (Input.GetKey("up") || Input.GetKey("w"))
         {
             print("up : ");
-            direction += new Vector3(0.0f, 0.0f, 1.0f);
+            direction += Vector3.forward;
             LogSystem.Instance.Log("<b>[ControllerScreen_GV][GetMovementDirection]: </b> Keyboard Input UP");
         }
 
         if (Input.GetKey("down") || Input.GetKey("s"))
         {
-            direction += new Vector3(0.0f, 0.0f, -1.0f);
+            direction += Vector3.back;
             LogSystem.Instance.Log("<b>[ControllerScreen_GV][GetMovementDirection]: </b> Keyboard Input DOWN");
         }
 
         if (Input.GetKey("left") || Input.GetKey("a"))
         {
-            direction += new Vector3(-1.0f, 0.0f, 0.0f);
+            direction += Vector3.left;
             LogSystem.Instance.Log("<b>[ControllerScreen_GV][GetMovementDirection]: </b> Keyboard Input LEFT");
         }
 
         if (Input.GetKey("right") || Input.GetKey("d"))
         {
-            direction += new Vector3(1.0f, 0.0f, 0.0f);
+            direction += Vector3.right;
             LogSystem.Instance.Log("<b>[ControllerScreen_GV][GetMovementDirection]: </b> Keyboard Input RIGHT");
         }
 

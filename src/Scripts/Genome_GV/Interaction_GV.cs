@@ -69,13 +69,13 @@ public class Interaction_GV : MonoBehaviour
 
     public void SaveHoverEffect(Vector3 position)
     {
-        GameObject cloneHoverObj_Main = HoverMeshManager.HoverMeshObj;
+        GameObject hoverMeshObj = HoverMeshManager.HoverMeshObj;
 
         //Set it be selected region
-        cloneHoverObj_Main.GetComponent<HoverMesh_GV>().HoverType = "Hover";
-        GameObject cloneHoverObj = Instantiate(cloneHoverObj_Main);
+        hoverMeshObj.GetComponent<HoverMesh_GV>().HoverType = "Hover";
+        GameObject cloneHoverObj = Instantiate(hoverMeshObj);
         // The kept region takes the hover mesh; the next hover makes a new one
-        cloneHoverObj_Main.GetComponent<MeshFilter>().sharedMesh = null;
+        hoverMeshObj.GetComponent<MeshFilter>().sharedMesh = null;
 
 
         Vector3 userPosition = GenomeManager.Player.GetPosition();
@@ -143,16 +143,16 @@ public class Interaction_GV : MonoBehaviour
     public Vector3 NearestVertexTo(Vector3 point, GameObject meshObj)
     {
         Mesh mesh = meshObj.GetComponent<MeshFilter>().mesh;
-        float minDistanceSqr = Mathf.Infinity;
+        float minDistance = Mathf.Infinity;
         Vector3 nearestVertex = Vector3.zero;
         // scan all vertices to find nearest
         foreach (Vector3 vertex in mesh.vertices)
         {
-            float distSqr = Vector3.Distance(meshObj.transform.TransformPoint(vertex), point);
-            if (distSqr < minDistanceSqr)
+            float distance = Vector3.Distance(meshObj.transform.TransformPoint(vertex), point);
+            if (distance < minDistance)
             {
 
-                minDistanceSqr = distSqr;
+                minDistance = distance;
                 nearestVertex = vertex;
             }
         }

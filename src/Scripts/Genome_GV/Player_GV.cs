@@ -258,8 +258,7 @@ public class Player_GV : MonoBehaviour
         Vector3 offset = new Vector3(0.2f, 0.2f, 0.2f);
 
         Vector3 playerPos = GenomeManager.Player.gameObject.transform.position;
-        Vector3 objPos = targetPosition;
-        Vector3 targetPos = playerPos + a * ((objPos - playerPos) - offset);
+        Vector3 targetPos = playerPos + a * ((targetPosition - playerPos) - offset);
 
         CurrentObj.transform.Find("Controller").gameObject.SetActive(false);
 
