@@ -336,7 +336,7 @@ public class ModelVisuals_GV : MonoBehaviour
 
         centerDifference.y -= height / 2;
 
-        Vector3 centerPositionNew = new Vector3(0, 0, 0);
+        Vector3 centerPositionNew = Vector3.zero;
         if (scaleModel)
         {
             CenterModelPositions(ref points_Temp, centerDifference, height, true);
@@ -402,7 +402,7 @@ public class ModelVisuals_GV : MonoBehaviour
         }
 
 		// MODEL CENTERING
-		Vector3 centerPositionNew = new Vector3(0, 0, 0);
+		Vector3 centerPositionNew = Vector3.zero;
         if (EnableModelCentering)
         {
             CenterModelPositions(ref points_Temp, centerDifference, height, false);
@@ -751,7 +751,7 @@ public class ModelVisuals_GV : MonoBehaviour
 		point.transform.localScale = new Vector3(0.1f, 0.1f, 0.1f);
 		point.name = name;
 
-		point.transform.localScale = new Vector3(1f, 1f, 1f);
+		point.transform.localScale = Vector3.one;
 
         return point;
 	}

@@ -12,7 +12,7 @@ public class Model_LineRender_GV : MonoBehaviour
 
     public float CurrentScale = 5f;
     public float ModelScale = 200f;
-    public Vector3 ModelPosition = new Vector3(0f, 0f, 0f);
+    public Vector3 ModelPosition = Vector3.zero;
 
     [Header("LineRender")]
     public LineRenderer LineRender;
@@ -43,8 +43,7 @@ public class Model_LineRender_GV : MonoBehaviour
         { 
             while (!streamReader.EndOfStream)
             {
-                string temp = streamReader.ReadLine();
-                AddPoint(temp);
+                AddPoint(streamReader.ReadLine());
             }
         }
         print("[Model_GV][LoadFile] : " + ModelPoints.Count);
