@@ -66,18 +66,18 @@ public class GeneVisuals_GV : SerializedMonoBehaviour
 		{
 			return null;
 		}
-		string v = FinishedGeneRenders.First().Key;
+		string geneSetKey = FinishedGeneRenders.First().Key;
 		print("GetGeneObject : " + key);
-		print("GetGeneObject : " + FinishedGeneRenders[v].Count);
+		print("GetGeneObject : " + FinishedGeneRenders[geneSetKey].Count);
 		GameObject go = null;
-		for (int i = 0; i < FinishedGeneRenders[v].Count; i++)
+		for (int i = 0; i < FinishedGeneRenders[geneSetKey].Count; i++)
 		{
-			print("GetGeneObject : " + FinishedGeneRenders[v][i].name + "-" + key);
-			if (FinishedGeneRenders[v][i].name == key)
+			print("GetGeneObject : " + FinishedGeneRenders[geneSetKey][i].name + "-" + key);
+			if (FinishedGeneRenders[geneSetKey][i].name == key)
 			{
 				print("GetGeneObject B: DONE");
-				go = FinishedGeneRenders[v][i];
-				i = FinishedGeneRenders[v].Count;
+				go = FinishedGeneRenders[geneSetKey][i];
+				i = FinishedGeneRenders[geneSetKey].Count;
 			}
 		}
 		print("GetGeneObject C: " + go);
@@ -331,7 +331,7 @@ public class GeneVisuals_GV : SerializedMonoBehaviour
 				GeneObjects.Add(sourceFile, geneProp.Container);
 
 				//Make all genes a 100% size. The model is already out small to begin with so we should be safe.
-				geneProp.Container.transform.localScale = new Vector3(1f, 1f, 1f);
+				geneProp.Container.transform.localScale = Vector3.one;
 				//Render the gene
 				yield return StartCoroutine(RenderGenes(geneSet, genomeModel, sourceFile));
 
@@ -341,8 +341,7 @@ public class GeneVisuals_GV : SerializedMonoBehaviour
 				geneProp.Container.GetComponent<GeneGroupElement_GV>().count = FinishedGeneRenders[sourceFile].Count;
 
 				//Create object containing visuals
-				List<GameObject> geneVis = FinishedGeneRenders[sourceFile];
-				geneProp.Visuals = geneVis;
+				geneProp.Visuals = FinishedGeneRenders[sourceFile];
 
 				//Setup the parent object
 				packageProp(geneProp);
@@ -399,8 +398,7 @@ public class GeneVisuals_GV : SerializedMonoBehaviour
 		}
 
 		GenomeManager.LoadingManager.SetupLoading("Loading Genes", "Genes", 1, geneSet.Genes.Count);
-		GameObject loadingTarget = Camera.main.gameObject;
-		GenomeManager.LoadingManager.target = loadingTarget;
+		GenomeManager.LoadingManager.target = Camera.main.gameObject;
 		GenomeManager.LoadingManager.SetupLocation();
 
 		const int genesPerFrame = 15;
@@ -430,22 +428,22 @@ public class GeneVisuals_GV : SerializedMonoBehaviour
 
 	GameObject GenerateGeneObject(Gene_GV gene, string key)
 	{
-		GameObject prefab;
+		GameObject geneObj;
 		try
 		{
 			GameObject go = GameObject.Find(key);
-			prefab = GameObject.Instantiate(Gene_prefab, go.transform);
+			geneObj = GameObject.Instantiate(Gene_prefab, go.transform);
 		}
 		catch (System.Exception)
 		{
 			GameObject go = GeneObjects[key];
-			prefab = GameObject.Instantiate(Gene_prefab, go.transform);
+			geneObj = GameObject.Instantiate(Gene_prefab, go.transform);
 		}
 
-		prefab.SetActive(false);
+		geneObj.SetActive(false);
 		Vector3 modelPosition = GenomeManager.ModelVisuals.CurrentModel.transform.position;
 		string modelName = GenomeManager.ModelVisuals.CurrentModel.name;
-		Matrix4x4 transformationMatrix = Matrix4x4.TRS(modelPosition, Quaternion.identity, new Vector3(1, 1, 1));
+		Matrix4x4 transformationMatrix = Matrix4x4.TRS(modelPosition, Quaternion.identity, Vector3.one);
 		Mesh partialMesh = CreateGeneMesh(0.0f, modelName, Mathf.Abs(gene.End - gene.Start), gene.Start, gene.End);
 		List<int> triangles = new List<int>(partialMesh.triangles);
 		for (int i = 0; i < partialMesh.triangles.Length / 3; i++)
@@ -455,26 +453,26 @@ public class GeneVisuals_GV : SerializedMonoBehaviour
 			triangles.Add(partialMesh.triangles[3 * i + 1]);
 		}
 		partialMesh.triangles = triangles.ToArray();
-		prefab.GetComponent<MeshFilter>().mesh = partialMesh;
-		prefab.GetComponent<GenePrefab_GV>().initialize(gene.Start, gene.End, gene.Name);
+		geneObj.GetComponent<MeshFilter>().mesh = partialMesh;
+		geneObj.GetComponent<GenePrefab_GV>().initialize(gene.Start, gene.End, gene.Name);
 		if (gene.Direction[0] == '+')
 		{
-			prefab.GetComponent<MeshRenderer>().material = negDirectionMaterial;
+			geneObj.GetComponent<MeshRenderer>().material = negDirectionMaterial;
 		}
 		else
 		{
-			prefab.GetComponent<MeshRenderer>().material = posDirectionMaterial;
+			geneObj.GetComponent<MeshRenderer>().material = posDirectionMaterial;
 		}
-		prefab.transform.localScale = new Vector3(1f, 1f, 1f);
-		return prefab;
+		geneObj.transform.localScale = Vector3.one;
+		return geneObj;
 	}
 
 	private Mesh CreateGeneMesh(float t, string source, int widthOfGene, int start, int end)
 	{
 		int segment = widthOfGene;
-		int width = Mathf.RoundToInt(Mathf.Lerp(start, end, 0.5f));
+		int middle = Mathf.RoundToInt(Mathf.Lerp(start, end, 0.5f));
 		Model_GV model = GenomeManager.ModelVisuals.CurrentModel.GetComponent<Model_GV>();
-		return RenderMeshPartial(Mathf.Max(0, width - (segment / 2)), width + (segment / 2), model, 1.02f);
+		return RenderMeshPartial(Mathf.Max(0, middle - (segment / 2)), middle + (segment / 2), model, 1.02f);
 	}
 
 	private Mesh RenderMeshPartial(int bpStart, int bpEnd, Model_GV model, float scale)
@@ -680,7 +678,7 @@ public class GeneVisuals_GV : SerializedMonoBehaviour
 	{
 		if (!CurrentGeneProcesses.Contains(source) && !geneData.ContainsKey(source))
 		{
-			float v = Time.time;
+			float startTime = Time.time;
 			CurrentGeneProcesses.Add(source);
 			try
 			{
@@ -688,16 +686,14 @@ public class GeneVisuals_GV : SerializedMonoBehaviour
 
 				using (StreamReader reader = File.OpenText(source))
 				{
-					string fileContents = await reader.ReadToEndAsync();
-					data = fileContents;
+					data = await reader.ReadToEndAsync();
 				}
 
 				if (data != null)
 				{
 					GeneSet_GV geneSet = new GeneSet_GV();
 					geneSet.SourceFile = source;
-					List<Gene_GV> l = await Task.Run(() => ParseGene(data));
-					geneSet.Genes = l;
+					geneSet.Genes = await Task.Run(() => ParseGene(data));
 					geneData.Add(source, geneSet);
 					await Task.Run(() => RemoveDuplicateGenes(geneData));
 				}
@@ -710,16 +706,16 @@ public class GeneVisuals_GV : SerializedMonoBehaviour
 			{
 				CurrentGeneProcesses.Remove(source);
 			}
-			Debug.Log("TIME TAKEN FOR DATA PARSING AND STUFF: " + (Time.time - v));
+			Debug.Log("TIME TAKEN FOR DATA PARSING AND STUFF: " + (Time.time - startTime));
 		}
 	}
 
 	private List<Gene_GV> ParseGene(string data)
 	{
 		Debug.Log("Parse Gene");
-		string[] genome_data = data.Split('\n');
-		List<Gene_GV> g_data = new List<Gene_GV>();
-		foreach (string s in genome_data)
+		string[] rows = data.Split('\n');
+		List<Gene_GV> genes = new List<Gene_GV>();
+		foreach (string s in rows)
 		{
 			string[] line = s.Split('\t');
 			if (line.Length != 6)
@@ -728,16 +724,16 @@ public class GeneVisuals_GV : SerializedMonoBehaviour
 			}
 			else
 			{
-				Gene_GV d;
-				d.Chr = line[0];
-				d.Start = int.Parse(line[1]);
-				d.End = int.Parse(line[2]);
-				d.Name = line[3];
-				d.Direction = line[5];
-				g_data.Add(d);
+				Gene_GV gene;
+				gene.Chr = line[0];
+				gene.Start = int.Parse(line[1]);
+				gene.End = int.Parse(line[2]);
+				gene.Name = line[3];
+				gene.Direction = line[5];
+				genes.Add(gene);
 			}
 		}
-		return g_data;
+		return genes;
 	}
 }
 
