@@ -320,15 +320,14 @@ public class AnnotationVisuals_GV : SerializedMonoBehaviour
 
             annoProp.Container = new GameObject(annotationKey);
             annoProp.Container.transform.SetParent(transform);
-            annoProp.Container.transform.localScale = new Vector3(1,1,1);
+            annoProp.Container.transform.localScale = Vector3.one;
 
 			annotationObjects.Add(annotationKey,annoProp.Container);
 
             EnabledAnnotations[annotationKey].Obj = annoProp.Container;
             // Create that annotation
             yield return StartCoroutine(RenderAnnotationSetAsync(annotationSet, currentModel, annotationKey));
-            List<GameObject> visuals = FinishedAnnotationRenders[annotationKey];
-            annoProp.Visuals = visuals;
+            annoProp.Visuals = FinishedAnnotationRenders[annotationKey];
             StagedProps.Add(annotationKey, annoProp);
             packageProp(annoProp);
 
@@ -418,9 +417,7 @@ public class AnnotationVisuals_GV : SerializedMonoBehaviour
             string data;
 			using (StreamReader reader = File.OpenText(file))
             {
-				string content = await reader.ReadToEndAsync();
-
-                data = content;
+				data = await reader.ReadToEndAsync();
             }
 		
 			if (data != null)
@@ -449,8 +446,7 @@ public class AnnotationVisuals_GV : SerializedMonoBehaviour
     public IEnumerator RenderAnnotationSetAsync(AnnotationSet_GV annotationSet,Model_GV model,string key)
 	{
         bool tads = false;
-        string content = key;
-        if (content.Contains("_TADs"))
+        if (key.Contains("_TADs"))
         {
             tads = true;
         }
@@ -573,7 +569,7 @@ public class AnnotationVisuals_GV : SerializedMonoBehaviour
     /// <summary>
     /// Render an <see cref="Annotation_GV"/> annotation.
     /// </summary>
-    private GameObject RenderAnnotationHighlight(Annotation_GV annotation,Model_GV model,string key, Color colorToBeUsed, Vector2 minMaxScore_tmp)
+    private GameObject RenderAnnotationHighlight(Annotation_GV annotation,Model_GV model,string key, Color colorToBeUsed, Vector2 minMaxScore)
     {
 
 		GameObject newObj;
@@ -581,12 +577,12 @@ public class AnnotationVisuals_GV : SerializedMonoBehaviour
         try
         {
             GameObject par = GameObject.Find(key);
-            newObj = (GameObject)Instantiate(AnnotationPrefab, par.transform);
+            newObj = Instantiate(AnnotationPrefab, par.transform);
         }
         catch(Exception ex)
         {
             GameObject par = annotationObjects[key];
-            newObj = (GameObject)Instantiate(AnnotationPrefab, par.transform);
+            newObj = Instantiate(AnnotationPrefab, par.transform);
         }
 
 
@@ -597,7 +593,7 @@ public class AnnotationVisuals_GV : SerializedMonoBehaviour
 
         int min_length = 10000;
         int length = end - start;
-        margin = (int)(length / 2);
+        margin = length / 2;
         if (length <= min_length)
         {
             start = start - margin;
@@ -632,10 +628,10 @@ public class AnnotationVisuals_GV : SerializedMonoBehaviour
 
 		float currentScore = annotation.Score;
 
-        float scoreMax = minMaxScore_tmp[1];
-        float scoreMin = minMaxScore_tmp[0];
+        float scoreMax = minMaxScore[1];
+        float scoreMin = minMaxScore[0];
 
-        float formatScore_tmp = formatScore(scoreMin, scoreMax, annotation.Score);
+        float formattedScore = formatScore(scoreMin, scoreMax, annotation.Score);
 
 
 
@@ -645,37 +641,34 @@ public class AnnotationVisuals_GV : SerializedMonoBehaviour
        
             string currentAnnotation = key;
 			print("currentAnnotation : " + currentAnnotation);
-            string currentAnnotation_short = System.IO.Path.GetFileNameWithoutExtension(GenomeManager.GenomeSettings["Chromosome"]);
+            string chromosome = System.IO.Path.GetFileNameWithoutExtension(GenomeManager.GenomeSettings["Chromosome"]);
 
-            float scoreTmp = -1;
-            scoreTmp = GenomeManager.GenomeMenu_Secction_Annotations.GetAnnoationConfidenceScore(currentAnnotation, currentAnnotation_short);
-            print("RenderAnnotationHighlight : scoreTmp = " + scoreTmp);
-            if (scoreTmp != -1)
+            float confidenceScore = -1;
+            confidenceScore = GenomeManager.GenomeMenu_Secction_Annotations.GetAnnoationConfidenceScore(currentAnnotation, chromosome);
+            print("RenderAnnotationHighlight : scoreTmp = " + confidenceScore);
+            if (confidenceScore != -1)
             {
 
-                formatScore_tmp = scoreTmp * 0.8f + 0.1f;
+                formattedScore = confidenceScore * 0.8f + 0.1f;
 
-                float targetAlpha = formatScore_tmp;
-                colorToBeUsed.a = targetAlpha;
+                colorToBeUsed.a = formattedScore;
             }
             else
             {
-                formatScore_tmp = formatScore(scoreMin, scoreMax, annotation.Score);
-                float targetAlpha = formatScore_tmp * 0.5f + 0.45f;
-                colorToBeUsed.a = targetAlpha;
+                formattedScore = formatScore(scoreMin, scoreMax, annotation.Score);
+                colorToBeUsed.a = formattedScore * 0.5f + 0.45f;
             }
         }
         else
         {
-            float targetAlpha = formatScore_tmp;
-            colorToBeUsed.a = targetAlpha;
+            colorToBeUsed.a = formattedScore;
         } 
         newObj.GetComponent<MeshRenderer>().material.color = colorToBeUsed;
         newObj.GetComponent<MeshRenderer>().material.SetColor ("_OutlineColor",colorToBeUsed);
 
 
         newObj.GetComponent<AnnotationVisuals_Element_GV>().Name = annotation.Name;
-		newObj.GetComponent<AnnotationVisuals_Element_GV>().FormatedScore = formatScore_tmp;
+		newObj.GetComponent<AnnotationVisuals_Element_GV>().FormatedScore = formattedScore;
 		newObj.GetComponent<AnnotationVisuals_Element_GV>().Score = annotation.Score;
 
         newObj.GetComponent<AnnotationVisuals_Element_GV>().Chr = annotation.Chr;
@@ -683,8 +676,8 @@ public class AnnotationVisuals_GV : SerializedMonoBehaviour
         newObj.GetComponent<AnnotationVisuals_Element_GV>().End = annotation.End;
 
 
-        newObj.GetComponent<AnnotationVisuals_Element_GV>().ScoreMin = minMaxScore_tmp[0];
-        newObj.GetComponent<AnnotationVisuals_Element_GV>().ScoreMax = minMaxScore_tmp[1];
+        newObj.GetComponent<AnnotationVisuals_Element_GV>().ScoreMin = minMaxScore[0];
+        newObj.GetComponent<AnnotationVisuals_Element_GV>().ScoreMax = minMaxScore[1];
 
         return newObj;
     }
@@ -1078,9 +1071,9 @@ public class AnnotationVisuals_GV : SerializedMonoBehaviour
 
 	public static Color ChangeColorBrightness(Color color, float correctionFactor)
 	{
-		float red = (float)color.r;
-		float green = (float)color.g;
-		float blue = (float)color.b;
+		float red = color.r;
+		float green = color.g;
+		float blue = color.b;
 
 		red = red * 0.6f;
 		green = green * 0.6f;
