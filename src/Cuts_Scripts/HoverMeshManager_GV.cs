@@ -114,7 +114,7 @@ public class HoverMeshManager_GV : MonoBehaviour
         segment.sourceFile = GenomeManager.ModelVisuals.SourceFile;
 
         List<DataPoint_GV> dataPoints = GenomeManager.ModelVisuals.CurrentModel.GetComponent<Model_GV>().Points;
-        List<DataPoint_GV> dataPoints_1 = new List<DataPoint_GV>();
+        List<DataPoint_GV> pointCopies = new List<DataPoint_GV>();
 
         foreach (var v in dataPoints)
         {
@@ -123,34 +123,33 @@ public class HoverMeshManager_GV : MonoBehaviour
             point.Index = v.Index;
             point.SourceFile = v.SourceFile;
             point.Position = v.Position;
-            dataPoints_1.Add(point);
+            pointCopies.Add(point);
         }
 
         // Now it is just the same as cutting
-        DataPoint_GV closest = FindClosestDataPoint(position, dataPoints_1);
+        DataPoint_GV closest = FindClosestDataPoint(position, pointCopies);
         DataPoint_GV first; DataPoint_GV second;
-        if (ClosestIsBefore(position, closest, dataPoints_1))
+        if (ClosestIsBefore(position, closest, pointCopies))
         {
             first = closest;
-            second = dataPoints_1[dataPoints_1.IndexOf(closest) + 1];
+            second = pointCopies[pointCopies.IndexOf(closest) + 1];
         }
         else
         {
-            first = dataPoints_1[dataPoints_1.IndexOf(closest) - 1];
+            first = pointCopies[pointCopies.IndexOf(closest) - 1];
             second = closest;
         }
 
         segment.start = first;
         segment.end = second;
 
-        Vector3 scale = new Vector3(1, 1, 1);
-        Matrix4x4 matrix = Matrix4x4.TRS(GenomeManager.ModelVisuals.CurrentModel.transform.position, Quaternion.identity, scale);
+        Matrix4x4 matrix = Matrix4x4.TRS(GenomeManager.ModelVisuals.CurrentModel.transform.position, Quaternion.identity, Vector3.one);
 
         var projectedRelativeDistance = GetProjectedRelativeDistance(position, segment);
 
         // Calculate cuts to be made
         width = HoverSelectionWidth * SequenceSelectionWidth_Multiplier;
-        CalculateBasePairsImplicatedByHover(projectedRelativeDistance, first, second, dataPoints_1);
+        CalculateBasePairsImplicatedByHover(projectedRelativeDistance, first, second, pointCopies);
 
 
         var mesh = CreateHoverMesh(projectedRelativeDistance, segment);
