@@ -188,8 +188,8 @@ public class Search_Gene_GV : SerializedMonoBehaviour
 
             // Data
             string chromosome = data[0];
-            int startPosition = (int)(int.Parse(data[1]));
-            int endPosition = (int)(int.Parse(data[2]));
+            int startPosition = int.Parse(data[1]);
+            int endPosition = int.Parse(data[2]);
             string name = data[3];
             string Direction = data[5];
 
@@ -298,8 +298,7 @@ public class Search_Gene_GV : SerializedMonoBehaviour
 
         if (GenomeManager.Player.Mode != "Ar")
         {
-            Vector3 targetPos = nearestHit;
-            GenomeManager.Player.MovePlayer(targetPos);
+            GenomeManager.Player.MovePlayer(nearestHit);
 
             // Wait for Movement to Finish
             yield return new WaitForSeconds(2f);
