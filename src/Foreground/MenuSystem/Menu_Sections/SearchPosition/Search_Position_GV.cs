@@ -127,7 +127,7 @@ public class Search_Position_GV : SerializedMonoBehaviour
         }
         foreach (string chromStringValue in ChromStringValues)
         {
-            TotalValues.Add((chromStringValue).ToString());
+            TotalValues.Add(chromStringValue);
         }
 
         PopulateDropdown(dropdown, TotalValues);
@@ -226,9 +226,7 @@ public class Search_Position_GV : SerializedMonoBehaviour
 
         if (GenomeManager.Player.Mode != "Ar")
         {
-            Vector3 selectedPosition = nearestVertex;
-
-            GenomeManager.Player.MovePlayer(selectedPosition);
+            GenomeManager.Player.MovePlayer(nearestVertex);
           	yield return new WaitForSeconds(2.0f);
         }
         else
