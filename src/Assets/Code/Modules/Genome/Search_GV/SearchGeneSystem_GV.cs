@@ -264,7 +264,7 @@ public class SearchGeneSystem_GV : SerializedMonoBehaviour
     public void SearchGene(string key = "")
     {
         GenomeScale = GenomeManager.GetGenomeScale();
-        StartCoroutine(SearchGene_enum((key)));
+        StartCoroutine(SearchGene_enum(key));
     }
 
     public IEnumerator SearchGene_enum(string key){
@@ -302,9 +302,7 @@ public class SearchGeneSystem_GV : SerializedMonoBehaviour
 
         // Move Player (if not Arkit mode)
         if(GenomeManager.Player.Mode != "Ar"){
-            Vector3 o=targetPosition;
-
-            GenomeManager.Player.MovePlayer(o);
+            GenomeManager.Player.MovePlayer(targetPosition);
             yield return new WaitForSeconds(2f);
                 
         }
