@@ -42,17 +42,17 @@ public class SearchDiseaseGeneSystem_GV : SerializedMonoBehaviour
 
     public bool LocalDiseaseDBMode = true;
 
-    public void AddDisease(string gene)
+    public void AddDisease(string disease)
     {
-        if(SelectedDiseases.Contains(gene) == false)
+        if(SelectedDiseases.Contains(disease) == false)
         {
-            SelectedDiseases.Add(gene);
+            SelectedDiseases.Add(disease);
         }
     }
 
-    public bool IsDiseaseSelected(string gene)
+    public bool IsDiseaseSelected(string disease)
     {
-        if(SelectedDiseases.Contains(gene) == true)
+        if(SelectedDiseases.Contains(disease) == true)
         {
             return true;
         }        
@@ -171,8 +171,7 @@ public class SearchDiseaseGeneSystem_GV : SerializedMonoBehaviour
         print("SelectedDisease : " + SelectedDisease);
         EnableDiseaseGeneCheckpoint(SearchDiseasesDatabase.DiseasesGenes_Dict[SelectedDisease]);
         EnableSection("DiseaseGenesEnabled");
-        string text = RecyclableScrollerDemo_DiseaseGenes.Search_InputField.text;
-        AddDisease(text);
+        AddDisease(RecyclableScrollerDemo_DiseaseGenes.Search_InputField.text);
 
     }
 
