@@ -75,10 +75,10 @@ public class DataPanel_Graph_GV : MonoBehaviour
                 if(i % 2 == 0){
                     segment = (i / 2) + 1;
                 
-                    string fourthCategory = "Segment #" + segment;
-                    graph.DataSource.AddCategory(fourthCategory, lineMaterial, lineThickness, lineTiling, innerFill, stretchFill, pointMaterial, pointSize);
+                    string category = "Segment #" + segment;
+                    graph.DataSource.AddCategory(category, lineMaterial, lineThickness, lineTiling, innerFill, stretchFill, pointMaterial, pointSize);
                     graph.DataSource.Set2DCategoryPrefabs(
-                        fourthCategory,
+                        category,
                         lineHoverPrefab,
                         pointHoverPrefab);
                 }
