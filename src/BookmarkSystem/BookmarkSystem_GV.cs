@@ -191,8 +191,7 @@ public class BookmarkSystem_GV : SerializedMonoBehaviour
         tex.LoadImage(fileData);
         Rect r = new Rect(0, 0, Screen.width, Screen.height);
 
-        Sprite s = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(.5f, .5f), 100.0f);
-        return s;
+        return Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(.5f, .5f), 100.0f);
     }
 
     public void LoadBookmarkPreview(BookmarkData bookmark)

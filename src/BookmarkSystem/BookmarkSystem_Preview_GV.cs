@@ -114,8 +114,7 @@ public class BookmarkSystem_Preview_GV : MonoBehaviour
         tex.LoadImage(fileData);
         Rect r = new Rect(0, 0, tex.width, tex.height);
 
-        Sprite s = Sprite.Create(tex, r, new Vector2(.5f, .5f));
-        BookmarkImage_image.sprite = s;
+        BookmarkImage_image.sprite = Sprite.Create(tex, r, new Vector2(.5f, .5f));
     }
 
     private static Texture2D LoadImage(string filePath)

@@ -99,8 +99,7 @@ public class BookmarkSystem_Saved_GV : MonoBehaviour
         tex.LoadImage(fileData);
         Rect r = new Rect(0, 0, Screen.width, Screen.height);
 
-        Sprite s = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(.5f, .5f), 100.0f);
-        BookmarkImage_image.sprite = s;
+        BookmarkImage_image.sprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(.5f, .5f), 100.0f);
     }
 
     private static Texture2D LoadImage(string filePath)
