@@ -208,13 +208,13 @@ public class BookmarkSystem_GV : SerializedMonoBehaviour
         LoadSection("MainMenu");
     }
 
-    public void SaveBookmark_updateFile_removeLine(string s)
+    public void SaveBookmark_updateFile_removeLine(string bookmarkID)
     {
         String[] arrLine = File.ReadAllLines(Filepath);
         List<string> lines = new List<string>();
         for (int i = 0; i < arrLine.Length; i++)
         {
-            if(arrLine[i].Split('|')[0] != s)
+            if(arrLine[i].Split('|')[0] != bookmarkID)
             {
                 lines.Add(arrLine[i]);
             }
@@ -443,10 +443,7 @@ public class BookmarkSystem_GV : SerializedMonoBehaviour
         for (int index = 0; index < DatabaseList.Count; index++)
         {
             var BookmarkBtn = GameObject.Instantiate(BookmarkBtn_prefab, container.transform);
-            string database = DatabaseList[index];
-
-
-            BookmarkBtn.GetComponent<BookmarkSystem_Button>().Setup(index, database);
+            BookmarkBtn.GetComponent<BookmarkSystem_Button>().Setup(index, DatabaseList[index]);
             BookmarkBtn.name = "Bookmark " + index + " (Button)";
             Items.Add(BookmarkBtn);
 
