@@ -191,8 +191,7 @@ public class BookmarkSystem_GV : SerializedMonoBehaviour
         tex.LoadImage(fileData);
         Rect r = new Rect(0, 0, Screen.width, Screen.height);
 
-        Sprite s = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(.5f, .5f), 100.0f);
-        return s;
+        return Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(.5f, .5f), 100.0f);
     }
 
     public void LoadBookmarkPreview(BookmarkData bookmark)
@@ -209,13 +208,13 @@ public class BookmarkSystem_GV : SerializedMonoBehaviour
         LoadSection("MainMenu");
     }
 
-    public void SaveBookmark_updateFile_removeLine(string s)
+    public void SaveBookmark_updateFile_removeLine(string bookmarkID)
     {
         String[] arrLine = File.ReadAllLines(Filepath);
         List<string> lines = new List<string>();
         for (int i = 0; i < arrLine.Length; i++)
         {
-            if(arrLine[i].Split('|')[0] != s)
+            if(arrLine[i].Split('|')[0] != bookmarkID)
             {
                 lines.Add(arrLine[i]);
             }
@@ -444,10 +443,7 @@ public class BookmarkSystem_GV : SerializedMonoBehaviour
         for (int index = 0; index < DatabaseList.Count; index++)
         {
             var BookmarkBtn = GameObject.Instantiate(BookmarkBtn_prefab, container.transform);
-            string database = DatabaseList[index];
-
-
-            BookmarkBtn.GetComponent<BookmarkSystem_Button>().Setup(index, database);
+            BookmarkBtn.GetComponent<BookmarkSystem_Button>().Setup(index, DatabaseList[index]);
             BookmarkBtn.name = "Bookmark " + index + " (Button)";
             Items.Add(BookmarkBtn);
 
