@@ -9,8 +9,8 @@ namespace GenomeBrowser
 {
     public struct GV_DataPoint
     {
-        private Vector3 pl;
-        public Vector3 Position { get => pl; set => pl = value; }
+        private Vector3 position;
+        public Vector3 Position { get => position; set => position = value; }
 
         public int Bp_index;
         public int Index;
@@ -307,7 +307,7 @@ namespace GenomeBrowser
 
             model3D.SetActive(true);
        
-            model3D.transform.localScale = new Vector3(1f, 1f, 1f);
+            model3D.transform.localScale = Vector3.one;
             yield return null;
             GenomeManager.Instance.enabledModelClass = model;
 
