@@ -114,8 +114,7 @@ public class GV_GeneVisuals : MonoBehaviour {
             var newSet = new GV_GeneSet();
             newSet.SourceFile = file;
             
-            var genes = await Task.Run(() => ParseGene(data));
-            newSet.Genes = genes;
+            newSet.Genes = await Task.Run(() => ParseGene(data));
             geneData.Add(file, newSet);
 
             await Task.Run(() => RemoveDuplicateGenes(new Dictionary<string, GV_GeneSet> { { file, newSet } }));
@@ -214,7 +213,7 @@ public class GV_GeneVisuals : MonoBehaviour {
             geneProp.Container.transform.SetParent(this.transform);
             GeneObjects.Add(combinedKey, geneProp.Container);
 
-            geneProp.Container.transform.localScale = new Vector3(1, 1, 1);
+            geneProp.Container.transform.localScale = Vector3.one;
             
             yield return StartCoroutine(RenderGenes(geneSet, model, combinedKey));
 
@@ -223,9 +222,7 @@ public class GV_GeneVisuals : MonoBehaviour {
             geneProp.Container.GetComponent<GV_GeneGroupElement>().key = combinedKey;
             geneProp.Container.GetComponent<GV_GeneGroupElement>().count = FinishedGeneRenders[combinedKey].Count;
 
-            var geneList = FinishedGeneRenders[combinedKey];
-            
-            geneProp.Visuals = geneList;
+            geneProp.Visuals = FinishedGeneRenders[combinedKey];
 
             packageProp(geneProp);
         }
@@ -360,43 +357,41 @@ public class GV_GeneVisuals : MonoBehaviour {
         }
     }
     
-    async Task RemoveDuplicateGenes(Dictionary<string, GV_GeneSet> gens)
+    async Task RemoveDuplicateGenes(Dictionary<string, GV_GeneSet> geneSets)
     {
-        foreach (var key in gens.Keys)
+        foreach (var key in geneSets.Keys)
         {
-            Dictionary<string, Gene_GV> temp = new Dictionary<string, Gene_GV>();
+            Dictionary<string, Gene_GV> longestByName = new Dictionary<string, Gene_GV>();
             List<Gene_GV> finalResults = new List<Gene_GV>();
-            GV_GeneSet gens1 = new GV_GeneSet();
-            gens.TryGetValue(key, out gens1);
-            Debug.Log(gens1.Genes.Count);
-            for (int i = 0; i < gens1.Genes.Count; i++)
+            GV_GeneSet geneSet = new GV_GeneSet();
+            geneSets.TryGetValue(key, out geneSet);
+            Debug.Log(geneSet.Genes.Count);
+            for (int i = 0; i < geneSet.Genes.Count; i++)
             {
                 
-                var g = gens1.Genes[i].Name;
-                if (!temp.ContainsKey(g))
+                var g = geneSet.Genes[i].Name;
+                if (!longestByName.ContainsKey(g))
                 {
-                    temp.Add(g, gens1.Genes[i]);
+                    longestByName.Add(g, geneSet.Genes[i]);
                     
                 }
                 else
                 {
-                    var t = temp[g];
-                    
-                    var sizeOfOldGene = GeneLength(t);
-                    var sizeOfNewGene = GeneLength(gens1.Genes[i]);
+                    var sizeOfOldGene = GeneLength(longestByName[g]);
+                    var sizeOfNewGene = GeneLength(geneSet.Genes[i]);
                     if (sizeOfOldGene < sizeOfNewGene)
                     {
-                        temp[g] = gens1.Genes[i];
+                        longestByName[g] = geneSet.Genes[i];
                     }
                 }
                 
             }
 
-            foreach (var g in temp.Keys)
+            foreach (var g in longestByName.Keys)
             {
-                finalResults.Add(temp[g]);
+                finalResults.Add(longestByName[g]);
             }
-            gens1.Genes = finalResults;
+            geneSet.Genes = finalResults;
         }
     }
     
@@ -453,12 +448,12 @@ public class GV_GeneVisuals : MonoBehaviour {
     {
         string g = Path.GetFileNameWithoutExtension(gene);
         
-        string[] a = Path.GetFileNameWithoutExtension(model).Split('_');
+        string[] modelParts = Path.GetFileNameWithoutExtension(model).Split('_');
         string geneDir = geneDataPath + '/' + g;
-        string[] b = Directory.GetFiles(geneDir, "*.bed");
-        foreach (string f in b)
+        string[] chromosomeFiles = Directory.GetFiles(geneDir, "*.bed");
+        foreach (string f in chromosomeFiles)
         {
-            foreach (var m in a)
+            foreach (var m in modelParts)
             {
                 if (m.Equals(Path.GetFileNameWithoutExtension(f)))
                 {
@@ -483,7 +478,7 @@ public class GV_GeneVisuals : MonoBehaviour {
             geneObject = Instantiate(GenePrefab, parent.transform);
         }
         geneObject.SetActive(false);
-        Matrix4x4.TRS(GenomeManager.Instance.currentModelObj.transform.position, Quaternion.identity, new Vector3(1, 1, 1));
+        Matrix4x4.TRS(GenomeManager.Instance.currentModelObj.transform.position, Quaternion.identity, Vector3.one);
         
         var mesh = CreateGeneMesh(0, GenomeManager.Instance.currentModelObj.name,  Mathf.Abs(gene.End - gene.Start), gene.Start, gene.End);
         
@@ -510,7 +505,7 @@ public class GV_GeneVisuals : MonoBehaviour {
         }
         
         
-        geneObject.transform.localScale = new Vector3(1, 1, 1);
+        geneObject.transform.localScale = Vector3.one;
         
         return geneObject;
     }
@@ -561,22 +556,15 @@ public class GV_GeneVisuals : MonoBehaviour {
             points.Add(model.Points[endModel + 2].Position * WorldScale);
         }
 
-        Mesh m = RenderSystem.GetComponent<GV_RenderSystem>().geneSpline.CreateMesh(points.ToArray(), 4,
+        return RenderSystem.GetComponent<GV_RenderSystem>().geneSpline.CreateMesh(points.ToArray(), 4,
             ratioOfTimestepBeforeStart, ratioOfTimestepBeforeEnd, startIsNotStart, endIsNotEnd, scale);
-
-        return m;
     }
 		
     Mesh CreateGeneMesh (float t, string source, int widthOfGene, int start, int end)
     {
-        int width_of_gene = widthOfGene;
-		
         int location = Mathf.RoundToInt(Mathf.Lerp(start, end, 0.5f));
         
-        var modelClass = GenomeManager.Instance.enabledModelClass;
-        var result = RenderMeshPartial(Mathf.Max(0,location - width_of_gene / 2), location + width_of_gene / 2, modelClass, 1.02f);
-
-        return result;
+        return RenderMeshPartial(Mathf.Max(0,location - widthOfGene / 2), location + widthOfGene / 2, GenomeManager.Instance.enabledModelClass, 1.02f);
     }
     
     IEnumerator RenderGenes (GV_GeneSet geneSet, GV_Model model, string key)
@@ -587,8 +575,7 @@ public class GV_GeneVisuals : MonoBehaviour {
         }
 
         GenomeManager.Instance.LoadingManager.SetupLoading("Loading Genes", "Genes", 1, geneSet.Genes.Count);
-        var player = GameObject.Find("Player").GetComponent<Player>().playerCam;
-        GenomeManager.Instance.LoadingManager.target = player;
+        GenomeManager.Instance.LoadingManager.target = GameObject.Find("Player").GetComponent<Player>().playerCam;
         GenomeManager.Instance.LoadingManager.SetupLocation();
         
         int genesPerFrame = 15;
@@ -689,10 +676,7 @@ public class GV_GeneVisuals : MonoBehaviour {
     
     public GV_GeneSet GetCurrentGeneSet()
     {
-        string key = currentGeneSource;
-        var set = this.geneData[key];
-            
-        return set;
+        return this.geneData[currentGeneSource];
     }
     
     private void separateGeneFiles (string geneDataPath)
