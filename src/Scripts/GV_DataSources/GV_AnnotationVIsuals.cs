@@ -227,7 +227,7 @@ public class GV_AnnotationVIsuals : MonoBehaviour
 
             annoProp.Container = new GameObject(combinedKey);
             annoProp.Container.transform.SetParent(GameObject.Find("AnnotationVisuals").transform);
-            annoProp.Container.transform.localScale = new Vector3(1f, 1f, 1f);
+            annoProp.Container.transform.localScale = Vector3.one;
 
             annotationObjects.Add(combinedKey, annoProp.Container);
 
@@ -768,9 +768,9 @@ public class GV_AnnotationVIsuals : MonoBehaviour
     }
     public static Color ChangeColorBrightness(Color color, float correctionFactor)
     {
-        float red = (float)color.r;
-        float green = (float)color.g;
-        float blue = (float)color.b;
+        float red = color.r;
+        float green = color.g;
+        float blue = color.b;
 
         return new Color(red * 0.6f, green * 0.6f, blue * 0.6f, color.a);
        }
@@ -795,7 +795,7 @@ public class GV_AnnotationVIsuals : MonoBehaviour
         int end = annotation.End;
         int radial = 10000;
         int len = end - beg;
-        int diff = (int)(len / 2);
+        int diff = len / 2;
         if (len <= radial)
         {
             beg -= diff;
