@@ -140,11 +140,11 @@ public class GV_AnnotationVIsuals : MonoBehaviour
     public string loadAnno(string anno, string model){
          print("loadAnno1 " + anno);
          print("loadAnno2 " + model);
-         var test = Path.GetFileNameWithoutExtension(anno);
-         print("loadAnno3 " + test);
+         var annotationName = Path.GetFileNameWithoutExtension(anno);
+         print("loadAnno3 " + annotationName);
          var availableAnnotations = Path.GetFileNameWithoutExtension(model).Split('_');
          print("loadAnno4 " + currentAnnotationFolder);
-         var directory = currentAnnotationFolder + "/" + test;
+         var directory = currentAnnotationFolder + "/" + annotationName;
          print("loadAnno6 " + directory);
          var files = Directory.GetFiles(directory, "*.bed");
              for(int i = 0; i < files.Length; i++)
@@ -346,17 +346,17 @@ public class GV_AnnotationVIsuals : MonoBehaviour
 
             print("annotationSourceFile1 : " + annotationSourceFile);
 
-            var x = annotationSourceFile.Split('+');
+            var keyParts = annotationSourceFile.Split('+');
 
-            var tmp = Path.GetFileNameWithoutExtension(x[0]);
-            print("annotationSourceFile2 : " + tmp);
-            var directory = Path.GetDirectoryName(x[0]);
+            var fileName = Path.GetFileNameWithoutExtension(keyParts[0]);
+            print("annotationSourceFile2 : " + fileName);
+            var directory = Path.GetDirectoryName(keyParts[0]);
             print("annotationSourceFile3 : " + directory);
             directory = directory + ".bed";
-            print("annotationSourceFile5 : " + tmp);
-            tmp = Path.GetDirectoryName(tmp);
-             tmp = tmp + ".bed";
-            print("annotationSourceFile4 : " + tmp);
+            print("annotationSourceFile5 : " + fileName);
+            fileName = Path.GetDirectoryName(fileName);
+             fileName = fileName + ".bed";
+            print("annotationSourceFile4 : " + fileName);
 
             ToggleOff(directory);
         }
@@ -633,16 +633,16 @@ public class GV_AnnotationVIsuals : MonoBehaviour
             }
         }
 
-        Color col2;
+        Color alternateColor;
         if(DarkenTAD){
-        col2 = ChangeColorBrightness(
+        alternateColor = ChangeColorBrightness(
 
               
                 col
 
             , 0.1f);
         } else {
-                    col2 = col;
+                    alternateColor = col;
 
         }
     
@@ -676,7 +676,7 @@ public class GV_AnnotationVIsuals : MonoBehaviour
         int counter = 0;
         int mergedCount = 0;
         print("Annotations Count " + annotationSet.Annotations.Count);
-        var minMaxScore_tmp = GetMaxMinScore(annotationSet);
+        var minMaxScore = GetMaxMinScore(annotationSet);
         yield return new WaitForSeconds(1f);
 
         if (annotationSet.Annotations.Count > 10000) {
@@ -693,22 +693,22 @@ public class GV_AnnotationVIsuals : MonoBehaviour
 
                 counter += 1;
                 print("counter : " + i);
-                List<Annotation_GV> tmp = new List<Annotation_GV>();
+                List<Annotation_GV> mergeGroup = new List<Annotation_GV>();
                 int merge = GetMergedAnnotationsCount(annotationSet, i);
                 print("merge count : " + merge);
                 for (int j = 0; j <= merge; j ++)
                 {
-                    tmp.Add(annotationSet.Annotations[i + j]);
+                    mergeGroup.Add(annotationSet.Annotations[i + j]);
                 }
-                if (tmp.Count > 0)
+                if (mergeGroup.Count > 0)
                 {
-                    print("merge length : " + tmp.Count);
+                    print("merge length : " + mergeGroup.Count);
                     mergedCount += 1;
                 }
-                Annotation_GV merged = MergeAnnotation(tmp);
-                GameObject annotationObj = RenderAnnotationHighlight(merged, model, key, col_key, minMaxScore_tmp);
-                annotationObj.GetComponent<GV_Annotation__Element>().MergeCount = tmp.Count;
-                tmp.Clear();
+                Annotation_GV merged = MergeAnnotation(mergeGroup);
+                GameObject annotationObj = RenderAnnotationHighlight(merged, model, key, col_key, minMaxScore);
+                annotationObj.GetComponent<GV_Annotation__Element>().MergeCount = mergeGroup.Count;
+                mergeGroup.Clear();
                 i += merge;
 
                 GenomeManager.Instance.LoadingManager.SetFraction(i + 1, annotationSet.Annotations.Count);
@@ -745,9 +745,9 @@ public class GV_AnnotationVIsuals : MonoBehaviour
                 counter += 1;
                 GameObject annotationObj;
                 if (counter % 2 == 0) {
-                    annotationObj =  RenderAnnotationHighlight(annotation, model, key, col_key, minMaxScore_tmp);
+                    annotationObj =  RenderAnnotationHighlight(annotation, model, key, col_key, minMaxScore);
                 } else {
-                    annotationObj =  RenderAnnotationHighlight(annotation, model, key, col2, minMaxScore_tmp);
+                    annotationObj =  RenderAnnotationHighlight(annotation, model, key, alternateColor, minMaxScore);
                 }
         
                 if (annotationObj != null)
@@ -780,7 +780,7 @@ public class GV_AnnotationVIsuals : MonoBehaviour
         
         string key,
         Color colorToBeUsed,
-        Vector2 minMaxScore_tmp)
+        Vector2 minMaxScore)
 
        {
         GameObject annotationObj;
@@ -827,8 +827,8 @@ public class GV_AnnotationVIsuals : MonoBehaviour
         float h, s, v;
         Color.RGBToHSV(colorToBeUsed, out h, out s, out v);
         
-        var scoreMax = minMaxScore_tmp[1];
-        var scoreMin = minMaxScore_tmp[0];
+        var scoreMax = minMaxScore[1];
+        var scoreMin = minMaxScore[0];
 
         var score = formatScore(scoreMin, scoreMax, annotation.Score);
         // Remapping from 0.1 - 1 to 0.5 - 0.95
@@ -853,8 +853,8 @@ public class GV_AnnotationVIsuals : MonoBehaviour
         annotationObj.GetComponent<GV_Annotation__Element>().Start = annotation.Start;
         annotationObj.GetComponent<GV_Annotation__Element>().End = annotation.End;
 
-        annotationObj.GetComponent<GV_Annotation__Element>().ScoreMin = minMaxScore_tmp[0];
-        annotationObj.GetComponent<GV_Annotation__Element>().ScoreMax = minMaxScore_tmp[1];
+        annotationObj.GetComponent<GV_Annotation__Element>().ScoreMin = minMaxScore[0];
+        annotationObj.GetComponent<GV_Annotation__Element>().ScoreMax = minMaxScore[1];
         //----------------------------------------------------------------
 
         return annotationObj;
@@ -902,13 +902,13 @@ public class GV_AnnotationVIsuals : MonoBehaviour
         int startIndex = BinarySearchRenderedPoints(bpStart, model);
         int endIndex = BinarySearchRenderedPoints(bpEnd, model);
 
-        var m_p1 = model.Points[startIndex];
-        var m_p2 = model.Points[startIndex + 1];
-        var m_p3 = model.Points[endIndex];
-        var m_p4 = model.Points[endIndex + 1];
+        var startPoint = model.Points[startIndex];
+        var afterStartPoint = model.Points[startIndex + 1];
+        var endPoint = model.Points[endIndex];
+        var afterEndPoint = model.Points[endIndex + 1];
 
-        float t1 = (bpStart - m_p1.Bp_index) / (float)(m_p2.Bp_index - m_p1.Bp_index);
-        float t2 = (bpEnd - m_p3.Bp_index) / (float)(m_p4.Bp_index - m_p3.Bp_index);
+        float t1 = (bpStart - startPoint.Bp_index) / (float)(afterStartPoint.Bp_index - startPoint.Bp_index);
+        float t2 = (bpEnd - endPoint.Bp_index) / (float)(afterEndPoint.Bp_index - endPoint.Bp_index);
 
         var points = new List<Vector3>();
         bool addFirst = false,
@@ -949,9 +949,9 @@ public class GV_AnnotationVIsuals : MonoBehaviour
     }
 
 
-    private string GetCombinedKey(string filePathTmp, string modelTmp)
+    private string GetCombinedKey(string filePath, string model)
     {
-        return filePathTmp + "+" + modelTmp;
+        return filePath + "+" + model;
     }
     public Vector2 GetMaxMinScore(GV_AnnotationSet annotationSet)
     {
@@ -1038,16 +1038,16 @@ public class GV_AnnotationVIsuals : MonoBehaviour
     }
     public void UpdateAnnotationColor() {
         Color col = GenomeManager.Instance.GV_FileSystemAnnotation.GV_AnnotationColorMenu.selectedColor;
-        string k2 = GenomeManager.Instance.GV_FileSystemAnnotation.GetCurrentAnnotationKeyModelCombo();
-        GenomeManager.Instance.GV_FileSystemAnnotation.annotationColors[k2] = col;
-        print("K2 : " + k2);
+        string colorKey = GenomeManager.Instance.GV_FileSystemAnnotation.GetCurrentAnnotationKeyModelCombo();
+        GenomeManager.Instance.GV_FileSystemAnnotation.annotationColors[colorKey] = col;
+        print("K2 : " + colorKey);
 
         var annoFile = systemData.currentAnnotationItem.file;
         var sourceFile = loadAnno(annoFile, GenomeManager.Instance.enabledModel);
 
-        var k1 = GetCombinedKey(sourceFile, GenomeManager.Instance.enabledModel);
+        var annotationKey = GetCombinedKey(sourceFile, GenomeManager.Instance.enabledModel);
 
-        UpdateAnnotationColor(k1, col);
+        UpdateAnnotationColor(annotationKey, col);
         GenomeManager.Instance.GV_FileSystemAnnotation.ClearScrollContent();
         GenomeManager.Instance.GV_FileSystemAnnotation.InitializeScrollContent();
     }
