@@ -92,8 +92,7 @@ public class GV_AnnotationVIsuals : MonoBehaviour
     public List<string> GetEnabledAnnotations(){
         List<string> converted = new System.Collections.Generic.List<string>();
         foreach(var item in enabledAnnotations){
-            var fileName = Path.GetFileNameWithoutExtension(item);
-            converted.Add(fileName);
+            converted.Add(Path.GetFileNameWithoutExtension(item));
         }
         return converted;
     }
@@ -180,8 +179,7 @@ public class GV_AnnotationVIsuals : MonoBehaviour
     public string GetCurrentKey() {
         var annoFile = systemData.currentAnnotationItem.file;
         var sourceFile = loadAnno(annoFile, GenomeManager.Instance.enabledModel);
-        var modelFile = GenomeManager.Instance.enabledModel;
-        return GetCombinedKey(sourceFile, modelFile);
+        return GetCombinedKey(sourceFile, GenomeManager.Instance.enabledModel);
     }
 
      public IEnumerator EnableAnnotationSet(string sourceFile, string modelFile)
@@ -244,8 +242,7 @@ public class GV_AnnotationVIsuals : MonoBehaviour
             } else {
                 print("**** combinedKey DOESNT HAVE KEY");
             }
-            List<GameObject> renderedAnnotation = FinishedAnnotationRenders[combinedKey];
-            annoProp.Visuals = renderedAnnotation;
+            annoProp.Visuals = FinishedAnnotationRenders[combinedKey];
 
             StagedProps.Add(combinedKey, annoProp);
 
@@ -379,8 +376,7 @@ public class GV_AnnotationVIsuals : MonoBehaviour
                 int plusIndex = annotationFile.IndexOf('+');
                 string firstPart = annotationFile.Substring(0, plusIndex);
                 string secondPart = annotationFile.Substring(plusIndex + 1);
-                string concatenatedResult = Path.GetFileNameWithoutExtension(firstPart) + secondPart;
-                fileSystemAnnotation.disabled.Add(concatenatedResult);
+                fileSystemAnnotation.disabled.Add(Path.GetFileNameWithoutExtension(firstPart) + secondPart);
                 DisableProp(annotationFile);
             
             currentAnnotationFolder = (Directory.GetParent(firstPart)).FullName;
@@ -554,7 +550,7 @@ public class GV_AnnotationVIsuals : MonoBehaviour
         {
             scoreSum += annotationList[i].Score;
         }
-        Annotation_GV mergedAnnotation = new Annotation_GV
+        return new Annotation_GV
         {
             Start = annotationList[0].Start,
             End = annotationList[annotationList.Count - 1].End,
@@ -562,7 +558,6 @@ public class GV_AnnotationVIsuals : MonoBehaviour
             Name = annotationList [0].Name,
             Score = scoreSum / annotationList.Count
         };
-        return mergedAnnotation;
     }
 
     public async Task LoadAnnotationAsync(string file)
@@ -578,8 +573,7 @@ public class GV_AnnotationVIsuals : MonoBehaviour
 
         using (StreamReader sr = File.OpenText(file))
         {
-            string allText = await sr.ReadToEndAsync();
-            data = allText;
+            data = await sr.ReadToEndAsync();
         }
 
         if (data != null)
@@ -588,9 +582,7 @@ public class GV_AnnotationVIsuals : MonoBehaviour
 
             annotationSet.SourceFile = file;
 
-            var annotation = await Task.Run(() => ParseAnnotation(data));
-
-            annotationSet.Annotations = annotation;
+            annotationSet.Annotations = await Task.Run(() => ParseAnnotation(data));
 
 
             annotationData.Add(file, annotationSet);
@@ -667,8 +659,7 @@ public class GV_AnnotationVIsuals : MonoBehaviour
         print("LOADING PASSED 3");
         GenomeManager.Instance.LoadingManager.SetupLoading("Loading Annotations", systemData.currentAnnotation, 1, annotationSet.Annotations.Count);
         print("LOADING PASSED 4");
-        GameObject playerCam = GameObject.Find("Player").GetComponent<Player>().playerCam;
-        GenomeManager.Instance.LoadingManager.target = playerCam;
+        GenomeManager.Instance.LoadingManager.target = GameObject.Find("Player").GetComponent<Player>().playerCam;
         GenomeManager.Instance.LoadingManager.SetupLocation();
         print("LOADING PASSED");
         List<GameObject> annotationVisuals = new System.Collections.Generic.List<GameObject>();
