@@ -252,8 +252,7 @@ namespace GenomeBrowser
         private void RunClickAction()
         {
             // If we've clicked and are hovering over a model, generate a hovered mesh
-            GameObject k = GenerateMesh();
-            generateDataPanelAndHover(k, bp_Start, bp_End);
+            generateDataPanelAndHover(GenerateMesh(), bp_Start, bp_End);
         }
 
         // -- HOVER ****
@@ -526,14 +525,14 @@ namespace GenomeBrowser
             segment.sourceFile = GenomeManager.Instance.enabledModel;
             List<GV_DataPoint> points = GenomeManager.Instance.enabledModelClass.Points;
             List<GV_DataPoint> pointList = new List<GV_DataPoint>();
-            foreach (GV_DataPoint x in points)
+            foreach (GV_DataPoint point in points)
             {
-                GV_DataPoint y = new GV_DataPoint();
-                y.Bp_index = x.Bp_index;
-                y.Index = x.Index;
-                y.SourceFile = x.SourceFile;
-                y.Position = x.Position * (PlayerPrefs.GetInt("Model Scale"));
-                pointList.Add(y);
+                GV_DataPoint scaledPoint = new GV_DataPoint();
+                scaledPoint.Bp_index = point.Bp_index;
+                scaledPoint.Index = point.Index;
+                scaledPoint.SourceFile = point.SourceFile;
+                scaledPoint.Position = point.Position * (PlayerPrefs.GetInt("Model Scale"));
+                pointList.Add(scaledPoint);
             }
             GV_DataPoint closestPoint = FindClosestDataPoint(hitPos, pointList);
             GV_DataPoint firstPoint;
@@ -555,9 +554,8 @@ namespace GenomeBrowser
             GenomeManager.Instance.GV_DisplayGenes.ShowHighlightedGenes(segment, hit);
 
             // Create hover mesh
-            Vector3 temp3 = new Vector3(1f, 1f, 1f);
             Matrix4x4 localSpaceMat =
-                Matrix4x4.TRS(GenomeManager.Instance.currentModelObj.transform.position, Quaternion.identity, temp3);
+                Matrix4x4.TRS(GenomeManager.Instance.currentModelObj.transform.position, Quaternion.identity, Vector3.one);
 
             float t = GetProjectedRelativeDistance(hit, segment);
             CalculateBasePairsImplicatedByHover(t, firstPoint, secondPoint, pointList);
@@ -665,19 +663,19 @@ namespace GenomeBrowser
 
         private void RunClickActionVR(GameObject hoverObj)
         {
-            GameObject k = Instantiate(hoverPrefab, GameObject.Find("HoverVisuals").transform);
-            k.name = "saved";
-            k.GetComponent<MeshFilter>().sharedMesh = hoverObj.GetComponent<MeshFilter>().sharedMesh;
-            k.GetComponent<HoverElement>().hitPosition = hoverObj.GetComponent<HoverElement>().hitPosition;
-            if (!savedHovers.TryAdd((bp_Start).ToString() + "-" + (bp_End).ToString(), k))
+            GameObject savedHover = Instantiate(hoverPrefab, GameObject.Find("HoverVisuals").transform);
+            savedHover.name = "saved";
+            savedHover.GetComponent<MeshFilter>().sharedMesh = hoverObj.GetComponent<MeshFilter>().sharedMesh;
+            savedHover.GetComponent<HoverElement>().hitPosition = hoverObj.GetComponent<HoverElement>().hitPosition;
+            if (!savedHovers.TryAdd((bp_Start).ToString() + "-" + (bp_End).ToString(), savedHover))
             {
-                Destroy(k);
+                Destroy(savedHover);
                 return;
             }
 
             try
             {
-                panelMan.GetComponent<GV_DataPanelManager>().GenerateDataPanel(bp_Start, bp_End, k, "Pointer", "");
+                panelMan.GetComponent<GV_DataPanelManager>().GenerateDataPanel(bp_Start, bp_End, savedHover, "Pointer", "");
             }
             catch (Exception ) { }
         }
@@ -730,37 +728,37 @@ namespace GenomeBrowser
             savedHovers.Remove(s + "-" + e);            
         }
 
-        public void generateDataPanelAndHover(GameObject k, int start, int end)
+        public void generateDataPanelAndHover(GameObject hover, int start, int end)
         {
-            if (!savedHovers.TryAdd((start).ToString() + "-" + (end).ToString(), k))
+            if (!savedHovers.TryAdd((start).ToString() + "-" + (end).ToString(), hover))
             {
-                Destroy(k);
+                Destroy(hover);
                 return;
             }
             try
             {
-                panelMan.GetComponent<GV_DataPanelManager>().GenerateDataPanel(start, end, k, "Pointer", "");
+                panelMan.GetComponent<GV_DataPanelManager>().GenerateDataPanel(start, end, hover, "Pointer", "");
             }
             catch (Exception ) { }
         }
 
-        public void generateDataPanelAndHover_GeneSearch(GameObject k, int start, int end, string key)
+        public void generateDataPanelAndHover_GeneSearch(GameObject hover, int start, int end, string key)
         {
-            savedHovers.Add((start).ToString() + "-" + (end).ToString(), k);
+            savedHovers.Add((start).ToString() + "-" + (end).ToString(), hover);
             try
             {
-                panelMan.GetComponent<GV_DataPanelManager>().GenerateDataPanel(start, end, k, "GeneSearch", key);
+                panelMan.GetComponent<GV_DataPanelManager>().GenerateDataPanel(start, end, hover, "GeneSearch", key);
             }
             catch (Exception ) { }
         }
 
         private GameObject GenerateMesh()
         {
-            GameObject k = Instantiate(hoverPrefab, GameObject.Find("HoverVisuals").transform);
-            k.name = "saved";
-            k.GetComponent<MeshFilter>().sharedMesh=mouseHover.GetComponent<MeshFilter>().sharedMesh;
-            k.GetComponent<HoverElement>().hitPosition = mouseHover.GetComponent<HoverElement>().hitPosition;
-            return k;
+            GameObject savedHover = Instantiate(hoverPrefab, GameObject.Find("HoverVisuals").transform);
+            savedHover.name = "saved";
+            savedHover.GetComponent<MeshFilter>().sharedMesh=mouseHover.GetComponent<MeshFilter>().sharedMesh;
+            savedHover.GetComponent<HoverElement>().hitPosition = mouseHover.GetComponent<HoverElement>().hitPosition;
+            return savedHover;
             
         }
 
@@ -829,18 +827,18 @@ namespace GenomeBrowser
             }
         }
 
-        private GV_Spline sp;
+        private GV_Spline spline;
         private void InitializeSpline()
         {
-            sp = new GV_Spline(5, 0.012f * GenomeManager.Instance.GenomeScale);
+            spline = new GV_Spline(5, 0.012f * GenomeManager.Instance.GenomeScale);
         }
 
         private Mesh CreateHoverMesh(float t, GV_Segment segment)
         {
             width = PlayerPrefs.GetInt("Sequence Selection") * 2000;
-            int baseApairInt = Mathf.RoundToInt(Mathf.Lerp(segment.start.Bp_index, segment.end.Bp_index, t));
+            int basePair = Mathf.RoundToInt(Mathf.Lerp(segment.start.Bp_index, segment.end.Bp_index, t));
 
-            return RenderMeshPartial(Mathf.Max(0, baseApairInt - (width / 2)), baseApairInt + (width / 2), GenomeManager.Instance.enabledModelClass, scale: 1.8f);
+            return RenderMeshPartial(Mathf.Max(0, basePair - (width / 2)), basePair + (width / 2), GenomeManager.Instance.enabledModelClass, scale: 1.8f);
         }
 
         private Mesh RenderMeshPartial(int bpStart, int bpEnd, GV_Model model, float scale)
@@ -859,7 +857,7 @@ namespace GenomeBrowser
             // Spline interpolation is not easy to make only a piece of the model. Because of this, we use points in an array to represent the spline within our window. The number of points adjacent to those rendered is determined by the game specifications set in the UnityEngine Editor.
             List<Vector3> pointList = new List<Vector3>();
             bool dataPointPrior = false;
-            bool dataPostPrior = false;
+            bool dataPointAfter = false;
             if (startIndex > 0)
             {
                 dataPointPrior = true;
@@ -871,12 +869,12 @@ namespace GenomeBrowser
             }
             if (endIndex < model.Points.Count - 2)
             {
-                dataPostPrior = true;
+                dataPointAfter = true;
                 pointList.Add(model.Points[endIndex + 2].Position * unitScale);
             }
             int steps = GameObject.Find("RenderSystem").GetComponent<GV_RenderSystem>().interpolateSteps;
 
-            return sp.CreateMesh(pointList.ToArray(), steps, startInterp, endInterp, dataPointPrior, dataPostPrior, scale);
+            return spline.CreateMesh(pointList.ToArray(), steps, startInterp, endInterp, dataPointPrior, dataPointAfter, scale);
         }
 
         public static int BinarySearchRenderedPoints(int position, GV_Model model)
