@@ -93,7 +93,7 @@ public class GB_FileSystemChromosome : MonoBehaviour
             // generate a scroll item
             GameObject chrItem;
             chrItem = Instantiate(chromosomePrefab, new Vector3(0, 0, 0.3f), new Quaternion(0, 0, 0, 0), scrollContent.transform);
-            chrItem.transform.localPosition = new Vector3(0, 0, 0);
+            chrItem.transform.localPosition = Vector3.zero;
             chrItem.transform.GetChild(0).GetChild(1).GetComponent<Text>().text = chr.ToString(); // set the name equal to the chromosome number
 
             // change the view for the current chromosome
@@ -108,7 +108,7 @@ public class GB_FileSystemChromosome : MonoBehaviour
             // generate a scroll item
             GameObject chrItem;
             chrItem = Instantiate(chromosomePrefab, new Vector3(0, 0, 0.3f), new Quaternion(0, 0, 0, 0), scrollContent.transform);
-            chrItem.transform.localPosition = new Vector3(0, 0, 0);
+            chrItem.transform.localPosition = Vector3.zero;
             chrItem.transform.GetChild(0).GetChild(1).GetComponent<Text>().text = chr; // set the name equal to the chromosome name (X, Y)
 
             // change the view for the current chromosome

@@ -68,7 +68,7 @@ public class GB_FileSystemGenomeSet : MonoBehaviour
             // generate a scroll item
             GameObject genomeSetItem;
             genomeSetItem = Instantiate(genomeSetPrefab, new Vector3(0, 0, 0.3f), new Quaternion(0, 0, 0, 0), scrollContent.transform);
-            genomeSetItem.transform.localPosition = new Vector3(0, 0, 0);
+            genomeSetItem.transform.localPosition = Vector3.zero;
             genomeSetItem.transform.GetChild(0).GetChild(1).GetComponent<Text>().text = genomeSet; // set the name equal to the genome set name
 
             // change the view for the current genome set

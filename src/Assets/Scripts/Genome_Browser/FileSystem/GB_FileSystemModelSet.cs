@@ -71,7 +71,7 @@ public class GB_FileSystemModelSet : MonoBehaviour
         {
             GameObject modelSetItem;
             modelSetItem = Instantiate(modelSetPrefab, new Vector3(0, 0, 0.3f), new Quaternion(0, 0, 0, 0), scrollContent.transform);
-            modelSetItem.transform.localPosition = new Vector3(0, 0, 0);
+            modelSetItem.transform.localPosition = Vector3.zero;
             modelSetItem.transform.GetChild(0).GetChild(1).GetComponent<Text>().text = modelSet; // set the name equal to the model set name
 
             // change the view for the current model set

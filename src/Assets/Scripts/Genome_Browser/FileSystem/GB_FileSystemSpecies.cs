@@ -64,7 +64,7 @@ public class GB_FileSystemSpecies : MonoBehaviour
         {
             GameObject speciesItem;
             speciesItem = Instantiate(speciesPrefab, new Vector3(0, 0, 0.3f), new Quaternion(0, 0, 0, 0), scrollContent.transform);
-            speciesItem.transform.localPosition = new Vector3(0, 0, 0);
+            speciesItem.transform.localPosition = Vector3.zero;
             speciesItem.transform.GetChild(0).GetChild(1).GetComponent<Text>().text = species; // set the name equal to the species Name
 
             // change the view for the current species
