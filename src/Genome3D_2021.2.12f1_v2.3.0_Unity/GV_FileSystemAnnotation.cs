@@ -98,8 +98,8 @@ public class GV_FileSystemAnnotation : MonoBehaviour
 
   private bool sectionOnePassed()
   {
-    string x = GenomeManager.Instance.GB_ManageModelData.currentChromosome;
-    if (x == null || x == "")
+    string chromosome = GenomeManager.Instance.GB_ManageModelData.currentChromosome;
+    if (chromosome == null || chromosome == "")
       return false;
     return true;
   }
@@ -147,7 +147,7 @@ public class GV_FileSystemAnnotation : MonoBehaviour
     foreach (String item in data.GetAnnotations())
     {
       GameObject buttonInstance = Instantiate(annotationPrefab, new Vector3(0, 0, 0.3f), new Quaternion(0, 0, 0, 0), scrollContent.transform);
-      buttonInstance.transform.localPosition = new Vector3(0, 0, 0);
+      buttonInstance.transform.localPosition = Vector3.zero;
       buttonInstance.transform.GetChild(0).GetChild(1).GetComponent<Text>().text = item;
       annotationButtons.Add(buttonInstance);
       buttonInstance.name = item;
@@ -220,9 +220,9 @@ public class GV_FileSystemAnnotation : MonoBehaviour
     buttonLabel.GetComponent<Text>().color = c;
   }
 
-  public void changeEnabledAnnotationColor(string x, Color c)
+  public void changeEnabledAnnotationColor(string annotation, Color c)
   {
-    string annoModelKey = x + GenomeManager.Instance.enabledModel;
+    string annoModelKey = annotation + GenomeManager.Instance.enabledModel;
     annotationColors[annoModelKey] = c;
     changeEnabledAnnotationColorButton(annoModelKey, c);
   }
