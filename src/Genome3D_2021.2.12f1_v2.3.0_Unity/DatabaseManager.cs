@@ -81,13 +81,13 @@ public class DatabaseManager : MonoBehaviour
     public string GetDefaultBookmark()
     {
         string bookmark = "";
-        foreach (string y in GenomeManager.Instance.GB_ManageModelData.modelDatabase.database.Keys)
+        foreach (string species in GenomeManager.Instance.GB_ManageModelData.modelDatabase.database.Keys)
         {
-            foreach (string gs in GenomeManager.Instance.GB_ManageModelData.modelDatabase.database[y].genomeSets.Keys)
+            foreach (string gs in GenomeManager.Instance.GB_ManageModelData.modelDatabase.database[species].genomeSets.Keys)
             {
-                foreach (string c in GenomeManager.Instance.GB_ManageModelData.modelDatabase.database[y].genomeSets[gs].cellTypes.Keys)
+                foreach (string cellType in GenomeManager.Instance.GB_ManageModelData.modelDatabase.database[species].genomeSets[gs].cellTypes.Keys)
                 {
-                    bookmark = "|" + y + "|" + gs + "|" + c + "/Models";
+                    bookmark = "|" + species + "|" + gs + "|" + cellType + "/Models";
                     return bookmark;
                 }
             }
