@@ -87,8 +87,7 @@ public class MusicManager : MonoBehaviour
                     audioSource.loop = true;
                     audioSource.Play();
 
-                    int current_volume = PlayerPrefs.GetInt("volume");
-                    SetVolumeLevel(current_volume);
+                    SetVolumeLevel(PlayerPrefs.GetInt("volume"));
                 }
             }
             else
