@@ -28,8 +28,7 @@ namespace GenomeBrowser
             foreach (var command in Commands)
             {
                 var c = command; // copy because oculus trips a for each failure with some addremove race hazard
-                var ctype = c.type;
-                switch (ctype)
+                switch (c.type)
                 {
                     case GV_Command.Type.Move:
                         Eyes.transform.position += c.value_v3.Value * Time.deltaTime;
