@@ -66,7 +66,7 @@ namespace GenomeBrowser
             
             if (!PlayerPrefs.HasKey("player-movement-type"))
             {
-                PlayerPrefs.SetInt("player-movement-type", (int)1);
+                PlayerPrefs.SetInt("player-movement-type", 1);
             }
 
             if (!PlayerPrefs.HasKey("model -size"))
