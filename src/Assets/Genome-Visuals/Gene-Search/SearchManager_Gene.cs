@@ -166,8 +166,7 @@ public class SearchManager_Gene : MonoBehaviour
             {
                 LogSystem.Instance.Log("<b>--</b>" + chromosome + "-" + name + "-" + startPos + "-" + endPos + "-" +
                                        direction);
-                GeneObj geneObj = new GeneObj(chromosome, name, startPos, endPos, direction);
-                geneObjList.Add(geneObj);
+                geneObjList.Add(new GeneObj(chromosome, name, startPos, endPos, direction));
                 LogSystem.Instance.Log("<b>[LoadSearchResultsData] 2</b>");
             }
         }
@@ -184,21 +183,21 @@ public class SearchManager_Gene : MonoBehaviour
             GeneObj geneObj = geneObjList[i];
 
 
-            GameObject specificmoleculeButton =
-                (GameObject) Instantiate(buttonPrefab, container.transform);
-            specificmoleculeButton.GetComponent<GeneSearch_Button>().Setup(geneObj.chromosome, geneObj.name,
+            GameObject geneButton =
+                Instantiate(buttonPrefab, container.transform);
+            geneButton.GetComponent<GeneSearch_Button>().Setup(geneObj.chromosome, geneObj.name,
                 geneObj.startPos, geneObj.endPos, geneObj.direction);
-            specificmoleculeButton.name = geneObj.name + " (Button)";
-            itemsButtons_list.Add(specificmoleculeButton);
+            geneButton.name = geneObj.name + " (Button)";
+            itemsButtons_list.Add(geneButton);
 
             string key = GenomeManager.Instance.GB_ManageModelData.GetGenomeKey() + "|" + geneObj.name;
 
 
-            specificmoleculeButton.GetComponent<GeneSearch_Button>().key = key;
+            geneButton.GetComponent<GeneSearch_Button>().key = key;
 
             if (activeGenes.Contains(key))
             {
-                specificmoleculeButton.GetComponent<UnityEngine.UI.Button>().interactable = false;
+                geneButton.GetComponent<UnityEngine.UI.Button>().interactable = false;
             }
         }
     }
