@@ -7,13 +7,12 @@ public class GV_ChromosomeBtn : MonoBehaviour {
     public GameObject container;
 
     void Awake() {
-        container = (GameObject) transform.parent.gameObject;
+        container = transform.parent.gameObject;
     }
 
     void OnEnable(){
         float width = container.GetComponent<RectTransform>().rect.width;
-        Vector2 newSizeDelta = new Vector2(width/6,width/6);
-        container.GetComponent<GridLayoutGroup>().cellSize = newSizeDelta;
+        container.GetComponent<GridLayoutGroup>().cellSize = new Vector2(width/6,width/6);
     }
 
 }
