@@ -118,7 +118,7 @@ public class ArrowElement_GV : MonoBehaviour
 
 
 
-        float angle = Mathf.Atan2(TrackingObjectScreenPoint.y, TrackingObjectScreenPoint.x) * 57.29578F;
+        float angle = Mathf.Atan2(TrackingObjectScreenPoint.y, TrackingObjectScreenPoint.x) * Mathf.Rad2Deg;
         if (angle < 0) { angle = 360 + angle; }
 
         if (angle >= 45 && angle < 135)
@@ -126,21 +126,21 @@ public class ArrowElement_GV : MonoBehaviour
             //UP
             y = Height - Offset;
             x = Width * (1 - (angle - 45) / 90);
-            angle = Mathf.Atan2((y + Offset) - Height / 2, x - Width / 2) * 57.29578F;
+            angle = Mathf.Atan2((y + Offset) - Height / 2, x - Width / 2) * Mathf.Rad2Deg;
         }
         else if (angle >= 135 && angle < 225)
         {
             //LEFT
             x = Offset;
             y = Height * (1 - (angle - 135) / 90);
-            angle = Mathf.Atan2(y - Height / 2, (x - Offset) - Width / 2) * 57.29578F;
+            angle = Mathf.Atan2(y - Height / 2, (x - Offset) - Width / 2) * Mathf.Rad2Deg;
         }
         else if (angle >= 225 && angle < 315)
         {
             //DOWN
             y = Offset;
             x = Width * (((angle - 225) / 90));
-            angle = Mathf.Atan2((y - Offset) - Height / 2, x - Width / 2) * 57.29578F;
+            angle = Mathf.Atan2((y - Offset) - Height / 2, x - Width / 2) * Mathf.Rad2Deg;
         }
         else
         {
@@ -148,7 +148,7 @@ public class ArrowElement_GV : MonoBehaviour
             x = Width - Offset;
             if (angle >= 315) { y = Height * (((angle - 315) / 90)); }
             else { y = Height * (((45 + angle) / 90)); }
-            angle = Mathf.Atan2(y - Height / 2, (x + Offset) - Width / 2) * 57.29578F;
+            angle = Mathf.Atan2(y - Height / 2, (x + Offset) - Width / 2) * Mathf.Rad2Deg;
         }
 
         if (x < Offset)
