@@ -148,7 +148,7 @@ public class GB_ArrowFunction : MonoBehaviour {
         associatedModel = pAssociatedModel;
         cam = CameraContainer.GetComponent<Camera>(); ;
         sourcefile = pSourceFile;
-        transform.localScale = new Vector3(1, 1, 1);
+        transform.localScale = Vector3.one;
         VRmode = pVRmode;
         if (VRmode) { //Different Offset  
             offset = 500;

@@ -95,7 +95,7 @@ public class GB_ArrowsContainer : MonoBehaviour {
 
     Vector3 ModelCenterPoint() {
         var localModel = GenomeManager.Instance.enabledModelClass;
-        Vector3 center = new Vector3(0, 0, 0);
+        Vector3 center = Vector3.zero;
         for (int j = 0; j < localModel.Points.Count; j++) {
             var p = localModel.Points[j].Position;
             center += p;

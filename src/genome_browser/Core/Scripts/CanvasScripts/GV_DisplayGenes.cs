@@ -76,7 +76,7 @@ public class GV_DisplayGenes : MonoBehaviour {
             text.text = "";
         }
         if (names != null) {
-            text.transform.localScale = new Vector3(1, 1, 1);
+            text.transform.localScale = Vector3.one;
             if (VRmode) {
                 text.transform.localPosition = new Vector3(50, 50, 0);
             }

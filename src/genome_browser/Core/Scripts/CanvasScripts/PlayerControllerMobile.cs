@@ -41,16 +41,16 @@ public class PlayerControllerMobile : MonoBehaviour {
     }
 
     public void HandleCameraMovementForward() {
-        Vector3 movementVector = new Vector3(0, 0, 0);
-        movementVector += new Vector3(0, 0, 1);
+        Vector3 movementVector = Vector3.zero;
+        movementVector += Vector3.forward;
         movementVector *= movementSpeed;
         movementVector *= Time.deltaTime;
         cam.transform.Translate(movementVector);
     }
 
     public void HandleCameraMovementBackward() {
-        Vector3 movementVector = new Vector3(0, 0, 0);
-        movementVector += new Vector3(0, 0, -1);
+        Vector3 movementVector = Vector3.zero;
+        movementVector += Vector3.back;
         movementVector *= movementSpeed;
         movementVector *= Time.deltaTime;
         cam.transform.Translate(movementVector);

@@ -72,19 +72,19 @@ public class PlayerControllerScreen : MonoBehaviour {
         p = new Vector3();
 
         if (Input.GetKey("up") || Input.GetKey("w")) {
-            p += new Vector3(0, 0, 1);
+            p += Vector3.forward;
         }
 
         if (Input.GetKey("down") || Input.GetKey("s")) {
-            p += new Vector3(0, 0, -1);
+            p += Vector3.back;
         }
 
         if (Input.GetKey("left") || Input.GetKey("a")) {
-            p += new Vector3(-1, 0, 0);
+            p += Vector3.left;
         }
 
         if (Input.GetKey("right") || Input.GetKey("d")) {
-            p += new Vector3(1, 0, 0);
+            p += Vector3.right;
         }
 
         return p;
