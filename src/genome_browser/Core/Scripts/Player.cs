@@ -51,8 +51,7 @@ public class Player : MonoBehaviour {
     public bool MoveToCenterDisabled = false;
 
     void Awake() {
-        string mode = PlayerPrefs.GetString("experience");
-        SetModeType(mode);
+        SetModeType(PlayerPrefs.GetString("experience"));
     }
 
     void Start() {
