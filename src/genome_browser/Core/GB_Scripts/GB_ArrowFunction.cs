@@ -112,11 +112,11 @@ public class GB_ArrowFunction : MonoBehaviour {
         transform.localRotation = Quaternion.Euler(0, 0, arrowAngle);
 
 
-        Transform trans2 = VRTK.VRTK_DeviceFinder.PlayAreaTransform();
+        Transform playArea = VRTK.VRTK_DeviceFinder.PlayAreaTransform();
         Transform headset = VRTK.VRTK_DeviceFinder.HeadsetTransform();
 
         transform.localPosition = new Vector3(x, y, 0);
-        if (trans2 != null && headset != null) {
+        if (playArea != null && headset != null) {
             Debug.Log("we in here");
             transform.localPosition = headset.forward * 0.5f;
             transform.localPosition = new Vector3(transform.localPosition.x, 0f, 0);
