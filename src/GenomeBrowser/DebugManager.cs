@@ -439,16 +439,16 @@ namespace GenomeBrowser
             GenomeManager.Instance.AnnotationVisuals.UpdateAnnotationFolder();
             string currentFile = GenomeManager.Instance.modelDataManager.currentAnnotationItem.file;
             string key4 = GenomeManager.Instance.GV_FileSystemAnnotation.GetCurrentAnnotationKey4();
-            bool a1 = GenomeManager.Instance.GV_FileSystemAnnotation.IsAnnotationFileEnabled(currentFile);
-            bool a0 = GenomeManager.Instance.GV_FileSystemAnnotation.IsAnnotationFileEverEnabled(key4);
+            bool fileEnabled = GenomeManager.Instance.GV_FileSystemAnnotation.IsAnnotationFileEnabled(currentFile);
+            bool fileEverEnabled = GenomeManager.Instance.GV_FileSystemAnnotation.IsAnnotationFileEverEnabled(key4);
 
-            if (a1)
+            if (fileEnabled)
             {
                 print("GB_ButtonManager : Annotation has been activated before 111");
             }
             else
             {
-                if (a0)
+                if (fileEverEnabled)
                 {
                     GenomeManager.Instance.AnnotationVisuals.GetColor(combineKey);
                 }
@@ -488,8 +488,8 @@ namespace GenomeBrowser
             GenomeManager.Instance.AnnotationVisuals.UpdateAnnotationFolder();
             string currentFile = GenomeManager.Instance.modelDataManager.currentAnnotationItem.file;
             string key4 = GenomeManager.Instance.GV_FileSystemAnnotation.GetCurrentAnnotationKey4();
-            bool a1 = GenomeManager.Instance.GV_FileSystemAnnotation.IsAnnotationFileEnabled(currentFile);
-            bool a0 = GenomeManager.Instance.GV_FileSystemAnnotation.IsAnnotationFileEverEnabled(key4);
+            bool fileEnabled = GenomeManager.Instance.GV_FileSystemAnnotation.IsAnnotationFileEnabled(currentFile);
+            bool fileEverEnabled = GenomeManager.Instance.GV_FileSystemAnnotation.IsAnnotationFileEverEnabled(key4);
 
             yield return new WaitForSeconds(3f);
 
