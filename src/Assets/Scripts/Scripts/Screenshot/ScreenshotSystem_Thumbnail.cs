@@ -82,8 +82,7 @@ public class ScreenshotSystem_Thumbnail : MonoBehaviour
         var bytes = File.ReadAllBytes(screenshot_folder + filename);
         var texture = new Texture2D(Screen.width, Screen.height);
         texture.LoadImage(bytes);
-        var sprite1 = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(.5f, .5f));
-        this.image.GetComponent<Image>().sprite = sprite1;
+        this.image.GetComponent<Image>().sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(.5f, .5f));
     }
 
 

@@ -64,8 +64,7 @@ public class ScreenshotSystem_ViewSingle : MonoBehaviour
         }
         var texture = new Texture2D(Screen.width, Screen.height);
         texture.LoadImage(bytes);
-        var sprite1 = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(.5f, .5f));
-        this.image.GetComponent<Image>().sprite = sprite1;
+        this.image.GetComponent<Image>().sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(.5f, .5f));
         this.file.text = filename;
     }
 
