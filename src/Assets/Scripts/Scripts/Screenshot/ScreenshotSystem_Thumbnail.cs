@@ -70,9 +70,9 @@ public class ScreenshotSystem_Thumbnail : MonoBehaviour
         screenshot_folder_resource = ScreenshotSystem.screenshot_folder_resource;
 
         // Remove file Extension
-        string filenameJpg = filename.Substring(0, filename.LastIndexOf('.'));
+        string filenameWithoutExtension = filename.Substring(0, filename.LastIndexOf('.'));
         // Load Image
-        var sprite = Resources.Load<Sprite>(screenshot_folder_resource + filenameJpg);
+        var sprite = Resources.Load<Sprite>(screenshot_folder_resource + filenameWithoutExtension);
         //Set in Image Component in Unity
         image.GetComponent<Image>().sprite = sprite;
 
