@@ -81,11 +81,11 @@ public class ScreenshotSystem_ViewAll : MonoBehaviour
         for (int i = 0; i < files.Count; i++)
         {
 
-            GameObject fileRowPrefab = Instantiate(screenshotSaved_prefab, imagesContainer.transform);
-            ScreenshotSystem_Thumbnail fileRow = fileRowPrefab.GetComponent<ScreenshotSystem_Thumbnail>();
+            GameObject fileRowObj = Instantiate(screenshotSaved_prefab, imagesContainer.transform);
+            ScreenshotSystem_Thumbnail fileRow = fileRowObj.GetComponent<ScreenshotSystem_Thumbnail>();
 
-            fileRowPrefab.name = "Screenshot " + (i + 1);
-            LogSystem.Instance.Log("<b>[Screenshot System][View All]</b> file : " + fileRowPrefab.name);
+            fileRowObj.name = "Screenshot " + (i + 1);
+            LogSystem.Instance.Log("<b>[Screenshot System][View All]</b> file : " + fileRowObj.name);
             fileRow.SetName(files[i]);
             fileRow.SetFilepath(files[i]);
             fileRow.SetImage(files[i]);
