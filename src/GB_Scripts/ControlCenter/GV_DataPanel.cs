@@ -154,23 +154,23 @@ namespace GenomeBrowser
 
         public GameObject createBtn(string name, GameObject tab, GV_DataPanel pnl)
         {
-            GameObject gene_btn = Instantiate(btnPrefab, btnContent.transform); //btn
-            gene_btn.transform.SetParent(btnContent);
-            GV_Btn newBtn = gene_btn.GetComponent<GV_Btn>();
+            GameObject tab_btn = Instantiate(btnPrefab, btnContent.transform); //btn
+            tab_btn.transform.SetParent(btnContent);
+            GV_Btn newBtn = tab_btn.GetComponent<GV_Btn>();
             newBtn.btnName.text = name;
             newBtn.tab = tab;
             newBtn.Panel = pnl;
-            btns.Add(gene_btn);
+            btns.Add(tab_btn);
 
-            return gene_btn;
+            return tab_btn;
         }
 
         public GameObject createGraphTab()
         {
-            GameObject a_tab = Instantiate(graphTabPrefab, tabContent.transform);
-            a_tab.transform.SetParent(tabContent);
-            a_tab.SetActive(false);
-            return a_tab;
+            GameObject graph_tab = Instantiate(graphTabPrefab, tabContent.transform);
+            graph_tab.transform.SetParent(tabContent);
+            graph_tab.SetActive(false);
+            return graph_tab;
         }
 
         private void RotatePanelToCamera()
