@@ -124,7 +124,7 @@ namespace GenomeBrowser
 			bool translateAdjustHeight = false;
 			float height = 0f;
 
-			float currentag_zunqueDataPointglobalYLowest = 0;
+			float currentUniqueDataPointglobalYLowest = 0;
 			float currentUniqueDataPointglobalYHighest = 0;
 			
 			List<GV_DataPoint> dataPoints = new List<GV_DataPoint>();
@@ -159,12 +159,12 @@ namespace GenomeBrowser
 
 					if (i == 0)
 					{
-						currentag_zunqueDataPointglobalYLowest = position.z;
+						currentUniqueDataPointglobalYLowest = position.z;
 						currentUniqueDataPointglobalYHighest = position.z;
 					}
 
-					currentag_zunqueDataPointglobalYLowest =
-						Mathf.Min(currentag_zunqueDataPointglobalYLowest, position.z);
+					currentUniqueDataPointglobalYLowest =
+						Mathf.Min(currentUniqueDataPointglobalYLowest, position.z);
 					currentUniqueDataPointglobalYHighest =
 						Mathf.Max(currentUniqueDataPointglobalYHighest, position.z);
 
@@ -172,7 +172,7 @@ namespace GenomeBrowser
 				}
 			}
 
-			height = currentUniqueDataPointglobalYHighest - currentag_zunqueDataPointglobalYLowest;
+			height = currentUniqueDataPointglobalYHighest - currentUniqueDataPointglobalYLowest;
 			
 			print("<b>[Height]</b> " + height);
 			
