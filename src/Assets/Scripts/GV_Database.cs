@@ -219,42 +219,42 @@ namespace GenomeBrowser
 			Vector3 centerPosition;
 			Vector3 minPoint = dataPoints[0].Position;;
 			Vector3 maxPoint = dataPoints[0].Position;;
-			Vector3 llPoint;
+			Vector3 currentPoint;
 			
 			for (int i = 0; i < dataPoints.Count; i++)
 			{
-				llPoint = dataPoints[i].Position;
+				currentPoint = dataPoints[i].Position;
 
 				if (i == 0)
 				{
-					minPoint = llPoint;
-					maxPoint = llPoint;
+					minPoint = currentPoint;
+					maxPoint = currentPoint;
 				}
 				else
 				{
-					if (llPoint.x < minPoint.x)
+					if (currentPoint.x < minPoint.x)
 					{
-						minPoint.x = llPoint.x;
+						minPoint.x = currentPoint.x;
 					}
-					if (llPoint.y < minPoint.y)
+					if (currentPoint.y < minPoint.y)
 					{
-						minPoint.y = llPoint.y;
+						minPoint.y = currentPoint.y;
 					}
-					if (llPoint.z < minPoint.z)
+					if (currentPoint.z < minPoint.z)
 					{
-						minPoint.z = llPoint.z;
+						minPoint.z = currentPoint.z;
 					}
-					if (llPoint.x > maxPoint.x)
+					if (currentPoint.x > maxPoint.x)
 					{
-						maxPoint.x = llPoint.x;
+						maxPoint.x = currentPoint.x;
 					}
-					if (llPoint.y > maxPoint.y)
+					if (currentPoint.y > maxPoint.y)
 					{
-						maxPoint.y = llPoint.y;
+						maxPoint.y = currentPoint.y;
 					}
-					if (llPoint.z > maxPoint.z)
+					if (currentPoint.z > maxPoint.z)
 					{
-						maxPoint.z = llPoint.z;
+						maxPoint.z = currentPoint.z;
 					}
 				}
 			}
