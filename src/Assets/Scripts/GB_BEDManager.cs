@@ -211,8 +211,8 @@ public class GB_BEDManager : FileManager {
                                         yield return null;
                                     }
 
-                                    loadingProgressLocal += (((float)Encoding.ASCII.GetByteCount(rawRow)) / ((float)fileSize))
-                                        / ((float)filePaths.Count);
+                                    loadingProgressLocal += (((float)Encoding.ASCII.GetByteCount(rawRow)) / fileSize)
+                                        / filePaths.Count;
                                     loadingProgress = loadingProgressLocal;
                                     loadingProgress_n = fileSizeSoFar;
                                     loadingProgress_d = fileSize;

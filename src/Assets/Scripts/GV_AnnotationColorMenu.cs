@@ -68,7 +68,7 @@ public class GV_AnnotationColorMenu : MonoBehaviour
         lenAnnotationColorsBtns = 12;
         for (int i = 0; i < lenAnnotationColorsBtns; i++)
         {
-            GameObject newBtnObj = (GameObject)Instantiate(ColorSelectorBtn_prefab, BtnContainer.transform);
+            GameObject newBtnObj = Instantiate(ColorSelectorBtn_prefab, BtnContainer.transform);
 
             
             newBtnObj.GetComponent<Image>().color = GV_AnnotationVIsuals.annotationColors[i];

@@ -140,9 +140,9 @@ namespace GenomeBrowser
 					int index = int.Parse(values[0]);
 					int bp_index = (int)float.Parse(values[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture);
 
-					float x = (float)(float.Parse(values[2], System.Globalization.CultureInfo.InvariantCulture));
-					float y = (float)(float.Parse(values[3], System.Globalization.CultureInfo.InvariantCulture));
-					float z = (float)(float.Parse(values[4], System.Globalization.CultureInfo.InvariantCulture));
+					float x = float.Parse(values[2], System.Globalization.CultureInfo.InvariantCulture);
+					float y = float.Parse(values[3], System.Globalization.CultureInfo.InvariantCulture);
+					float z = float.Parse(values[4], System.Globalization.CultureInfo.InvariantCulture);
 					Vector3 position = new Vector3(x, y , z);
 					if(scaleEnabled)
 						position *= GenomeManager.Instance.GenomeScale;
