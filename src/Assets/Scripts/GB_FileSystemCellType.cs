@@ -65,7 +65,7 @@ public class GB_FileSystemCellType : MonoBehaviour
       foreach (string cellType in cellTypes)
       {
         GameObject scrollItem = Instantiate(cellTypePrefab, new Vector3(0, 0, 0.3f), Quaternion.identity, scrollContent.transform);
-        scrollItem.transform.localPosition = new Vector3(0, 0, 0);
+        scrollItem.transform.localPosition = Vector3.zero;
         scrollItem.transform.GetChild(0).GetChild(1).GetComponent<Text>().text = cellType;
 
         if (data.currentCellType != null)

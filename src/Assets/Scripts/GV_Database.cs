@@ -16,10 +16,10 @@ namespace GenomeBrowser
         [Header("LogSystem")]
         public LogSystem LogSystem;
 		
-        public Vector3 TargetMarker = new Vector3(0f, 0f, 0f);
+        public Vector3 TargetMarker = Vector3.zero;
 
         [Header("Centering Test")] public bool CenteringTest;
-        private Vector3 CenterDifference = new Vector3(0f, 0f, 0f);
+        private Vector3 CenterDifference = Vector3.zero;
 
         private bool runTests;
         public LineRenderer TranslationCenter;

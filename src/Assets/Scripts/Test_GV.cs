@@ -49,7 +49,7 @@ public class Test_GV : MonoBehaviour
         marker.transform.parent = MarkersContainer.transform;
         marker.transform.position = position;
         marker.GetComponent<Renderer>().material.color = color;
-        marker.transform.localScale = new Vector3(0f, 0f, 0f);
+        marker.transform.localScale = Vector3.zero;
         marker.name = name;
         return marker;
 
