@@ -143,9 +143,9 @@ public class GB_FileSystemCellType : MonoBehaviour
 
     private bool sectionPassed()
     {
-      string currentCellType = GenomeManager.Instance.GB_ManageModelData.currentGenomeSet;
+      string currentGenomeSet = GenomeManager.Instance.GB_ManageModelData.currentGenomeSet;
 
-      if(currentCellType == null || currentCellType == "")
+      if(currentGenomeSet == null || currentGenomeSet == "")
       {
           return false;
       }
