@@ -91,23 +91,23 @@ public class GB_FileSystemCellType : MonoBehaviour
 
     private void ChangeButtonColor(int id)
     {
-      var colorOne = new Color(0f, 0.69f, 1f);
-      var colorTwo = new Color(0.87f, 0.95f, 0.99f);
-      var colorThree = new Color(0.31f, 0.31f, 0.31f);
-      var colorFour = new Color(1f, 1f, 1f);
+      var selectedTextColor = new Color(0f, 0.69f, 1f);
+      var selectedButtonColor = new Color(0.87f, 0.95f, 0.99f);
+      var normalTextColor = new Color(0.31f, 0.31f, 0.31f);
+      var normalButtonColor = new Color(1f, 1f, 1f);
 
       if (id == 0)
       {
         cellTypeButton.GetComponent<Animator>().enabled = false;
-        cellTypeButton.transform.GetChild(0).GetComponent<Text>().color = colorOne;
-        cellTypeButton.transform.GetComponent<Image>().color = colorTwo;
+        cellTypeButton.transform.GetChild(0).GetComponent<Text>().color = selectedTextColor;
+        cellTypeButton.transform.GetComponent<Image>().color = selectedButtonColor;
       }
 
       else
       {
         cellTypeButton.GetComponent<Animator>().enabled = true;
-        cellTypeButton.transform.GetChild(0).GetComponent<Text>().color = colorThree;
-        cellTypeButton.transform.GetComponent<Image>().color = colorFour;
+        cellTypeButton.transform.GetChild(0).GetComponent<Text>().color = normalTextColor;
+        cellTypeButton.transform.GetComponent<Image>().color = normalButtonColor;
         cellTypeButton.SetActive(false);
         cellTypeButton.SetActive(true);
       }
