@@ -139,14 +139,14 @@ public class GB_ManageModelData : MonoBehaviour
   // Return the cell types that are defined as child of current GenomeSet
   public List<string> GetCellTypes()
   {
-    List<string> models = new List<string>();
+    List<string> cellTypes = new List<string>();
 
     foreach (string cellType in modelDatabase.database[currentSpecies].genomeSets[currentGenomeSet].cellTypes.Keys)
     {
-      models.Add(cellType);
+      cellTypes.Add(cellType);
     }
 
-    return models;
+    return cellTypes;
   }
 
   // SetCellType is necessary because we need to reset queries (child of current Cell Type)
