@@ -29,9 +29,9 @@ public class HoverMeshManager : MonoBehaviour
     //Create highlighted Mesh for the given base pair range of the enabled model
 	public Mesh CreateHighlightMesh(int start, int end)
     {
-		int halfLength = end - start;
+		int length = end - start;
 		int mid = Mathf.RoundToInt(Mathf.Lerp(start, end, 0.5f));
-		return RenderMeshPartial(Mathf.Max(0, mid - halfLength / 2), mid + halfLength / 2, GenomeManager.Instance.enabledModelClass, 1.8f);
+		return RenderMeshPartial(Mathf.Max(0, mid - length / 2), mid + length / 2, GenomeManager.Instance.enabledModelClass, 1.8f);
 	}
 
 	public GameObject CreateHighlightMesh(int _StartPos, int _EndPos, string type="Gene")
