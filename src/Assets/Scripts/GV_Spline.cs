@@ -109,9 +109,9 @@ namespace GenomeBrowser
                else
                {
 	               innerPoint = Vector3.Lerp(points[0], points[1], startT);
-                   Vector3 center = points[1] - points[0];
+                   Vector3 tangent = points[1] - points[0];
                    
-                   vertices.AddRange(GenerateRing(innerPoint, center, scale));
+                   vertices.AddRange(GenerateRing(innerPoint, tangent, scale));
                }
                
                
@@ -228,9 +228,9 @@ namespace GenomeBrowser
                             points[points.Length - 2], points[points.Length - 1]), scale));
                     
 					Vector3 splitPoint = Vector3.Lerp(points[points.Length - 2], points[points.Length - 1], endT);
-					Vector3 newCenter = points[points.Length - 1] - points[points.Length - 2];
+					Vector3 newTangent = points[points.Length - 1] - points[points.Length - 2];
 					
-					vertices.AddRange(GenerateRing(splitPoint, newCenter, scale));
+					vertices.AddRange(GenerateRing(splitPoint, newTangent, scale));
 					
                 }
             }
