@@ -22,11 +22,11 @@ public class MobileControler : MonoBehaviour
     }
 
 
-    public void ToggleControllers(bool b1, bool b2, bool b3)
+    public void ToggleControllers(bool rotate, bool move, bool interact)
     {
-        ControllerRotate.SetActive(b1);
-        ControllerMove.SetActive(b2);
-        ControllerInteracte.SetActive(b3);
+        ControllerRotate.SetActive(rotate);
+        ControllerMove.SetActive(move);
+        ControllerInteracte.SetActive(interact);
     }
 
     public void ToggleLockMode_Mobile(bool b)
