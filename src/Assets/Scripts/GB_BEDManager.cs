@@ -147,8 +147,7 @@ public class GB_BEDManager : FileManager {
         foreach (string rawFilePath in filePaths) {
             file_current += 1;
             file_current_name = rawFilePath;
-            var info = new FileInfo(rawFilePath);
-            long fileSize = info.Length;
+            long fileSize = new FileInfo(rawFilePath).Length;
 
             string previousKey = null;
 
@@ -310,8 +309,7 @@ public class GB_BEDManager : FileManager {
         string[] rows = rawData.Split('\n');
         string[][] result = new string[rows.Length][];
         for (int i = 0; i < rows.Length; i++) {
-            string[] row = rows[i].Split('\t');
-            result[i] = row;
+            result[i] = rows[i].Split('\t');
         }
         return result;
     }

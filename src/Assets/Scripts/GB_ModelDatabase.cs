@@ -152,8 +152,7 @@ public class GB_ModelDatabase : JsonManager<ModelData>
 
     private void LoadFromFolder()
     {
-        string databasePath = DatabaseManager.Instance.GetDatabasePath();
-        var directories = Directory.GetDirectories(databasePath);
+        var directories = Directory.GetDirectories(DatabaseManager.Instance.GetDatabasePath());
         foreach (string speciesDirectory in directories)
         {
             string speciesName = Path.GetFileName(speciesDirectory);
@@ -231,7 +230,6 @@ public class GB_ModelDatabase : JsonManager<ModelData>
 
     public string PrintDatabase()
     {
-        string res = "-----Models Database-----";
-        return res;
+        return "-----Models Database-----";
     }
 }

@@ -49,8 +49,7 @@ public class GB_SequenceManager : FileManager
 
         for (int i = 0; i < rawRows.Length; i++)
         {
-            string[] rawRowColumns = rawRows[i].Split('\t');
-            rowsOfColumns[i] = rawRowColumns;
+            rowsOfColumns[i] = rawRows[i].Split('\t');
         }
 
         return rowsOfColumns;
@@ -71,8 +70,7 @@ public class GB_SequenceManager : FileManager
         {
             string filePath = currentDirectory + "/" + currentFileName;
 
-            FileInfo fileInfo = new FileInfo(filePath);
-            long fileSize = fileInfo.Length;
+            long fileSize = new FileInfo(filePath).Length;
 
             string folderToWritePath = currentDirectory + "/" + Path.GetFileNameWithoutExtension(currentFileName);
             if (!System.IO.Directory.Exists(folderToWritePath))
@@ -167,8 +165,7 @@ public class GB_SequenceManager : FileManager
         {
             string filePath = currentDirectory + "/" + currentFileName;
 
-            FileInfo fileInfo = new FileInfo(filePath);
-            long fileSize = fileInfo.Length;
+            long fileSize = new FileInfo(filePath).Length;
 
             string folderToWritePath = currentDirectory + "/" + Path.GetFileNameWithoutExtension(currentFileName);
             if (!System.IO.Directory.Exists(folderToWritePath))
@@ -278,8 +275,7 @@ public class GB_SequenceManager : FileManager
             file_current++;
             file_current_name = filePath;
             string fileName = Path.GetFileName(filePath);
-            FileInfo fileInfo = new FileInfo(filePath);
-            long fileSize = fileInfo.Length;
+            long fileSize = new FileInfo(filePath).Length;
             string previousKey = null;
             Debug.Log(filePath);
             string folderToWritePath = Path.GetDirectoryName(filePath) + "/" + Path.GetFileNameWithoutExtension(fileName);
