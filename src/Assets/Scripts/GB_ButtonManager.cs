@@ -119,8 +119,7 @@ public class GB_ButtonManager : MonoBehaviour
         // Check as least once 
         SetAnnotationAdvanceButtons();
 
-        string combinedModel = GenomeManager.Instance.enabledModel;
-        string combineKey = GenomeManager.Instance.GB_ManageModelData.currentAnnotationItem.file + "+" + combinedModel;
+        string combineKey = GenomeManager.Instance.GB_ManageModelData.currentAnnotationItem.file + "+" + GenomeManager.Instance.enabledModel;
         print("combineKey ::: " + combineKey);
 
         // Current color of the button swatch

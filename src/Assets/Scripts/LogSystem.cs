@@ -82,8 +82,7 @@ public class LogSystem : MonoBehaviour
                 }
                 else
                 {
-                    int siblingindex = container.transform.childCount;
-                    logs[0].transform.SetSiblingIndex(siblingindex - 1);
+                    logs[0].transform.SetSiblingIndex(container.transform.childCount - 1);
                     logs.Add(logs[0]);
                     logs[logs.Count-1].GetComponent<Text>().text = txt;
                     logs.RemoveAt(0);

@@ -14,7 +14,6 @@ public class ResponsiveCells : MonoBehaviour
 
     void OnEnable(){
         float _pixelSize = container.GetComponent<RectTransform>().rect.width;
-        Vector2 _resizedPixel = new Vector2(_pixelSize/3, _pixelSize/3);
-        container.GetComponent<GridLayoutGroup>().cellSize = _resizedPixel;
+        container.GetComponent<GridLayoutGroup>().cellSize = new Vector2(_pixelSize/3, _pixelSize/3);
     }
 }

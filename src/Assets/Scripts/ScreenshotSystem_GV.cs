@@ -141,8 +141,7 @@ public class ScreenshotSystem_GV : SerializedMonoBehaviour
     public void TakeScreenshotAction()
     {
 
-        string filename = GenerateFilename();
-        TakeScreenshotAction(filename);
+        TakeScreenshotAction(GenerateFilename());
 
     }
 
@@ -200,8 +199,7 @@ public class ScreenshotSystem_GV : SerializedMonoBehaviour
     string GetScreenshotFolder()
     {
 
-        string screenshotsFolder = Application.persistentDataPath + "/" + "Screenshots/";
-        return screenshotsFolder;
+        return Application.persistentDataPath + "/" + "Screenshots/";
     }
 
     public void DeleteAllScreenshots()

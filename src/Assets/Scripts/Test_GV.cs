@@ -38,8 +38,7 @@ public class Test_GV : MonoBehaviour
     {
         for(int p = 0; p < Points.Count; p++)
         {
-            GameObject point = GeneratePoint((p+1).ToString(), Points[p], Color.yellow);
-            PointsObjs.Add(point);
+            PointsObjs.Add(GeneratePoint((p+1).ToString(), Points[p], Color.yellow));
         }
     }
 
@@ -56,8 +55,7 @@ public class Test_GV : MonoBehaviour
     }
 
     public void SetupCenterMarker(){
-        Vector3 pos = GetModelCenterPosition1(PointsObjs);
-        GeneratePoint("Center", pos, Color.red);
+        GeneratePoint("Center", GetModelCenterPosition1(PointsObjs), Color.red);
     }
 
     Vector3 GetModelCenterPosition1(List<GameObject> dataPoints)
