@@ -16,10 +16,10 @@ namespace GenomeBrowser
         [Header("LogSystem")]
         public LogSystem LogSystem;
 		
-        public Vector3 TargetMarker = new Vector3(0f, 0f, 0f);
+        public Vector3 TargetMarker = Vector3.zero;
 
         [Header("Centering Test")] public bool CenteringTest;
-        private Vector3 CenterDifference = new Vector3(0f, 0f, 0f);
+        private Vector3 CenterDifference = Vector3.zero;
 
         private bool runTests;
         public LineRenderer TranslationCenter;
@@ -124,7 +124,7 @@ namespace GenomeBrowser
 			bool translateAdjustHeight = false;
 			float height = 0f;
 
-			float currentag_zunqueDataPointglobalYLowest = 0;
+			float currentUniqueDataPointglobalYLowest = 0;
 			float currentUniqueDataPointglobalYHighest = 0;
 			
 			List<GV_DataPoint> dataPoints = new List<GV_DataPoint>();
@@ -140,9 +140,9 @@ namespace GenomeBrowser
 					int index = int.Parse(values[0]);
 					int bp_index = (int)float.Parse(values[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture);
 
-					float x = (float)(float.Parse(values[2], System.Globalization.CultureInfo.InvariantCulture));
-					float y = (float)(float.Parse(values[3], System.Globalization.CultureInfo.InvariantCulture));
-					float z = (float)(float.Parse(values[4], System.Globalization.CultureInfo.InvariantCulture));
+					float x = float.Parse(values[2], System.Globalization.CultureInfo.InvariantCulture);
+					float y = float.Parse(values[3], System.Globalization.CultureInfo.InvariantCulture);
+					float z = float.Parse(values[4], System.Globalization.CultureInfo.InvariantCulture);
 					Vector3 position = new Vector3(x, y , z);
 					if(scaleEnabled)
 						position *= GenomeManager.Instance.GenomeScale;
@@ -159,12 +159,12 @@ namespace GenomeBrowser
 
 					if (i == 0)
 					{
-						currentag_zunqueDataPointglobalYLowest = position.z;
+						currentUniqueDataPointglobalYLowest = position.z;
 						currentUniqueDataPointglobalYHighest = position.z;
 					}
 
-					currentag_zunqueDataPointglobalYLowest =
-						Mathf.Min(currentag_zunqueDataPointglobalYLowest, position.z);
+					currentUniqueDataPointglobalYLowest =
+						Mathf.Min(currentUniqueDataPointglobalYLowest, position.z);
 					currentUniqueDataPointglobalYHighest =
 						Mathf.Max(currentUniqueDataPointglobalYHighest, position.z);
 
@@ -172,7 +172,7 @@ namespace GenomeBrowser
 				}
 			}
 
-			height = currentUniqueDataPointglobalYHighest - currentag_zunqueDataPointglobalYLowest;
+			height = currentUniqueDataPointglobalYHighest - currentUniqueDataPointglobalYLowest;
 			
 			print("<b>[Height]</b> " + height);
 			
@@ -219,42 +219,42 @@ namespace GenomeBrowser
 			Vector3 centerPosition;
 			Vector3 minPoint = dataPoints[0].Position;;
 			Vector3 maxPoint = dataPoints[0].Position;;
-			Vector3 llPoint;
+			Vector3 currentPoint;
 			
 			for (int i = 0; i < dataPoints.Count; i++)
 			{
-				llPoint = dataPoints[i].Position;
+				currentPoint = dataPoints[i].Position;
 
 				if (i == 0)
 				{
-					minPoint = llPoint;
-					maxPoint = llPoint;
+					minPoint = currentPoint;
+					maxPoint = currentPoint;
 				}
 				else
 				{
-					if (llPoint.x < minPoint.x)
+					if (currentPoint.x < minPoint.x)
 					{
-						minPoint.x = llPoint.x;
+						minPoint.x = currentPoint.x;
 					}
-					if (llPoint.y < minPoint.y)
+					if (currentPoint.y < minPoint.y)
 					{
-						minPoint.y = llPoint.y;
+						minPoint.y = currentPoint.y;
 					}
-					if (llPoint.z < minPoint.z)
+					if (currentPoint.z < minPoint.z)
 					{
-						minPoint.z = llPoint.z;
+						minPoint.z = currentPoint.z;
 					}
-					if (llPoint.x > maxPoint.x)
+					if (currentPoint.x > maxPoint.x)
 					{
-						maxPoint.x = llPoint.x;
+						maxPoint.x = currentPoint.x;
 					}
-					if (llPoint.y > maxPoint.y)
+					if (currentPoint.y > maxPoint.y)
 					{
-						maxPoint.y = llPoint.y;
+						maxPoint.y = currentPoint.y;
 					}
-					if (llPoint.z > maxPoint.z)
+					if (currentPoint.z > maxPoint.z)
 					{
-						maxPoint.z = llPoint.z;
+						maxPoint.z = currentPoint.z;
 					}
 				}
 			}
