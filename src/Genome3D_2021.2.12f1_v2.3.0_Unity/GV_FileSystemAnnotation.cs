@@ -116,7 +116,7 @@ public class GV_FileSystemAnnotation : MonoBehaviour
     {
       annotationButton.GetComponent<Animator>().enabled = true;
       annotationButton.transform.GetChild(0).GetComponent<Text>().color = new Color(80 / 255f, 80 / 255f, 80 / 255f); //gray
-      annotationButton.transform.GetComponent<Image>().color = new Color(1, 1, 1);
+      annotationButton.transform.GetComponent<Image>().color = Color.white;
       annotationButton.SetActive(false);
       annotationButton.SetActive(true);
     }

@@ -62,7 +62,7 @@ public class GV_FileSystemGene : MonoBehaviour {
         {
             geneButton.GetComponent<Animator>().enabled = true;
             geneButton.transform.GetChild(0).GetComponent<Text>().color = new Color(80 / 255f, 80 / 255f, 80 / 255f); //gray
-            geneButton.transform.GetComponent<Image>().color = new Color(1, 1, 1);
+            geneButton.transform.GetComponent<Image>().color = Color.white;
             geneButton.SetActive(false);
             geneButton.SetActive(true);
         }

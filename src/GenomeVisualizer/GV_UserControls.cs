@@ -249,7 +249,7 @@ namespace GenomeBrowser
 
                 if (Mathf.Abs(difference.y) < 0.025f)
                 {
-                    difference = new Vector2(0f, 0f);
+                    difference = Vector2.zero;
                 }
 
                 updateScaleFromMouseScroll(difference.y);
@@ -261,7 +261,7 @@ namespace GenomeBrowser
 
                 if (Mathf.Abs(TrackPos.y) < 0.40f)
                 {
-                    TrackPos = new Vector2(0f, 0f);
+                    TrackPos = Vector2.zero;
                 }
 
 
@@ -298,7 +298,7 @@ namespace GenomeBrowser
 
                 if (Mathf.Abs(difference.y) < 0.025f)
                 {
-                    difference = new Vector2(0f, 0f);
+                    difference = Vector2.zero;
                 }
 
                 updateScaleFromMouseScroll(difference.y);
@@ -310,7 +310,7 @@ namespace GenomeBrowser
 
                 if (Mathf.Abs(TrackPos.y) < 0.40f)
                 {
-                    TrackPos = new Vector2(0f, 0f);
+                    TrackPos = Vector2.zero;
                 }
 
 

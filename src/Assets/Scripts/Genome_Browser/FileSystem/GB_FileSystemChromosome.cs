@@ -152,7 +152,7 @@ public class GB_FileSystemChromosome : MonoBehaviour
 
             // change button color
             chromosomeButton.transform.GetChild(0).GetComponent<Text>().color = new Color(0.31f, 0.31f, 0.31f);
-            chromosomeButton.transform.GetComponent<Image>().color = new Color(1f, 1f, 1f);
+            chromosomeButton.transform.GetComponent<Image>().color = Color.white;
 
             // disable and enable the button (to make the new animation)
             chromosomeButton.SetActive(false); 

@@ -112,7 +112,7 @@ public class GB_FileSystemGenomeSet : MonoBehaviour
 
             // change button color
             genomeSetButton.transform.GetChild(0).GetComponent<Text>().color = new Color(0.31f, 0.31f, 0.31f);
-            genomeSetButton.transform.GetComponent<Image>().color = new Color(1f, 1f, 1f);
+            genomeSetButton.transform.GetComponent<Image>().color = Color.white;
 
             // disable and enable the button (to make the new animation)
             genomeSetButton.SetActive(false);

@@ -115,7 +115,7 @@ public class GB_FileSystemModelSet : MonoBehaviour
 
             // change button color
             modelSetButton.transform.GetChild(0).GetComponent<Text>().color = new Color(0.31f, 0.31f, 0.31f);
-            modelSetButton.transform.GetComponent<Image>().color = new Color(1f, 1f, 1f);
+            modelSetButton.transform.GetComponent<Image>().color = Color.white;
 
             // disable and enable the button (to make the new animation)
             modelSetButton.SetActive(false); 

@@ -108,7 +108,7 @@ public class GB_FileSystemSpecies : MonoBehaviour
 
             // change button color
             speciesButton.transform.GetChild(0).GetComponent<Text>().color = new Color(0.31f, 0.31f, 0.31f);
-            speciesButton.transform.GetComponent<Image>().color = new Color(1f, 1f, 1f);
+            speciesButton.transform.GetComponent<Image>().color = Color.white;
 
             // disable and enable the button (to make the new animation)
             speciesButton.SetActive(false); 
