@@ -94,7 +94,7 @@ public class GB_FileSystemCellType : MonoBehaviour
       var selectedTextColor = new Color(0f, 0.69f, 1f);
       var selectedButtonColor = new Color(0.87f, 0.95f, 0.99f);
       var normalTextColor = new Color(0.31f, 0.31f, 0.31f);
-      var normalButtonColor = new Color(1f, 1f, 1f);
+      var normalButtonColor = Color.white;
 
       if (id == 0)
       {
