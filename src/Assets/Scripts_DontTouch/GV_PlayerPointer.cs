@@ -850,8 +850,8 @@ namespace GenomeBrowser
             GV_DataPoint dataPointTwo = model.Points[startIndex + 1];
             GV_DataPoint dataPointThree = model.Points[endIndex];
             GV_DataPoint dataPointFour = model.Points[endIndex + 1];
-            float startInterp = (float)(bpStart - dataPointOne.Bp_index) / (float)(dataPointTwo.Bp_index - dataPointOne.Bp_index);
-            float endInterp = (float)(bpEnd - dataPointThree.Bp_index) / (float)(dataPointFour.Bp_index - dataPointThree.Bp_index);
+            float startInterp = (float)(bpStart - dataPointOne.Bp_index) / (dataPointTwo.Bp_index - dataPointOne.Bp_index);
+            float endInterp = (float)(bpEnd - dataPointThree.Bp_index) / (dataPointFour.Bp_index - dataPointThree.Bp_index);
 
 
             // Spline interpolation is not easy to make only a piece of the model. Because of this, we use points in an array to represent the spline within our window. The number of points adjacent to those rendered is determined by the game specifications set in the UnityEngine Editor.
