@@ -213,7 +213,7 @@ public class DownloadDiseaseSearchFiles_GV : MonoBehaviour
 
         ProgressBarElement.SetFraction(s1 + s2);
 
-        float percent = ((float)n) / ((float)d);
+        float percent = (float)n / d;
         print(percent);
         ProgressBarElement.SetPercentage(percent);
         ProgressBarElement.SetPercentageGuage(percent);
